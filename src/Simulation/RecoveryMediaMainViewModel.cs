@@ -13,7 +13,6 @@ namespace WeldeVia.Simulation
     using STUIViews.Backup;
 
     using DbrResources;
-    using DbrResources.Controls;
 
     public class RecoveryMediaMainViewModel : ViewModelBase
     {

@@ -3,11 +3,9 @@ namespace WeldeVia
 
     using STUIMvvmCommon;
     using STUIMvvmCommon.ViewModel;
-    using STUIMvvmCommon.WindowViewModelMapping;
 
 
     using WeldeVia.Implementation;
-    using WeldeVia.WindowViewModelMapping;
     using STUIMvvmCommon.Service;
 
     using WeldeVia.Simulation;

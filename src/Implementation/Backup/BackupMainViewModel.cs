@@ -1,14 +1,12 @@
-using STUICore.Logger;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using TranslateFrmk;
 using STUIComponents.Upgrade;
-using STUICore.BusinessLogic.Parameters;
 using STUICore.Core;
 using STUIMvvmCommon.View;
+using ViewBase = STUIMvvmCommon.View.ViewBase;
 using STUIMvvmCommon.ViewModel;
-using WeldeVia.Backup;
 using WeldeVia.Implementation.Backup.CloudBackup;
 using WeldeVia.Implementation.Backup.Data;
 using WeldeVia.Implementation.Backup.System;

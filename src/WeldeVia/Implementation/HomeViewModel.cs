@@ -11,7 +11,6 @@ namespace WeldeVia.Implementation
     using STCommonData.Context;
     using STOLIndexManagement;
     using STUICore.Backup.Cloud;
-    using STUICore.Common.Shared.Data;
     using STUICore.Core;
     using STUICore.DashBoard;
     using STUICore.Eula;
@@ -40,6 +39,7 @@ namespace WeldeVia.Implementation
     using WeldeVia.Implementation.Manage;
     using WeldeVia.Implementation.Notification;
     using WeldeVia.Implementation.ProtectionIndex;
+    using ProtectionIndexItem = DsProtectionIndex.ProtectionIndexItems.ProtectionIndexItem;
     using WeldeVia.Implementation.Restore;
     using WeldeVia.Implementation.Update;
     using WeldeVia.Implementation.Upgrade;

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Windows.Input;
 using STUIComponents.AppDrvRestore;
 using STUICore.ActivityLog;
+using Component = STUICore.ActivityLog.Component;
 using STUICore.Logging;
 using STUICore.RecoveryMedia.Adr;
 using STUIMvvmCommon.Service;
@@ -47,7 +48,7 @@ namespace WeldeVia.Implementation.Restore.Adr
             };
             ProcessInfos[0].State = ProcessControlState.Running;
 
-            TaskBarManagerInfoView.GetInstance().ProgressState = System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
+            TaskBarManagerInfoView.GetInstance().ProgressState = global::System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
 
             RetrieveIds();
 

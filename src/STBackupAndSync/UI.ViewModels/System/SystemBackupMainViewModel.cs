@@ -17,11 +17,11 @@ using STUICore.DashBoard;
 using STUICore.Logging;
 using STUICore.Pulse;
 using STUIMvvmCommon.ViewModel;
+using STUIMvvmCommon.View;
 using WeldeVia.Implementation.Common.Backup;
 using WeldeVia.Implementation.Upgrade;
 using STUIViews;
 using STUIViews.Backup.SystemBackup;
-using STUIViews.Common.Backup;
 using STUIViews.Upgrade;
 using TranslateFrmk;
 

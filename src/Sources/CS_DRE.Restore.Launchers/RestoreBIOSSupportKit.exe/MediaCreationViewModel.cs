@@ -17,8 +17,6 @@ using STUIMvvmCommon.View;
 using STUIMvvmCommon.ViewModel;
 
 using STUIViews;
-using STUIViews.MainWindow;
-using STUIViews.RecoveryMedia.Adr;
 
 using Application = System.Windows.Application;
 using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;

@@ -1,6 +1,6 @@
 namespace WeldeVia.Implementation.Backup.CloudBackup
 {
-    using System.Windows.Input;
+    using global::System.Windows.Input;
 
     using STCommonData.GenericPatterns;
     using STUIMvvmCommon.ViewModel;

@@ -8,10 +8,8 @@ using STUIViews;
 using STUIViews.DiskMaster;
 using STUIMvvmCommon.View;
 using STUICore.Backup.SystemBackup;
-using STUICore.Messaging;
 using WeldeVia.Implementation.DiskMaster;
 using WeldeVia.Implementation.DiskMaster.Create;
-using WeldeVia.Implementation.Home;
 using WeldeVia.Implementation.Upgrade;
 
 namespace WeldeVia.Implementation.QXHDD

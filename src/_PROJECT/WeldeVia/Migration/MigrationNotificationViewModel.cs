@@ -14,7 +14,6 @@ using STUICore.Migration;
 using STUICore;
 using TranslateFrmk;
 using System.Windows.Threading;
-using STUIComponents.__Tests;
 using STUICore.Core;
 
 namespace WeldeVia.Implementation.Migration

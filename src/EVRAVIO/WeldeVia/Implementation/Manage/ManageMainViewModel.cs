@@ -6,6 +6,7 @@ using STUICore.Backup.Cloud;
 using STUICore.Logging;
 using STUIMvvmCommon.Service;
 using STUIMvvmCommon.View;
+using ViewBase = STUIMvvmCommon.View.ViewBase;
 using STUIMvvmCommon.ViewModel;
 using WeldeVia.Helper;
 using STUIViews;

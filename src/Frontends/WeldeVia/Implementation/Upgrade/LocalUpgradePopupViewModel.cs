@@ -7,22 +7,20 @@ using System.Security;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using PRITALORCore.BackupManagement.CDP;
-using PRITALORCore.BackupService;
-using PRITALORCore.Core;
-using PRITALORMvvmCommon.ViewModel;
-using PRITALORMvvmCommon.View;
-using Torririo.BLL.OD;
-using PRITALORComponents.Upgrade;
+using STUICore.Core;
+using STUIMvvmCommon.ViewModel;
+using STUIMvvmCommon.View;
+using ViewBase = STUIMvvmCommon.View.ViewBase;
+using STUIComponents.Upgrade;
 using System.Windows.Input;
 using TranslateFrmk;
-using PRITALORMvvmCommon.Service;
-using PRITALORCore.Logging;
-using PRITALORViews.Backup;
+using STUIMvvmCommon.Service;
+using STUICore.Logging;
+using STUIViews.Backup;
 using WeldeVia.Implementation.Backup;
-using PRITALORViews.MainWindow;
-using PRITALORCore.Pulse;
-using PRITALORCore.DashBoard;
+using DialogCallbackDelegate = STUIViews.MainWindow.DialogCallbackDelegate;
+using STUICore.Pulse;
+using STUICore.DashBoard;
 
 
 namespace WeldeVia.Implementation.Upgrade
@@ -53,8 +51,8 @@ namespace WeldeVia.Implementation.Upgrade
                 RegistryHelper.WriteDWORDInRegistryDataSafe("Win81Upgrade", 2);
             }   
 
-            this.ValidateKeyCommand = new DelegateCommand<object>(this.ValidateKey, this.OnCanValidate);
-            this.KeyLengthChangeCommand = new DelegateCommand<object>(this.KeyLengthChange, this.OnKeyChange);
+            this.ValidateKeyCommand = new DelegateCommand<object>(this.ValidateKey, OnCanValidate);
+            this.KeyLengthChangeCommand = new DelegateCommand<object>(this.KeyLengthChange, OnKeyChange);
             this.ClosePopupCommand = new DelegateCommand<object>(this.Cancel);
 
             this.ShowValidate = false;
@@ -396,7 +394,7 @@ namespace WeldeVia.Implementation.Upgrade
                     {
                         try
                         {
-                            PRITALORCore.Upgrade.UpgradeManagement.CreateUpgradeInfo();
+                            STUICore.Upgrade.UpgradeManagement.CreateUpgradeInfo();
 
                             SecureString secureStr = new SecureString();
                             foreach (char car in Key2)
@@ -407,7 +405,7 @@ namespace WeldeVia.Implementation.Upgrade
                         }
                         catch (Exception er)
                         {
-                            PRITALORCore.Logging.UILoger.Log(string.Format(CultureInfo.InvariantCulture, "An error occurred : {0}", er.Message), LogLevelEnum.ERROR);
+                            STUICore.Logging.UILoger.Log(string.Format(CultureInfo.InvariantCulture, "An error occurred : {0}", er.Message), LogLevelEnum.ERROR);
                         } 
 
                         #region Update Machine Info :The Dash Board Info Gets Updated
@@ -425,12 +423,12 @@ namespace WeldeVia.Implementation.Upgrade
                         #endregion
 
                         Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
-                            delegate() { PRITALORCore.Pipe.PipeClient.sendMsg(WCFComm.ToasterMessageEnum.FIRST_UPGRADE.ToString());    })
+                            delegate() { STUICore.Pipe.PipeClient.sendMsg(WCFComm.ToasterMessageEnum.FIRST_UPGRADE.ToString());    })
                            );
 
 
                         this.OnRequestClose(null);
-                        ViewModelFactory.ShowMessageBox(GenericTranslateManager.GetInstance().getValueByKey("IDS_END_009"), PRITALORMvvmCommon.Service.MessageBoxButton.OK, new DialogCallbackDelegate(this.GoToNewPage));
+                        ViewModelFactory.ShowMessageBox(GenericTranslateManager.GetInstance().getValueByKey("IDS_END_009"), STUIMvvmCommon.Service.MessageBoxButton.OK, new DialogCallbackDelegate(this.GoToNewPage));
                         return;
                     }
                 }
@@ -445,7 +443,7 @@ namespace WeldeVia.Implementation.Upgrade
             UILoger.Log("Upgrade failed", LogLevelEnum.WARNING);
         }
 
-        private bool GoToNewPage(PRITALORMvvmCommon.Service.MessageBoxResult messageBoxResult)
+        private bool GoToNewPage(STUIMvvmCommon.Service.MessageBoxResult messageBoxResult)
         {
             BackupMainView view = new BackupMainView();
             ViewBase.ChangeMainView(view, false);

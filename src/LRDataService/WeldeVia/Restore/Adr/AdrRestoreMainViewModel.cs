@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using STLBIndexManagement;
 using STUIComponents.AppDrvRestore;
 using STUIMvvmCommon.View;
 using STUIMvvmCommon.ViewModel;

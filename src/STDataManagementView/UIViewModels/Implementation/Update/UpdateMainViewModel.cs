@@ -13,7 +13,6 @@ using STUICore.UpdateService;
 using STUIMvvmCommon.View;
 using STUIMvvmCommon.ViewModel;
 using STUIViews;
-using STUIViews.MainWindow;
 
 namespace WeldeVia.Implementation.Update
 {

@@ -1,6 +1,5 @@
 using STUIMvvmCommon.ViewModel;
 using System.Windows;
-using eu.me.wpfcontrols.UI.Dialog;
 using STUIViews;
 using TranslateFrmk;
 

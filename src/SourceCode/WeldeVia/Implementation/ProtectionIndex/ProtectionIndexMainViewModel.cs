@@ -16,7 +16,6 @@ using WeldeVia.Implementation.Backup;
 using WeldeVia.Implementation.Backup.CloudBackup.UserAccount;
 using WeldeVia.Implementation.DiskMaster;
 using WeldeVia.Implementation.DiskMaster.Create;
-using WeldeVia.Implementation.Home;
 using WeldeVia.Implementation.Restore;
 using WeldeVia.Implementation.Upgrade;
 using STUIComponents.Upgrade;

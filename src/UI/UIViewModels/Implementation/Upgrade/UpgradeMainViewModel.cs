@@ -17,47 +17,35 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using STDataManagementLogic;
 using WCFComm;
 using System.Security.AccessControl;
 using System.Security.Permissions;
 using System.Security;
 using STUIMvvmCommon.View;
-using WeldeVia.Implementation.UpgradeRequired;
+using ViewBase = STUIMvvmCommon.View.ViewBase;
 using STUIComponents.Upgrade;
 using STUICore.Logging;
-using STUICore.PatchHandler;
 using STUICore.MonitorNetwork;
 using System.Runtime.ConstrainedExecution;
 using WeldeVia.Implementation.Backup.CloudBackup.UserAccount;
-using WeldeVia.Implementation.Backup.CloudBackup.AccountLogin;
 using STUICore.Core;
-using STUICore.Core.Processing;
 using STUICore.Upgrade;
 using STUICore.DashBoard;
 using STUICore.Pulse;
 using STUICore.Pipe;
-using STUICore.Appliance;
 using STUICore.Backup;
 using STUICore.Backup.Cloud;
 using WeldeVia.ScreenSettings;
-using STUICore.Manage;
-using WCFCDP;
 using STUIViews;
 using STUIViews.Backup;
 using WeldeVia.Implementation.Backup;
 using WeldeVia.Implementation.Backup.CloudBackup;
-using WeldeVia.SettingsTest;
 using System.Windows.Controls.Primitives;
 using STUIViews.Manage;
-using STUIViews.Backup.CloudBackup.ACR;
 using WeldeVia.Implementation.Manage;
 using STUIMvvmCommon.ViewModel;
 using STUIViews.Backup.CloudBackup.UserAccount;
-using STUICommon;
 using WeldeVia.Implementation.CloudPopup;
-using STUIViews.Backup.CloudBackup.FSB;
-using STUICore.Upgrade.TelemetryEvents;
 using TranslateFrmk;
 using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
 
@@ -113,10 +101,10 @@ namespace WeldeVia.Implementation.Upgrade
             cns = new CheckNetworkStatus { Caller = "UpgradeMainViewModel" };
             ThreadPool.QueueUserWorkItem(BgWorkerDoWork);
             offlinePaymentFlag = ConfigurationManager.AppSettings["OfflinePaymentFlag"];
-            this.OpenBackCommand = new DelegateCommand<object>(this.OpenBack, this.OnCanOpenBack);
-            this.ValidateKeyCommand = new DelegateCommand<object>(this.ValidateKey, this.OnCanValidate);
-            this.ClickUpgradeHelpCommand = new DelegateCommand<object>(this.OpenUpgradeHelp, this.OnCanOpenUpgradeHelp);
-            this.LocalUpgradeCommand = new DelegateCommand<object>(this.OpenLocalUpgradePopup, this.OnCanOpenLocalUpgradePopup);
+            this.OpenBackCommand = new DelegateCommand<object>(OpenBack, OnCanOpenBack);
+            this.ValidateKeyCommand = new DelegateCommand<object>(this.ValidateKey, OnCanValidate);
+            this.ClickUpgradeHelpCommand = new DelegateCommand<object>(this.OpenUpgradeHelp, OnCanOpenUpgradeHelp);
+            this.LocalUpgradeCommand = new DelegateCommand<object>(this.OpenLocalUpgradePopup, OnCanOpenLocalUpgradePopup);
             cleverVm = new CleverbridgePopupViewModel(this.GetType());
                    
         
@@ -141,7 +129,7 @@ namespace WeldeVia.Implementation.Upgrade
                 IsCloudAccountActive = false;
                 UILoger.Log("Init Context Error ", LogLevelEnum.WARN);
             }
-            this.UpgradeCleverbridgeCommand = new DelegateCommand<object>(this.ClickUrl, this.OnCanUpgradeCleverbridge);
+            this.UpgradeCleverbridgeCommand = new DelegateCommand<object>(this.ClickUrl, OnCanUpgradeCleverbridge);
 
             this.OpenFreeCloudCommand = new DelegateCommand<object>(this.OpenFreeCloud);
 
@@ -477,7 +465,7 @@ namespace WeldeVia.Implementation.Upgrade
             {
                 url =
                    String.Format(System.Configuration.ConfigurationManager.AppSettings["discounturl"], Key1,
-                                 ServiceTag, Helper.GetVersion());
+                                 ServiceTag, STUICore.Core.Helper.GetVersion());
               
 
             }
@@ -485,7 +473,7 @@ namespace WeldeVia.Implementation.Upgrade
             {
                 url =
                     String.Format(System.Configuration.ConfigurationManager.AppSettings["upgradeUrl"], Key1,
-                                  ServiceTag, GenericTranslateManager.GetInstance().BaseLanguage, Helper.GetVersion(), originflag, pcisPremium, loggedIn);
+                                  ServiceTag, GenericTranslateManager.GetInstance().BaseLanguage, STUICore.Core.Helper.GetVersion(), originflag, pcisPremium, loggedIn);
             }
 
             ShowPopup(url);

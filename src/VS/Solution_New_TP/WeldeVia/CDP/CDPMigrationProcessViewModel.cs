@@ -1,14 +1,14 @@
 namespace WeldeVia.Implementation.Backup.CDP
 {
-    using System;
-    using System.Collections.Generic;
-    using System.ComponentModel;
-    using System.Globalization;
-    using System.IO;
-    using System.Threading;
-    using System.Collections.ObjectModel;
-    using System.Windows.Input;
-    using System.Windows.Shell;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.ComponentModel;
+    using global::System.Globalization;
+    using global::System.IO;
+    using global::System.Threading;
+    using global::System.Collections.ObjectModel;
+    using global::System.Windows.Input;
+    using global::System.Windows.Shell;
 
     using TranslateFrmk;
 
@@ -24,7 +24,6 @@ namespace WeldeVia.Implementation.Backup.CDP
     using STUIMvvmCommon.View;
     using STUIMvvmCommon.ViewModel;
 
-    using STUIViews.MainWindow;
 
     /// <summary>
     /// This class represent a Cdp Migration Back Process VM
@@ -581,7 +580,7 @@ namespace WeldeVia.Implementation.Backup.CDP
                 while (cdpSrvManager.ServiceState == STCDPIndexManagement.enumCDPBackupServiceState.ServiceRunning)
                 {
                     cdpSrvManager.StopService();
-                    System.Threading.Thread.Sleep(1000);
+                    global::System.Threading.Thread.Sleep(1000);
                 }
 
                 retVal = cdpSrvManager.ServiceState == STCDPIndexManagement.enumCDPBackupServiceState.ServiceStopped;
@@ -593,7 +592,7 @@ namespace WeldeVia.Implementation.Backup.CDP
                 while (cdpSrvManager.ServiceState != STCDPIndexManagement.enumCDPBackupServiceState.ServiceRunning)
                 {
                     cdpSrvManager.StartService();
-                    System.Threading.Thread.Sleep(1000);
+                    global::System.Threading.Thread.Sleep(1000);
                 }
 
                 retVal = cdpSrvManager.ServiceState == STCDPIndexManagement.enumCDPBackupServiceState.ServiceRunning;

@@ -1,12 +1,13 @@
 namespace WeldeVia.Implementation.Backup.CloudBackup
 {
-    using System.Collections.Generic;
-    using System.Linq;
+    using global::System.Collections.Generic;
+    using global::System.Linq;
 
     using eu_me_UserControlWPF.Core;
 
     using STUICore.Backup.Cdp;
     using STUICore.Backup.Cloud;
+    using STUIMvvmCommon.ViewModel;
 
     public class CloudBackupConfigurationViewModel : ViewModelBase
     {
@@ -101,7 +102,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup
             }
         }
 
-        public List<System.IO.FileSystemInfo> FolderInfo { get; set; }
+        public List<global::System.IO.FileSystemInfo> FolderInfo { get; set; }
 
         public List<string> SelectionList
         {

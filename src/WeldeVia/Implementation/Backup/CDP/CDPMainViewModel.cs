@@ -15,18 +15,15 @@ using TranslateFrmk;
 using System.Configuration;
 using System.Globalization;
 using STUIMvvmCommon.View;
-using STUIMvvmCommon.Controls;
+using ViewBase = STUIMvvmCommon.View.ViewBase;
 using DbrResources;
 using STUIViews;
 using STUIViews.Backup.LocalDataBackup;
 using STUIViews.Backup.CDP;
 using WeldeVia.Implementation.Backup.Data;
-using STUICore.Message;
-using STUICore.eu_me_UserControlWPF;
 using STUICore.Logging;
 using DsProtectionIndex;
 using STOLIndexManagement;
-using STUICore.Backup.RemoteBackup;
 using STUIMvvmCommon;
 using STUICore.Pipe;
 using STCDPIndexManagement;
@@ -86,8 +83,8 @@ namespace WeldeVia.Implementation.Backup.CDP
             GoBackCommand = new DelegateCommand<object>(GoBack, OnCanGoBack);
             CancelContentSelectionCommand = new DelegateCommand<object>(CancelContentSelection, OnCanCancelContentSelection);
 
-            exclusionsContent = new System.Collections.ObjectModel.ObservableCollection<StringWrapper>();
-            backupContent = new System.Collections.ObjectModel.ObservableCollection<StringWrapper>();
+            exclusionsContent = new global::System.Collections.ObjectModel.ObservableCollection<StringWrapper>();
+            backupContent = new global::System.Collections.ObjectModel.ObservableCollection<StringWrapper>();
 
             bool.TryParse(RegistryHelper.ReadInRegistryDataSafe("LocalCDPEnabled"), out cdpBackupEnabled);
 
@@ -118,7 +115,7 @@ namespace WeldeVia.Implementation.Backup.CDP
 
             oldDestinationFolder = ProfileInfo.DestinationFolder;
             // SIRCASTZFBP2012-1284
-            DestinationFolder = Helper.GetTranslatedPath(ProfileInfo.DestinationFolder);
+            DestinationFolder = STUICore.Core.Helper.GetTranslatedPath(ProfileInfo.DestinationFolder);
             RenderContent();
             // SIRCASTZFBP2012-1011
             CheckCanSave();
@@ -141,13 +138,13 @@ namespace WeldeVia.Implementation.Backup.CDP
             GoBackCommand = new DelegateCommand<object>(GoBack, OnCanGoBack);
             CancelContentSelectionCommand = new DelegateCommand<object>(CancelContentSelection, OnCanCancelContentSelection);
 
-            exclusionsContent = new System.Collections.ObjectModel.ObservableCollection<StringWrapper>();
-            backupContent = new System.Collections.ObjectModel.ObservableCollection<StringWrapper>();
+            exclusionsContent = new global::System.Collections.ObjectModel.ObservableCollection<StringWrapper>();
+            backupContent = new global::System.Collections.ObjectModel.ObservableCollection<StringWrapper>();
             bool.TryParse(RegistryHelper.ReadInRegistryDataSafe("LocalCDPEnabled"), out cdpBackupEnabled);
 
             ProfileInfo = currentProfileInfo ?? CDPProfileManagement.LoadProfileInfo();
             // SIRCASTZFBP2012-1284
-            DestinationFolder = Helper.GetTranslatedPath(ProfileInfo.DestinationFolder);
+            DestinationFolder = STUICore.Core.Helper.GetTranslatedPath(ProfileInfo.DestinationFolder);
 
             DelaysBetweenVersions = new Dictionary<int, string>();
             string delaysConfig = ConfigurationManager.AppSettings["LocalDelaysBetweenVersions"].ToString(CultureInfo.CurrentCulture);
@@ -197,7 +194,7 @@ namespace WeldeVia.Implementation.Backup.CDP
                     // SIRCASTZFBP2012-2504
                     UpdateServiceState();
 
-                    ProtectionIndex.GetInstance().UpdateIndex();
+                    DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
 
                     // SIRCASTZFBP2012-2585
                     PulseXmlManager.GetInstance().PulseInfo.IsCdpActivated = CDPBackupEnabled;
@@ -452,7 +449,7 @@ namespace WeldeVia.Implementation.Backup.CDP
             oldDestinationFolder = ProfileInfo.DestinationFolder;
 
             // SIRCASTZFBP2012-1284
-            DestinationFolder = Helper.GetTranslatedPath(ProfileInfo.DestinationFolder);
+            DestinationFolder = STUICore.Core.Helper.GetTranslatedPath(ProfileInfo.DestinationFolder);
         }
 
 
@@ -472,7 +469,7 @@ namespace WeldeVia.Implementation.Backup.CDP
             PulseXmlManager.GetInstance().PulseInfo.CdpVersionCount = ProfileInfo.VersionsToSave;
             // SIRCASTZFBP2012-2585
             PulseXmlManager.GetInstance().PulseInfo.IsCdpActivated = CDPBackupEnabled;
-            ProtectionIndex.GetInstance().UpdateIndex();
+            DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
             // SIRCASTZFBP2012-2749
             PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
 
@@ -487,7 +484,7 @@ namespace WeldeVia.Implementation.Backup.CDP
 
             #region ToasterMessageEnum.CDP_ACTIVATION_CHANGE
             Application.Current.Dispatcher.Invoke(
-                    System.Windows.Threading.DispatcherPriority.Normal,
+                    global::System.Windows.Threading.DispatcherPriority.Normal,
                     new Action
                     (
                         delegate()
@@ -815,7 +812,7 @@ namespace WeldeVia.Implementation.Backup.CDP
                         volumeEx.Initialize(mountPoint);
 
                         newVolumeMountPoint = volumeEx.VolumeID;
-                        DestinationFolder = Helper.GetTranslatedPath(ProfileInfo.DestinationFolder);
+                        DestinationFolder = STUICore.Core.Helper.GetTranslatedPath(ProfileInfo.DestinationFolder);
                     }
                 }
             }

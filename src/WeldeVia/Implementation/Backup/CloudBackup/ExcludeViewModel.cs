@@ -1,13 +1,8 @@
 namespace WeldeVia.Implementation.Backup.CloudBackup
 {
-    using STCDPIndexManagement.Search;
     using STCommonData;
-    using STCommonData.CategoryManagement;
     using STCommonData.Context;
-    using STCommonData.Extensions;
     using STCommonData.GenericPatterns;
-    using STCommonData.TypeDefinition;
-    using STDataManagementLogic;
     using STUICore.Backup;
     using STUICore.Core;
     using STUIMvvmCommon.Service;
@@ -15,12 +10,12 @@ namespace WeldeVia.Implementation.Backup.CloudBackup
     using STUIMvvmCommon.ViewModel;
     using STUIViews;
     using STUIViews.Backup.CloudBackup;
-    using System;
-    using System.Collections.Generic;
-    using System.IO;
-    using System.Linq;
-    using System.Runtime.Serialization;
-    using System.Windows.Input;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.IO;
+    using global::System.Linq;
+    using global::System.Runtime.Serialization;
+    using global::System.Windows.Input;
 
     [DataContract]
     public class ExcludeViewModel : ViewModelBase

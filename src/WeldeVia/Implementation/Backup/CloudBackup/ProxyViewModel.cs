@@ -7,10 +7,10 @@ namespace WeldeVia.Implementation.Backup.CloudBackup
     using STUIMvvmCommon.ViewModel;
     using STUIViews;
     using STUIViews.Backup.CloudBackup;
-    using System;
-    using System.Runtime.InteropServices;
-    using System.Security;
-    using System.Windows.Input;
+    using global::System;
+    using global::System.Runtime.InteropServices;
+    using global::System.Security;
+    using global::System.Windows.Input;
 
     public class ProxyViewModel : ViewModelBase
     {

@@ -1,24 +1,21 @@
 namespace WeldeVia.Implementation.Backup.Data
 {
-    using System;
-    using System.Collections.Generic;
-    using System.ComponentModel;
-    using System.Windows.Input;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.ComponentModel;
+    using global::System.Windows.Input;
     using STUIComponents.DataBackup;
     using STUIMvvmCommon.ViewModel;
     using STUICore.DashBoard;
     using STUIMvvmCommon.View;
     using STUIMvvmCommon.Service;
-    using STUIViews.MainWindow;
     using STUICore.Backup.DataBackup;
-    using System.IO;
-    using System.Threading;
+    using global::System.IO;
+    using global::System.Threading;
     using TranslateFrmk;
-    using System.Collections.ObjectModel;
+    using global::System.Collections.ObjectModel;
     using STUIComponents.Indexer;
     using STUICore.Pipe;
-    using STUIComponents.Indexer.ProtectionIndexerCommand;
-    using STUIComponents.Indexer.ContentIndexCommand;
     using ErrorCode = STUIComponents.DataBackup.ErrorCode;
 
     public class CreateProcessViewModel : ViewModelBase
@@ -65,7 +62,7 @@ namespace WeldeVia.Implementation.Backup.Data
             this.ProcessInfos[0].State = ProcessControlState.Running;
 
             STUIMvvmCommon.TaskBar.TaskBarManagerInfoView.GetInstance().Description = this.ProcessInfos[0].Description;
-            STUIMvvmCommon.TaskBar.TaskBarManagerInfoView.GetInstance().ProgressState = System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
+            STUIMvvmCommon.TaskBar.TaskBarManagerInfoView.GetInstance().ProgressState = global::System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
 
             //Backup handler
             dataBackupHandler = new DataBackupHandler
@@ -90,7 +87,7 @@ namespace WeldeVia.Implementation.Backup.Data
                     STUIMvvmCommon.UI.IInteractModelView imiModelView = ViewBase.CurrentMainView.DataContext as STUIMvvmCommon.UI.IInteractModelView;
                     if (imiModelView != null)
                     {
-                        imiModelView.VisibleComponent = System.Windows.Visibility.Hidden;
+                        imiModelView.VisibleComponent = global::System.Windows.Visibility.Hidden;
                     }
                 }
                 catch (Exception ex)
@@ -100,13 +97,13 @@ namespace WeldeVia.Implementation.Backup.Data
             }
 
             {
-                TimeElapsed = System.DateTime.MinValue.Ticks;
-                _elapsedTimer = new System.Windows.Threading.DispatcherTimer();
+                TimeElapsed = global::System.DateTime.MinValue.Ticks;
+                _elapsedTimer = new global::System.Windows.Threading.DispatcherTimer();
                 _elapsedTimer.Interval = new TimeSpan(0, 0, 1);
                 _elapsedTimer.Tick += IncreaseTime;
                 _elapsedTimer.Start();
 
-                var bgw = new System.ComponentModel.BackgroundWorker { WorkerSupportsCancellation = true };
+                var bgw = new global::System.ComponentModel.BackgroundWorker { WorkerSupportsCancellation = true };
                 bgw.DoWork += BgwCreateFfbDoWork;
                 bgw.RunWorkerCompleted += BgwCreateFfbRunWorkerCompleted;
                 bgw.RunWorkerAsync();
@@ -116,8 +113,8 @@ namespace WeldeVia.Implementation.Backup.Data
 
         private void IncreaseTime(object sender, EventArgs e)
         {
-            System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
-                                                        new System.Action(
+            global::System.Windows.Application.Current.Dispatcher.Invoke(global::System.Windows.Threading.DispatcherPriority.Normal,
+                                                        new global::System.Action(
                                                                           () =>
                                                                           {
                                                                               TimeElapsed += (new TimeSpan(0, 0, 1)).Ticks;
@@ -149,7 +146,7 @@ namespace WeldeVia.Implementation.Backup.Data
             }
         }
         private long _timeElapsed;
-        private System.Windows.Threading.DispatcherTimer _elapsedTimer;
+        private global::System.Windows.Threading.DispatcherTimer _elapsedTimer;
 
         public long TimeElapsed
         {
@@ -215,7 +212,7 @@ namespace WeldeVia.Implementation.Backup.Data
         private static void BackupStart()
         {
             STUICore.Logging.UILoger.Log("Backup Started");
-            STUIMvvmCommon.TaskBar.TaskBarManagerInfoView.GetInstance().ProgressState = System.Windows.Shell.TaskbarItemProgressState.Normal;
+            STUIMvvmCommon.TaskBar.TaskBarManagerInfoView.GetInstance().ProgressState = global::System.Windows.Shell.TaskbarItemProgressState.Normal;
         }
         private static bool OnCanCancelBackupCreation(object o)
         {
@@ -227,8 +224,8 @@ namespace WeldeVia.Implementation.Backup.Data
             {
                 STUICore.Logging.UILoger.Log("Waiting 5 sec before to launch process..");
 
-                System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
-                                                                        new System.Action(
+                global::System.Windows.Application.Current.Dispatcher.Invoke(global::System.Windows.Threading.DispatcherPriority.Normal,
+                                                                        new global::System.Action(
                                                                           () =>
                                                                           {
                                                                               _timeStart = DateTime.Now.Ticks;
@@ -249,7 +246,7 @@ namespace WeldeVia.Implementation.Backup.Data
                 }
                 this.ProcessInfos[0].State = ProcessControlState.Success;
                 STUIMvvmCommon.TaskBar.TaskBarManagerInfoView.GetInstance().Description = this.ProcessInfos[1].Description;
-                STUIMvvmCommon.TaskBar.TaskBarManagerInfoView.GetInstance().ProgressState = System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
+                STUIMvvmCommon.TaskBar.TaskBarManagerInfoView.GetInstance().ProgressState = global::System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
 
                 this.ProcessInfos[1].State = ProcessControlState.Running;
                 STUICore.Pipe.PipeClient.sendMsg(WCFComm.ToasterMessageEnum.HlpToaster_EnableRelaunch.ToString());
@@ -293,7 +290,7 @@ namespace WeldeVia.Implementation.Backup.Data
                         Progression = 100;
                         this.ProcessInfos[1].State = ProcessControlState.Success;
                         this.ProcessInfos[2].State = ProcessControlState.Running;
-                        STUIMvvmCommon.TaskBar.TaskBarManagerInfoView.GetInstance().ProgressState = System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
+                        STUIMvvmCommon.TaskBar.TaskBarManagerInfoView.GetInstance().ProgressState = global::System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
                         STUIMvvmCommon.TaskBar.TaskBarManagerInfoView.GetInstance().Description = this.ProcessInfos[2].Description;
 
 
@@ -399,14 +396,14 @@ namespace WeldeVia.Implementation.Backup.Data
             if (ApplicationEnvironment.GetInstance().IsBackupScheduled)
             {
                 STUICore.Pipe.PipeClient.sendMsg(WCFComm.ToasterMessageEnum.HlpToaster_Update.ToString());
-                System.Threading.Thread.Sleep(1000);
+                global::System.Threading.Thread.Sleep(1000);
                 STUICore.Logging.UILoger.Log("Closing Application requested");
                 MainWindowViewModel.CloseWindow();
             }
         }
         void ProgressionReport(int progressionValue)
         {
-            System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+            global::System.Windows.Application.Current.Dispatcher.Invoke(global::System.Windows.Threading.DispatcherPriority.Normal,
                                                         new Action(
                                                                         () =>
                                                                         {
@@ -471,11 +468,11 @@ namespace WeldeVia.Implementation.Backup.Data
         /// </summary>
         void StartIndexing()
         {
-            STUIMvvmCommon.TaskBar.TaskBarManagerInfoView.GetInstance().ProgressState = System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
+            STUIMvvmCommon.TaskBar.TaskBarManagerInfoView.GetInstance().ProgressState = global::System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
             STUICore.Logging.UILoger.Log("Enter StartIndexing");
             Progression = 0;
             #region thread indexing timer
-            var bgw = new System.ComponentModel.BackgroundWorker { WorkerSupportsCancellation = true };
+            var bgw = new global::System.ComponentModel.BackgroundWorker { WorkerSupportsCancellation = true };
             bgw.DoWork += BgwIndexerDoWork;
             bgw.RunWorkerCompleted += BgwIndexerRunWorkerCompleted;
             bgw.RunWorkerAsync();
@@ -495,8 +492,8 @@ namespace WeldeVia.Implementation.Backup.Data
                     };
                     STUICore.Logging.UILoger.Log("Start IndexDataBackup");
                     //initialize estime tile
-                    System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
-                                                                    new System.Action(
+                    global::System.Windows.Application.Current.Dispatcher.Invoke(global::System.Windows.Threading.DispatcherPriority.Normal,
+                                                                    new global::System.Action(
                                                                       () =>
                                                                       {
                                                                           _timeStart = DateTime.Now.Ticks;
@@ -611,7 +608,7 @@ namespace WeldeVia.Implementation.Backup.Data
             STUICore.Logging.UILoger.LogStringFormatted(STUICore.Logging.LogLevelEnum.Inference, "Indexation Done: {0}", errorCode);
 
 
-            System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+            global::System.Windows.Application.Current.Dispatcher.Invoke(global::System.Windows.Threading.DispatcherPriority.Normal,
                                                         new Action(
                                                                         () =>
                                                                         {

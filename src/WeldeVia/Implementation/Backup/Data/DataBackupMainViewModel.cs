@@ -2,15 +2,14 @@ namespace WeldeVia.Implementation.Backup.Data
 {
     #region Using Directives
 
-    using System;
-    using System.Collections.ObjectModel;
-    using System.Globalization;
-    using System.IO;
-    using System.Windows;
-    using System.Windows.Controls;
-    using System.Windows.Input;
+    using global::System;
+    using global::System.Collections.ObjectModel;
+    using global::System.Globalization;
+    using global::System.IO;
+    using global::System.Windows;
+    using global::System.Windows.Controls;
+    using global::System.Windows.Input;
     using DbrResources;
-    using STUIComponents.Controls;
     using STUIComponents.Upgrade;
     using STUICore.Backup.Common;
     using STUICore.Backup.DataBackup;
@@ -19,11 +18,11 @@ namespace WeldeVia.Implementation.Backup.Data
     using STUICore.Logging;
     using STUICore.Pulse;
     using STUIMvvmCommon.View;
+    using ViewBase = STUIMvvmCommon.View.ViewBase;
     using STUIMvvmCommon.ViewModel;
     using STUIViews;
     using STUIViews.Backup.DataBackup;
     using STUIViews.Backup.LocalDataBackup;
-    using STUIViews.Common.Backup;
     using TranslateFrmk;
 
     using Common = WeldeVia.Implementation.Common;
@@ -80,12 +79,12 @@ namespace WeldeVia.Implementation.Backup.Data
             SystemDeviceHelper.GetInstance().FixedDriveDetectionEvent += this.DataBackupMainViewModelDriveDetectionEvent;
             SystemDeviceHelper.GetInstance().ExternalDriveDetectionEvent += this.DataBackupMainViewModelDriveDetectionEvent;
             SystemDeviceHelper.GetInstance().LocalBackupVolumeMountPointUpdated += this.DataBackupMainViewModelLocalBackupVolumeMountPointUpdated;
-            this.OpenEditContentCommand = new DelegateCommand<object>(this.OpenEditExclusion, this.OnCanOpenEditExclusion);
-            this.OpenEditFrequencyCommand = new DelegateCommand<object>(this.OpenEditFrequency, this.OnCanOpenEditFrequency);
-            this.OpenEditLocationCommand = new DelegateCommand<object>(this.OpenEditLocation, this.OnCanOpenEditLocation);
-            this.OpenCreateCommand = new DelegateCommand<object>(this.OpenCreate, this.OnCanCreate);
-            this.OpenBackCommand = new DelegateCommand<object>(this.OpenBack, this.OnCanOpenBack);
-            this.GoBackCommand = new DelegateCommand<object>(this.GoBack, this.OnCanGoBack);
+            this.OpenEditContentCommand = new DelegateCommand<object>(this.OpenEditExclusion, OnCanOpenEditExclusion);
+            this.OpenEditFrequencyCommand = new DelegateCommand<object>(this.OpenEditFrequency, OnCanOpenEditFrequency);
+            this.OpenEditLocationCommand = new DelegateCommand<object>(this.OpenEditLocation, OnCanOpenEditLocation);
+            this.OpenCreateCommand = new DelegateCommand<object>(this.OpenCreate, OnCanCreate);
+            this.OpenBackCommand = new DelegateCommand<object>(this.OpenBack, OnCanOpenBack);
+            this.GoBackCommand = new DelegateCommand<object>(this.GoBack, OnCanGoBack);
 
             this.BackupContent = new ObservableCollection<StringWrapper>();
 
@@ -470,7 +469,7 @@ namespace WeldeVia.Implementation.Backup.Data
             }
             else
             {
-                this.DestinationFolder = Helper.GetTranslatedPath(this.ProfileInfo.DestinationFolder);
+                this.DestinationFolder = STUICore.Core.Helper.GetTranslatedPath(this.ProfileInfo.DestinationFolder);
                 UILoger.Log("RenderProfile : Profile info is not null");
                 this.ProfileInfo.SchedulerInfo = scheduler;
                 //Last Backup
@@ -562,7 +561,7 @@ namespace WeldeVia.Implementation.Backup.Data
 
                     this.profileInfo.DestinationFolder = profile.DestinationFolder;
                     this.profileInfo.SetVolumeInformation();
-                    this.DestinationFolder = Helper.GetTranslatedPath(this.ProfileInfo.DestinationFolder);
+                    this.DestinationFolder = STUICore.Core.Helper.GetTranslatedPath(this.ProfileInfo.DestinationFolder);
                     this.CheckDestinationFolder();
                 }));
         }
@@ -603,7 +602,7 @@ namespace WeldeVia.Implementation.Backup.Data
                     this.ProfileInfo.SetVolumeInformation();
                     if (ProfileManagement.SaveProfileInfo(this.ProfileInfo))
                     {
-                        this.DestinationFolder = Helper.GetTranslatedPath(this.ProfileInfo.DestinationFolder);
+                        this.DestinationFolder = STUICore.Core.Helper.GetTranslatedPath(this.ProfileInfo.DestinationFolder);
                     }
 
                     this.ProfileInfo = this.ProfileInfo;

@@ -6,28 +6,29 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Shell;
 using System.Windows.Threading;
-using PRITALORComponents;
-using PRITALORComponents.RescueDisk;
-using PRITALORCore;
-using PRITALORCore.ActivityLog;
-using PRITALORCore.Backup.SystemBackup;
-using PRITALORCore.Core;
-using PRITALORCore.DashBoard;
-using PRITALORCore.Logging;
-using PRITALORCore.Pipe;
-using PRITALORCore.Pulse;
-using PRITALORCore.RecoveryMedia.Adr;
-using PRITALORCore.RecoveryMedia.Rmc;
-using PRITALORMvvmCommon.Service;
-using PRITALORMvvmCommon.TaskBar;
-using PRITALORMvvmCommon.View;
-using PRITALORMvvmCommon.ViewModel;
-using PRITALORViews;
-using PRITALORViews.DiskMaster.Create;
+using STUIComponents;
+using STUIComponents.RescueDisk;
+using STUICore;
+using STUICore.ActivityLog;
+using Component = STUICore.ActivityLog.Component;
+using STUICore.Backup.SystemBackup;
+using STUICore.Core;
+using STUICore.DashBoard;
+using STUICore.Logging;
+using STUICore.Pipe;
+using STUICore.Pulse;
+using STUICore.RecoveryMedia.Adr;
+using STUICore.RecoveryMedia.Rmc;
+using STUIMvvmCommon.Service;
+using STUIMvvmCommon.TaskBar;
+using STUIMvvmCommon.View;
+using STUIMvvmCommon.ViewModel;
+using STUIViews;
+using STUIViews.DiskMaster.Create;
 using TranslateFrmk;
 using WCFComm;
-using MessageBoxButton = PRITALORMvvmCommon.Service.MessageBoxButton;
-using MessageBoxResult = PRITALORMvvmCommon.Service.MessageBoxResult;
+using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
+using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
 
 namespace WeldeVia.Implementation.DiskMaster.Create
 {
@@ -81,11 +82,11 @@ namespace WeldeVia.Implementation.DiskMaster.Create
 
         private ObservableCollection<ProcessInfo> processInfos;
 
-        private PRITALORComponents.SystemBackup.ErrorCode moveErrorCode;
+        private STUIComponents.SystemBackup.ErrorCode moveErrorCode;
 
         private bool isSelectedDriveDiskMaster;
 
-        private PRITALORComponents.Indexer.ErrorCode indexationErrorCode;
+        private STUIComponents.Indexer.ErrorCode indexationErrorCode;
 
         private bool isLocationMissing;
 
@@ -141,7 +142,7 @@ namespace WeldeVia.Implementation.DiskMaster.Create
                 DispatcherPriority.Normal,
                 (Action)(() => this.UpdateStates(0, ProcessControlState.InProgress)));
 
-            this.stMasterDiskHandler = new PRITALORComponents.RescueDisk.StMasterDiskHandler { DriveInfo = fullPath => this.computerRescueDiskFullPath = fullPath };
+            this.stMasterDiskHandler = new STUIComponents.RescueDisk.StMasterDiskHandler { DriveInfo = fullPath => this.computerRescueDiskFullPath = fullPath };
             this.stMasterDiskHelper = new StMasterDiskHelper { IsDiskMasterDiskDone = this.CheckDiskType };
 
             UILoger.Log("Start Retrieving REPO location");
@@ -497,14 +498,14 @@ namespace WeldeVia.Implementation.DiskMaster.Create
         private void BgwGetFsbLocationDoWork(object sender, DoWorkEventArgs e)
         {
             UILoger.Log("Enter BgwGetFsbLocationDoWork");
-            var handler = new PRITALORComponents.SystemBackup.LocalBackupHandler()
+            var handler = new STUIComponents.SystemBackup.LocalBackupHandler()
             {
                 GetFsbLocationDoneFunc = this.FsbLocationReceived
             };
             handler.GetFsbLocation();
         }
 
-        private void FsbLocationReceived(bool isRepoLocationMissing, PRITALORCore.Backup.SystemBackup.BkpDrvInfo drvInfo)
+        private void FsbLocationReceived(bool isRepoLocationMissing, STUICore.Backup.SystemBackup.BkpDrvInfo drvInfo)
         {
             UILoger.Log("Enter FsbLocationReceived");
             this.isLocationMissing = isRepoLocationMissing;
@@ -638,7 +639,7 @@ namespace WeldeVia.Implementation.DiskMaster.Create
 
         private void BgwMoveFsbDoWork(object sender, DoWorkEventArgs e)
         {
-            var handler = new PRITALORComponents.SystemBackup.LocalBackupHandler
+            var handler = new STUIComponents.SystemBackup.LocalBackupHandler
             {
                 MoveProgressFunc = this.ProgressionReport,
                 MoveEndFunc = this.MoveRepoChainEnd
@@ -650,7 +651,7 @@ namespace WeldeVia.Implementation.DiskMaster.Create
 
         private void BgwMoveFsbRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (this.moveErrorCode == PRITALORComponents.SystemBackup.ErrorCode.Success)
+            if (this.moveErrorCode == STUIComponents.SystemBackup.ErrorCode.Success)
             {
                 this.Progression = 100;
                 Application.Current.Dispatcher.Invoke(
@@ -687,7 +688,7 @@ namespace WeldeVia.Implementation.DiskMaster.Create
             }
         }
 
-        private void MoveRepoChainEnd(PRITALORComponents.SystemBackup.ErrorCode errorCode)
+        private void MoveRepoChainEnd(STUIComponents.SystemBackup.ErrorCode errorCode)
         {
             this.moveErrorCode = errorCode;
         }
@@ -712,7 +713,7 @@ namespace WeldeVia.Implementation.DiskMaster.Create
 
         private void BgwIndexerDoWork(object sender, DoWorkEventArgs e)
         {
-            this.indexationErrorCode = PRITALORComponents.Indexer.ErrorCode.Error;
+            this.indexationErrorCode = STUIComponents.Indexer.ErrorCode.Error;
             try
             {
                 var flagValue = RegistryHelper.ReadInRegistryDataSafe("Win81Upgrade");
@@ -729,7 +730,7 @@ namespace WeldeVia.Implementation.DiskMaster.Create
                 }
                 if (STImageManagement.GetFsbCount() > 0)
                 {
-                    var handler = new PRITALORComponents.Indexer.IndexerHandler
+                    var handler = new STUIComponents.Indexer.IndexerHandler
                     {
                         IndexingProgressHandler = this.ProgressionReport,
                         IndexingDoneHandler = this.IndexationDone
@@ -740,7 +741,7 @@ namespace WeldeVia.Implementation.DiskMaster.Create
                 }
                 else
                 {
-                    this.indexationErrorCode = PRITALORComponents.Indexer.ErrorCode.Success;
+                    this.indexationErrorCode = STUIComponents.Indexer.ErrorCode.Success;
                     TaskBarManagerInfoView.GetInstance().EndState(true);
                 }
             }
@@ -764,7 +765,7 @@ namespace WeldeVia.Implementation.DiskMaster.Create
             this.ProcessSucceeded();
         }
 
-        private void IndexationDone(PRITALORComponents.Indexer.ErrorCode errorCode)
+        private void IndexationDone(STUIComponents.Indexer.ErrorCode errorCode)
         {
             UILoger.Log(string.Format("Indexation Done: {0}", errorCode));
             this.indexationErrorCode = errorCode;
@@ -912,12 +913,12 @@ namespace WeldeVia.Implementation.DiskMaster.Create
                 true)
             {
                 ApplicationEnvironment.GetInstance().RescueDiskUserSelection.IsRecoveryPointsCreationRequested = null;
-                var nextMainView = new PRITALORViews.Backup.BackupMainView();
+                var nextMainView = new STUIViews.Backup.BackupMainView();
                 ViewBase.ChangeMainView(nextMainView, false);
                 nextMainView.VM = new WeldeVia.Implementation.Backup.BackupMainViewModel();
                 if (STImageManagement.GetFsbCount() == 0)
                 {
-                    var nextSubView = new PRITALORViews.Backup.SystemBackup.BackupProcessView() { VM = new WeldeVia.Implementation.Backup.System.CreateProcessViewModel() };
+                    var nextSubView = new STUIViews.Backup.SystemBackup.BackupProcessView() { VM = new WeldeVia.Implementation.Backup.System.CreateProcessViewModel() };
                     ViewBase.ChangeSubView(nextSubView, false);
                 }
             }

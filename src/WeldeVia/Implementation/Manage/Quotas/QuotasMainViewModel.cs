@@ -2,7 +2,6 @@ namespace WeldeVia.Implementation.Manage.Quotas
 {
     using System.Configuration;
     using System.Windows.Input;
-    using STUICore.Manage.Quotas;
     using STUIMvvmCommon.View;
     using STUIMvvmCommon.ViewModel;
     using STUIViews;

@@ -21,7 +21,6 @@ using STUIMvvmCommon.ViewModel;
 using WeldeVia;
 using STUIViews;
 using TranslateFrmk;
-using STUIViews.MainWindow;
 using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
 using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
 using Component = STUICore.ActivityLog.Component;
@@ -519,12 +518,12 @@ namespace WeldeVia.Implementation.RecoveryMedia.OsMedia
                 DashBoardInfoHandler.SaveDashBoardInfo(dashBoardInfo);
 
                 //Protection index management
-                ProtectionIndex.GetInstance().UpdateIndex();
+                DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
 
-                PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = ProtectionIndex.GetInstance().Index;
+                PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
 
                 DashBoardInfo protectionIndexInfo = DashBoardInfoHandler.GetDashBoardInfo();
-                protectionIndexInfo.ProtectionIndex = ProtectionIndex.GetInstance().Index;
+                protectionIndexInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
                 DashBoardInfoHandler.SaveDashBoardInfo(protectionIndexInfo);
 
                 PulseXmlManager.GetInstance().SavePulseInfo();

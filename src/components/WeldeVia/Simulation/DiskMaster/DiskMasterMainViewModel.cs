@@ -4,7 +4,6 @@ using STUIMvvmCommon.ViewModel;
 using System.Windows.Input;
 using STUIViews.DiskMaster;
 using System.Collections.ObjectModel;
-using DbrResources.Controls;
 using STUIViews;
 using System.Windows.Data;
 using System.Windows.Controls;

@@ -2,6 +2,7 @@ using System.Windows.Input;
 using STUIMvvmCommon.ViewModel;
 using STUIViews.Backup;
 using STUIMvvmCommon.View;
+using ViewBase = STUIMvvmCommon.View.ViewBase;
 using System.Windows.Controls;
 using STUIViews.Backup.SystemBackup;
 

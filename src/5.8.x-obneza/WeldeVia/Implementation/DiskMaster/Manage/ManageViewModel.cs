@@ -7,11 +7,10 @@ namespace WeldeVia.Implementation.DiskMaster.Manage
     using STOLIndexManagement;
     using STUICore;
     using STUICore.ActivityLog;
+    using Component = STUICore.ActivityLog.Component;
     using STUICore.Backup.SystemBackup;
     using STUICore.Logging;
-    using STUICore.MasterDisk;
     using WeldeVia.Helper;
-    using STUIViews.MainWindow;
     using TranslateFrmk;
 
     /// <summary>

@@ -14,7 +14,6 @@ using STUIMvvmCommon.View;
 using STUIViews;
 using STUIViews.Common.Burning;
 using STUIViews.Manage.Archive;
-using STUIViews.MainWindow;
 using STUIComponents.SystemBackup;
 using WeldeVia.Implementation.Common.Burning;
 using TranslateFrmk;

@@ -17,7 +17,6 @@ using STUICore.Logging;
 using STUICore.RecoveryMedia;
 using STUIMvvmCommon.Service;
 using STUIMvvmCommon.ViewModel;
-using STUIViews.MainWindow;
 using BkpDrvInfo = STUICore.Backup.SystemBackup.BkpDrvInfo;
 
 namespace WeldeVia.Implementation.Restore.System

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Threading;
 using System.Windows;
-using STUIComponents.LocalArchive;
 using STUIComponents.Upgrade;
 using STUICore.Backup.SystemBackup;
 using STUICore.Core;
@@ -19,10 +18,10 @@ using STUIViews;
 using STUIViews.Migration;
 using STUIViews.Upgrade;
 using STUIComponents.Indexer;
-using STUICore.Core.VirtualDriver;
 using STUIComponents.SystemBackup;
 using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
 using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
+using ErrorCode = STUIComponents.Indexer.ErrorCode;
 
 namespace WeldeVia.Implementation.Manage.Delete
 {

@@ -12,6 +12,7 @@ using STUIComponents.Indexer;
 using STUIComponents.Quotas;
 using STUIComponents.SystemBackup;
 using STUICore.ActivityLog;
+using Component = STUICore.ActivityLog.Component;
 using STUICore.Backup.SystemBackup;
 using STUICore.Core;
 using STUICore.DashBoard;
@@ -26,7 +27,6 @@ using STUIMvvmCommon.View;
 using STUIMvvmCommon.ViewModel;
 using STUIViews.Backup;
 using STUIViews.Backup.SystemBackup;
-using STUIViews.MainWindow;
 using STUIViews.Manage;
 using WeldeVia.Implementation.Manage;
 using TranslateFrmk;
@@ -1090,17 +1090,17 @@ namespace WeldeVia.Implementation.Backup.System
                 case 0:
                     var view = new ManageMainView();
                     ViewBase.ChangeMainView(view);
-                    view.VM = new ManageMainViewModel(Features.Manage);
+                    view.VM = new ManageMainViewModel(Manage.Features.Manage);
                     break;
                 case 2:
                     var view2 = new ManageMainView();
                     ViewBase.ChangeMainView(view2);
-                    view2.VM = new ManageMainViewModel(Features.Archive);
+                    view2.VM = new ManageMainViewModel(Manage.Features.Archive);
                     break;
                 case 3:
                     var view3 = new ManageMainView();
                     ViewBase.ChangeMainView(view3);
-                    view3.VM = new ManageMainViewModel(Features.Merge);
+                    view3.VM = new ManageMainViewModel(Manage.Features.Merge);
                     break;
             }
 

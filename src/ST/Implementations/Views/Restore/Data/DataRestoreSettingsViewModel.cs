@@ -42,7 +42,7 @@ namespace WeldeVia.Implementation.Restore.Data
 			set
 			{
 				restoreCorrectPath = value;
-				restoreTargetPath = Helper.GetTranslatedPath(value);
+				restoreTargetPath = STUICore.Core.Helper.GetTranslatedPath(value);
 				OnPropertyChanged("RestoreTargetPath");
 			}
 		}
@@ -245,9 +245,9 @@ namespace WeldeVia.Implementation.Restore.Data
 		private void TargetSelect(object o)
 		{
 			DeviceDetectionHelper.GetInstance().DisableEvent();
-			using (syrevanFolderBrowserDialog syrevanFolderBrowserDialog = new syrevanFolderBrowserDialog(System.Windows.Application.Current.MainWindow, GenericTranslateManager.Instance.getValueByKey("IDS_BACK_066")))
+			using (syrevanFolderBrowserDialog syrevanFolderBrowserDialog = new syrevanFolderBrowserDialog(global::System.Windows.Application.Current.MainWindow, GenericTranslateManager.Instance.getValueByKey("IDS_BACK_066")))
 			{
-				bool? flag = syrevanFolderBrowserDialog.ShowDialog(ValidatePath: true, ValidateWriteable: true, filterOnlineVolumes: false);
+				bool? flag = syrevanFolderBrowserDialog.ShowDialog(true, true, false);
 				if (flag.HasValue && flag.Value)
 				{
 					RestoreTargetPath = syrevanFolderBrowserDialog.SelectedPath;

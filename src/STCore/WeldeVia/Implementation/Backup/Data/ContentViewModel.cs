@@ -7,37 +7,17 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows;
 using eu_me_Class_Lib.IViewModel;
-using eu_me_UserControlWPF.ViewModel;
 using eu_me_UserControlWPF.Core;
 using STCommonData.Context;
-using STLBIndexManagement.Argument;
-using STCDPIndexManagement.Argument;
-using STCDPIndexManagement.Response;
-using STCDPIndexManagement.ServiceInterface;
 
-using STDataManagementLogic.Service;
-using STDataManagementLogic;
 
-using STLBIndexManagement.Service;
-using STCore.Utils;
 using STUICore.Backup.DataBackup;
 using STUIComponents.DataBackup;
 
-using DsProtectionIndex.Argument;
-using DsProtectionIndex.Data;
-using DsProtectionIndex.Data.LockedFile;
-using DsProtectionIndex.Response;
-using DsProtectionIndex.ServiceInterface.Execution;
 
-using STDataManagementLogic.Data;
-using STDataManagementLogic.Data.Exceptions;
-using STDataManagementLogic.Data.List;
-using STDataManagementLogic.Data.Drive;
-using STOLIndexManagement.ServiceInterface;
-using STOLIndexManagement.Argument;
-using STOLIndexManagement.Response;
 using TranslateFrmk;
 using STUIMvvmCommon.View;
+using ViewBase = STUIMvvmCommon.View.ViewBase;
 using STUIMvvmCommon.ViewModel;
 using STUIMvvmCommon.Service;
 
@@ -56,8 +36,8 @@ namespace WeldeVia.Implementation.Backup.Data
 		public ContentViewModel()
 		{
 			this.backToView = null;
-			this.ValidateContentSelectionCommand = new DelegateCommand<object>(this.ValidateContentSelection, this.OnCanValidateContentSelection);
-			this.CancelContentSelectionCommand = new DelegateCommand<object>(this.CancelContentSelection, this.OnCanCancelContentSelection);
+			this.ValidateContentSelectionCommand = new DelegateCommand<object>(this.ValidateContentSelection, OnCanValidateContentSelection);
+			this.CancelContentSelectionCommand = new DelegateCommand<object>(this.CancelContentSelection, OnCanCancelContentSelection);
 			this.DoDefaultSelectionCommand = new DelegateCommand<object>(this.DoDefaultSelection);
 			this.LoadContentInfo();
 		}
@@ -65,8 +45,8 @@ namespace WeldeVia.Implementation.Backup.Data
 		public ContentViewModel(ViewBase targetBackView)
 		{
 			this.backToView = targetBackView;
-			this.ValidateContentSelectionCommand = new DelegateCommand<object>(this.ValidateContentSelection, this.OnCanValidateContentSelection);
-			this.CancelContentSelectionCommand = new DelegateCommand<object>(this.CancelContentSelection, this.OnCanCancelContentSelection);
+			this.ValidateContentSelectionCommand = new DelegateCommand<object>(this.ValidateContentSelection, OnCanValidateContentSelection);
+			this.CancelContentSelectionCommand = new DelegateCommand<object>(this.CancelContentSelection, OnCanCancelContentSelection);
 			this.DoDefaultSelectionCommand = new DelegateCommand<object>(this.DoDefaultSelection);
 			this.LoadContentInfo();
 		}

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Threading;
 using STUIMvvmCommon.ViewModel;
 using STUIViews;
-using eu.me.wpfcontrols.UI.Dialog;
 using STUIComponents;
 using STUIComponents.RecoveryMedia;
 using STUICore.Core;

@@ -165,12 +165,12 @@ namespace WeldeVia.Implementation.Backup.Data
                         //update Pulse
                         PulseXmlManager.GetInstance().PulseInfo.IsCdpActivated = localCDPEnabled;
                         //ProtectionIndex
-                        ProtectionIndex.GetInstance().UpdateIndex();
+                        DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
                         //ProtectionIndex pulse
-                        PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = ProtectionIndex.GetInstance().Index;
+                        PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
                         //Protection index Dashboard
                         DashBoardInfo db = DashBoardInfoHandler.GetDashBoardInfo();
-                        db.ProtectionIndex = ProtectionIndex.GetInstance().Index;
+                        db.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
                         DashBoardInfoHandler.SaveDashBoardInfo(db);
                         PulseXmlManager.GetInstance().SavePulseInfo();
                         UpdateServiceState();
@@ -224,7 +224,7 @@ namespace WeldeVia.Implementation.Backup.Data
         {
             CDPIsAllowed = UpgradeHandler.IsSystemUpgraded();
             ShowUpgrade = !CDPIsAllowed;
-            Application.Current.Dispatcher.Invoke(new System.Action(() =>
+            Application.Current.Dispatcher.Invoke(new global::System.Action(() =>
                                                                         {
                                                                             OnPropertyChanged("CDPIsAllowed");
                                                                             OnPropertyChanged("ShowUpgrade");
@@ -282,12 +282,12 @@ namespace WeldeVia.Implementation.Backup.Data
                 //update Pulse
                 PulseXmlManager.GetInstance().PulseInfo.IsCdpActivated = localCDPEnabled;
                 //ProtectionIndex
-                ProtectionIndex.GetInstance().UpdateIndex();
+                DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
                 //ProtectionIndex pulse
-                PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = ProtectionIndex.GetInstance().Index;
+                PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
                 //Protection index Dashboard
                 DashBoardInfo db = DashBoardInfoHandler.GetDashBoardInfo();
-                db.ProtectionIndex = ProtectionIndex.GetInstance().Index;
+                db.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
                 DashBoardInfoHandler.SaveDashBoardInfo(db);
                 PulseXmlManager.GetInstance().SavePulseInfo();
                 BackupServiceManager = new CDPBackupServiceManager();

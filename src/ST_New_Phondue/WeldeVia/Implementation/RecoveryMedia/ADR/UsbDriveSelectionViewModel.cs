@@ -8,7 +8,6 @@ using STUIMvvmCommon.Service;
 using STUIMvvmCommon.View;
 using STUIMvvmCommon.ViewModel;
 using STUIViews.Common.Burning;
-using STUIViews.MainWindow;
 using DeviceDetectionEventArgs = STUICore.Core.DeviceDetectionEventArgs;
 using RmcDrvInfo = STUICore.RecoveryMedia.RmcDrvInfo;
 using SystemEnvironment = STUICore.Core.SystemEnvironment;

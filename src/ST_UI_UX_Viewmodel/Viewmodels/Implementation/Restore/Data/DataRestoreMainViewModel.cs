@@ -1,7 +1,5 @@
 using System.Windows.Input;
-using STCommonData.MVVMPatterns;
 using STUICore.Backup;
-using STUICore.MVVMPresentation.Models;
 using STUICore.Restore.Common;
 using STUIMvvmCommon.View;
 using STUIMvvmCommon.ViewModel;

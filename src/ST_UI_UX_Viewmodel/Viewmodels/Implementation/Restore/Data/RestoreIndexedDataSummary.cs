@@ -1,8 +1,7 @@
 using STCommonData.BackupManagement;
-using STCommonData.MVVMPatterns;
-using STDataManagementLogic.Services.Restore;
 using STDataManagementLogic.ViewModels;
 using STUIMvvmCommon.View;
+using ViewBase = STUIMvvmCommon.View.ViewBase;
 using STUIMvvmCommon.ViewModel;
 using STUIComponents.SelectiveRecovery;
 using STUIViews.Restore.DataRestore;
@@ -78,7 +77,7 @@ namespace WeldeVia.Implementation.Restore.Data
                 if (updateRequired)
                 {
                     var sortedList = from x in VMIndexManagement.RestoreList.AsParallel()
-                                     orderby System.IO.Path.Combine(x.File.ParentFolder.FullPath, x.File.Name) ascending, 
+                                     orderby global::System.IO.Path.Combine(x.File.ParentFolder.FullPath, x.File.Name) ascending, 
                                      x.ModificationDateTime
                                         descending
                                      select x;

@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using STUIComponents.DataBackup;
 using STUIComponents.DataRestore;
 using STUICore.ActivityLog;
+using Component = STUICore.ActivityLog.Component;
 using STUICore.Backup.DataBackup;
 using STUICore.Core;
 using STUICore.Logging;
@@ -91,7 +92,7 @@ namespace WeldeVia.Implementation.Restore.Data
         /// <value>
         /// The cancel creation command.
         /// </value>
-        public System.Windows.Input.ICommand CancelCreationCommand { get; set; }
+        public global::System.Windows.Input.ICommand CancelCreationCommand { get; set; }
 
         #endregion
         #region Private methods
@@ -141,7 +142,7 @@ namespace WeldeVia.Implementation.Restore.Data
             // Restore backup
             try
             {
-                ApplicationEnvironment.GetInstance().RestoreProfile.DestinationFolder = System.IO.Path.Combine(PathHelper.GetUserPath(), "Desktop");
+                ApplicationEnvironment.GetInstance().RestoreProfile.DestinationFolder = global::System.IO.Path.Combine(PathHelper.GetUserPath(), "Desktop");
                 dataRestoreHandler.RestoreBackup(ProfileManagement.LoadProfileInfo(), ApplicationEnvironment.GetInstance().RestoreProfile);
             }
             catch (Exception ex)

@@ -32,7 +32,7 @@ namespace WeldeVia.Implementation.Restore.Mdd
         /// <param name="o">The o.</param>
         private static void OpenMdd(object o)
         {
-            Helper.OpenUrl(new System.Uri(ConfigurationManager.AppSettings["SytaNixDownloadUrl"]));
+            STUICore.Core.Helper.OpenUrl(new global::System.Uri(ConfigurationManager.AppSettings["SytaNixDownloadUrl"]));
         }
         #endregion
 

@@ -49,7 +49,7 @@ namespace WeldeVia.Implementation.Restore.Adr
         /// <summary>
         /// Handles open back command
         /// </summary>
-        public System.Windows.Input.ICommand OpenBackCommand
+        public global::System.Windows.Input.ICommand OpenBackCommand
         {
             get;
             private set;
@@ -58,7 +58,7 @@ namespace WeldeVia.Implementation.Restore.Adr
         /// <summary>
         /// Handles open install application or driver command
         /// </summary>
-        public System.Windows.Input.ICommand OpenInstallAdrCommand
+        public global::System.Windows.Input.ICommand OpenInstallAdrCommand
         {
             get;
             private set;

@@ -54,17 +54,17 @@ namespace WeldeVia.Implementation.Restore.Data
             RefreshArchivesList(null);
         }
 
-        public System.Windows.Input.ICommand ValidateContentSelectionCommand { get; private set; }
+        public global::System.Windows.Input.ICommand ValidateContentSelectionCommand { get; private set; }
 
-        public System.Windows.Input.ICommand CancelContentSelectionCommand { get; private set; }
+        public global::System.Windows.Input.ICommand CancelContentSelectionCommand { get; private set; }
 
-        public System.Windows.Input.ICommand RefreshArchivesListCommand { get; private set; }
+        public global::System.Windows.Input.ICommand RefreshArchivesListCommand { get; private set; }
 
-        public System.Windows.Input.ICommand OpenBackCommand { get; private set; }
+        public global::System.Windows.Input.ICommand OpenBackCommand { get; private set; }
 
-        public System.Windows.Input.ICommand IsCheckedCommand { get; private set; }
+        public global::System.Windows.Input.ICommand IsCheckedCommand { get; private set; }
 
-        public System.Windows.Input.ICommand IsUnCheckedCommand { get; private set; }
+        public global::System.Windows.Input.ICommand IsUnCheckedCommand { get; private set; }
 
         public ViewModelBase Caller
         {
@@ -373,7 +373,7 @@ namespace WeldeVia.Implementation.Restore.Data
 				try
 				{
 					string ffbpath = Path.Combine(dirPath, "BASE.xml");
-					if (System.IO.File.Exists(ffbpath))
+					if (global::System.IO.File.Exists(ffbpath))
 					{
 						UILoger.Log("File " + ffbpath + "exists", LogLevelEnum.IFO);
 
@@ -382,7 +382,7 @@ namespace WeldeVia.Implementation.Restore.Data
 						{
 							if (stream.CanRead)
 							{
-								var xDoc = XDocument.Load(System.Xml.XmlReader.Create(stream, new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Ignore, XmlResolver = null }));
+								var xDoc = XDocument.Load(global::System.Xml.XmlReader.Create(stream, new global::System.Xml.XmlReaderSettings { DtdProcessing = global::System.Xml.DtdProcessing.Ignore, XmlResolver = null }));
 								if (xDoc != null && xDoc.Root != null)
 								{
 									string year = GetXmlAttributeValue(xDoc.Root, "Year");
@@ -432,13 +432,13 @@ namespace WeldeVia.Implementation.Restore.Data
 				return hasProperBase;
 			}
 
-			void WalkDirectoryTreeEx(System.IO.DirectoryInfo root, int depth, ref List<ArchiveReference> resultRange)
+			void WalkDirectoryTreeEx(global::System.IO.DirectoryInfo root, int depth, ref List<ArchiveReference> resultRange)
 			{
 				try
 				{
-					System.IO.DirectoryInfo[] subDirs = root.GetDirectories();
+					global::System.IO.DirectoryInfo[] subDirs = root.GetDirectories();
 					
-					foreach (System.IO.DirectoryInfo dirInfo in subDirs)
+					foreach (global::System.IO.DirectoryInfo dirInfo in subDirs)
 					{
 						if ((dirInfo.Attributes & FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint)
 						{

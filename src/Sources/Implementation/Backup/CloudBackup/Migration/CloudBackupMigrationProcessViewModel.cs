@@ -19,7 +19,6 @@ using STUIMvvmCommon.UI;
 using STUIMvvmCommon.View;
 using STUIMvvmCommon.ViewModel;
 using STUIViews.Backup.CloudBackup;
-using STUIViews.MainWindow;
 using TranslateFrmk;
 using WCFComm;
 using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using eu_me_Class_Lib.IViewModel;
-using eu_me_UserControlWPF.ViewModel;
 using STCommonData.Context;
 using STOLIndexManagement;
 using STUIComponents.DataBackup;
 using STUICore.Backup.Cloud;
 using STUICore.Core;
-using STUICore.DataCollect.LPTreeView;
 using STUICore.Logging;
 using STUIMvvmCommon.Service;
 using STUIMvvmCommon.View;
@@ -15,8 +13,6 @@ using STUIViews.Backup.CloudBackup;
 using STUIViews.Backup.CloudBackup.Schedule;
 using TranslateFrmk;
 using STUICore.Backup.DataBackup;
-using STUICore.Displayer;
-using STUIViews.UserControls;
 using System;
 using System.IO;
 using System.Linq;
@@ -264,7 +260,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.Schedule
 				List<FileSystemInfo> files = null;
 				List<FileSystemInfo> foldersInclusionMissingFiles = null;
 
-				target.GetSelectedItems(out files, out foldersInclusionMissingFiles);
+				target.GetSelectedItems(ref files, ref foldersInclusionMissingFiles);
 
 				if (files.Count == 0 && !CheckFilter())
 				{

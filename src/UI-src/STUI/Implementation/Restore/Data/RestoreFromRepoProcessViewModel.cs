@@ -13,6 +13,7 @@ using System.Windows.Input;
 using System.Windows.Shell;
 using System.IO;
 using STUIComponents.SelectiveRecovery;
+using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
 using TranslateFrmk;
 using System.Globalization;
 

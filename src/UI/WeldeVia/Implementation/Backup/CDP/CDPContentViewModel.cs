@@ -8,18 +8,10 @@ using STUIMvvmCommon.View;
 using STUICore.Core;
 using STUICore.Logging;
 using STUIComponents.DataBackup;
-using STUIComponents.DataBackup.Exclude;
-using STUIComponents.DataBackup.Preselection;
-using STUIComponents.DataBackup.FilteredPreselection;
 using eu_me_Class_Lib.IViewModel;
 using STUIViews.Backup.CDP;
 using STUICore.Backup.Cdp;
-using STUIViews.Backup.Exclude;
-using STUIViews.Backup.ExcludedExtensions;
 using System.Windows;
-using STUIComponents.Backup.FilteredPreselection;
-using STUIMvvmCommon.ViewModel.Selection;
-using STDataManagementLogic.Implementation.Selection;
 
 namespace WeldeVia.Implementation.Backup.CDP
 {
@@ -318,11 +310,11 @@ namespace WeldeVia.Implementation.Backup.CDP
 
                     try
                     {
-                        if (System.IO.Directory.Exists(ProfileInfo.DestinationFolder))
+                        if (global::System.IO.Directory.Exists(ProfileInfo.DestinationFolder))
                         {
                             VolumeDataEx vde = new VolumeDataEx();
-                            vde.Initialize(System.IO.Path.GetPathRoot(ProfileInfo.DestinationFolder));
-                            RegistryHelper.WriteInRegistryDataSafe("CDPTargetMediaEx", vde.VolumeSN.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                            vde.Initialize(global::System.IO.Path.GetPathRoot(ProfileInfo.DestinationFolder));
+                            RegistryHelper.WriteInRegistryDataSafe("CDPTargetMediaEx", vde.VolumeSN.ToString(global::System.Globalization.CultureInfo.InvariantCulture));
                         }
                         else
                         {

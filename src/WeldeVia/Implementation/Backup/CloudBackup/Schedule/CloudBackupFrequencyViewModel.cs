@@ -9,15 +9,14 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.Schedule
     using STUICore.Logging;
     using STUICore.Pipe;
     using STUICore.Pulse;
-    using STUICore.States;
     using STUIMvvmCommon.View;
     using STUIMvvmCommon.ViewModel;
     using STUIViews.Backup.CloudBackup;
     using STUIViews.Backup.CloudBackup.Schedule;
-    using System;
-    using System.Collections.Generic;
-    using System.Globalization;
-    using System.Windows.Input;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Globalization;
+    using global::System.Windows.Input;
     using TranslateFrmk;
 
     public class CloudBackupFrequencyViewModel : ViewModelBase

@@ -139,7 +139,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.CDP
             {
                 dlg.ShowNewFolderButton = true;
                 DialogResult dr = dlg.ShowDialog();
-                if (dr == System.Windows.Forms.DialogResult.Yes || dr == System.Windows.Forms.DialogResult.OK)
+                if (dr == global::System.Windows.Forms.DialogResult.Yes || dr == global::System.Windows.Forms.DialogResult.OK)
                 {
                     CurrentCloudProfileInfo.TempFolderPath = dlg.SelectedPath;
                 }

@@ -16,7 +16,6 @@ using WeldeVia.Implementation.Common.Backup;
 using STUIViews;
 using STUIViews.Backup.CloudBackup;
 using STUIViews.Backup.CloudBackup.Schedule;
-using STUIViews.Common.Backup;
 
 namespace WeldeVia.Implementation.Backup.CloudBackup.Schedule
 {
@@ -343,7 +342,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.Schedule
                     UILoger.LogVar(new { ProfileIsValid });
                     UILoger.LogVar(new { IsSchedulingAllowed });
                 };
-                Application.Current.Dispatcher.BeginInvoke(act, System.Windows.Threading.DispatcherPriority.DataBind);
+                Application.Current.Dispatcher.BeginInvoke(act, global::System.Windows.Threading.DispatcherPriority.DataBind);
             }
         }
 

@@ -7,6 +7,7 @@ namespace WeldeVia.Implementation.DiskMaster.Create
     using STUIComponents.RescueDisk;
 
     using STUIMvvmCommon.View;
+    using ViewBase = STUIMvvmCommon.View.ViewBase;
 
     using STUIMvvmCommon.ViewModel;
 
@@ -141,8 +142,8 @@ namespace WeldeVia.Implementation.DiskMaster.Create
                 this.operationCancelled = false;
             }
 
-            this.OpenCreateRescueDiskCommand = new DelegateCommand<object>(this.CreateRescueDisk, this.OnCanCreateRescueDisk);
-            this.OpenChangeDriveCommand = new DelegateCommand<object>(this.ChangeDrive, this.OnCanChangeDrive);
+            this.OpenCreateRescueDiskCommand = new DelegateCommand<object>(this.CreateRescueDisk, OnCanCreateRescueDisk);
+            this.OpenChangeDriveCommand = new DelegateCommand<object>(this.ChangeDrive, OnCanChangeDrive);
 
             this.IsCreateCommandEnable = false;
             this.IsLoadingDrive = true;

@@ -231,11 +231,11 @@ namespace WeldeVia.Implementation.Backup.System
                  
                     PulseXmlManager.GetInstance().PulseInfo.FsbLocation = (long)drvInfo.Type;
                     PulseXmlManager.GetInstance().PulseInfo.SpaceRemaining = drvInfo.FreeSpace * 1024 * 1024;
-                    ProtectionIndex.GetInstance().UpdateIndex();
-                    PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = ProtectionIndex.GetInstance().Index;
+                    DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
+                    PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
 
                     DashBoardInfo dashBI = DashBoardInfoHandler.GetDashBoardInfo();
-                    dashBI.ProtectionIndex = ProtectionIndex.GetInstance().Index;
+                    dashBI.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
                     DashBoardInfoHandler.SaveDashBoardInfo(dashBI);
 
                     PulseXmlManager.GetInstance().SavePulseInfo();

@@ -2,15 +2,15 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
 {
     #region Using Directives
 
-    using System;
-    using System.Collections.Generic;
-    using System.Collections.ObjectModel;
-    using System.ComponentModel;
-    using System.Linq;
-    using System.Net;
-    using System.ServiceModel;
-    using System.Windows.Controls;
-    using System.Windows.Input;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Collections.ObjectModel;
+    using global::System.ComponentModel;
+    using global::System.Linq;
+    using global::System.Net;
+    using global::System.ServiceModel;
+    using global::System.Windows.Controls;
+    using global::System.Windows.Input;
     using STCommonData.Context;
     using STOLIndexManagement;
     using STUICore.Backup.Cloud;
@@ -19,6 +19,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
     using STUIMvvmCommon;
     using STUIMvvmCommon.Service;
     using STUIMvvmCommon.View;
+    using ViewBase = STUIMvvmCommon.View.ViewBase;
     using STUIMvvmCommon.ViewModel;
     using STUIViews.Backup.CloudBackup;
     using STUIViews.Backup.CloudBackup.UserAccount;
@@ -424,9 +425,9 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
                     var webProxy = WebRequest.GetSystemWebProxy();
                     var fieldInfo = webProxy.GetType().GetField(
                         "webProxy", 
-                        System.Reflection.BindingFlags.NonPublic | 
-                        System.Reflection.BindingFlags.Instance | 
-                        System.Reflection.BindingFlags.Public);
+                        global::System.Reflection.BindingFlags.NonPublic | 
+                        global::System.Reflection.BindingFlags.Instance | 
+                        global::System.Reflection.BindingFlags.Public);
                     
                     if (fieldInfo != null)
                     {
@@ -434,7 +435,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
                         if ((wp != null) && (wp.Address != null))
                         {
                             this.CurrentCloudProfileInfo.ProxyHost = wp.Address.Host;
-                            this.CurrentCloudProfileInfo.ProxyPort = wp.Address.Port.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                            this.CurrentCloudProfileInfo.ProxyPort = wp.Address.Port.ToString(global::System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
                 }
@@ -636,7 +637,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
             string InfoToRemember = "%$!>Kin3t1k<%$!" + this.CurrentCloudProfileInfo.ProxyUserLogin + "%$!%" +
                 CloudProfileManagement.ConvertToUnsecureString(this.CurrentCloudProfileInfo.ProxyUserPwd) + "%$!>Kin3t1k<%$!";
 
-            System.Security.SecureString secureName = new System.Security.SecureString();
+            global::System.Security.SecureString secureName = new global::System.Security.SecureString();
             try
             {
                 foreach (char ch in InfoToRemember)

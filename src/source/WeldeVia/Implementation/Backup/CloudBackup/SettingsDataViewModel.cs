@@ -14,6 +14,7 @@ using STUICore.Core;
 using STUICore.DashBoard;
 using STUICore.Logging;
 using STUICore.Pulse;
+using STUIMvvmCommon.ViewModel;
 
 namespace WeldeVia.Implementation.Backup.CloudBackup
 {
@@ -492,12 +493,12 @@ namespace WeldeVia.Implementation.Backup.CloudBackup
                 RegistryHelper.WriteInRegistryDataSafe("OnlineCDPAppPath", serviceInstallFolder);
 
                 // Compute and Save Protection Index
-                ProtectionIndex.GetInstance().UpdateIndex();
+                DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
                 PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex =
-                    ProtectionIndex.GetInstance().Index;
+                    DsProtectionIndex.ProtectionIndex.GetInstance().Index;
 
                 var dbi = DashBoardInfoHandler.GetDashBoardInfo();
-                dbi.ProtectionIndex = ProtectionIndex.GetInstance().Index;
+                dbi.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
 
                 DashBoardInfoHandler.SaveDashBoardInfo(dbi);
                 PulseXmlManager.GetInstance().SavePulseInfo();

@@ -920,7 +920,7 @@ namespace WeldeVia.Implementation.Manage.Cloud
         /// <param name="o">object</param>
         private void OpenPortal(object o)
         {
-            Helper.OpenUrl(new Uri(this.portal));
+            STUICore.Core.Helper.OpenUrl(new Uri(this.portal));
         }
 
         /// <summary>
@@ -1164,7 +1164,7 @@ namespace WeldeVia.Implementation.Manage.Cloud
                 this.isCancel = true;
 
                 // Refresh the cloud activation protection index item
-                ProtectionIndex.GetInstance().Refresh(typeof(CloudActivationProtectionIndeItem));
+                DsProtectionIndex.ProtectionIndex.GetInstance().Refresh(typeof(CloudActivationProtectionIndeItem));
                 PipeClient.sendMsg(WCFComm.ToasterMessageEnum.SHOWTOASTER_CLOUDDEACTIVATION.ToString());
             }
 
@@ -1358,7 +1358,7 @@ namespace WeldeVia.Implementation.Manage.Cloud
 
             if (isReinstateSucceded)
             {
-                ProtectionIndex.GetInstance().Refresh(typeof(CloudActivationProtectionIndeItem));
+                DsProtectionIndex.ProtectionIndex.GetInstance().Refresh(typeof(CloudActivationProtectionIndeItem));
                 PipeClient.sendMsg(WCFComm.ToasterMessageEnum.SHOWTOASTER_CLOUDACTIVATION.ToString());
             }
 

@@ -1,18 +1,18 @@
 namespace WeldeVia.Implementation.Backup.CloudBackup
 {
-    using System;
-    using System.Collections.Generic;
-    using System.ComponentModel;
-    using System.Configuration;
-    using System.Globalization;
-    using System.IO;
-    using System.Net;
-    using System.Threading;
-    using System.Windows;
-    using System.Windows.Input;
-    using System.Windows.Threading;
-    using System.Xml;
-    using System.Xml.XPath;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.ComponentModel;
+    using global::System.Configuration;
+    using global::System.Globalization;
+    using global::System.IO;
+    using global::System.Net;
+    using global::System.Threading;
+    using global::System.Windows;
+    using global::System.Windows.Input;
+    using global::System.Windows.Threading;
+    using global::System.Xml;
+    using global::System.Xml.XPath;
 
     using DsProtectionIndex;
 
@@ -405,11 +405,11 @@ namespace WeldeVia.Implementation.Backup.CloudBackup
 
                     PulseXmlManager.GetInstance().PulseInfo.IsCloudCdpActivated = this.onlineCDPEnabled;
 
-                    ProtectionIndex.GetInstance().UpdateIndex();
-                    PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = ProtectionIndex.GetInstance().Index;
+                    DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
+                    PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
 
                     DashBoardInfo info = DashBoardInfoHandler.GetDashBoardInfo();
-                    info.ProtectionIndex = ProtectionIndex.GetInstance().Index;
+                    info.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
                     DashBoardInfoHandler.SaveDashBoardInfo(info);
 
                     PulseXmlManager.GetInstance().SavePulseInfo();
@@ -655,7 +655,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup
                     this.refId,
                     this.serviceTag,
                     "****",
-                    Helper.GetVersion()),
+                    STUICore.Core.Helper.GetVersion()),
                 LogLevelEnum.Verbose);
 
             var brand = ConfigurationManager.AppSettings["alienRespawn"] == "1" ? Brand.Cyberel : Brand.Torritix;
@@ -689,7 +689,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup
                         };
 
                         //resize windows automatically
-                        System.Windows.Size newWindowSize = ScreenSettingsHandler.GetPreferedSize(this.cleverbridgePopup);
+                        global::System.Windows.Size newWindowSize = ScreenSettingsHandler.GetPreferedSize(this.cleverbridgePopup);
                         this.cleverbridgePopup.Height = newWindowSize.Height;
                         this.cleverbridgePopup.Width = newWindowSize.Width;
                         this.cleverbridgePopup.MinHeight = newWindowSize.Height;
@@ -1230,7 +1230,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup
         private static void ClickURL(object o)
         {
             string url = string.Format(ConfigurationManager.AppSettings["OnlineBackupPortal"]);
-            Helper.OpenUrl(new Uri(url));
+            STUICore.Core.Helper.OpenUrl(new Uri(url));
         }
 
         /// <summary>

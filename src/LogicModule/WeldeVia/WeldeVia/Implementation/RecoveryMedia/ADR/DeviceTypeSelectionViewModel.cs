@@ -4,7 +4,6 @@ namespace WeldeVia.Implementation.RecoveryMedia.ADR
     
     using STUIMvvmCommon.View;
     using STUIMvvmCommon.ViewModel;
-    using STUIViews.RecoveryMedia.Adr;
     using System;
     using STUIMvvmCommon.Service;
     using STUIViews;

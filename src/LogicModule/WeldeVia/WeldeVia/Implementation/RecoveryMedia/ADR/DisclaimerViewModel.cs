@@ -7,7 +7,6 @@ namespace WeldeVia.Implementation.RecoveryMedia.ADR
     using STUIMvvmCommon.ViewModel;
     using STUIViews;
     using STUIViews.Common.Burning;
-    using STUIViews.RecoveryMedia.Adr;
     using WeldeVia.Implementation.Common.Burning;
     using TranslateFrmk;
 

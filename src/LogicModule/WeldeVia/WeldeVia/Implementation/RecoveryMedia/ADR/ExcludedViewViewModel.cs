@@ -8,16 +8,15 @@ namespace WeldeVia.Implementation.RecoveryMedia.ADR
     using System.Windows.Input;
 
     using DbrResources.Converters;
-    using STUIComponents.RecoveryMedia.Adr;
     using STUICore.Logging;
     using STUICore.RecoveryMedia.Adr;
     using STUIMvvmCommon.Service;
     using STUIMvvmCommon.View;
+    using ViewBase = STUIMvvmCommon.View.ViewBase;
     using STUIMvvmCommon.ViewModel;
     using STUIViews;
     using STUIViews.Common.Burning;
     using WeldeVia.Implementation.Common.Burning;
-    using STUIViews.RecoveryMedia.Adr;
     using TranslateFrmk;
 
     /// <summary>

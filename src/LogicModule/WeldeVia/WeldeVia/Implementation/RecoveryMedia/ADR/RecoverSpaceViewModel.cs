@@ -6,7 +6,6 @@ namespace WeldeVia.Implementation.RecoveryMedia.ADR
 
     using DbrResources.Converters;
     using STUIComponents.RecoveryMedia;
-    using STUIComponents.RecoveryMedia.Adr;
     using STUICore.Core;
     using STUICore.Logging;
     using STUICore.RecoveryMedia.Adr;
@@ -16,7 +15,6 @@ namespace WeldeVia.Implementation.RecoveryMedia.ADR
     using STUIViews;
     using STUIViews.Common.Burning;
     using WeldeVia.Implementation.Common.Burning;
-    using STUIViews.RecoveryMedia.Adr;
     using TranslateFrmk;
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows.Input;
 using DbrResources.Converters;
-using STDataManagementLogic;
 using STUICore.Core;
 using STUICore.Logging;
 using STUIMvvmCommon.ViewModel;

@@ -10,7 +10,6 @@ using STUIMvvmCommon.Service;
 using STUIMvvmCommon.TaskBar;
 using STUIMvvmCommon.UI;
 using STUIViews.Backup.CloudBackup;
-using STUIViews.MainWindow;
 using TranslateFrmk;
 using STUIMvvmCommon.ViewModel;
 using STUIMvvmCommon.View;
@@ -26,7 +25,6 @@ using System.Threading;
 using STUICore.Notification;
 using System.Windows.Shell;
 using STUICore;
-using STUICore.BackupActivityLog;
 using STUICore.Core;
 using STUICore.Pulse;
 using STUICore.Backup.Cloud;
@@ -416,7 +414,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup
                     oLServiceMgr.StartService();
                 }
 
-                ProtectionIndex.GetInstance().Refresh(typeof(ProtectionIndexItems.CloudActivationProtectionIndeItem));
+                DsProtectionIndex.ProtectionIndex.GetInstance().Refresh(typeof(DsProtectionIndex.ProtectionIndexItems.CloudActivationProtectionIndeItem));
 
                 //notify ToasterAppWPF  to close now
 

@@ -2,9 +2,9 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Input;
-using PRITALORCore.Core;
-using PRITALORCore.Logging;
-using PRITALORMvvmCommon.ViewModel;
+using STUICore.Core;
+using STUICore.Logging;
+using STUIMvvmCommon.ViewModel;
 using System.Windows.Forms;
 using TranslateFrmk;
 
@@ -27,10 +27,10 @@ namespace WeldeVia.Implementation.Update
         {
             UpdateNowCommand = new DelegateCommand<object>(UpdateNow);
             CheckBoxCommand = new DelegateCommand<object>(CheckBoxChecked);
-            ChangeLabel(PRITALORCore.Core.UpdateManager.GetInstance().GetWebUpdateInfo());
+            ChangeLabel(STUICore.Core.UpdateManager.GetInstance().GetWebUpdateInfo());
         }
 
-        public WhatsNewPopupViewModel(PRITALORCore.UpdateService.WebUpdateInfo webUpdateInfo )
+        public WhatsNewPopupViewModel(STUICore.UpdateService.WebUpdateInfo webUpdateInfo )
         {
             UpdateNowCommand = new DelegateCommand<object>(UpdateNow);
             CheckBoxCommand = new DelegateCommand<object>(CheckBoxChecked);
@@ -108,7 +108,7 @@ namespace WeldeVia.Implementation.Update
         /// <param name="webUpdateInfo">
         ///The webupdate information.
         ///</param>
-        private void ChangeLabel(PRITALORCore.UpdateService.WebUpdateInfo webUpdateInfo)
+        private void ChangeLabel(STUICore.UpdateService.WebUpdateInfo webUpdateInfo)
         {
             string newVersionNumber = null;
             string versionDescriptionUrl = null;

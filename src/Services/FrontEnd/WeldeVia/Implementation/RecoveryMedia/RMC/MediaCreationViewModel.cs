@@ -23,7 +23,6 @@ using System.Windows.Shell;
 using System.Threading;
 using STUICore.Power;
 using STUIMvvmCommon;
-using STUICore.VolumeSignature;
 using STUICore.Pulse;
 using DsProtectionIndex;
 using STUICore.ActivityLog;
@@ -568,14 +567,14 @@ namespace WeldeVia.Implementation.RecoveryMedia.RMC
                 DashBoardInfoHandler.SaveDashBoardInfo(dashBoardInfo2);
 
                 //update Protection Index
-                ProtectionIndex.GetInstance().UpdateIndex();
+                DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
                 //update Pulse information
-                PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = ProtectionIndex.GetInstance().Index;
+                PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
 
                 DashBoardInfo dashBoardInfo = DashBoardInfoHandler.GetDashBoardInfo();
                 if (dashBoardInfo != null)
                 {
-                    dashBoardInfo.ProtectionIndex = ProtectionIndex.GetInstance().Index;
+                    dashBoardInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
                     DashBoardInfoHandler.SaveDashBoardInfo(dashBoardInfo);
                 }
                 PulseXmlManager.GetInstance().SavePulseInfo();

@@ -5,7 +5,6 @@ using STUICore.Logging;
 using STUIMvvmCommon.ViewModel;
 using STUIViews;
 using STUIViews.Backup;
-using STUIViews.MainWindow;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

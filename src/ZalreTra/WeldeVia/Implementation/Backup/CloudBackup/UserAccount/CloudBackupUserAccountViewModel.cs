@@ -1,18 +1,18 @@
 namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Collections.ObjectModel;
-    using System.ComponentModel;
-    using System.Globalization;
-    using System.Linq;
-    using System.Security;
-    using System.Text.RegularExpressions;
-    using System.Threading;
-    using System.Windows;
-    using System.Windows.Input;
-    using System.Windows.Shell;
-    using System.Windows.Threading;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Collections.ObjectModel;
+    using global::System.ComponentModel;
+    using global::System.Globalization;
+    using global::System.Linq;
+    using global::System.Security;
+    using global::System.Text.RegularExpressions;
+    using global::System.Threading;
+    using global::System.Windows;
+    using global::System.Windows.Input;
+    using global::System.Windows.Shell;
+    using global::System.Windows.Threading;
     using STCommonData.Context;
     using STCommonData.GenericPatterns;
     using STOLIndexManagement;
@@ -169,7 +169,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
             ThreadPool.QueueUserWorkItem(BgWorkerDoWork);
             this.InitComponent();
 
-            this.offlinePaymentFlag = System.Configuration.ConfigurationManager.AppSettings["OfflinePaymentFlag"];
+            this.offlinePaymentFlag = global::System.Configuration.ConfigurationManager.AppSettings["OfflinePaymentFlag"];
             string eulaChecked = RegistryHelper.ReadInRegistryDataSafe("cloudEULA");
             if (!string.IsNullOrEmpty(eulaChecked))
             {
@@ -248,7 +248,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
             ThreadPool.QueueUserWorkItem(BgWorkerDoWork);
             this.InitComponent();
 
-            this.offlinePaymentFlag = System.Configuration.ConfigurationManager.AppSettings["OfflinePaymentFlag"];
+            this.offlinePaymentFlag = global::System.Configuration.ConfigurationManager.AppSettings["OfflinePaymentFlag"];
             string eulaChecked = RegistryHelper.ReadInRegistryDataSafe("cloudEULA");
             if (!string.IsNullOrEmpty(eulaChecked))
             {
@@ -1133,8 +1133,8 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
 
         private static void ClickURL(object o)
         {
-            string uri = string.Format(System.Configuration.ConfigurationManager.AppSettings["OnlineBackupPortalForgotPassword"]);
-            Helper.OpenUrl(new Uri(uri));
+            string uri = string.Format(global::System.Configuration.ConfigurationManager.AppSettings["OnlineBackupPortalForgotPassword"]);
+            STUICore.Core.Helper.OpenUrl(new Uri(uri));
         }
 
         private static bool MailIsValid(string mailToTest)
@@ -1387,7 +1387,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
         private void OnlineEula(object obj)
         {
             OnlineEULAView onlineeula = new OnlineEULAView();
-            OnlineEULAViewModel theOnlineEulaViewModel = new OnlineEULAViewModel() { CheckChanged = this.UpdateEulaCheck, FrameSource = new Uri(string.Format(System.Configuration.ConfigurationManager.AppSettings["OnlineEulaUrl"], GenericTranslateManager.GetInstance().BaseLanguage)), IsDscSize = true };
+            OnlineEULAViewModel theOnlineEulaViewModel = new OnlineEULAViewModel() { CheckChanged = this.UpdateEulaCheck, FrameSource = new Uri(string.Format(global::System.Configuration.ConfigurationManager.AppSettings["OnlineEulaUrl"], GenericTranslateManager.GetInstance().BaseLanguage)), IsDscSize = true };
             onlineeula.VM = theOnlineEulaViewModel;
             Window theView = onlineeula;
             ScreenSettingsHandler.GetPreferedSize(theView);
@@ -1506,7 +1506,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
 
             try
             {
-                if (System.Configuration.ConfigurationManager.AppSettings["alienRespawn"] == "1")
+                if (global::System.Configuration.ConfigurationManager.AppSettings["alienRespawn"] == "1")
                 {
                     this.onlineAccountSettings.brand = "alien";
                     this.onlineAccountSettings.appid = 9401;
@@ -1532,7 +1532,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
             }
 
             this.onlineAccountSettings.licensekey = setupKey;
-            this.onlineAccountSettings.language = System.Threading.Thread.CurrentThread.CurrentUICulture.Name;
+            this.onlineAccountSettings.language = global::System.Threading.Thread.CurrentThread.CurrentUICulture.Name;
             this.onlineAccountSettings.accountname = this.onlineAccountSettings.firstname + this.onlineAccountSettings.lastname;
 
             try
@@ -1609,9 +1609,9 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
             var computerDataCollector = new ComputerDataCollector();
             string serviceTag = computerDataCollector.GetServiceTag();
             string tmpBaseLanguage = GenericTranslateManager.GetInstance().BaseLanguage;
-            string va = Helper.GetVersion();
+            string va = STUICore.Core.Helper.GetVersion();
 
-            string link = string.Format(CultureInfo.InvariantCulture, System.Configuration.ConfigurationManager.AppSettings["INAPCloudLicenseKeyDBR"], key1, serviceTag, tmpBaseLanguage, va);
+            string link = string.Format(CultureInfo.InvariantCulture, global::System.Configuration.ConfigurationManager.AppSettings["INAPCloudLicenseKeyDBR"], key1, serviceTag, tmpBaseLanguage, va);
             STUICore.Logging.UILoger.Log("CloudBackupUserAccountViewModel : GetKey1Handler Show the popup", LogLevelEnum.Info);
 
             this.key1 = key1;
@@ -1929,7 +1929,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
 
                     try
                     {
-                        if (System.Configuration.ConfigurationManager.AppSettings["alienRespawn"] == "1")
+                        if (global::System.Configuration.ConfigurationManager.AppSettings["alienRespawn"] == "1")
                         {
                             this.onlineAccountSettings.brand = "alien";
                             this.onlineAccountSettings.appid = 9401;
@@ -1956,7 +1956,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.UserAccount
 
                     this.onlineAccountSettings.licensekey = setupKey;
                     this.onlineAccountSettings.CleverBridgeRefID = this.CleverbridgeReferenceId;
-                    this.onlineAccountSettings.language = System.Threading.Thread.CurrentThread.CurrentUICulture.Name;
+                    this.onlineAccountSettings.language = global::System.Threading.Thread.CurrentThread.CurrentUICulture.Name;
 
                     this.onlineAccountSettings.emailaddress = this.createAccountEmailAddress;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Input;
 using STUICore.Core;
-using STUICore.Collections;
 using STUICore.Logging;
 using System.ComponentModel;
 using System.Globalization;
@@ -21,7 +20,6 @@ using STUIMvvmCommon.ViewModel;
 using STUIMvvmCommon.Service;
 using System.IO;
 using System.Windows.Threading;
-using STUIViews.MainWindow;
 using WeldeVia.Implementation.DiskMaster;
 
 

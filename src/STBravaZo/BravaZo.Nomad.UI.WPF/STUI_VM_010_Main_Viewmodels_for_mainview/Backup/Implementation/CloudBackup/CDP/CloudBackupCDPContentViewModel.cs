@@ -9,6 +9,7 @@ using STUICore;
 using STUICore.Core;
 using STUICore.Logging;
 using STUIMvvmCommon.View;
+using ViewBase = STUIMvvmCommon.View.ViewBase;
 using STUIMvvmCommon.ViewModel;
 using STUIViews.Backup.CloudBackup;
 using Directory=System.IO.Directory;
@@ -22,7 +23,6 @@ using eu_me_UserControlWPF.Core;
 using System.Collections.Generic;
 using STUIMvvmCommon.Service;
 using TranslateFrmk;
-using eu_me_UserControlWPF.ViewModel;
 using eu_me_Class_Lib.IViewModel;
 using STUICore.Pulse;
 

@@ -11,13 +11,11 @@ using System.Windows;
 using System.Windows.Input;
 using STCommonData.Context;
 using STCommonData.GenericPatterns;
-using STCommonData.MVVMPatterns;
 using STUIComponents.SelectiveRecovery;
 using STUIMvvmCommon.ViewModel;
 using STUIViews;
 using STUIViews.Restore;
 using STUIViews.Restore.DataRestore;
-using TranslateLanguages.STIS;
 using STDataManagementLogic.ViewModels;
 using Proxies;
 
@@ -365,8 +363,8 @@ namespace WeldeVia.Implementation.Restore.Data
             WorkContext.Instance.ContextSettings.TryGetValue("OLServerURL", out onlineRemoteUrl);
             if (string.IsNullOrEmpty(onlineRemoteUrl))
             {
-                if(!String.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["OnlineBackupDefaultServerURL"]))
-                    WorkContext.Instance.ContextSettings.Add("OLServerURL", System.Configuration.ConfigurationManager.AppSettings["OnlineBackupDefaultServerURL"]);
+                if(!String.IsNullOrEmpty(global::System.Configuration.ConfigurationManager.AppSettings["OnlineBackupDefaultServerURL"]))
+                    WorkContext.Instance.ContextSettings.Add("OLServerURL", global::System.Configuration.ConfigurationManager.AppSettings["OnlineBackupDefaultServerURL"]);
                 else
                     UILoger.Log("Unable to find default URL for online backup remote server");
             }
@@ -428,7 +426,7 @@ namespace WeldeVia.Implementation.Restore.Data
             UILoger.LogVar(new { ShowNetworkMsg });
         }
 
-        private void VmIndexManagementPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void VmIndexManagementPropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "RestoreList" && startRestore)
             {

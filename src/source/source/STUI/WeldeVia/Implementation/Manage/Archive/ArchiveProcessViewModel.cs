@@ -6,7 +6,6 @@ using STCommonData;
 using STUICore.ActivityLog;
 using STUICore.Backup.SystemBackup;
 using STUICore.Core;
-using STUICore.Layout;
 using STUICore.Logging;
 using STUICore.Migration;
 using STUICore.Power;
@@ -27,6 +26,7 @@ namespace WeldeVia.Implementation.Manage.Archive
 
     using System.Collections.ObjectModel;
     using System.ComponentModel;
+    using Component = STUICore.ActivityLog.Component;
     using System.Globalization;
     using System.IO;
     using System.Windows;

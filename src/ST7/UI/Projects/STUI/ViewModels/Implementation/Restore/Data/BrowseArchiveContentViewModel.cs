@@ -11,12 +11,11 @@ namespace WeldeVia.Implementation.Restore.Data
     using global::System.Windows.Forms;
     using global::System.Windows.Input;
     using STCommonData.BackupManagement;
-    using STCommonData.MVVMPatterns;
     using STDataManagementLogic.ViewModels;
-    using STLBIndexManagement;
     using STUICore.Core;
     using STUICore.Logging;
     using STUIMvvmCommon.View;
+    using ViewBase = STUIMvvmCommon.View.ViewBase;
     using STUIMvvmCommon.ViewModel;
     using STUIComponents.SelectiveRecovery;
     using STUIComponents.SystemRestore;
@@ -24,7 +23,7 @@ namespace WeldeVia.Implementation.Restore.Data
     using STUIViews.Restore.DataRestore;
     using TranslateFrmk;
     using CultureInfo = global::System.Globalization.CultureInfo;
-    using Thread = System.Threading.Thread;
+    using Thread = global::System.Threading.Thread;
 
     public class BrowseArchiveContentViewModel : ViewModelBase
     {
@@ -630,7 +629,7 @@ namespace WeldeVia.Implementation.Restore.Data
                     version.File = currentFile;
                     currentFile.Name = Path.GetFileName(file.ArchiveFileName);
                     currentFile.Extension = Path.GetExtension(file.ArchiveFileName);
-                    string folderPath = System.IO.Path.GetDirectoryName(file.ArchiveFileName);
+                    string folderPath = global::System.IO.Path.GetDirectoryName(file.ArchiveFileName);
                     IFolder parentFolder = null;
 
                     cacheFolder.TryGetValue(folderPath, out parentFolder);

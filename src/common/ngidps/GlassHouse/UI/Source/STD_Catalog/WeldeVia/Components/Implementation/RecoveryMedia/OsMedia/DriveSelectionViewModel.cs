@@ -11,6 +11,7 @@ namespace WeldeVia.Implementation.RecoveryMedia.OsMedia
     using System.ComponentModel;
     using DbrResources.Converters;
     using TranslateFrmk;
+    using STUIComponents.RecoveryMedia;
 
     /// <summary>
     /// ViewModel for the Select CD/DVD drive page
@@ -219,7 +220,7 @@ namespace WeldeVia.Implementation.RecoveryMedia.OsMedia
         private void ValidateDriveSelection(object o)
         {
             this.ClearEvent();
-            STUICore.Core.ApplicationEnvironment.GetInstance().RecoveryMediaUserSelection.SelectedDrive = this.SelectedDrive;
+            ApplicationEnvironment.GetInstance().RecoveryMediaUserSelection.SelectedDrive = this.SelectedDrive;
             MediaCreationView newControl = new MediaCreationView();
             newControl.VM = new MediaCreationViewModel();
             ViewBase.ChangeSubView(newControl, true);

@@ -29,7 +29,7 @@ namespace WeldeVia.Implementation.RecoveryMedia.OsMedia
             this.IsDriveAvailable = true;
             this.Title = GenericTranslateManager.Instance.getValueByKey("IDS_BURN_012");
             DbrResources.Converters.SizeToTextConverter converter = new DbrResources.Converters.SizeToTextConverter();
-            object sizeValue = converter.Convert(STUICore.Core.ApplicationEnvironment.GetInstance().RescueDiskUserSelection.ContentSize, null, null, null);
+            object sizeValue = converter.Convert(ApplicationEnvironment.GetInstance().RescueDiskUserSelection.ContentSize, null, null, null);
             this.Description = string.Format(System.Globalization.CultureInfo.CurrentUICulture, "The minium amount of space needed is {0}", sizeValue);
             
             this.IsCancelVisible = true; 
@@ -228,7 +228,7 @@ namespace WeldeVia.Implementation.RecoveryMedia.OsMedia
             if (messageBoxResult == STUIMvvmCommon.Service.MessageBoxResult.Yes)
             {
                 this.ClearEvent();
-                STUICore.Core.ApplicationEnvironment.GetInstance().RecoveryMediaUserSelection.SelectedDrive = this.SelectedDrive;
+                ApplicationEnvironment.GetInstance().RecoveryMediaUserSelection.SelectedDrive = this.SelectedDrive;
                 MediaCreationView newControl = new MediaCreationView();
                 newControl.VM = new MediaCreationViewModel();
                 ViewBase.ChangeSubView(newControl, true);

@@ -245,7 +245,7 @@ namespace WeldeVia.Implementation.RecoveryMedia.RMC
             if (messageBoxResult == STUIMvvmCommon.Service.MessageBoxResult.Yes)
             {
                 this.ClearEvent();
-                STUICore.Core.ApplicationEnvironment.GetInstance().RecoveryMediaUserSelection.SelectedDrive = this.SelectedDrive;
+                ApplicationEnvironment.GetInstance().RecoveryMediaUserSelection.SelectedDrive = this.SelectedDrive;
                 MediaCreationView newControl = new MediaCreationView();
                 newControl.VM = new MediaCreationViewModel();
                 ViewBase.ChangeSubView(newControl, true);

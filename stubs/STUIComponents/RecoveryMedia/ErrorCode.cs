@@ -1,0 +1,26 @@
+// Result codes of the handler, compared by reference (the view models read them with "as ErrorCode").
+namespace STUIComponents.RecoveryMedia
+{
+    public sealed class ErrorCode
+    {
+        public static readonly ErrorCode Success = new ErrorCode("Success");
+
+        public static readonly ErrorCode Error = new ErrorCode("Error");
+
+        public static readonly ErrorCode Aborted = new ErrorCode("Aborted");
+
+        public static readonly ErrorCode CopyFailed = new ErrorCode("CopyFailed");
+
+        private readonly string name;
+
+        private ErrorCode(string name)
+        {
+            this.name = name;
+        }
+
+        public override string ToString()
+        {
+            return this.name;
+        }
+    }
+}

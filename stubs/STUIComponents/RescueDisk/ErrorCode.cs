@@ -1,0 +1,26 @@
+// Result codes of the handler, compared by reference (the view models read them with "as ErrorCode").
+namespace STUIComponents.RescueDisk
+{
+    public sealed class ErrorCode
+    {
+        public static readonly ErrorCode Success = new ErrorCode("Success");
+
+        public static readonly ErrorCode Error = new ErrorCode("Error");
+
+        public static readonly ErrorCode AlreadyExist = new ErrorCode("AlreadyExist");
+
+        public static readonly ErrorCode PathNotFound = new ErrorCode("PathNotFound");
+
+        private readonly string name;
+
+        private ErrorCode(string name)
+        {
+            this.name = name;
+        }
+
+        public override string ToString()
+        {
+            return this.name;
+        }
+    }
+}
