@@ -1,13 +1,31 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Stands in for the low-level device notification hook: while disabled, SystemDeviceHelper raises no drive events
+// (the changes are reported once enabled again).
 namespace STUICore
 {
     public class DeviceDetectionHelper
     {
-        public void DisableEvent() { }
-        public void EnableEvent() { }
-        public static DeviceDetectionHelper GetInstance() { throw new NotImplementedException(); }
+        private static readonly DeviceDetectionHelper Instance = new DeviceDetectionHelper();
+
+        private DeviceDetectionHelper()
+        {
+            this.IsEnabled = true;
+        }
+
+        public bool IsEnabled { get; private set; }
+
+        public static DeviceDetectionHelper GetInstance()
+        {
+            return Instance;
+        }
+
+        public void DisableEvent()
+        {
+            this.IsEnabled = false;
+        }
+
+        public void EnableEvent()
+        {
+            this.IsEnabled = true;
+        }
     }
 }

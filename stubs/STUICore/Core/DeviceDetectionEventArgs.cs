@@ -1,12 +1,17 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.Core
 {
-    public class DeviceDetectionEventArgs
+    using System;
+
+    public class DeviceDetectionEventArgs : EventArgs
     {
-        public DeviceEventType DeviceEventType { get; set; }
-        public DrvInfo DrvInfo { get; set; }
+        public DeviceDetectionEventArgs(DeviceEventType deviceEventType, DrvInfo drvInfo)
+        {
+            this.DeviceEventType = deviceEventType;
+            this.DrvInfo = drvInfo;
+        }
+
+        public DeviceEventType DeviceEventType { get; private set; }
+
+        public DrvInfo DrvInfo { get; private set; }
     }
 }

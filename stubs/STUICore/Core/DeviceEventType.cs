@@ -1,22 +1,20 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// What happened to a drive or a medium. The callers name the same two events in several ways
+// (the Windows notification names and the device-manager names), so the aliases share one value.
 namespace STUICore.Core
 {
     public enum DeviceEventType
     {
-        Added,
-        Arrival,
-        Connected,
-        DEVICE_ADDED,
-        DEVICE_REMOVED,
-        DevNodeRemoved,
-        DevNodesChanged,
-        DeviceRemovalComplete,
-        Insert,
-        Insertion,
-        Removal,
-        Removed,
+        Added = 1,
+        Arrival = Added,
+        Connected = Added,
+        DEVICE_ADDED = Added,
+        Insert = Added,
+        Insertion = Added,
+        DevNodesChanged = Added,
+        Removed = 2,
+        Removal = Removed,
+        DEVICE_REMOVED = Removed,
+        DevNodeRemoved = Removed,
+        DeviceRemovalComplete = Removed,
     }
 }

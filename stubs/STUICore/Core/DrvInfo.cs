@@ -1,15 +1,35 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using System.IO;
-
 namespace STUICore.Core
 {
+    using System;
+    using System.IO;
+
     public class DrvInfo
     {
-        public bool CompareDriveLetter(DrvInfo a0) { throw new NotImplementedException(); }
-        public bool CompareDriveLetter(string a0) { throw new NotImplementedException(); }
-        public DriveInfo GetBaseDriveInfo() { throw new NotImplementedException(); }
+        /// <summary>
+        /// Root of the drive ("E:\" on Windows, the mount point elsewhere)
+        /// </summary>
         public string DriveLetter { get; set; }
+
+        public bool CompareDriveLetter(DrvInfo other)
+        {
+            return other != null && this.CompareDriveLetter(other.DriveLetter);
+        }
+
+        public bool CompareDriveLetter(string driveLetter)
+        {
+            return this.DriveLetter != null && driveLetter != null
+                && string.Equals(Normalize(this.DriveLetter), Normalize(driveLetter), StringComparison.OrdinalIgnoreCase);
+        }
+
+        public DriveInfo GetBaseDriveInfo()
+        {
+            return new DriveInfo(this.DriveLetter);
+        }
+
+        private static string Normalize(string root)
+        {
+            var trimmed = root.Trim().TrimEnd('\\', '/');
+            return trimmed.Length == 0 ? "/" : trimmed;
+        }
     }
 }

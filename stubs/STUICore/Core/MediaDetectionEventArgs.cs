@@ -1,13 +1,18 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUICore.RecoveryMedia;
-
 namespace STUICore.Core
 {
-    public class MediaDetectionEventArgs
+    using System;
+    using STUICore.RecoveryMedia;
+
+    public class MediaDetectionEventArgs : EventArgs
     {
-        public DeviceEventType DeviceEventType { get; set; }
-        public RmcDrvInfo DrvInfo { get; set; }
+        public MediaDetectionEventArgs(DeviceEventType deviceEventType, RmcDrvInfo drvInfo)
+        {
+            this.DeviceEventType = deviceEventType;
+            this.DrvInfo = drvInfo;
+        }
+
+        public DeviceEventType DeviceEventType { get; private set; }
+
+        public RmcDrvInfo DrvInfo { get; private set; }
     }
 }
