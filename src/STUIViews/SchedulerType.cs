@@ -1,17 +1,9 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
 using STUICore.Backup.Common;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
 
 namespace STUIViews
 {
     public static class SchedulerType
     {
-        public static ScheduleType NONE { get; set; }
+        public const ScheduleType NONE = ScheduleType.None;
     }
 }

@@ -1,12 +1,12 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUICore.Core;
-
 namespace STUICore
 {
+    using STUICore.Core;
+
     public static class OLAccountStatusFlags
     {
-        public const UserStatusEnum AccountOK = default(UserStatusEnum);
+        /// <summary>
+        /// Flags an account in order must carry
+        /// </summary>
+        public const UserStatusEnum AccountOK = UserStatusEnum.Member;
     }
 }

@@ -1,16 +1,18 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using System.Windows;
-
 namespace STUIViews
 {
+    /// <summary>
+    /// What the system backups leave out: pictures, audio, video, and files larger than Size (bytes) when IsSize
+    /// </summary>
     public class ExclusionInfo
     {
-        public bool IsAudios { get; set; }
         public bool IsPictures { get; set; }
-        public bool IsSize { get; set; }
+
+        public bool IsAudios { get; set; }
+
         public bool IsVideos { get; set; }
-        public ValueType Size { get; set; }
+
+        public bool IsSize { get; set; }
+
+        public long Size { get; set; }
     }
 }

@@ -1,9 +1,8 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUIViews
 {
+    /// <summary>
+    /// The same collection under the name the views' namespace gives it
+    /// </summary>
     public class ObservableCollectionEx<T> : eu_me_UserControlWPF.Core.ObservableCollectionEx<T>
     {
     }

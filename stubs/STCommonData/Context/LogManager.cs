@@ -1,11 +1,12 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STCommonData.Context
 {
+    using STUICore.Logging;
+
     public class LogManager
     {
-        public void WriteLog(string a0, LogLevel a1) { }
+        public void WriteLog(string message, LogLevel level)
+        {
+            UILoger.Log(level + ": " + message);
+        }
     }
 }

@@ -1,13 +1,25 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// The session's shared state: settings handed between the view models and the handlers, and the log.
 namespace STCommonData.Context
 {
+    using System.Collections.Generic;
+
     public class WorkContext
     {
-        public Dictionary<string, string> ContextSettings { get; set; }
-        public LogManager LogMgr { get; set; }
-        public static WorkContext Instance { get; set; }
+        private static readonly WorkContext TheInstance = new WorkContext();
+
+        private WorkContext()
+        {
+            this.ContextSettings = new Dictionary<string, string>();
+            this.LogMgr = new LogManager();
+        }
+
+        public static WorkContext Instance
+        {
+            get { return TheInstance; }
+        }
+
+        public Dictionary<string, string> ContextSettings { get; private set; }
+
+        public LogManager LogMgr { get; private set; }
     }
 }

@@ -1,11 +1,18 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STCommonData.GenericPatterns
 {
+    using System;
+
+    /// <summary>
+    /// The one instance of T, created on first use
+    /// </summary>
     public static class Singleton<T>
+        where T : class
     {
-        public static T Instance { get; set; }
+        private static readonly Lazy<T> Lazy = new Lazy<T>(() => (T)Activator.CreateInstance(typeof(T), true));
+
+        public static T Instance
+        {
+            get { return Lazy.Value; }
+        }
     }
 }

@@ -1,6 +1,4 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
 
 namespace STUICore.Core
 {

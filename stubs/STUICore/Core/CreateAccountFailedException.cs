@@ -1,11 +1,16 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.Core
 {
+    using System;
+
+    /// <summary>
+    /// A cloud account could not be created or updated; Data["Reason"] holds the reason code
+    /// </summary>
     public class CreateAccountFailedException : Exception
     {
-        public Dictionary<string, object> Data { get; set; }
+        public CreateAccountFailedException(CreationReasonCodeError reason, string message)
+            : base(message)
+        {
+            this.Data["Reason"] = (ulong)reason;
+        }
     }
 }

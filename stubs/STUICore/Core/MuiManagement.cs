@@ -1,12 +1,46 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.Core
 {
+    using System;
+    using System.Globalization;
+    using System.Threading;
+
+    /// <summary>
+    /// Language of the user interface: registry "MuiLanguage" (a culture name) if set, else the language of the OS
+    /// </summary>
     public static class MuiManagement
     {
-        public static bool IsSetMuiLanguageRunning() { throw new NotImplementedException(); }
-        public static void SetMuiLanguage() { }
+        private static int running;
+
+        public static bool IsSetMuiLanguageRunning()
+        {
+            return running > 0;
+        }
+
+        public static void SetMuiLanguage()
+        {
+            Interlocked.Increment(ref running);
+            try
+            {
+                var culture = CultureInfo.InstalledUICulture;
+                var name = RegistryHelper.ReadInRegistryDataSafe("MuiLanguage");
+                if (!string.IsNullOrEmpty(name))
+                {
+                    try
+                    {
+                        culture = CultureInfo.GetCultureInfo(name);
+                    }
+                    catch (CultureNotFoundException)
+                    {
+                    }
+                }
+
+                CultureInfo.DefaultThreadCurrentUICulture = culture;
+                Thread.CurrentThread.CurrentUICulture = culture;
+            }
+            finally
+            {
+                Interlocked.Decrement(ref running);
+            }
+        }
     }
 }

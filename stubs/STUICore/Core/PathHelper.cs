@@ -1,13 +1,29 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.Core
 {
+    using System;
+
     public static class PathHelper
     {
-        public static string GetInstallationPath() { throw new NotImplementedException(); }
-        public static string GetStCommonAppDataPath() { throw new NotImplementedException(); }
-        public static string GetUserPath() { throw new NotImplementedException(); }
+        /// <summary>
+        /// Folder where the program is installed: registry "InstallPath", else the program's own folder
+        /// </summary>
+        public static string GetInstallationPath()
+        {
+            var installPath = RegistryHelper.ReadInRegistryDataSafe("InstallPath");
+            return string.IsNullOrEmpty(installPath) ? AppDomain.CurrentDomain.BaseDirectory : installPath;
+        }
+
+        /// <summary>
+        /// Folder of the data shared by the program's parts
+        /// </summary>
+        public static string GetStCommonAppDataPath()
+        {
+            return DataFolder.Path;
+        }
+
+        public static string GetUserPath()
+        {
+            return Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+        }
     }
 }

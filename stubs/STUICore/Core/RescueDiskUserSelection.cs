@@ -1,17 +1,32 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUICore.Backup.SystemBackup;
-
 namespace STUICore.Core
 {
+    using STUICore.Backup.SystemBackup;
+
+    /// <summary>
+    /// What the user chose for the rescue disk being created
+    /// </summary>
     public class RescueDiskUserSelection
     {
-        public RescueDiskUserSelection() { }
-        public void Initialize() { }
-        public long? ContentSize { get; set; }
-        public bool? IsRecoveryPointsCreationRequested { get; set; }
-        public bool? IsRecoveryPointsMoveRequested { get; set; }
         public BkpDrvInfo SelectedDrive { get; set; }
+
+        /// <summary>
+        /// Size (MB) of what goes on the rescue disk
+        /// </summary>
+        public long? ContentSize { get; set; }
+
+        public bool? IsRecoveryPointsCreationRequested { get; set; }
+
+        public bool? IsRecoveryPointsMoveRequested { get; set; }
+
+        /// <summary>
+        /// Forgets the previous choice
+        /// </summary>
+        public void Initialize()
+        {
+            this.SelectedDrive = null;
+            this.ContentSize = null;
+            this.IsRecoveryPointsCreationRequested = null;
+            this.IsRecoveryPointsMoveRequested = null;
+        }
     }
 }

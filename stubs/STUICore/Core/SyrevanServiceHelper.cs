@@ -1,17 +1,18 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.Core
 {
+    using System;
+
     public static class SyrevanServiceHelper
     {
-        public static SyrevanServiceHelper.Platform GetPlatform() { throw new NotImplementedException(); }
-
         public enum Platform
         {
             X64,
             X86,
+        }
+
+        public static Platform GetPlatform()
+        {
+            return Environment.Is64BitOperatingSystem ? Platform.X64 : Platform.X86;
         }
     }
 }

@@ -1,13 +1,12 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.Core
 {
+    using System;
+
+    [Flags]
     public enum UserStatusEnum
     {
-        Member,
-        None,
-        OL_US_MY_DATA_IS_FILLED_UP,
+        None = 0,
+        Member = 1,
+        OL_US_MY_DATA_IS_FILLED_UP = 2,
     }
 }

@@ -1,10 +1,7 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-
 namespace eu_me_UserControlWPF.Core
 {
+    using System.Collections.ObjectModel;
+
     public class ObservableCollectionEx<T> : ObservableCollection<T>
     {
     }
