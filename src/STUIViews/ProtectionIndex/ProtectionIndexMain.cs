@@ -1,18 +1,8 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using DsProtectionIndex;
 using STUIMvvmCommon.View;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
 
 namespace STUIViews.ProtectionIndex
 {
     public class ProtectionIndexMain : ViewBase
     {
-        public ProtectionIndexMain() { }
     }
 }

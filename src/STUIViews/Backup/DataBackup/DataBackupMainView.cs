@@ -1,17 +1,8 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
 using STUIMvvmCommon.View;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
 
 namespace STUIViews.Backup.DataBackup
 {
     public class DataBackupMainView : ViewBase
     {
-        public DataBackupMainView() { }
     }
 }

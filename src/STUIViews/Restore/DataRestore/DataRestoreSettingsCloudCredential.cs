@@ -1,16 +1,8 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
+using STUIMvvmCommon.View;
 
 namespace STUIViews.Restore.DataRestore
 {
-    public class DataRestoreSettingsCloudCredential
+    public class DataRestoreSettingsCloudCredential : ViewBase
     {
-        public DataRestoreSettingsCloudCredential() { }
     }
 }
