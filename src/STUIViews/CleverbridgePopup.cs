@@ -1,19 +1,6 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using System.Windows;
-using STUIMvvmCommon.ViewModel;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUICore.Core
 {
-    public class CleverbridgePopup : Window
+    public class CleverbridgePopup : STUIViews.ViewWindow
     {
-        public CleverbridgePopup() { }
-        public ViewModelBase VM { get; set; }
     }
 }

@@ -1,19 +1,6 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using System.Windows;
-using STUIMvvmCommon.ViewModel;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIViews.About
 {
-    public class About : Window
+    public class About : ViewWindow
     {
-        public About() { }
-        public ViewModelBase VM { get; set; }
     }
 }

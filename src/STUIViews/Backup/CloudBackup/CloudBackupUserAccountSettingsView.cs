@@ -1,20 +1,44 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
 using System.Security;
-using STUIMvvmCommon.View;
-
+using System.Windows.Controls;
 using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
 
 namespace STUIViews.Backup.CloudBackup
 {
+    /// <summary>
+    /// Cloud settings page: the password of the proxy user.
+    /// </summary>
     public class CloudBackupUserAccountSettingsView : ViewBase
     {
-        public CloudBackupUserAccountSettingsView() { }
-        public object UserCredInSecurePassword { get; set; }
-        public SecureString UserProxyCredSecurePassword { get; set; }
+        private readonly PasswordBox proxyPasswordBox = new PasswordBox();
+
+        private string userCredInSecurePassword = string.Empty;
+
+        public CloudBackupUserAccountSettingsView()
+        {
+            this.proxyPasswordBox.PasswordChanged += (sender, e) => this.userCredInSecurePassword = this.proxyPasswordBox.Password;
+            this.Content = this.proxyPasswordBox;
+        }
+
+        public string UserCredInSecurePassword
+        {
+            get
+            {
+                return this.userCredInSecurePassword;
+            }
+
+            set
+            {
+                this.userCredInSecurePassword = value ?? string.Empty;
+                this.proxyPasswordBox.Password = this.userCredInSecurePassword;
+            }
+        }
+
+        public SecureString UserProxyCredSecurePassword
+        {
+            get
+            {
+                return PasswordHelper.ToSecureString(this.userCredInSecurePassword);
+            }
+        }
     }
 }

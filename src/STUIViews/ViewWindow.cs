@@ -1,0 +1,61 @@
+using System;
+using System.Windows;
+using STUIMvvmCommon.ViewModel;
+
+namespace STUIViews
+{
+    /// <summary>
+    /// Window whose view model is its DataContext; it closes when the view model requests it.
+    /// </summary>
+    public class ViewWindow : Window
+    {
+        private bool closed;
+
+        public ViewWindow()
+        {
+            this.DataContextChanged += this.OnDataContextChanged;
+        }
+
+        public ViewModelBase VM
+        {
+            get
+            {
+                return this.DataContext as ViewModelBase;
+            }
+
+            set
+            {
+                this.DataContext = value;
+            }
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            this.closed = true;
+            base.OnClosed(e);
+        }
+
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var oldViewModel = e.OldValue as ViewModelBase;
+            if (oldViewModel != null)
+            {
+                oldViewModel.RequestClose -= this.OnRequestClose;
+            }
+
+            var newViewModel = e.NewValue as ViewModelBase;
+            if (newViewModel != null)
+            {
+                newViewModel.RequestClose += this.OnRequestClose;
+            }
+        }
+
+        private void OnRequestClose(object sender, EventArgs e)
+        {
+            if (!this.closed)
+            {
+                this.Close();
+            }
+        }
+    }
+}
