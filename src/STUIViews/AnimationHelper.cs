@@ -1,26 +1,23 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
 
 namespace STUIViews
 {
     public static class AnimationHelper
     {
-        public static void ChangeView(ContentControl a0, FrameworkElement a1, bool a2, AnimationHelper.TransitionChoose a3) { }
-        public static void ChangeView(ContentControl a0, Home a1) { }
+        /// <summary>
+        /// Puts the view into the container (the transition is not animated).
+        /// </summary>
+        public static void ChangeView(ContentControl container, FrameworkElement view, bool animate = false, TransitionChoose transition = TransitionChoose.Left)
+        {
+            container.Content = view;
+        }
 
         public enum TransitionChoose
         {
+            Left,
             BackRight,
             BreakIn,
-            Left,
         }
     }
 }

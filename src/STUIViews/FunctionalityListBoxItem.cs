@@ -1,19 +1,12 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using System.Windows;
-using STUICore.Backup.SystemBackup;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIViews
 {
-    public class FunctionalityListBoxItem : Window
+    /// <summary>
+    /// One entry of a list of functionalities: its title and what it does.
+    /// </summary>
+    public class FunctionalityListBoxItem
     {
-        public FunctionalityListBoxItem() { }
+        public string Title { get; set; }
+
         public string Description { get; set; }
     }
 }

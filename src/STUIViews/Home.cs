@@ -1,23 +1,14 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
 using STUIMvvmCommon.View;
-using STUIMvvmCommon.ViewModel;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
 
 namespace STUIViews
 {
     public class Home : ViewBase
     {
-        public Home() { }
-
-        public class HomeViewModel : ViewModelBase
+        /// <summary>
+        /// The simulation's home view model, as the simulation screens name it (Home.HomeViewModel).
+        /// </summary>
+        public class HomeViewModel : WeldeVia.Simulation.HomeViewModel
         {
-            public HomeViewModel() { }
         }
     }
 }

@@ -1,26 +1,241 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
-using STUIMvvmCommon.Service;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
+using STUIMvvmCommon.UI;
+using TranslateFrmk;
 using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
+using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
 
 namespace STUIViews
 {
-    public class MainWindow : Window
+    /// <summary>
+    /// The program's main window: Placeholder holds the current screen. It also shows the program's message popups.
+    /// </summary>
+    public class MainWindow : ViewWindow
     {
-        public void EndPopup() { }
-        public void WindowNormalState() { }
-        public ContentControl Placeholder { get; set; }
-        public static MainWindow GetInstance() { throw new NotImplementedException(); }
+        private const string SuccessCode = "SUCCESS";
 
-        public delegate bool DialogCallbackDelegate(MessageBoxResult a0);
+        private static readonly string[] QuotasChoices =
+        {
+            "Manage my system backups",
+            "Change the system backup location",
+            "Archive my system backups",
+            "Merge my recovery points",
+        };
 
-        public delegate bool QuotasDialogCallbackDelegate(MessageBoxResult a0, int a1);
+        private static MainWindow instance;
+
+        public MainWindow()
+        {
+            instance = this;
+            this.Title = "WeldeVia";
+            this.Placeholder = new ContentControl();
+            this.Content = this.Placeholder;
+            this.DataContextChanged += this.OnDataContextChanged;
+            this.Closing += this.OnClosing;
+        }
+
+        public delegate bool DialogCallbackDelegate(MessageBoxResult result);
+
+        public delegate bool QuotasDialogCallbackDelegate(MessageBoxResult result, int userSelection);
+
+        public ContentControl Placeholder { get; private set; }
+
+        public static MainWindow GetInstance()
+        {
+            return instance;
+        }
+
+        /// <summary>
+        /// The main window leaves its popup state (its screen is no longer dimmed).
+        /// </summary>
+        public void EndPopup()
+        {
+            this.Placeholder.Opacity = 1;
+        }
+
+        public void WindowNormalState()
+        {
+            this.WindowState = WindowState.Normal;
+        }
+
+        public void ShowMessageBox(string caption, MessageBoxButton messageBoxButton, DialogCallbackDelegate callback)
+        {
+            this.ShowMessageBoxExtended(caption, messageBoxButton, callback, SuccessCode);
+        }
+
+        /// <summary>
+        /// Shows the message (already translated by the caller); an error code other than SUCCESS adds its translated
+        /// text; the option parameters fill the message's {0}, {1}... The callback gets the button clicked.
+        /// </summary>
+        public void ShowMessageBoxExtended(string caption, MessageBoxButton messageBoxButton, DialogCallbackDelegate callback, string idErrorCode = SuccessCode, params object[] optionParams)
+        {
+            if (!this.Dispatcher.CheckAccess())
+            {
+                this.Dispatcher.Invoke(new Action(() => this.ShowMessageBoxExtended(caption, messageBoxButton, callback, idErrorCode, optionParams)));
+                return;
+            }
+
+            string text = caption;
+            if (!string.IsNullOrEmpty(idErrorCode) && idErrorCode != SuccessCode)
+            {
+                text += Environment.NewLine + GenericTranslateManager.Instance.getValueByKey(idErrorCode);
+            }
+
+            if (optionParams != null && optionParams.Length > 0)
+            {
+                text = string.Format(CultureInfo.CurrentCulture, text, optionParams);
+            }
+
+            MessageBoxResult closedResult;
+            var buttons = GetButtons(messageBoxButton, out closedResult);
+            MessageBoxResult result = this.ShowPopup(text, null, closedResult, buttons);
+            if (callback != null)
+            {
+                callback(result);
+            }
+        }
+
+        /// <summary>
+        /// Not enough space for the system backup: the user picks what to do (0 manage, 1 location, 2 archive, 3 merge;
+        /// option is the choice selected first). OK gives the choice, Cancel or closing gives None.
+        /// </summary>
+        public void ShowQuotasMessage(string message, QuotasDialogCallbackDelegate callback, int option)
+        {
+            if (!this.Dispatcher.CheckAccess())
+            {
+                this.Dispatcher.Invoke(new Action(() => this.ShowQuotasMessage(message, callback, option)));
+                return;
+            }
+
+            int userSelection = option;
+            var choices = new StackPanel { Margin = new Thickness(0, 0, 0, 12) };
+            for (int i = 0; i < QuotasChoices.Length; i++)
+            {
+                int choice = i;
+                var radioButton = new RadioButton { Content = QuotasChoices[i], IsChecked = i == option, Margin = new Thickness(0, 2, 0, 2) };
+                radioButton.Checked += (sender, e) => userSelection = choice;
+                choices.Children.Add(radioButton);
+            }
+
+            MessageBoxResult result = this.ShowPopup(
+                message,
+                choices,
+                MessageBoxResult.None,
+                new KeyValuePair<string, MessageBoxResult>("OK", MessageBoxResult.OK),
+                new KeyValuePair<string, MessageBoxResult>("Cancel", MessageBoxResult.None));
+            if (callback != null)
+            {
+                callback(result, userSelection);
+            }
+        }
+
+        private static KeyValuePair<string, MessageBoxResult>[] GetButtons(MessageBoxButton messageBoxButton, out MessageBoxResult closedResult)
+        {
+            var ok = new KeyValuePair<string, MessageBoxResult>("OK", MessageBoxResult.OK);
+            var okLower = new KeyValuePair<string, MessageBoxResult>("OK", MessageBoxResult.Ok);
+            var yes = new KeyValuePair<string, MessageBoxResult>("Yes", MessageBoxResult.Yes);
+            var no = new KeyValuePair<string, MessageBoxResult>("No", MessageBoxResult.No);
+            var cancel = new KeyValuePair<string, MessageBoxResult>("Cancel", MessageBoxResult.Cancel);
+            if (messageBoxButton == MessageBoxButton.OKCancel)
+            {
+                closedResult = MessageBoxResult.Cancel;
+                return new[] { ok, cancel };
+            }
+
+            if (messageBoxButton == MessageBoxButton.OkCancel)
+            {
+                closedResult = MessageBoxResult.Cancel;
+                return new[] { okLower, cancel };
+            }
+
+            if (messageBoxButton == MessageBoxButton.YesNo || messageBoxButton == MessageBoxButton.YESNO)
+            {
+                closedResult = MessageBoxResult.None;
+                return new[] { yes, no };
+            }
+
+            if (messageBoxButton == MessageBoxButton.YesNoCancel)
+            {
+                closedResult = MessageBoxResult.Cancel;
+                return new[] { yes, no, cancel };
+            }
+
+            if (messageBoxButton == MessageBoxButton.Ok)
+            {
+                closedResult = MessageBoxResult.Ok;
+                return new[] { okLower };
+            }
+
+            closedResult = MessageBoxResult.OK;
+            return new[] { ok };
+        }
+
+        private MessageBoxResult ShowPopup(string text, UIElement choices, MessageBoxResult closedResult, params KeyValuePair<string, MessageBoxResult>[] buttons)
+        {
+            MessageBoxResult result = closedResult;
+            var popup = new Window
+            {
+                Title = this.Title,
+                SizeToContent = SizeToContent.WidthAndHeight,
+                MaxWidth = 520,
+                ResizeMode = ResizeMode.NoResize,
+                ShowInTaskbar = false,
+                WindowStartupLocation = WindowStartupLocation.CenterScreen,
+            };
+            if (this.IsVisible)
+            {
+                popup.Owner = this;
+                popup.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            }
+
+            var panel = new StackPanel { Margin = new Thickness(16) };
+            panel.Children.Add(new TextBlock { Text = text, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 0, 0, 12) });
+            if (choices != null)
+            {
+                panel.Children.Add(choices);
+            }
+
+            var buttonPanel = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
+            foreach (var pair in buttons)
+            {
+                MessageBoxResult value = pair.Value;
+                var button = new Button { Content = pair.Key, MinWidth = 80, Margin = new Thickness(8, 0, 0, 0), IsDefault = buttonPanel.Children.Count == 0 };
+                button.Click += (sender, e) =>
+                {
+                    result = value;
+                    popup.Close();
+                };
+                buttonPanel.Children.Add(button);
+            }
+
+            panel.Children.Add(buttonPanel);
+            popup.Content = panel;
+
+            this.Placeholder.Opacity = 0.5;
+            popup.ShowDialog();
+            this.EndPopup();
+            return result;
+        }
+
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var mainWindowViewModel = e.NewValue as IMainWindowViewModel;
+            if (mainWindowViewModel != null && mainWindowViewModel.MainWindow == null)
+            {
+                mainWindowViewModel.MainWindow = this;
+            }
+        }
+
+        private void OnClosing(object sender, CancelEventArgs e)
+        {
+            if (this.VM != null && !this.VM.IsWindowClosureAllowed())
+            {
+                e.Cancel = true;
+            }
+        }
     }
 }

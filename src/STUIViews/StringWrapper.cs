@@ -1,17 +1,10 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIViews
 {
+    /// <summary>
+    /// A text shown as an item of a list.
+    /// </summary>
     public class StringWrapper
     {
-        public StringWrapper() { }
         public string Value { get; set; }
     }
 }
