@@ -53,6 +53,7 @@ namespace WeldeVia
                         viewModel = new WeldeVia.Implementation.Backup.System.ExclusionsViewModel();
                         break;
                     }
+                case ViewModelEnum.HomeDiskMaster:
                 case ViewModelEnum.Home:
                     {
                         viewModel = new WeldeVia.Implementation.HomeViewModel();
