@@ -1,0 +1,55 @@
+namespace WeldeVia
+{
+    using System;
+    using System.Windows;
+    using STUIMvvmCommon;
+    using STUIMvvmCommon.View;
+    using STUIViews;
+    using WeldeVia.Implementation;
+
+    /// <summary>
+    /// The program's start: the main window with its view model, the message popups handed to the factory,
+    /// then the first screen (the startup router FinalizeEnvViewModel, or a scheduled backup).
+    /// </summary>
+    public class App : Application
+    {
+        /// <summary>
+        /// Starts the program. "/scheduled:System", "/scheduled:Data" or "/scheduled:Cloud" runs that backup unattended.
+        /// </summary>
+        /// <param name="args">The command line.</param>
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            var app = new App();
+            var mainWindow = new MainWindow { VM = ViewModelFactory.GetViewModel(ViewModelEnum.mainWindow) };
+            ViewModelFactory.ShowMessageBox = mainWindow.ShowMessageBox;
+            ViewModelFactory.ShowMessageBoxExtended = mainWindow.ShowMessageBoxExtended;
+            ViewModelFactory.ShowQuotasMessage = mainWindow.ShowQuotasMessage;
+            mainWindow.Show();
+
+            var scheduled = Array.Find(args, a => a.StartsWith("/scheduled:", StringComparison.OrdinalIgnoreCase));
+            if (scheduled == null)
+            {
+                mainWindow.Tag = new FinalizeEnvViewModel();
+            }
+            else
+            {
+                ApplicationEnvironment.GetInstance().IsBackupScheduled = true;
+                switch (scheduled.Substring("/scheduled:".Length).ToLowerInvariant())
+                {
+                    case "data":
+                        ViewBase.ChangeMainView(new STUIViews.Backup.DataBackup.BackupProcessView { VM = ViewModelFactory.GetViewModel(ViewModelEnum.DataCreateProcess) });
+                        break;
+                    case "cloud":
+                        ViewBase.ChangeMainView(new STUIViews.Backup.CloudBackup.CloudBackupProcessView { VM = ViewModelFactory.GetViewModel(ViewModelEnum.CloudCreateProcess) });
+                        break;
+                    default:
+                        ViewBase.ChangeMainView(new STUIViews.Backup.SystemBackup.BackupProcessView { VM = ViewModelFactory.GetViewModel(ViewModelEnum.SystemCreateProcess) });
+                        break;
+                }
+            }
+
+            app.Run(mainWindow);
+        }
+    }
+}
