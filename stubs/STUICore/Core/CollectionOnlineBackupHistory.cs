@@ -1,11 +1,23 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.Core
 {
-    public class CollectionOnlineBackupHistory
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+
+    /// <summary>
+    /// The online backups of an account, newest first
+    /// </summary>
+    public class CollectionOnlineBackupHistory : List<DateTime>
     {
-        public static CollectionOnlineBackupHistory CopyTo(OLAccount a0) { throw new NotImplementedException(); }
+        public static CollectionOnlineBackupHistory CopyTo(OLAccount account)
+        {
+            var history = new CollectionOnlineBackupHistory();
+            if (account != null && account.BackupHistory != null)
+            {
+                history.AddRange(account.BackupHistory.OrderByDescending(d => d));
+            }
+
+            return history;
+        }
     }
 }
