@@ -1,6 +1,6 @@
 // Stands in for the machine's drives and its device notifications: the drives are those System.IO.DriveInfo lists,
 // with their real sizes and kinds; between Start and Stop the list is polled every 2 s and the arrival / removal
-// events are raised when it changes. What DriveInfo cannot tell comes from app settings: "ExternalDrives" (roots of
+// events are raised when it changes (a removable drive is also reported as an external one). What DriveInfo cannot tell comes from app settings: "ExternalDrives" (roots of
 // fixed drives that are external hard disks) and "SdCardDrives" (roots of removable drives that are SD cards), ';'-separated.
 namespace STUICore.Core
 {
@@ -12,6 +12,7 @@ namespace STUICore.Core
     using System.Linq;
     using System.Threading;
     using STUICore.Backup.SystemBackup;
+    using STUICore.Logging;
     using STUICore.RecoveryMedia;
 
     public class SystemDeviceHelper
@@ -20,7 +21,7 @@ namespace STUICore.Core
 
         private static SystemDeviceHelper instance;
 
-        private Dictionary<string, string> known = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private Dictionary<string, string> known;
 
         private Timer timer;
 
@@ -158,7 +159,7 @@ namespace STUICore.Core
                 if (this.timer == null)
                 {
                     this.known = Scan();
-                    this.timer = new Timer(state => this.Poll(), null, 2000, 2000);
+                    this.timer = new Timer(state => this.SafePoll(), null, 2000, 2000);
                 }
             }
         }
@@ -175,10 +176,22 @@ namespace STUICore.Core
             }
         }
 
+        private void SafePoll()
+        {
+            try
+            {
+                this.Poll();
+            }
+            catch (Exception e)
+            {
+                UILoger.Log("Device detection: " + e.Message);
+            }
+        }
+
         /// <summary>
         /// Compares the drives with the last look and raises the events of what changed
         /// </summary>
-        internal void Poll()
+        private void Poll()
         {
             if (!DeviceDetectionHelper.GetInstance().IsEnabled)
             {
@@ -229,7 +242,7 @@ namespace STUICore.Core
                     handler = this.ExternalDriveDetectionEvent;
                     break;
                 case "Removable":
-                    handler = this.RemovableDriveDetectionEvent;
+                    handler = (DeviceDetectionEventHandler)Delegate.Combine(this.RemovableDriveDetectionEvent, this.ExternalDriveDetectionEvent);
                     break;
                 case "Optical":
                     handler = this.OpticalDriveDetectionEvent;
