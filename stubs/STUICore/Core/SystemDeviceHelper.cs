@@ -1,7 +1,8 @@
 // Stands in for the machine's drives and its device notifications: the drives are those System.IO.DriveInfo lists,
 // with their real sizes and kinds; between Start and Stop the list is polled every 2 s and the arrival / removal
-// events are raised when it changes (a removable drive is also reported as an external one). What DriveInfo cannot tell comes from app settings: "ExternalDrives" (roots of
-// fixed drives that are external hard disks) and "SdCardDrives" (roots of removable drives that are SD cards), ';'-separated.
+// events are raised when it changes (a removable drive is also reported as an external one). What DriveInfo
+// cannot tell comes from app settings: "ExternalDrives" (roots of fixed drives that are external hard disks) and
+// "SdCardDrives" (roots of removable drives that are SD cards), ';'-separated.
 namespace STUICore.Core
 {
     using System;
