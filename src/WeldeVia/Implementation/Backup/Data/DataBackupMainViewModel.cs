@@ -451,7 +451,7 @@ namespace WeldeVia.Implementation.Backup.Data
         {
             UILoger.Log("DataBackupMainViewModel : Render profil enter");
             this.ProfileInfo = ProfileManagement.LoadProfileInfo();
-            SchedulerInfo scheduler = SchedulerManagement.LoadSchedulerInfo();
+            SchedulerInfo scheduler = this.ProfileInfo != null ? this.ProfileInfo.SchedulerInfo : null;
 
             DashBoardInfo dashBoardInfo = DashBoardInfoHandler.GetDashBoardInfo();
 
