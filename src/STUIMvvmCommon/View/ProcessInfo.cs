@@ -1,23 +1,39 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUICore.Backup.SystemBackup;
-using STUICore.Pulse;
-using STUIMvvmCommon.ViewModel;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIMvvmCommon.View
 {
-    public class ProcessInfo
+    using STUIMvvmCommon.ViewModel;
+
+    /// <summary>
+    /// One step of a process list (prepare, back up, index...).
+    /// </summary>
+    public class ProcessInfo : Notifiable
     {
-        public ProcessInfo() { }
-        public string CurrentFile { get; set; }
-        public string Description { get; set; }
-        public string DescriptionEx { get; set; }
-        public ProcessControlState State { get; set; }
+        private string currentFile;
+        private string description;
+        private string descriptionEx;
+        private ProcessControlState state;
+
+        public string CurrentFile
+        {
+            get { return this.currentFile; }
+            set { this.currentFile = value; this.OnPropertyChanged("CurrentFile"); }
+        }
+
+        public string Description
+        {
+            get { return this.description; }
+            set { this.description = value; this.OnPropertyChanged("Description"); }
+        }
+
+        public string DescriptionEx
+        {
+            get { return this.descriptionEx; }
+            set { this.descriptionEx = value; this.OnPropertyChanged("DescriptionEx"); }
+        }
+
+        public ProcessControlState State
+        {
+            get { return this.state; }
+            set { this.state = value; this.OnPropertyChanged("State"); }
+        }
     }
 }

@@ -1,16 +1,15 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIMvvmCommon.ViewModel
 {
+    /// <summary>
+    /// What the help refers to: the name of the view on screen.
+    /// </summary>
     public class HelpContext
     {
-        public object View { get; set; }
+        public HelpContext(string view)
+        {
+            this.View = view;
+        }
+
+        public string View { get; private set; }
     }
 }

@@ -1,17 +1,21 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIMvvmCommon.ViewModel
 {
-    public class Notifiable
+    using System.ComponentModel;
+
+    /// <summary>
+    /// Small bindable object (list items, process steps).
+    /// </summary>
+    public class Notifiable : INotifyPropertyChanged
     {
-        public Notifiable() { }
-        public void OnPropertyChanged(string a0) { }
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public void OnPropertyChanged(string propertyName)
+        {
+            var handler = this.PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
     }
 }

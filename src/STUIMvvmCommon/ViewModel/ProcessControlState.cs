@@ -1,58 +1,56 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIMvvmCommon.ViewModel
 {
+    /// <summary>
+    /// State of a step of a process list. The callers name the same five states in several ways.
+    /// </summary>
     public enum ProcessControlState
     {
-        Active,
-        Completed,
-        Current,
-        Disable,
-        Disabled,
-        Done,
-        Enabled,
-        Ended,
-        Error,
-        FAILED,
-        FINISHED,
-        Failed,
-        Finished,
-        FinishedSuccessfully,
-        IN_PROGRESS,
+        NotStarted,
         InProgress,
         InProgressCycling,
-        Inactive,
-        Initial,
-        IsInProgress,
-        NOT_STARTED,
-        None,
-        NotLaunched,
-        NotStarted,
-        Ongoing,
-        Pending,
-        Processed,
-        Processing,
-        Progress,
-        Progression,
-        Queued,
-        Ready,
-        Running,
-        Started,
-        Succeed,
-        Succeeded,
         Success,
-        Suspended,
-        ToDo,
-        ToStart,
-        Undefined,
-        Waiting,
-        WaitingExecution,
+        Failed,
+
+        None = NotStarted,
+        NOT_STARTED = NotStarted,
+        Undefined = NotStarted,
+        Initial = NotStarted,
+        NotLaunched = NotStarted,
+        ToStart = NotStarted,
+        ToDo = NotStarted,
+        Pending = NotStarted,
+        Queued = NotStarted,
+        Waiting = NotStarted,
+        WaitingExecution = NotStarted,
+        Ready = NotStarted,
+        Inactive = NotStarted,
+        Current = NotStarted,
+        Disable = NotStarted,
+        Disabled = NotStarted,
+
+        IN_PROGRESS = InProgress,
+        Running = InProgress,
+        Active = InProgress,
+        Enabled = InProgress,
+        Ongoing = InProgress,
+        Started = InProgress,
+        Processing = InProgress,
+        Progress = InProgress,
+        Progression = InProgress,
+        IsInProgress = InProgress,
+
+        Succeed = Success,
+        Succeeded = Success,
+        Done = Success,
+        Finished = Success,
+        FINISHED = Success,
+        FinishedSuccessfully = Success,
+        Completed = Success,
+        Ended = Success,
+        Processed = Success,
+
+        FAILED = Failed,
+        Error = Failed,
+        Suspended = Failed,
     }
 }
