@@ -1,16 +1,8 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using DsProtectionIndex;
-using STUIViews;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIMvvmCommon
 {
+    /// <summary>
+    /// The screens the view-model factory can make.
+    /// </summary>
     public enum ViewModelEnum
     {
         ActivityLogViewModel,

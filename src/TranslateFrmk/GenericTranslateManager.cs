@@ -1,23 +1,125 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using System.Globalization;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace TranslateFrmk
 {
-    public class GenericTranslateManager
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Globalization;
+    using System.IO;
+    using System.Threading;
+    using System.Xml.Linq;
+
+    /// <summary>
+    /// The texts of the program, looked up by key (IDS_...) in the string table of the current language.
+    /// The tables ship as resources "TranslateFrmk.Strings.{language}.xml"; English is the base table.
+    /// </summary>
+    public class GenericTranslateManager : INotifyPropertyChanged
     {
-        public void SetCurrentCulture(int a0) { }
-        public void TryGetValue(string a0, ref string a1) { }
-        public string getValueByKey(string a0) { throw new NotImplementedException(); }
-        public string BaseLanguage { get; set; }
-        public CultureInfo PUCurrentCulture { get; set; }
-        public static GenericTranslateManager GetInstance() { throw new NotImplementedException(); }
-        public static GenericTranslateManager Instance { get; set; }
+        private const string DefaultLanguage = "en";
+
+        private static readonly object InstanceLock = new object();
+
+        private static GenericTranslateManager instance;
+
+        private Dictionary<string, string> texts;
+
+        private GenericTranslateManager()
+        {
+            this.Load(Thread.CurrentThread.CurrentUICulture);
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public static GenericTranslateManager Instance
+        {
+            get { return GetInstance(); }
+        }
+
+        /// <summary>
+        /// The language of the table in use ("en" when the culture has no table of its own).
+        /// </summary>
+        public string BaseLanguage { get; private set; }
+
+        public CultureInfo PUCurrentCulture { get; private set; }
+
+        public string this[string key]
+        {
+            get { return this.getValueByKey(key); }
+        }
+
+        public static GenericTranslateManager GetInstance()
+        {
+            lock (InstanceLock)
+            {
+                return instance ?? (instance = new GenericTranslateManager());
+            }
+        }
+
+        public void SetCurrentCulture(int lcid)
+        {
+            var culture = new CultureInfo(lcid);
+            Thread.CurrentThread.CurrentUICulture = culture;
+            this.Load(culture);
+
+            var handler = this.PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs("Item[]"));
+            }
+        }
+
+        /// <summary>
+        /// The text of the key, or the key itself when the table has none.
+        /// </summary>
+        public string getValueByKey(string key)
+        {
+            string text;
+            return key != null && this.texts.TryGetValue(key, out text) ? text : key;
+        }
+
+        /// <summary>
+        /// Puts the text of the key in value; leaves value as it is when the table has none.
+        /// </summary>
+        public void TryGetValue(string key, ref string value)
+        {
+            string text;
+            if (key != null && this.texts.TryGetValue(key, out text))
+            {
+                value = text;
+            }
+        }
+
+        private static Stream OpenTable(string language)
+        {
+            return typeof(GenericTranslateManager).Assembly.GetManifestResourceStream("TranslateFrmk.Strings." + language + ".xml");
+        }
+
+        private void Load(CultureInfo culture)
+        {
+            string language = culture.Name;
+            Stream table = OpenTable(language);
+            if (table == null)
+            {
+                language = culture.TwoLetterISOLanguageName;
+                table = OpenTable(language);
+            }
+
+            if (table == null)
+            {
+                language = DefaultLanguage;
+                table = OpenTable(language);
+            }
+
+            var loaded = new Dictionary<string, string>();
+            using (table)
+            {
+                foreach (var element in XDocument.Load(table).Root.Elements("String"))
+                {
+                    loaded[(string)element.Attribute("Key")] = element.Value;
+                }
+            }
+
+            this.texts = loaded;
+            this.PUCurrentCulture = culture;
+            this.BaseLanguage = language;
+        }
     }
 }

@@ -1,18 +1,32 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using System.Globalization;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace DbrResources.Converters
 {
+    using System;
+    using System.Globalization;
+
+    /// <summary>
+    /// A size to readable text: 1536 gives "1.5 KB". The parameter may name the unit of the value ("bytes" by default, "KB", "MB"...).
+    /// Same Convert as an IValueConverter, without the WPF interface, so that the view models using it also run where WPF is absent.
+    /// </summary>
     public class SizeToTextConverter
     {
-        public SizeToTextConverter() { }
-        public object Convert(ValueType a0, Type a1, string a2, CultureInfo a3) { throw new NotImplementedException(); }
+        private static readonly string[] Units = { "bytes", "KB", "MB", "GB", "TB", "PB" };
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value == null)
+            {
+                return string.Empty;
+            }
+
+            double size = System.Convert.ToDouble(value, CultureInfo.InvariantCulture);
+            int unit = parameter == null ? 0 : Math.Max(0, Array.FindIndex(Units, u => string.Equals(u, parameter.ToString(), StringComparison.OrdinalIgnoreCase)));
+            while (unit < Units.Length - 1 && Math.Round(size, 1) >= 1024)
+            {
+                size /= 1024;
+                unit++;
+            }
+
+            return string.Format(culture ?? CultureInfo.CurrentCulture, "{0:0.#} {1}", size, Units[unit]);
+        }
     }
 }

@@ -1,22 +1,17 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIMvvmCommon.Service
 {
+    /// <summary>
+    /// The buttons a message box offers.
+    /// </summary>
     public enum MessageBoxButton
     {
         OK,
         OKCancel,
-        Ok,
-        OkCancel,
-        YESNO,
         YesNo,
         YesNoCancel,
+
+        Ok = OK,
+        OkCancel = OKCancel,
+        YESNO = YesNo,
     }
 }

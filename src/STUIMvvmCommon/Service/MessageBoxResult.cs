@@ -1,22 +1,17 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIMvvmCommon.Service
 {
+    /// <summary>
+    /// The button the user chose in a message box (Close: the box was closed without a choice).
+    /// </summary>
     public enum MessageBoxResult
     {
-        Cancel,
-        Close,
-        No,
         None,
         OK,
-        Ok,
+        Cancel,
         Yes,
+        No,
+        Close,
+
+        Ok = OK,
     }
 }

@@ -1,17 +1,36 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIMvvmCommon.Service
 {
+    using System;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Registry of the services: one instance per service, made on first use.
+    /// </summary>
     public static class ServiceLocator
     {
-        public static void RegisterSingleton<TM1,TM2>() { }
-        public static TM Resolve<TM>() { throw new NotImplementedException(); }
+        private static readonly Dictionary<Type, Lazy<object>> Services = new Dictionary<Type, Lazy<object>>();
+
+        public static void RegisterSingleton<TService, TImplementation>()
+            where TImplementation : TService, new()
+        {
+            lock (Services)
+            {
+                Services[typeof(TService)] = new Lazy<object>(() => new TImplementation());
+            }
+        }
+
+        public static TService Resolve<TService>()
+        {
+            Lazy<object> service;
+            lock (Services)
+            {
+                if (!Services.TryGetValue(typeof(TService), out service))
+                {
+                    throw new InvalidOperationException("No service registered for " + typeof(TService).FullName);
+                }
+            }
+
+            return (TService)service.Value;
+        }
     }
 }

@@ -1,15 +1,10 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using System.Windows;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIMvvmCommon.UI
 {
+    using System.Windows;
+
+    /// <summary>
+    /// A main view model whose components can be hidden while an unattended process runs.
+    /// </summary>
     public interface IInteractModelView
     {
         Visibility VisibleComponent { get; set; }

@@ -1,26 +1,199 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using System.Windows.Controls;
-using STUIMvvmCommon.ViewModel;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIMvvmCommon.View
 {
+    using System;
+    using System.Collections.Generic;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Input;
+    using System.Windows.Media;
+    using System.Windows.Threading;
+    using STUIMvvmCommon.ViewModel;
+    using STUIViews;
+
+    /// <summary>
+    /// Base of the views. The main window shows one main view; a main view may show one sub view in its sub-view host.
+    /// </summary>
     public class ViewBase : UserControl
     {
-        public ViewModelBase VM { get; set; }
-        public static void ChangeMainView(object view, bool showBackButton = false, bool isHome = false, bool showNewWindow = false) { }
-        public static void ChangeSubView(object view, bool showBackButton = false) { }
-        public static void LockUI() { }
-        public static object LockUI(bool acceptTabNavigation) { throw new NotImplementedException(); }
-        public static void UnLockUI() { }
-        public static ViewBase CurrentMainView { get; set; }
-        public static object CurrentMainWindowViewModel { get; set; }
-        public static ViewBase CurrentSubView { get; set; }
+        private static readonly List<UIElement> LockedElements = new List<UIElement>();
+
+        // A sub view chosen while the next main view is being made (its view model picks its first tab):
+        // it goes with that main view when ChangeMainView follows in the same dispatcher turn.
+        private static bool subViewPending;
+
+        private ContentControl subViewHost;
+
+        public static FrameworkElement CurrentMainView { get; private set; }
+
+        public static FrameworkElement CurrentSubView { get; private set; }
+
+        public static object CurrentMainWindowViewModel
+        {
+            get
+            {
+                var application = Application.Current;
+                return application != null && application.MainWindow != null ? application.MainWindow.DataContext : null;
+            }
+        }
+
+        public ViewModelBase VM
+        {
+            get { return this.DataContext as ViewModelBase; }
+            set { this.DataContext = value; }
+        }
+
+        /// <summary>
+        /// Where this view shows its sub view. A view may place it in its layout; otherwise it goes under the view's content.
+        /// </summary>
+        public ContentControl SubViewHost
+        {
+            get { return this.subViewHost ?? (this.subViewHost = new ContentControl()); }
+        }
+
+        /// <summary>
+        /// Shows a view in the main window (showBackButton and isHome are kept for the callers: each view has its own back command).
+        /// </summary>
+        public static void ChangeMainView(object view, bool showBackButton = false, bool isHome = false, bool showNewWindow = false)
+        {
+            if (showNewWindow)
+            {
+                new Window { Content = view, Owner = Application.Current.MainWindow, SizeToContent = SizeToContent.WidthAndHeight }.Show();
+                return;
+            }
+
+            MainWindow.GetInstance().Placeholder.Content = view;
+            CurrentMainView = view as FrameworkElement;
+            if (!subViewPending)
+            {
+                CurrentSubView = null;
+            }
+
+            SetHelpContext(view);
+            ShowSubView();
+        }
+
+        public static void ChangeSubView(object view, bool showBackButton = false)
+        {
+            CurrentSubView = view as FrameworkElement;
+            if (!subViewPending)
+            {
+                subViewPending = true;
+                Dispatcher.CurrentDispatcher.BeginInvoke((Action)(() => subViewPending = false));
+            }
+
+            SetHelpContext(view);
+            ShowSubView();
+        }
+
+        /// <summary>
+        /// Locks the main window while a process runs: all but the current view, whose Cancel stays usable.
+        /// Without tab navigation the keyboard cannot move the focus either. The main window may not be closed until UnLockUI.
+        /// </summary>
+        public static void LockUI(bool acceptTabNavigation = true)
+        {
+            var window = Application.Current.MainWindow;
+            window.Dispatcher.Invoke((Action)(() =>
+            {
+                var mainWindowViewModel = window.DataContext as ViewModelBase;
+                if (mainWindowViewModel != null)
+                {
+                    mainWindowViewModel.AllowWindowClosure = false;
+                }
+
+                if (!acceptTabNavigation)
+                {
+                    KeyboardNavigation.SetTabNavigation(window, KeyboardNavigationMode.None);
+                }
+
+                DependencyObject kept = CurrentSubView ?? CurrentMainView;
+                while (kept != null && kept != window)
+                {
+                    var parent = VisualTreeHelper.GetParent(kept) ?? LogicalTreeHelper.GetParent(kept);
+                    var panel = parent as Panel;
+                    if (panel != null)
+                    {
+                        foreach (UIElement sibling in panel.Children)
+                        {
+                            if (sibling != kept && sibling.IsEnabled)
+                            {
+                                sibling.IsEnabled = false;
+                                LockedElements.Add(sibling);
+                            }
+                        }
+                    }
+
+                    kept = parent;
+                }
+            }));
+        }
+
+        public static void UnLockUI()
+        {
+            var window = Application.Current.MainWindow;
+            window.Dispatcher.Invoke((Action)(() =>
+            {
+                foreach (var element in LockedElements)
+                {
+                    element.IsEnabled = true;
+                }
+
+                LockedElements.Clear();
+                window.ClearValue(KeyboardNavigation.TabNavigationProperty);
+                var mainWindowViewModel = window.DataContext as ViewModelBase;
+                if (mainWindowViewModel != null)
+                {
+                    mainWindowViewModel.AllowWindowClosure = true;
+                }
+            }));
+        }
+
+        private static void SetHelpContext(object view)
+        {
+            if (view != null)
+            {
+                ViewModelBase.CurrentHelpContext = new HelpContext(view.GetType().Name);
+            }
+        }
+
+        private static void ShowSubView()
+        {
+            var mainView = CurrentMainView as ViewBase;
+            var subView = CurrentSubView;
+            if (mainView == null || subView == null)
+            {
+                return;
+            }
+
+            var host = mainView.SubViewHost;
+            if (host.Parent == null)
+            {
+                mainView.PlaceSubViewHost();
+            }
+
+            var previousHost = subView.Parent as ContentControl;
+            if (previousHost != null && previousHost != host)
+            {
+                previousHost.Content = null;
+            }
+
+            host.Content = subView;
+        }
+
+        private void PlaceSubViewHost()
+        {
+            var content = this.Content as UIElement;
+            if (content == null)
+            {
+                this.Content = this.SubViewHost;
+                return;
+            }
+
+            this.Content = null;
+            var panel = new DockPanel { LastChildFill = true };
+            DockPanel.SetDock(content, Dock.Top);
+            panel.Children.Add(content);
+            panel.Children.Add(this.SubViewHost);
+            this.Content = panel;
+        }
     }
 }

@@ -1,17 +1,7 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUIMvvmCommon;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIMvvmCommon.ViewModel
 {
     public interface IViewModelFactory
     {
-        ViewModelBase GetViewModel(ViewModelEnum a0);
+        ViewModelBase GetViewModel(ViewModelEnum viewModelType);
     }
 }

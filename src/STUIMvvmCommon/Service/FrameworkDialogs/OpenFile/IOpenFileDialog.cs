@@ -1,14 +1,8 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIMvvmCommon.Service.FrameworkDialogs.OpenFile
 {
+    /// <summary>
+    /// An open-file dialog handed to the view models by a factory (no member is used yet).
+    /// </summary>
     public interface IOpenFileDialog
     {
     }
