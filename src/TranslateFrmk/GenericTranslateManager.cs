@@ -9,7 +9,8 @@ namespace TranslateFrmk
 
     /// <summary>
     /// The texts of the program, looked up by key (IDS_...) in the string table of the current language.
-    /// The tables ship as resources "TranslateFrmk.Strings.{language}.xml"; English is the base table.
+    /// The tables ship as resources "TranslateFrmk.Strings.{language}.xml" (the build puts each in the satellite
+    /// assembly of its language); English is the base table.
     /// </summary>
     public class GenericTranslateManager : INotifyPropertyChanged
     {
@@ -87,25 +88,40 @@ namespace TranslateFrmk
             }
         }
 
-        private static Stream OpenTable(string language)
+        private static Stream OpenTable(CultureInfo culture)
         {
-            return typeof(GenericTranslateManager).Assembly.GetManifestResourceStream("TranslateFrmk.Strings." + language + ".xml");
+            var assembly = typeof(GenericTranslateManager).Assembly;
+            string name = "TranslateFrmk.Strings." + culture.Name + ".xml";
+            var table = assembly.GetManifestResourceStream(name);
+            if (table == null)
+            {
+                try
+                {
+                    table = assembly.GetSatelliteAssembly(culture).GetManifestResourceStream(name);
+                }
+                catch (FileNotFoundException)
+                {
+                }
+            }
+
+            return table;
         }
 
         private void Load(CultureInfo culture)
         {
-            string language = culture.Name;
-            Stream table = OpenTable(language);
-            if (table == null)
+            // The table of the culture, else of its language, else the English one.
+            var tableCulture = culture;
+            Stream table = null;
+            while (table == null && !tableCulture.Equals(CultureInfo.InvariantCulture))
             {
-                language = culture.TwoLetterISOLanguageName;
-                table = OpenTable(language);
+                table = OpenTable(tableCulture);
+                tableCulture = table == null ? tableCulture.Parent : tableCulture;
             }
 
             if (table == null)
             {
-                language = DefaultLanguage;
-                table = OpenTable(language);
+                tableCulture = CultureInfo.GetCultureInfo(DefaultLanguage);
+                table = OpenTable(tableCulture);
             }
 
             var loaded = new Dictionary<string, string>();
@@ -119,7 +135,7 @@ namespace TranslateFrmk
 
             this.texts = loaded;
             this.PUCurrentCulture = culture;
-            this.BaseLanguage = language;
+            this.BaseLanguage = tableCulture.Name;
         }
     }
 }
