@@ -5,7 +5,9 @@ namespace WeldeVia.Tests
     using System.ComponentModel;
     using System.Globalization;
     using System.IO;
+    using System.Linq;
     using System.Runtime.Serialization;
+    using System.Text.RegularExpressions;
     using System.Threading;
     using DbrResources.Converters;
     using STUICore.Backup.Common;
@@ -30,6 +32,19 @@ namespace WeldeVia.Tests
             Assert.Equal("default", message);
             translate.TryGetValue("IDS_OCDP_70", ref message);
             Assert.Equal("Preparing a.txt on the server for download...", string.Format(message, "a.txt"));
+        }
+
+        [Fact]
+        public void Translation_TheTableHasATextForEveryKeyTheCodePasses()
+        {
+            var src = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "src"));
+            var missing = Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories)
+                .SelectMany(file => Regex.Matches(File.ReadAllText(file), "IDS_[A-Za-z0-9_]+").Cast<Match>().Select(m => m.Value))
+                .Distinct()
+                .Where(key => GenericTranslateManager.Instance.getValueByKey(key) == key)
+                .ToList();
+
+            Assert.Empty(missing);
         }
 
         [Fact]
