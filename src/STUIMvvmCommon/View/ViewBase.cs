@@ -68,7 +68,7 @@ namespace STUIMvvmCommon.View
                 CurrentSubView = null;
             }
 
-            SetHelpContext(view);
+            SetHelpContext(CurrentSubView ?? view);
             ShowSubView();
         }
 
