@@ -1,11 +1,20 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
+using STUICore.ActivityLog;
 
 namespace STUIViews
 {
+    /// <summary>
+    /// An entry of the activity log: which part of the program did something, when, and whether it succeeded.
+    /// The records of each kind of work derive from it.
+    /// </summary>
     public class LogInfo
     {
-        public object Date { get; set; }
+        public Component ComponentID { get; set; }
+
+        public DateTime Date { get; set; }
+
+        public string ErrorMessage { get; set; }
+
+        public bool Success { get; set; }
     }
 }

@@ -1,42 +1,16 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.Logging
 {
+    /// <summary>
+    /// Level of a log entry. The callers use several spellings of the same level: each spelling is an alias
+    /// of one of the six levels written in the log (TRACE, DEBUG, INFO, WARNING, ERROR, FATAL).
+    /// </summary>
     public enum LogLevelEnum
     {
-        Assertion,
-        DEBUG,
-        Debug,
-        E,
-        ERR,
-        ERROR,
-        E_ERROR,
-        Error,
-        FATAL,
-        FORCED,
-        Fatal,
-        I,
-        IFACE,
-        IFO,
-        INF,
-        INFO,
-        Inference,
-        Info,
-        Low,
-        MAX,
-        Medium,
-        Notice,
-        TRACE,
-        Trace,
-        Verbose,
-        W,
-        WARN,
-        WARNING,
-        WRN,
-        Warn,
-        Warning,
-        eDebug,
+        Trace = 0, TRACE = Trace, Verbose = Trace, Low = Trace, MAX = Trace,
+        Debug = 1, DEBUG = Debug, eDebug = Debug, Medium = Debug,
+        Info = 2, INFO = Info, INF = Info, IFO = Info, I = Info, Notice = Info, Inference = Info,
+        Warning = 3, WARNING = Warning, WARN = Warning, Warn = Warning, WRN = Warning, W = Warning, FORCED = Warning,
+        Error = 4, ERROR = Error, ERR = Error, E = Error, E_ERROR = Error, Assertion = Error, IFACE = Error,
+        Fatal = 5, FATAL = Fatal,
     }
 }

@@ -1,11 +1,18 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
 
 namespace STUICore.Logging
 {
+    /// <summary>
+    /// Names the user action that a command stands for.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Method)]
     public class LogUsageAttribute : Attribute
     {
-        public LogUsageAttribute(string a0) { }
+        public LogUsageAttribute(string usage)
+        {
+            this.Usage = usage;
+        }
+
+        public string Usage { get; private set; }
     }
 }

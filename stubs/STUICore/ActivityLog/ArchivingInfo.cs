@@ -1,0 +1,15 @@
+using STUICore.RecoveryMedia;
+using STUIViews;
+
+namespace STUICore.ActivityLog
+{
+    /// <summary>
+    /// Activity-log record of recovery points archived to discs.
+    /// </summary>
+    public class ArchivingInfo : LogInfo
+    {
+        public MediaType MediaType { get; set; }
+
+        public int NbMedia { get; set; }
+    }
+}
