@@ -1,10 +1,11 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
-using DsProtectionIndex;
 
 namespace STUICore.DashBoard
 {
+    /// <summary>
+    /// The dashboard: dates of the last backups and media, their counts and the protection index,
+    /// kept by DashBoardInfoHandler.
+    /// </summary>
     public class DashBoardInfo
     {
         public DateTime AdrMedia { get; set; }
@@ -13,7 +14,7 @@ namespace STUICore.DashBoard
         public DateTime? DataBackup { get; set; }
         public DateTime? Fsb { get; set; }
         public object FsbLocation { get; set; }
-        public int NbRmcMedia { get; set; }
+        public int? NbRmcMedia { get; set; }
         public int? NbRmcUsb { get; set; }
         public int NbSuccessfulCloudDataBackup { get; set; }
         public DateTime OsMedia { get; set; }

@@ -1,12 +1,17 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.Migration
 {
+    /// <summary>
+    /// Whether the program runs the Windows-upgrade migration wizard (set by the wizard for this session).
+    /// </summary>
     public class MigrationSingleton
     {
+        private static readonly MigrationSingleton instance = new MigrationSingleton();
+
+        public static MigrationSingleton Instance
+        {
+            get { return instance; }
+        }
+
         public bool IsMigrationMode { get; set; }
-        public static MigrationSingleton Instance { get; set; }
     }
 }

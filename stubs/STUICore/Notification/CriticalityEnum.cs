@@ -1,10 +1,12 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.Notification
 {
-    public class CriticalityEnum
+    /// <summary>
+    /// How important a notification is (the notification screen can sort by it, most critical first).
+    /// </summary>
+    public enum CriticalityEnum
     {
+        Low = 0,
+        Medium = 1,
+        High = 2,
     }
 }

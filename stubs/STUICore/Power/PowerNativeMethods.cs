@@ -1,12 +1,19 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// STAND-IN for the operating system's power requests (keep the machine awake during a long job, then give
+// the power management back): it only remembers the state asked for.
 namespace STUICore.Power
 {
     public static class PowerNativeMethods
     {
-        public static void RestorePowerState() { }
-        public static void SetContinuousPower() { }
+        private static bool continuousPower;
+
+        public static void SetContinuousPower()
+        {
+            continuousPower = true;
+        }
+
+        public static void RestorePowerState()
+        {
+            continuousPower = false;
+        }
     }
 }

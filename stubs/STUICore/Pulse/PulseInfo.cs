@@ -1,12 +1,19 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
-using DsProtectionIndex;
 
 namespace STUICore.Pulse
 {
+    /// <summary>
+    /// The Pulse information: the state of the protection (last and next backups, their results and sizes,
+    /// media created, space remaining...), kept by PulseXmlManager.
+    /// </summary>
     public class PulseInfo
     {
+        public enum State
+        {
+            FAILED = 0,
+            SUCCEEDED = 1,
+        }
+
         public DateTime AdrMedia { get; set; }
         public DateTime AdrUsb { get; set; }
         public object CdpVersionCount { get; set; }
@@ -34,13 +41,13 @@ namespace STUICore.Pulse
         public DateTime LastCloud { get; set; }
         public DateTime LastFfb { get; set; }
         public DateTime LastFsb { get; set; }
-        public int NbRmcMedia { get; set; }
+        public int? NbRmcMedia { get; set; }
         public int? NbRmcUsb { get; set; }
         public DateTime? NextCloud { get; set; }
         public int NextCloudType { get; set; }
         public DateTime? NextFfb { get; set; }
         public long NextFfbType { get; set; }
-        public DateTime NextFsb { get; set; }
+        public DateTime? NextFsb { get; set; }
         public long NextFsbType { get; set; }
         public DateTime OsMedia { get; set; }
         public DateTime OsMediaUsb { get; set; }
@@ -49,14 +56,8 @@ namespace STUICore.Pulse
         public DateTime RmcMedia { get; set; }
         public DateTime RmcUsb { get; set; }
         public long SpaceRemaining { get; set; }
-        public ValueType SpaceRemainingCloud { get; set; }
-        public object SpaceRemainingFfb { get; set; }
+        public decimal SpaceRemainingCloud { get; set; }
+        public long SpaceRemainingFfb { get; set; }
         public DateTime Upgrade { get; set; }
-
-        public enum State
-        {
-            SUCCEEDED,
-            FAILED,
-        }
     }
 }

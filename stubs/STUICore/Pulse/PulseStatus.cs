@@ -1,12 +1,8 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.Pulse
 {
     public enum PulseStatus
     {
-        KO,
-        OK,
+        KO = 0,
+        OK = 1,
     }
 }

@@ -1,7 +1,3 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.UpdateService
 {
     public class PosActivationMessage

@@ -1,11 +1,20 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
+using System.Xml.Linq;
+using STUICore.Core;
 
 namespace STUICore.Upgrade
 {
+    /// <summary>
+    /// Records the upgrade of this computer to Premium (its date) in the file UpgradeInfo.xml of the data folder.
+    /// It grants nothing: the licence check stays with UpgradeHandler.
+    /// </summary>
     public class UpgradeManagement
     {
-        public static void CreateUpgradeInfo() { }
+        public const string FileName = "UpgradeInfo.xml";
+
+        public static void CreateUpgradeInfo()
+        {
+            new XElement("UpgradeInfo", new XElement("Date", DateTime.Now)).Save(DataFolder.Combine(FileName));
+        }
     }
 }
