@@ -80,7 +80,7 @@ namespace STUICore.ActivityLog
 
             if (type.IsEnum)
             {
-                return Enum.Parse(type, text);
+                return Enum.IsDefined(type, text) ? Enum.Parse(type, text) : null;
             }
 
             if (type == typeof(DateTime))

@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using STUICore.ActivityLog;
+using STUICore.Core;
+using STUICore.DashBoard;
+using STUICore.Logging;
+using STUICore.Notification;
+using STUICore.Pulse;
+using STUICore.UpdateService;
+using WCFComm;
+using WeldeVia.Implementation.ActivityLog;
+using WeldeVia.Implementation.Notification;
+using Xunit;
+
+namespace WeldeVia.Tests
+{
+    [Collection("DataFolder")]
+    public class ServicesTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "WeldeVia.Services." + Guid.NewGuid().ToString("N"));
+
+        public ServicesTests()
+        {
+            DataFolder.Path = this.folder;
+        }
+
+        public void Dispose()
+        {
+            DataFolder.Path = null;
+            Directory.Delete(this.folder, true);
+        }
+
+        // H4: the records the processes add are listed newest first; "clear" empties the log for good.
+        [Fact]
+        public void ActivityLog_ListsRecordsNewestFirst_AndClearEmptiesIt()
+        {
+            ActivityLogHandler.Instance.AddActivity(new BackupFSBInfo { ComponentID = Component.BackupFSB, ErrorMessage = "target missing", Date = new DateTime(2026, 1, 1) });
+            ActivityLogHandler.Instance.AddActivity(new RestoreFilesInfo { ComponentID = Component.Restore, Success = true, nbFile = 3, Date = new DateTime(2026, 3, 1) });
+            ActivityLogHandler.Instance.AddActivity(new CloudRestoreFilesInfo { ComponentID = Component.Cloud_Online_Restore, Success = true, Date = new DateTime(2026, 2, 1) });
+
+            var vm = Loaded(new ActivityLogViewModel());
+            Assert.Equal(new List<Component> { Component.Restore, Component.Cloud_Online_Restore, Component.BackupFSB }, vm.ActivityList.Select(l => l.ComponentID).ToList());
+            Assert.Equal(3, Assert.IsType<RestoreFilesInfo>(vm.ActivityList[0]).nbFile);
+            Assert.False(vm.ActivityList[2].Success);
+            Assert.Equal("target missing", vm.ActivityList[2].ErrorMessage);
+
+            vm.ClearLogCommand.Execute(null);
+            Assert.Empty(vm.ActivityList);
+            Assert.Empty(Loaded(new ActivityLogViewModel()).ActivityList);
+            Assert.Contains(ToasterMessageEnum.MessageReportsDeleted.ToString(), File.ReadAllText(DataFolder.Combine(UILoger.FileName)));
+        }
+
+        // H3: notifications raised by the processes are shown under their screen type and sorted as chosen.
+        [Fact]
+        public void NotificationScreen_ListsRaisedNotifications_SortedAndMarkedViewed()
+        {
+            NotificationManager.Instance.AddNotif(NotificationType.UpdateAvailable);
+            Thread.Sleep(20);
+            NotificationManager.Instance.AddNotif(NotificationType.RestoreFailed);
+            Thread.Sleep(20);
+            NotificationManager.Instance.AddNotif(NotificationType.Welcome);
+
+            var vm = new NotificationMainViewModel();
+            Func<List<NotificationType>> shown = () => vm.Notifications.Select(n => n.NotifType).ToList();
+            Assert.Equal(new List<NotificationType> { NotificationType.Welcome, NotificationType.RestoreError, NotificationType.UpdateAvailable }, shown());
+            vm.SelectedIndex = 1;
+            Assert.Equal(new List<NotificationType> { NotificationType.UpdateAvailable, NotificationType.RestoreError, NotificationType.Welcome }, shown());
+            vm.SelectedIndex = 2;
+            Assert.Equal(new List<NotificationType> { NotificationType.RestoreError, NotificationType.UpdateAvailable, NotificationType.Welcome }, shown());
+            Assert.Empty(NotificationManager.Instance.GetNewNotifs());
+            Assert.Equal(3, NotificationManager.Instance.GetNbNotif());
+        }
+
+        // The rules the notification callers rest on: one "cloud full" at a time, delete by type and date, old ones erased.
+        [Fact]
+        public void Notifications_AreFoundDeletedAndErasedWhenOld()
+        {
+            NotificationManager.Instance.AddNotif(NotificationType.SERVER_STROAGE_IS_FULL);
+            Assert.True(NotificationManager.Instance.IsAlreadyNotif(NotificationType.SERVER_STROAGE_IS_FULL));
+            Assert.False(NotificationManager.Instance.IsAlreadyNotif(NotificationType.SERVER_MAINTENANCE));
+
+            var full = NotificationManager.Instance.GetNotifs().Single();
+            Assert.False(NotificationManager.Instance.DeleteNotif(full.Type, full.CreationDate.AddSeconds(-1)));
+            Assert.True(NotificationManager.Instance.DeleteNotif(full.Type, full.CreationDate));
+            Assert.Equal(0, NotificationManager.Instance.GetNbNotif());
+
+            NotificationManager.Instance.AddNotif(NotificationType.Welcome);
+            var file = DataFolder.Combine(NotificationManager.FileName);
+            File.WriteAllText(file, File.ReadAllText(file).Replace(DateTime.Now.Year + "-", DateTime.Now.Year - 1 + "-"));
+            NotificationManager.Instance.AddNotif(NotificationType.TipsTricks);
+            NotificationManager.Instance.EraseOldNotifs();
+            Assert.Equal(NotificationType.TipsTricks, NotificationManager.Instance.GetNotifs().Single().Type);
+        }
+
+        // H1: the up-to-date or what's-new answer follows the version that the update feed offers.
+        [Theory]
+        [InlineData("999.0.0.0", true)]
+        [InlineData("0.0.1.0", false)]
+        public void UpdateCheck_FollowsTheVersionOfTheUpdateFeed(string offered, bool available)
+        {
+            File.WriteAllText(DataFolder.Combine("UpdateFeed.xml"), "<UpdateFeed><Version>" + offered + "</Version><DescriptionUrl>http://localhost/whatsnew.html</DescriptionUrl></UpdateFeed>");
+
+            var info = WebUpdateInfo.ReadFeed();
+            Assert.Equal(available, info.IsUpdateAvailable);
+
+            if (available)
+            {
+                var whatsNewType = typeof(ActivityLogViewModel).Assembly.GetType("WeldeVia.Implementation.Update.WhatsNewPopupViewModel");
+                var whatsNew = Activator.CreateInstance(whatsNewType, info);
+                Assert.Equal(new Uri("http://localhost/whatsnew.html"), whatsNewType.GetProperty("FrameSource").GetValue(whatsNew));
+            }
+        }
+
+        // The main window moves the dashboard's dates into Pulse where Pulse has none, and keeps Pulse's own.
+        [Fact]
+        public void DashboardData_MovesIntoPulse_WithoutOverwritingIt()
+        {
+            DashBoardInfoHandler.InitFile();
+            var dashBoard = DashBoardInfoHandler.GetDashBoardInfo();
+            dashBoard.DataBackup = new DateTime(2025, 5, 1);
+            dashBoard.Fsb = new DateTime(2025, 6, 1);
+            dashBoard.NbRmcUsb = 2;
+            DashBoardInfoHandler.SaveDashBoardInfo(dashBoard);
+            PulseXmlManager.GetInstance().PulseInfo.LastFsb = new DateTime(2026, 1, 1);
+            PulseXmlManager.GetInstance().SavePulseInfo();
+
+            PulseXmlManager.GetInstance().MigrateDbrDashboardToPulse();
+
+            DataFolder.Path = Path.Combine(this.folder, "other");
+            PulseXmlManager.GetInstance();
+            DataFolder.Path = this.folder;
+            var pulse = PulseXmlManager.GetInstance().PulseInfo;
+            Assert.Equal(new DateTime(2025, 5, 1), pulse.LastFfb);
+            Assert.Equal(new DateTime(2026, 1, 1), pulse.LastFsb);
+            Assert.Equal(2, pulse.NbRmcUsb);
+        }
+
+        private static ActivityLogViewModel Loaded(ActivityLogViewModel vm)
+        {
+            for (var i = 0; i < 100 && vm.IsBusy; i++)
+            {
+                Thread.Sleep(50);
+            }
+
+            return vm;
+        }
+    }
+}
