@@ -12,6 +12,8 @@ using STUICore.Pulse;
 using STUICore.UpdateService;
 using WCFComm;
 using WeldeVia.Implementation.ActivityLog;
+using WeldeVia.Implementation.Manage.Archive;
+using WeldeVia.Implementation.Manage.Merge;
 using WeldeVia.Implementation.Notification;
 using Xunit;
 
@@ -112,6 +114,19 @@ namespace WeldeVia.Tests
                 var whatsNew = Activator.CreateInstance(whatsNewType, info);
                 Assert.Equal(new Uri("http://localhost/whatsnew.html"), whatsNewType.GetProperty("FrameSource").GetValue(whatsNew));
             }
+        }
+
+        // H8: "don't remind me" on the merge and archive reminders is kept for the next start, and can be undone.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void StartupReminders_KeepDontRemindMe(bool notRemindMe)
+        {
+            new MergeNotificationModel().IsNotRemindMe = notRemindMe;
+            new ArchiveNotificationModel().IsNotRemindMe = !notRemindMe;
+
+            Assert.Equal(notRemindMe, new MergeNotificationModel().IsNotRemindMe);
+            Assert.Equal(!notRemindMe, new ArchiveNotificationModel().IsNotRemindMe);
         }
 
         // The main window moves the dashboard's dates into Pulse where Pulse has none, and keeps Pulse's own.
