@@ -1,18 +1,116 @@
-// SKELETON (generated from the inventory): to be written for real.
+// Stands in for the backup engine's indexer: it writes Index.lst next to a backup, one line per backed-up
+// file, "<original path><TAB><where the backup holds it>", that the restore side searches.
+// For a system backup the second column is the recovery-point folder.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using STUICore.Backup.SystemBackup;
 
 namespace STUIComponents.Indexer
 {
     public class IndexerHandler
     {
-        public IndexerHandler() { }
-        public object DeleteFullSystemBackup(string a0) { throw new NotImplementedException(); }
-        public void IndexDataBackup(string a0) { }
-        public void IndexFullSystemBackup(object a0) { }
-        public void MergeFullSystemBackup() { }
-        public void MoveFullSystemBackup(object a0, object a1) { }
+        internal const string IndexName = "Index.lst";
+
+        public IndexerHandler()
+        {
+        }
+
         public Action<ErrorCode> IndexingDoneHandler { get; set; }
+
         public Action<int> IndexingProgressHandler { get; set; }
+
+        /// Indexes the system-backup chain the new recovery point (its Image.lst) belongs to.
+        public void IndexFullSystemBackup(string manifestPath)
+        {
+            this.IndexChain(Path.GetDirectoryName(Path.GetDirectoryName(manifestPath)));
+        }
+
+        public void MergeFullSystemBackup()
+        {
+            var location = UserCfgTool.GetFsbLocation();
+            this.IndexChain(location == null ? null : location.FullPathRepoLocation);
+        }
+
+        public void MoveFullSystemBackup(string sourceFolder, string targetFolder)
+        {
+            if (!string.IsNullOrEmpty(sourceFolder))
+            {
+                File.Delete(Path.Combine(sourceFolder, IndexName));
+            }
+
+            this.IndexChain(targetFolder);
+        }
+
+        public ErrorCode DeleteFullSystemBackup(string fsbFolder)
+        {
+            File.Delete(Path.Combine(fsbFolder, IndexName));
+            this.Done(ErrorCode.Success);
+            return ErrorCode.Success;
+        }
+
+        /// Indexes a data backup folder (<destination>\<profile name>), whose files sit at their path without the colon.
+        public void IndexDataBackup(string backupFolder)
+        {
+            var files = Directory.GetFiles(backupFolder, "*", SearchOption.AllDirectories)
+                .Where(f => Path.GetFileName(f) != IndexName)
+                .ToList();
+            var lines = new List<string>();
+            foreach (var file in files)
+            {
+                lines.Add(OriginalPath(file.Substring(backupFolder.Length).TrimStart('\\', '/')) + "\t" + file);
+                this.Progress(lines.Count, files.Count);
+            }
+
+            File.WriteAllLines(Path.Combine(backupFolder, IndexName), lines);
+            this.Done(ErrorCode.Success);
+        }
+
+        private static string OriginalPath(string relative)
+        {
+            if (Path.DirectorySeparatorChar == '\\')
+            {
+                return relative.Length > 1 && relative[1] == '\\' ? relative.Substring(0, 1) + ":" + relative.Substring(1) : "\\\\" + relative;
+            }
+
+            return "/" + relative;
+        }
+
+        private void IndexChain(string fsbFolder)
+        {
+            if (string.IsNullOrEmpty(fsbFolder) || !Directory.Exists(fsbFolder))
+            {
+                this.Done(ErrorCode.Error);
+                return;
+            }
+
+            var chain = STImageManagement.ReadChain(fsbFolder);
+            var lines = new List<string>();
+            for (var i = 0; i < chain.Count; i++)
+            {
+                lines.AddRange(STImageManagement.ReadManifest((string)chain[i].Location).Select(f => f.Key + "\t" + chain[i].Location));
+                this.Progress(i + 1, chain.Count);
+            }
+
+            File.WriteAllLines(Path.Combine(fsbFolder, IndexName), lines);
+            this.Done(ErrorCode.Success);
+        }
+
+        private void Progress(int done, int total)
+        {
+            if (this.IndexingProgressHandler != null && total > 0 && done * 100 / total != (done - 1) * 100 / total)
+            {
+                this.IndexingProgressHandler(done * 100 / total);
+            }
+        }
+
+        private void Done(ErrorCode errorCode)
+        {
+            if (this.IndexingDoneHandler != null)
+            {
+                this.IndexingDoneHandler(errorCode);
+            }
+        }
     }
 }

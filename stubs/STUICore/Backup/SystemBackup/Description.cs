@@ -1,15 +1,21 @@
-// SKELETON (generated from the inventory): to be written for real.
+// One recovery point of the system-backup catalogue (see STImageManagement).
 using System;
-using System.Collections.Generic;
 
 namespace STUICore.Backup.SystemBackup
 {
     public class Description
     {
-        public Description() { }
-        public DateTime CreationDate { get; set; }
+        public Description()
+        {
+        }
+
         public int Id { get; set; }
-        public object Location { get; set; }
+
+        public DateTime CreationDate { get; set; }
+
         public string Value { get; set; }
+
+        /// Folder of the recovery point (the restore screen puts the drive type here for display).
+        public object Location { get; set; }
     }
 }

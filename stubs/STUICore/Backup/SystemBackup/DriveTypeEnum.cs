@@ -1,18 +1,22 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// The kinds of drive the backup engine tells apart (BkpDrvInfo.Type, dashboard and Pulse values).
 namespace STUICore.Backup.SystemBackup
 {
     public static class DriveTypeEnum
     {
-        public static object ExternalHardDrive { get; set; }
-        public static object Fixed { get; set; }
-        public static long Internal { get; set; }
-        public static object Media { get; set; }
-        public static object Network { get; set; }
-        public static long USBKey { get; set; }
-        public static long fixedType { get; set; }
-        public static long removableType { get; set; }
+        public const long Internal = 1;
+
+        public const long Fixed = 2;
+
+        public const long ExternalHardDrive = 3;
+
+        public const long USBKey = 4;
+
+        public const long Media = 5;
+
+        public const long Network = 6;
+
+        public const long fixedType = Fixed;
+
+        public const long removableType = USBKey;
     }
 }

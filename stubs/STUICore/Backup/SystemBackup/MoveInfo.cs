@@ -1,12 +1,9 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.Backup.SystemBackup
 {
     public class MoveInfo
     {
-        public object SourcePath { get; set; }
-        public object TargetPath { get; set; }
+        public string SourcePath { get; set; }
+
+        public string TargetPath { get; set; }
     }
 }

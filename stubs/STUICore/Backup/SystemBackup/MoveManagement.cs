@@ -1,11 +1,11 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// The last move of the system-backup chain, as LocalBackupHandler.MoveFsb recorded it.
 namespace STUICore.Backup.SystemBackup
 {
     public static class MoveManagement
     {
-        public static MoveInfo LoadMoveInfos() { throw new NotImplementedException(); }
+        public static MoveInfo LoadMoveInfos()
+        {
+            return new MoveInfo { SourcePath = UserCfgTool.Get("MoveSource"), TargetPath = UserCfgTool.Get("MoveTarget") };
+        }
     }
 }

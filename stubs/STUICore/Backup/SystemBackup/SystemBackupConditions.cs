@@ -1,13 +1,39 @@
-// SKELETON (generated from the inventory): to be written for real.
+// When the startup router reminds the user to merge or to archive the system recovery points.
 using System;
-using System.Collections.Generic;
 
 namespace STUICore.Backup.SystemBackup
 {
     public class SystemBackupConditions
     {
-        public SystemBackupConditions() { }
-        public bool IsArchiveConditions() { throw new NotImplementedException(); }
-        public bool IsMergeConditions() { throw new NotImplementedException(); }
+        private const int ArchiveReminderDays = 90;
+
+        public SystemBackupConditions()
+        {
+        }
+
+        /// A merge needs at least three recovery points.
+        public bool IsMergeConditions()
+        {
+            return UserCfgTool.GetShowMergeAlert() && STImageManagement.GetFsbCount() >= 3;
+        }
+
+        /// Archiving is proposed when the oldest point not yet archived is older than 90 days.
+        public bool IsArchiveConditions()
+        {
+            var images = STImageManagement.LoadImageList();
+            if (!UserCfgTool.GetShowArchiveAlert() || images.Count == 0 || images[0].Chain.Count == 0)
+            {
+                return false;
+            }
+
+            var since = images[0].Chain[0].CreationDate;
+            var lastArchive = UserCfgTool.GetDate("LastArchiveDate");
+            if (lastArchive > since)
+            {
+                since = lastArchive;
+            }
+
+            return (DateTime.Now - since).TotalDays > ArchiveReminderDays;
+        }
     }
 }

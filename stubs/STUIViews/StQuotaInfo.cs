@@ -1,0 +1,12 @@
+namespace STUIViews
+{
+    /// The share of the system-backup drive, in percent, that recovery points may take.
+    public class StQuotaInfo
+    {
+        public StQuotaInfo()
+        {
+        }
+
+        public double AvailableSize { get; set; }
+    }
+}
