@@ -1,20 +1,106 @@
-// SKELETON (generated from the inventory): to be written for real.
+// Stands in for the backup engine's data backup (files and folders): it copies each file the profile
+// selects to <destination>\<profile name>\<path of the file without the colon>, a file whose copy is
+// already there with the same size and date being left as it is. It reports the number of files copied.
+// CreateBackup is synchronous: the view model calls it on its background worker.
 using System;
-using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using STUICore.Backup.DataBackup;
+using STUICore.Core;
 
 namespace STUIComponents.DataBackup
 {
     public class DataBackupHandler
     {
-        public DataBackupHandler() { }
-        public void CancelBackup() { }
-        public void CreateBackup(ProfileInfo a0) { }
-        public Action<ErrorCode, long> BackupEndFunc { get; set; }
-        public Action<string> BackupFileReportFunc { get; set; }
-        public Action<int> BackupProgressFunc { get; set; }
+        private volatile bool cancelled;
+
+        public DataBackupHandler()
+        {
+        }
+
         public Action BackupStartFunc { get; set; }
-        public static string GetBasePreselectionFilePath() { throw new NotImplementedException(); }
-        public static string GetExclusionsFilePath() { throw new NotImplementedException(); }
+
+        public Action<int> BackupProgressFunc { get; set; }
+
+        public Action<string> BackupFileReportFunc { get; set; }
+
+        public Action<ErrorCode, long> BackupEndFunc { get; set; }
+
+        public static string GetExclusionsFilePath()
+        {
+            return DataFolder.Combine("Profiles", "DataBackupExclusions.xml");
+        }
+
+        public static string GetBasePreselectionFilePath()
+        {
+            return DataFolder.Combine("Profiles", "DataBackupPreselection.xml");
+        }
+
+        /// Where the backup of a file is kept under a backup folder.
+        internal static string StorePath(string backupFolder, string file)
+        {
+            return Path.Combine(backupFolder, file.Replace(":", string.Empty).TrimStart('\\', '/'));
+        }
+
+        public void CancelBackup()
+        {
+            this.cancelled = true;
+        }
+
+        public void CreateBackup(ProfileInfo profile)
+        {
+            this.cancelled = false;
+            if (this.BackupStartFunc != null)
+            {
+                this.BackupStartFunc();
+            }
+
+            if (string.IsNullOrEmpty(profile.DestinationFolder) || !Directory.Exists(profile.DestinationFolder))
+            {
+                this.BackupEndFunc(ErrorCode.TargetMissing, 0);
+                return;
+            }
+
+            var backupFolder = Path.Combine(profile.DestinationFolder, profile.ProfileName);
+            var toCopy = ProfileManagement.SelectedFiles(profile).Where(f => IsChanged(f, StorePath(backupFolder, f.FullName))).ToList();
+            if (toCopy.Sum(f => f.Length) > new DriveInfo(profile.DestinationFolder).AvailableFreeSpace)
+            {
+                this.BackupEndFunc(ErrorCode.NotEnoughSpace, 0);
+                return;
+            }
+
+            long copied = 0;
+            foreach (var file in toCopy)
+            {
+                if (this.cancelled)
+                {
+                    this.BackupEndFunc(ErrorCode.BackupCanceled, copied);
+                    return;
+                }
+
+                if (this.BackupFileReportFunc != null)
+                {
+                    this.BackupFileReportFunc(file.FullName);
+                }
+
+                var target = StorePath(backupFolder, file.FullName);
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                file.CopyTo(target, true);
+                File.SetLastWriteTimeUtc(target, file.LastWriteTimeUtc);
+                copied++;
+                if (this.BackupProgressFunc != null)
+                {
+                    this.BackupProgressFunc((int)(copied * 100 / toCopy.Count));
+                }
+            }
+
+            this.BackupEndFunc(ErrorCode.Success, copied);
+        }
+
+        private static bool IsChanged(FileInfo file, string copy)
+        {
+            var existing = new FileInfo(copy);
+            return !existing.Exists || existing.Length != file.Length || existing.LastWriteTimeUtc != file.LastWriteTimeUtc;
+        }
     }
 }

@@ -1,15 +1,12 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Results of a data backup.
 namespace STUIComponents.DataBackup
 {
     public enum ErrorCode
     {
-        BackupCanceled,
         Error,
-        NotEnoughSpace,
         Success,
+        BackupCanceled,
         TargetMissing,
+        NotEnoughSpace,
     }
 }

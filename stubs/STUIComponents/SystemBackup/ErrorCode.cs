@@ -1,18 +1,15 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Results of the system-backup operations (create, move, merge).
 namespace STUIComponents.SystemBackup
 {
     public enum ErrorCode
     {
-        AlreadyExist,
-        BackupCanceled,
-        DiskFull,
         Error,
+        Success,
+        BackupCanceled,
+        AlreadyExist,
+        TargetMissing,
         InvalidPath,
         NotEnoughSpace,
-        Success,
-        TargetMissing,
+        DiskFull,
     }
 }

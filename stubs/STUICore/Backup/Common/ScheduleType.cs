@@ -1,19 +1,16 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Kinds of backup schedule (the lower-case names are the ones the old simulation screens use).
 namespace STUICore.Backup.Common
 {
     public enum ScheduleType
     {
-        AtEvery2Weeks,
-        Daily,
-        Monthly,
-        None,
-        OneTime,
-        Weekly,
-        monthly,
-        none,
-        weekly,
+        None = 0,
+        OneTime = 1,
+        Daily = 2,
+        Weekly = 3,
+        Monthly = 4,
+        AtEvery2Weeks = 5,
+        none = None,
+        weekly = Weekly,
+        monthly = Monthly,
     }
 }

@@ -1,16 +1,23 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
 
 namespace STUICore.Backup.Common
 {
+    /// A backup schedule: its kind, its day (week day 1-7 or month day 1-28), its time of day, the last
+    /// backup and the next one.
     public class SchedulerInfo
     {
-        public SchedulerInfo() { }
-        public int Day { get; set; }
-        public DateTime Last { get; set; }
-        public DateTime Next { get; set; }
-        public DateTime Time { get; set; }
+        public SchedulerInfo()
+        {
+        }
+
         public ScheduleType Type { get; set; }
+
+        public int Day { get; set; }
+
+        public DateTime Time { get; set; }
+
+        public DateTime Last { get; set; }
+
+        public DateTime Next { get; set; }
     }
 }

@@ -1,20 +1,35 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
 using System.Collections.Generic;
+using STUICore.Core;
 
 namespace STUICore.Restore.Common
 {
+    /// What the user chose to restore from the data backup, and where to.
     public class RestoreProfile
     {
-        public RestoreProfile() { }
+        public RestoreProfile()
+        {
+            this.ListFiles = new List<object>();
+        }
+
         public string DestinationFolder { get; set; }
+
         public bool IsAudio { get; set; }
+
         public bool IsDocument { get; set; }
+
         public bool IsEmail { get; set; }
+
         public bool IsFinancial { get; set; }
+
         public bool IsPicture { get; set; }
+
         public bool IsVideo { get; set; }
-        public List<object> ListFiles { get; set; }
-        public string ProfileFilePath { get; set; }
+
+        public List<object> ListFiles { get; private set; }
+
+        public string ProfileFilePath
+        {
+            get { return DataFolder.Combine("Profiles", "Restore.xml"); }
+        }
     }
 }
