@@ -1,14 +1,11 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// State of the local CDP service (the callers name the running state in three ways).
 namespace STCDPIndexManagement
 {
     public enum enumCDPBackupServiceState
     {
-        RUNNING,
-        ServiceRunning,
-        ServiceStopped,
-        on,
+        ServiceStopped = 0,
+        ServiceRunning = 1,
+        RUNNING = ServiceRunning,
+        on = ServiceRunning,
     }
 }

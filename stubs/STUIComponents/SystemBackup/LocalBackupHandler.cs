@@ -18,11 +18,11 @@ namespace STUIComponents.SystemBackup
 {
     public class LocalBackupHandler
     {
-        private static readonly string[] Pictures = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".tif", ".tiff", ".raw" };
+        internal static readonly string[] Pictures = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".tif", ".tiff", ".raw" };
 
-        private static readonly string[] Audios = { ".mp3", ".wav", ".wma", ".aac", ".flac", ".ogg", ".m4a" };
+        internal static readonly string[] Audios = { ".mp3", ".wav", ".wma", ".aac", ".flac", ".ogg", ".m4a" };
 
-        private static readonly string[] Videos = { ".avi", ".mp4", ".mkv", ".wmv", ".mov", ".mpg", ".mpeg", ".m4v" };
+        internal static readonly string[] Videos = { ".avi", ".mp4", ".mkv", ".wmv", ".mov", ".mpg", ".mpeg", ".m4v" };
 
         private volatile bool cancelled;
 

@@ -1,15 +1,91 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
+// The local CDP profile, kept as CdpProfile.xml in the CDP folder of the data folder.
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using STUICore.Core;
+using STUICore.Pulse;
 
 namespace STUICore.Backup.Cdp
 {
     public static class CDPProfileManagement
     {
-        public static void CleanupDatabase(string a0, bool a1) { }
-        public static string GetProfilesFolderPath() { throw new NotImplementedException(); }
-        public static CDPProfileInfo LoadProfileInfo() { throw new NotImplementedException(); }
-        public static void SaveProfileInfo(CDPProfileInfo a0) { }
-        public static void UpdatePulseInformation() { }
+        /// Files of the CDP store's databases in the destination folder.
+        internal static readonly string[] DatabaseFiles = { "localDB.db", "localDB.db-shm", "localDB.db-wal", "dataDB.db", "dataDB.db-shm", "dataDB.db-wal" };
+
+        public static string GetProfilesFolderPath()
+        {
+            var folder = DataFolder.Combine("CDP");
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// The saved profile, or a new one with nothing selected and no destination.
+        public static CDPProfileInfo LoadProfileInfo()
+        {
+            var profile = new CDPProfileInfo();
+            var file = Path.Combine(GetProfilesFolderPath(), "CdpProfile.xml");
+            if (!File.Exists(file))
+            {
+                return profile;
+            }
+
+            var root = XElement.Load(file);
+            profile.DestinationFolder = (string)root.Element("DestinationFolder");
+            profile.VersionsToSave = (int)root.Element("VersionsToSave");
+            profile.DelayBetweenVersions = (int)root.Element("DelayBetweenVersions");
+            profile.IsPicture = (bool)root.Element("IsPicture");
+            profile.IsAudio = (bool)root.Element("IsAudio");
+            profile.IsVideo = (bool)root.Element("IsVideo");
+            profile.IsDocument = (bool)root.Element("IsDocument");
+            profile.IsEmail = (bool)root.Element("IsEmail");
+            profile.IsFinancial = (bool)root.Element("IsFinancial");
+            profile.ExcludedExtensions = root.Elements("Excluded").Select(e => e.Value).ToList();
+            profile.ListFiles = root.Elements("File")
+                .Select(f => (bool)f.Attribute("Directory") ? (FileSystemInfo)new DirectoryInfo((string)f.Attribute("Path")) : new FileInfo((string)f.Attribute("Path")))
+                .ToList();
+            return profile;
+        }
+
+        public static void SaveProfileInfo(CDPProfileInfo profile)
+        {
+            new XElement(
+                "CdpProfile",
+                new XElement("DestinationFolder", profile.DestinationFolder ?? string.Empty),
+                new XElement("VersionsToSave", profile.VersionsToSave),
+                new XElement("DelayBetweenVersions", profile.DelayBetweenVersions),
+                new XElement("IsPicture", profile.IsPicture),
+                new XElement("IsAudio", profile.IsAudio),
+                new XElement("IsVideo", profile.IsVideo),
+                new XElement("IsDocument", profile.IsDocument),
+                new XElement("IsEmail", profile.IsEmail),
+                new XElement("IsFinancial", profile.IsFinancial),
+                (profile.ExcludedExtensions ?? Enumerable.Empty<string>()).Select(e => new XElement("Excluded", e)),
+                profile.ListFiles.Select(f => new XElement(
+                    "File",
+                    new XAttribute("Path", f.FullName),
+                    new XAttribute("Directory", f is DirectoryInfo)))).Save(Path.Combine(GetProfilesFolderPath(), "CdpProfile.xml"));
+        }
+
+        /// Deletes the CDP store's databases in a destination folder (the copied files stay).
+        public static void CleanupDatabase(string destinationFolder, bool isOldDestination)
+        {
+            if (string.IsNullOrEmpty(destinationFolder) || !Directory.Exists(destinationFolder))
+            {
+                return;
+            }
+
+            foreach (var name in DatabaseFiles)
+            {
+                File.Delete(Path.Combine(destinationFolder, name));
+            }
+        }
+
+        /// Number of protected files, for Pulse.
+        public static void UpdatePulseInformation()
+        {
+            var profile = LoadProfileInfo();
+            PulseXmlManager.GetInstance().PulseInfo.CdpVersionCount = profile.VersionsToSave;
+            PulseXmlManager.GetInstance().SavePulseInfo();
+        }
     }
 }
