@@ -1,15 +1,21 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
+using STUICore.ActivityLog;
 
 namespace STUIComponents.RescueDisk
 {
+    /// Activity-log record of a rescue-disk creation.
     public class RescueDiskCreationInfo
     {
-        public RescueDiskCreationInfo() { }
-        public object ComponentID { get; set; }
+        public RescueDiskCreationInfo()
+        {
+        }
+
+        public Component ComponentID { get; set; }
+
         public DateTime Date { get; set; }
+
         public string ErrorMessage { get; set; }
+
         public bool Success { get; set; }
     }
 }
