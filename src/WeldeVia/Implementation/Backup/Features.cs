@@ -1,18 +1,12 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace WeldeVia.Implementation.Backup
 {
+    /// <summary>
+    /// The tabs of the backup screen, in their order (BackupMainViewModel.SelectedFeatureIndex)
+    /// </summary>
     public enum Features
     {
-        Cloud,
-        Data,
-        System,
+        System = 0,
+        Data = 1,
+        Cloud = 2,
     }
 }

@@ -1,22 +1,16 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace WeldeVia.Implementation.Manage
 {
+    /// <summary>
+    /// The tabs of the manage screen, in their order (ManageMainViewModel.SelectedFeatureIndex); Manage opens the first one
+    /// </summary>
     public enum Features
     {
-        Archive,
-        Archiving,
-        Cloud,
-        Delete,
-        Manage,
-        Merge,
-        Quota,
+        Quota = 0,
+        Delete = 1,
+        Merge = 2,
+        Archiving = 3,
+        Cloud = 4,
+        Manage = Quota,
+        Archive = Archiving,
     }
 }
