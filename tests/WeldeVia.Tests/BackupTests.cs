@@ -1,0 +1,300 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading;
+using STUIComponents.RescueDisk;
+using STUIComponents.SystemBackup;
+using BackupError = STUIComponents.SystemBackup.ErrorCode;
+using RescueError = STUIComponents.RescueDisk.ErrorCode;
+using STUICore.Backup.Cdp;
+using STUICore.Backup.Common;
+using STUICore.Backup.DataBackup;
+using STUICore.Backup.SystemBackup;
+using STUICore.Core;
+using STUIViews;
+using TranslateFrmk;
+using WCFComm;
+using WeldeVia.Implementation;
+using WeldeVia.Implementation.Backup.CDP;
+using WeldeVia.Implementation.DiskMaster.Repair;
+using WeldeVia.Implementation.Manage.Quotas;
+using Xunit;
+using SystemBackup = WeldeVia.Implementation.Backup.System;
+
+namespace WeldeVia.Tests
+{
+    // Not runnable under Mono (WPF absent): A1's backup itself and B4 (the process view models touch the task bar
+    // state and Application.Current in their workers), B1 (content validation unlocks the view first), B2 and B5
+    // (their view models hold a FrameworkPropertyMetadata; CDP's service update calls Application.Current on the
+    // thread pool), E4 (process view model), E5 (it names the rescue disk by its drive letter), F2, F3, F4 (the
+    // location callback of their main view models calls Application.Current on their own thread).
+    [Collection("DataFolder")]
+    public class BackupTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "WeldeVia.Backup." + Guid.NewGuid().ToString("N"));
+
+        public BackupTests()
+        {
+            DataFolder.Path = Path.Combine(this.folder, "data");
+        }
+
+        public void Dispose()
+        {
+            DataFolder.Path = null;
+            ApplicationEnvironment.GetInstance().FsbLocation = null;
+            Directory.Delete(this.folder, true);
+        }
+
+        // A1: before the backup of an internal drive, the recovery points of the catalogue are checked against the quota.
+        [Theory]
+        [InlineData(30, ReservedSpaceEnum.NoReserveAvailable)]
+        [InlineData(50, ReservedSpaceEnum.EnoughSpace)]
+        public void A1_BackupOnInternalDrive_ChecksTheCatalogueAgainstTheQuota(double quota, ReservedSpaceEnum expected)
+        {
+            this.CreateRecoveryPoints(1, 200L << 20);
+            ApplicationEnvironment.GetInstance().FsbLocation = new BkpDrvInfo { DriveLetter = this.Path("fsb"), TotalSpace = 1000, FreeSpace = 1000, Type = DriveTypeEnum.Internal };
+            StQuotaManagement.SaveStQuotaInfos(new StQuotaInfo { AvailableSize = quota });
+
+            var vm = FormatterServices.GetUninitializedObject(typeof(SystemBackup.CreateProcessViewModel));
+            Call(vm, "BgwQuotasDoWork", null, new DoWorkEventArgs(null));
+
+            Assert.Equal(expected, Field<ReservedSpaceEnum>(vm, "reservedSpace"));
+            Assert.Equal(200, Field<int>(vm, "usedSpace"));
+        }
+
+        // A3: the schedule and the exclusions of the system backups are saved and shown on the system backup screen.
+        [Fact]
+        public void A3_ScheduleAndExclusions_AreSavedAndShown()
+        {
+            var frequency = new SystemBackup.FrequencyViewModel { IsScheduled = true, ScheduledDay = 3, Hour = 9 };
+            frequency.Minute = 20;
+            Assert.Equal(0, frequency.Schedule.Time.Minute);
+            frequency.Minute = 45;
+            UpToView(() => frequency.ValidateScheduleCommand.Execute(null));
+
+            var exclusions = new SystemBackup.ExclusionsViewModel();
+            exclusions.Exclusions.IsPictures = true;
+            UpToView(() => exclusions.ValidateExclusionsCommand.Execute(null));
+
+            var schedule = SchedulerManagement.LoadSchedulerInfo();
+            Assert.Equal(ScheduleType.Weekly, schedule.Type);
+            Assert.Equal(3, schedule.Day);
+            Assert.Equal(new TimeSpan(9, 45, 0), schedule.Time.TimeOfDay);
+            Assert.True(schedule.Next > DateTime.Now);
+            var main = new SystemBackup.SystemBackupMainViewModel();
+            Assert.Equal(new[] { Text("IDS_BACK_010") }, main.Exclusions.Select(e => e.Value));
+        }
+
+        // B3: the data backup schedule is read from the profile; minutes that are not a multiple of 15 become 0.
+        [Fact]
+        public void B3_DataSchedule_IsReadFromTheProfile_AndMinutesSnapToQuarters()
+        {
+            var profile = ProfileManagement.LoadProfileInfo();
+            profile.SchedulerInfo = new SchedulerInfo { Type = ScheduleType.Monthly, Day = 12, Time = new DateTime(2026, 1, 1, 8, 30, 0) };
+            ProfileManagement.SaveProfileInfo(profile);
+
+            var vm = new WeldeVia.Implementation.Backup.Data.FrequencyViewModel();
+            Assert.True(vm.IsScheduled);
+            Assert.Equal(ScheduleType.Monthly, vm.ScheduleType);
+            Assert.Equal(12, vm.ScheduledDay);
+            Assert.Equal(30, vm.Minute);
+            vm.Minute = 40;
+            Assert.Equal(0, vm.Schedule.Time.Minute);
+            vm.Minute = 15;
+            Assert.Equal(15, vm.Schedule.Time.Minute);
+        }
+
+        // B6: CDP settings can be saved only with content and an existing destination; each missing part has its tooltip.
+        [Theory]
+        [InlineData(false, null, "IDS_ERR_041")]
+        [InlineData(true, null, "IDS_ERR_042")]
+        [InlineData(true, "missing", "IDS_ERR_043")]
+        [InlineData(true, "cdp", null)]
+        public void B6_CdpSettings_NeedContentAndAnExistingDestination(bool withFile, string destination, string tooltip)
+        {
+            SetAppSetting("LocalDelaysBetweenVersions", "0;1;4");
+            Directory.CreateDirectory(this.Path("cdp"));
+            var profile = CDPProfileManagement.LoadProfileInfo();
+            profile.DestinationFolder = destination == null ? null : this.Path(destination);
+            if (withFile)
+            {
+                profile.ListFiles.Add(new FileInfo(this.Write("src", "a.txt", 10)));
+            }
+
+            var vm = new CDPMainViewModel(profile);
+            Assert.Equal(tooltip == null, vm.CDPCanSaveSettings);
+            Assert.Equal(tooltip == null ? null : Text(tooltip), vm.ToolTipErrMessage);
+        }
+
+        // B6: excluded extensions lose their dot and duplicates are ignored.
+        [Fact]
+        public void B6_CdpExclusions_StripTheDotAndIgnoreDuplicates()
+        {
+            var vm = new CDPExcludeViewModel();
+            foreach (var extension in new[] { ".mp3", "mp3", "tmp" })
+            {
+                vm.TemporaryExtension = extension;
+                vm.AddExtensionCommand.Execute(null);
+            }
+
+            vm.RemoveExtensionCommand.Execute("tmp");
+            Assert.Equal(new[] { "mp3" }, vm.CurrentCDPExcludeInfo.ListExcludedExtensions);
+        }
+
+        // E6: the repair copies again what is missing from this computer's rescue disk, then relinks the computer.
+        [Fact]
+        public void E6_Repair_RestoresMissingFiles_OfThisComputersRescueDisk()
+        {
+            var factory = this.Write("factory", "boot.wim", 100);
+            this.Write("factory", "setup.xml", 10);
+            SetAppSetting("RescueDiskFactorySource", Path.GetDirectoryName(factory));
+            Directory.CreateDirectory(this.Path("disk"));
+            var handler = new StMasterDiskHandler();
+            Assert.Same(RescueError.Success, handler.CreateBackupDisk(this.Path("disk")));
+            Assert.Same(RescueError.Success, handler.CopyFactoryToMasterDisk());
+            var copy = Directory.GetFiles(this.Path("disk"), "boot.wim", SearchOption.AllDirectories).Single();
+            File.Delete(copy);
+            var shown = CaptureMessages();
+
+            var vm = new RepairMainViewModel();
+            WaitFor(() => vm.IsRepairCommandEnable);
+            vm.RepairCommand.Execute(null);
+            WaitFor(() => shown.Count == 2);
+
+            Assert.True(File.Exists(copy));
+            Assert.Equal(new[] { Text("IDS_RDIS_043"), Text("IDS_RDIS_043") }, shown);
+        }
+
+        // F1: the quota screen shows the saved quota between the default bounds 5 and 30.
+        [Fact]
+        public void F1_QuotaScreen_ShowsTheSavedQuota()
+        {
+            StQuotaManagement.SaveStQuotaInfos(new StQuotaInfo { AvailableSize = 12 });
+            var vm = new QuotasMainViewModel();
+            Assert.Equal(12, vm.QuotasValue);
+            Assert.Equal(5, vm.QuotasMinimum);
+            Assert.Equal(30, vm.QuotasMaximum);
+        }
+
+        // Rules of the catalogue the manage jobs rest on: a merge needs three points, deleting empties the chain.
+        [Fact]
+        public void Catalogue_MergeNeedsThreePoints_AndDeleteEmptiesTheChain()
+        {
+            this.CreateRecoveryPoints(2, 10);
+            var drive = new BkpDrvInfo { DriveLetter = this.Path("fsb") };
+            var results = new List<BackupError>();
+            var merge = new MergeSystemBackup { MergeFinish = results.Add };
+            merge.MergeAllRecoveryPoint("merged", drive);
+            Assert.Equal(2, STImageManagement.GetFsbCount());
+            Assert.False(new SystemBackupConditions().IsMergeConditions());
+
+            this.CreateRecoveryPoints(1, 10);
+            Assert.True(new SystemBackupConditions().IsMergeConditions());
+            merge.MergeAllRecoveryPoint("merged", drive);
+            Assert.Equal(new[] { BackupError.Error, BackupError.Success }, results);
+            Assert.Equal("merged", STImageManagement.LoadImageList()[0].Chain.Single().Value);
+
+            Assert.Equal(BackupError.Success, new LocalBackupHandler().DeleteAllRecoveryPoint(drive));
+            Assert.Equal(0, STImageManagement.GetFsbCount());
+        }
+
+        private string Path(string name)
+        {
+            return System.IO.Path.Combine(this.folder, name);
+        }
+
+        private string Write(string subFolder, string name, long size)
+        {
+            Directory.CreateDirectory(this.Path(subFolder));
+            var file = System.IO.Path.Combine(this.Path(subFolder), name);
+            using (var stream = File.Create(file))
+            {
+                stream.SetLength(size);
+            }
+
+            return file;
+        }
+
+        // Recovery points made by the engine's stand-in, in <folder>/fsb/FSB, of a source holding one file of the given size.
+        private void CreateRecoveryPoints(int count, long size)
+        {
+            this.Write("source", "file.bin", size);
+            SetAppSetting("SystemBackupSource", this.Path("source"));
+            Directory.CreateDirectory(this.Path("fsb"));
+            var handler = new LocalBackupHandler { MoveEndFunc = code => { } };
+            handler.SetMoveInfo(null, new BkpDrvInfo { DriveLetter = this.Path("fsb") });
+            handler.MoveFsb();
+            var result = BackupError.Error;
+            handler.BackupDoneFunc = code => result = code;
+            for (var i = 0; i < count; i++)
+            {
+                handler.CreateRecoveryPoint();
+                Assert.Equal(BackupError.Success, result);
+            }
+        }
+
+        private static string Text(string key)
+        {
+            return GenericTranslateManager.Instance.getValueByKey(key);
+        }
+
+        private static List<string> CaptureMessages()
+        {
+            var shown = new List<string>();
+            ViewModelFactory.ShowMessageBox = (caption, buttons, callback) =>
+            {
+                lock (shown)
+                {
+                    shown.Add(caption);
+                }
+            };
+            return shown;
+        }
+
+        // Runs a command up to where it makes a view, which WPF-less Mono cannot load.
+        private static void UpToView(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException)
+            {
+            }
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+            {
+                Thread.Sleep(100);
+            }
+
+            Assert.True(condition());
+        }
+
+        private static void Call(object target, string method, params object[] arguments)
+        {
+            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, arguments);
+        }
+
+        private static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        private static void SetAppSetting(string key, string value)
+        {
+            // Mono builds ConfigurationManager.AppSettings from the loaded configuration at each call: add the setting there
+            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var configuration = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system, null);
+            configuration.AppSettings.Settings.Remove(key);
+            configuration.AppSettings.Settings.Add(key, value);
+        }
+    }
+}
