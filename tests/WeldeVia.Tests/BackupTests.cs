@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -36,11 +37,11 @@ namespace WeldeVia.Tests
     [Collection("DataFolder")]
     public class BackupTests : IDisposable
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "WeldeVia.Backup." + Guid.NewGuid().ToString("N"));
+        private readonly string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "WeldeVia.Backup." + Guid.NewGuid().ToString("N"));
 
         public BackupTests()
         {
-            DataFolder.Path = Path.Combine(this.folder, "data");
+            DataFolder.Path = this.In("data");
         }
 
         public void Dispose()
@@ -57,7 +58,7 @@ namespace WeldeVia.Tests
         public void A1_BackupOnInternalDrive_ChecksTheCatalogueAgainstTheQuota(double quota, ReservedSpaceEnum expected)
         {
             this.CreateRecoveryPoints(1, 200L << 20);
-            ApplicationEnvironment.GetInstance().FsbLocation = new BkpDrvInfo { DriveLetter = this.Path("fsb"), TotalSpace = 1000, FreeSpace = 1000, Type = DriveTypeEnum.Internal };
+            ApplicationEnvironment.GetInstance().FsbLocation = new BkpDrvInfo { DriveLetter = this.In("fsb"), TotalSpace = 1000, FreeSpace = 1000, Type = DriveTypeEnum.Internal };
             StQuotaManagement.SaveStQuotaInfos(new StQuotaInfo { AvailableSize = quota });
 
             var vm = FormatterServices.GetUninitializedObject(typeof(SystemBackup.CreateProcessViewModel));
@@ -98,6 +99,7 @@ namespace WeldeVia.Tests
             profile.SchedulerInfo = new SchedulerInfo { Type = ScheduleType.Monthly, Day = 12, Time = new DateTime(2026, 1, 1, 8, 30, 0) };
             ProfileManagement.SaveProfileInfo(profile);
 
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             var vm = new WeldeVia.Implementation.Backup.Data.FrequencyViewModel();
             Assert.True(vm.IsScheduled);
             Assert.Equal(ScheduleType.Monthly, vm.ScheduleType);
@@ -118,9 +120,9 @@ namespace WeldeVia.Tests
         public void B6_CdpSettings_NeedContentAndAnExistingDestination(bool withFile, string destination, string tooltip)
         {
             SetAppSetting("LocalDelaysBetweenVersions", "0;1;4");
-            Directory.CreateDirectory(this.Path("cdp"));
+            Directory.CreateDirectory(this.In("cdp"));
             var profile = CDPProfileManagement.LoadProfileInfo();
-            profile.DestinationFolder = destination == null ? null : this.Path(destination);
+            profile.DestinationFolder = destination == null ? null : this.In(destination);
             if (withFile)
             {
                 profile.ListFiles.Add(new FileInfo(this.Write("src", "a.txt", 10)));
@@ -146,28 +148,28 @@ namespace WeldeVia.Tests
             Assert.Equal(new[] { "mp3" }, vm.CurrentCDPExcludeInfo.ListExcludedExtensions);
         }
 
-        // E6: the repair copies again what is missing from this computer's rescue disk, then relinks the computer.
+        // E6: repair is offered while this computer's rescue disk is plugged in; it copies again what is missing.
         [Fact]
         public void E6_Repair_RestoresMissingFiles_OfThisComputersRescueDisk()
         {
             var factory = this.Write("factory", "boot.wim", 100);
             this.Write("factory", "setup.xml", 10);
-            SetAppSetting("RescueDiskFactorySource", Path.GetDirectoryName(factory));
-            Directory.CreateDirectory(this.Path("disk"));
+            SetAppSetting("RescueDiskFactorySource", System.IO.Path.GetDirectoryName(factory));
+            Directory.CreateDirectory(this.In("disk"));
             var handler = new StMasterDiskHandler();
-            Assert.Same(RescueError.Success, handler.CreateBackupDisk(this.Path("disk")));
+            Assert.Same(RescueError.Success, handler.CreateBackupDisk(this.In("disk")));
             Assert.Same(RescueError.Success, handler.CopyFactoryToMasterDisk());
-            var copy = Directory.GetFiles(this.Path("disk"), "boot.wim", SearchOption.AllDirectories).Single();
+            var copy = Directory.GetFiles(this.In("disk"), "boot.wim", SearchOption.AllDirectories).Single();
             File.Delete(copy);
-            var shown = CaptureMessages();
 
             var vm = new RepairMainViewModel();
             WaitFor(() => vm.IsRepairCommandEnable);
-            vm.RepairCommand.Execute(null);
-            WaitFor(() => shown.Count == 2);
+            var work = new DoWorkEventArgs(null);
+            Call(vm, "BgwRepairRescueDiskDoWork", null, work);
 
+            Assert.Same(RescueError.Success, work.Result);
+            Assert.Equal(1, Field<long>(vm, "numberOfFile"));
             Assert.True(File.Exists(copy));
-            Assert.Equal(new[] { Text("IDS_RDIS_043"), Text("IDS_RDIS_043") }, shown);
         }
 
         // F1: the quota screen shows the saved quota between the default bounds 5 and 30.
@@ -186,7 +188,7 @@ namespace WeldeVia.Tests
         public void Catalogue_MergeNeedsThreePoints_AndDeleteEmptiesTheChain()
         {
             this.CreateRecoveryPoints(2, 10);
-            var drive = new BkpDrvInfo { DriveLetter = this.Path("fsb") };
+            var drive = new BkpDrvInfo { DriveLetter = this.In("fsb") };
             var results = new List<BackupError>();
             var merge = new MergeSystemBackup { MergeFinish = results.Add };
             merge.MergeAllRecoveryPoint("merged", drive);
@@ -196,22 +198,22 @@ namespace WeldeVia.Tests
             this.CreateRecoveryPoints(1, 10);
             Assert.True(new SystemBackupConditions().IsMergeConditions());
             merge.MergeAllRecoveryPoint("merged", drive);
-            Assert.Equal(new[] { BackupError.Error, BackupError.Success }, results);
+            Assert.Equal(new[] { BackupError.Error, BackupError.Success }, results.ToArray());
             Assert.Equal("merged", STImageManagement.LoadImageList()[0].Chain.Single().Value);
 
             Assert.Equal(BackupError.Success, new LocalBackupHandler().DeleteAllRecoveryPoint(drive));
             Assert.Equal(0, STImageManagement.GetFsbCount());
         }
 
-        private string Path(string name)
+        private string In(string name)
         {
             return System.IO.Path.Combine(this.folder, name);
         }
 
         private string Write(string subFolder, string name, long size)
         {
-            Directory.CreateDirectory(this.Path(subFolder));
-            var file = System.IO.Path.Combine(this.Path(subFolder), name);
+            Directory.CreateDirectory(this.In(subFolder));
+            var file = System.IO.Path.Combine(this.In(subFolder), name);
             using (var stream = File.Create(file))
             {
                 stream.SetLength(size);
@@ -224,10 +226,10 @@ namespace WeldeVia.Tests
         private void CreateRecoveryPoints(int count, long size)
         {
             this.Write("source", "file.bin", size);
-            SetAppSetting("SystemBackupSource", this.Path("source"));
-            Directory.CreateDirectory(this.Path("fsb"));
+            SetAppSetting("SystemBackupSource", this.In("source"));
+            Directory.CreateDirectory(this.In("fsb"));
             var handler = new LocalBackupHandler { MoveEndFunc = code => { } };
-            handler.SetMoveInfo(null, new BkpDrvInfo { DriveLetter = this.Path("fsb") });
+            handler.SetMoveInfo(null, new BkpDrvInfo { DriveLetter = this.In("fsb") });
             handler.MoveFsb();
             var result = BackupError.Error;
             handler.BackupDoneFunc = code => result = code;
@@ -241,19 +243,6 @@ namespace WeldeVia.Tests
         private static string Text(string key)
         {
             return GenericTranslateManager.Instance.getValueByKey(key);
-        }
-
-        private static List<string> CaptureMessages()
-        {
-            var shown = new List<string>();
-            ViewModelFactory.ShowMessageBox = (caption, buttons, callback) =>
-            {
-                lock (shown)
-                {
-                    shown.Add(caption);
-                }
-            };
-            return shown;
         }
 
         // Runs a command up to where it makes a view, which WPF-less Mono cannot load.

@@ -18,7 +18,7 @@ namespace STUICore.Backup.DataBackup
 
         public static bool IsMultiplefiles { get; set; }
 
-        public string ProfileName { get; internal set; }
+        public string ProfileName { get; set; }
 
         public string ProfileFilePath
         {

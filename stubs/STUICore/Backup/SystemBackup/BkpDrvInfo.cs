@@ -86,12 +86,7 @@ namespace STUICore.Backup.SystemBackup
                     return DriveTypeEnum.USBKey;
             }
 
-            var systemRoot = Path.GetPathRoot(Environment.SystemDirectory);
-            if (string.IsNullOrEmpty(systemRoot))
-            {
-                systemRoot = Path.GetPathRoot(Path.GetTempPath());
-            }
-
+            var systemRoot = Path.GetPathRoot(string.IsNullOrEmpty(Environment.SystemDirectory) ? Path.GetTempPath() : Environment.SystemDirectory);
             return string.Equals(drive.RootDirectory.FullName, systemRoot, StringComparison.OrdinalIgnoreCase)
                 ? DriveTypeEnum.Internal
                 : DriveTypeEnum.Fixed;

@@ -25,7 +25,7 @@ namespace STUICore.Restore.Common
 
         public bool IsVideo { get; set; }
 
-        public List<object> ListFiles { get; private set; }
+        public List<object> ListFiles { get; set; }
 
         public string ProfileFilePath
         {
