@@ -48,6 +48,8 @@ namespace WeldeVia.Tests
         {
             DataFolder.Path = null;
             ApplicationEnvironment.GetInstance().FsbLocation = null;
+            SetAppSetting("RecoveryPartitionFolder", null);
+            SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
             Directory.Delete(this.folder, true);
         }
 
@@ -154,7 +156,8 @@ namespace WeldeVia.Tests
         {
             var factory = this.Write("factory", "boot.wim", 100);
             this.Write("factory", "setup.xml", 10);
-            SetAppSetting("RescueDiskFactorySource", System.IO.Path.GetDirectoryName(factory));
+            SetAppSetting("RecoveryPartitionFolder", System.IO.Path.GetDirectoryName(factory));
+            SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
             Directory.CreateDirectory(this.In("disk"));
             var handler = new StMasterDiskHandler();
             Assert.Same(RescueError.Success, handler.CreateBackupDisk(this.In("disk")));
@@ -283,7 +286,10 @@ namespace WeldeVia.Tests
             var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             var configuration = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system, null);
             configuration.AppSettings.Settings.Remove(key);
-            configuration.AppSettings.Settings.Add(key, value);
+            if (value != null)
+            {
+                configuration.AppSettings.Settings.Add(key, value);
+            }
         }
     }
 }

@@ -1,14 +1,14 @@
 // Stands in for the rescue-disk ("master disk") engine (see StMasterDiskHelper for the layout). Creating a
 // rescue disk does not wipe the drive: it writes the rescue-disk list there. The factory content and the
-// ADR archive copied to this computer's folder are the folders of the app settings "RescueDiskFactorySource"
-// and "RescueDiskAdrSource" (nothing when unset). The calls are synchronous.
+// ADR archive copied to this computer's folder are the recovery partition (SystemEnvironment.RecoveryPartition)
+// and its ADR folder. The calls are synchronous.
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using STUICore;
 using STUICore.Backup.SystemBackup;
+using STUICore.Core;
 
 namespace STUIComponents.RescueDisk
 {
@@ -81,12 +81,12 @@ namespace STUIComponents.RescueDisk
 
         public ErrorCode CopyFactoryToMasterDisk()
         {
-            return this.CopyContent(Source("RescueDiskFactorySource"), "Factory");
+            return this.CopyContent(FactorySource(), "Factory");
         }
 
         public ErrorCode CopyAdrToMasterDisk()
         {
-            return this.CopyContent(Source("RescueDiskAdrSource"), "ADR");
+            return this.CopyContent(AdrSource(), "ADR");
         }
 
         /// Answers (DriveInfo) the roots of the rescue disks plugged in, separated by ';'.
@@ -144,7 +144,7 @@ namespace STUIComponents.RescueDisk
                 return ErrorCode.PathNotFound;
             }
 
-            var repaired = this.Repair(Source("RescueDiskFactorySource"), "Factory") + this.Repair(Source("RescueDiskAdrSource"), "ADR");
+            var repaired = this.Repair(FactorySource(), "Factory") + this.Repair(AdrSource(), "ADR");
             this.CheckDiskMasterDoneCallBack(ErrorCode.Success, repaired);
             return ErrorCode.Success;
         }
@@ -172,9 +172,17 @@ namespace STUIComponents.RescueDisk
             this.cancelled = true;
         }
 
-        internal static string Source(string setting)
+        /// The recovery partition's folder, null when there is none.
+        internal static string FactorySource()
         {
-            return ConfigurationManager.AppSettings[setting];
+            var partition = SystemEnvironment.GetInstance().RecoveryPartition;
+            return partition.IsAvailable ? partition.Letter : null;
+        }
+
+        internal static string AdrSource()
+        {
+            var factory = FactorySource();
+            return factory == null ? null : Path.Combine(factory, "ADR");
         }
 
         private string ComputerFolder()
@@ -189,7 +197,7 @@ namespace STUIComponents.RescueDisk
                 return ErrorCode.PathNotFound;
             }
 
-            var files = string.IsNullOrEmpty(source) || !Directory.Exists(source) ? new string[0] : Directory.GetFiles(source, "*", SearchOption.AllDirectories);
+            var files = Files(source, name);
             for (var i = 0; i < files.Length && !this.cancelled; i++)
             {
                 this.CopyOne(source, files[i], name);
@@ -201,13 +209,8 @@ namespace STUIComponents.RescueDisk
 
         private int Repair(string source, string name)
         {
-            if (string.IsNullOrEmpty(source) || !Directory.Exists(source))
-            {
-                return 0;
-            }
-
             var repaired = 0;
-            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            foreach (var file in Files(source, name))
             {
                 var copy = new FileInfo(this.Target(source, file, name));
                 if (!copy.Exists || copy.Length != new FileInfo(file).Length)
@@ -218,6 +221,20 @@ namespace STUIComponents.RescueDisk
             }
 
             return repaired;
+        }
+
+        /// The files of a source; the factory content leaves out the recovery partition's ADR folder.
+        private static string[] Files(string source, string name)
+        {
+            if (string.IsNullOrEmpty(source) || !Directory.Exists(source))
+            {
+                return new string[0];
+            }
+
+            var adr = Path.Combine(source, "ADR") + Path.DirectorySeparatorChar;
+            return Directory.GetFiles(source, "*", SearchOption.AllDirectories)
+                .Where(f => name != "Factory" || !f.StartsWith(adr, StringComparison.OrdinalIgnoreCase))
+                .ToArray();
         }
 
         private void CopyOne(string source, string file, string name)

@@ -71,10 +71,10 @@ namespace STUIComponents.RescueDisk
         {
         }
 
-        /// Size of what a rescue disk receives: the factory content and the ADR archive.
+        /// Size of what a rescue disk receives: the recovery partition (factory content and ADR archive).
         public void RetrieveContentSize()
         {
-            this.GetContentSizeDone((FolderSize(StMasterDiskHandler.Source("RescueDiskFactorySource")) + FolderSize(StMasterDiskHandler.Source("RescueDiskAdrSource"))) / (1024 * 1024));
+            this.GetContentSizeDone(FolderSize(StMasterDiskHandler.FactorySource()) / (1024 * 1024));
         }
 
         internal static IEnumerable<string> Roots()
