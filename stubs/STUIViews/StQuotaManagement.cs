@@ -8,13 +8,15 @@ namespace STUIViews
 {
     public static class StQuotaManagement
     {
-        /// The saved quota, or null when none was ever set.
+        private const double DefaultQuota = 30;
+
+        /// The saved quota, 30 % when none was ever set.
         public static StQuotaInfo LoadStQuotaInfos()
         {
             var file = DataFolder.Combine("Quotas.xml");
             if (!File.Exists(file))
             {
-                return null;
+                return new StQuotaInfo { AvailableSize = DefaultQuota };
             }
 
             return new StQuotaInfo { AvailableSize = double.Parse(XElement.Load(file).Value, CultureInfo.InvariantCulture) };

@@ -35,17 +35,13 @@ namespace STUIComponents.Indexer
 
         public void MoveFullSystemBackup(string sourceFolder, string targetFolder)
         {
-            if (!string.IsNullOrEmpty(sourceFolder))
-            {
-                File.Delete(Path.Combine(sourceFolder, IndexName));
-            }
-
+            DeleteIndex(sourceFolder);
             this.IndexChain(targetFolder);
         }
 
         public ErrorCode DeleteFullSystemBackup(string fsbFolder)
         {
-            File.Delete(Path.Combine(fsbFolder, IndexName));
+            DeleteIndex(fsbFolder);
             this.Done(ErrorCode.Success);
             return ErrorCode.Success;
         }
@@ -65,6 +61,14 @@ namespace STUIComponents.Indexer
 
             File.WriteAllLines(Path.Combine(backupFolder, IndexName), lines);
             this.Done(ErrorCode.Success);
+        }
+
+        private static void DeleteIndex(string folder)
+        {
+            if (!string.IsNullOrEmpty(folder) && Directory.Exists(folder))
+            {
+                File.Delete(Path.Combine(folder, IndexName));
+            }
         }
 
         private static string OriginalPath(string relative)

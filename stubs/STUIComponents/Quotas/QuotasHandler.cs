@@ -1,5 +1,5 @@
 // Stands in for the backup engine's quota check: the recovery points of the catalogue may take the quota's
-// share (StQuotaManagement, 30 % when none was set) of the system-backup drive. The next point is expected
+// share (StQuotaManagement) of the system-backup drive. The next point is expected
 // to be as large as the last one. Sizes are reported in MB.
 using System;
 using STUICore.Backup.SystemBackup;
@@ -10,8 +10,6 @@ namespace STUIComponents.Quotas
 {
     public class QuotasHandler
     {
-        private const double DefaultQuota = 30;
-
         public QuotasHandler()
         {
         }
@@ -20,8 +18,7 @@ namespace STUIComponents.Quotas
 
         public void CheckQuotasForLocalRecoveryPoints(BkpDrvInfo drive)
         {
-            var quota = StQuotaManagement.LoadStQuotaInfos();
-            var reserved = (int)(drive.TotalSpace * (quota == null ? DefaultQuota : quota.AvailableSize) / 100);
+            var reserved = (int)(drive.TotalSpace * StQuotaManagement.LoadStQuotaInfos().AvailableSize / 100);
             var used = (int)(STImageManagement.GetChainSize(drive.FullPathRepoLocation) / (1024 * 1024));
             var needed = (int)(STImageManagement.GetLastPointSize(drive.FullPathRepoLocation) / (1024 * 1024));
             var available = Math.Max(0, reserved - used);

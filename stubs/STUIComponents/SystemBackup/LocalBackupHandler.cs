@@ -235,7 +235,10 @@ namespace STUIComponents.SystemBackup
         /// Removes the chain's catalogue: the folder no longer holds a registered chain.
         public void UnRegisterImage(string fsbFolder)
         {
-            File.Delete(Path.Combine(fsbFolder, STImageManagement.CatalogName));
+            if (Directory.Exists(fsbFolder))
+            {
+                File.Delete(Path.Combine(fsbFolder, STImageManagement.CatalogName));
+            }
         }
 
         public void SetMoveInfo(BkpDrvInfo current, BkpDrvInfo target)
