@@ -1,14 +1,15 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for the MSHTML interop assembly (Internet Explorer's document object model, no package served):
+// only the members the view models call to read the purchase page shown in the WebBrowser control.
 namespace MSHTML
 {
-    public class HTMLDocument
+    public interface HTMLDocument
     {
-        public object createElement(string a0) { throw new NotImplementedException(); }
-        public IHTMLElement getElementById(string a0) { throw new NotImplementedException(); }
-        public IHTMLElementCollection all { get; set; }
-        public IHTMLElement documentElement { get; set; }
+        IHTMLElementCollection all { get; }
+
+        IHTMLElement documentElement { get; }
+
+        IHTMLElement createElement(string eTag);
+
+        IHTMLElement getElementById(string v);
     }
 }

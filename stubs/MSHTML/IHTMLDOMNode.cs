@@ -1,11 +1,8 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for the MSHTML interop assembly: a node of the page's document tree.
 namespace MSHTML
 {
-    public class IHTMLDOMNode
+    public interface IHTMLDOMNode
     {
-        public void appendChild(IHTMLDOMNode a0) { }
+        IHTMLDOMNode appendChild(IHTMLDOMNode newChild);
     }
 }

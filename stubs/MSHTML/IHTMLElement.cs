@@ -1,12 +1,12 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for the MSHTML interop assembly: an element of the page.
 namespace MSHTML
 {
+    using System;
+
     public interface IHTMLElement
     {
         event EventHandler onclick;
+
         string innerHTML { get; }
     }
 }

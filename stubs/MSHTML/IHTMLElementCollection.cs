@@ -1,12 +1,10 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for the MSHTML interop assembly: a collection of elements of the page.
 namespace MSHTML
 {
     public interface IHTMLElementCollection
     {
-        object item(object a0, int a1);
-        object tags(string a0);
+        object item(object name, object index);
+
+        object tags(object tagName);
     }
 }

@@ -1,12 +1,10 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for the MSHTML interop assembly: a script element added to the page.
 namespace MSHTML
 {
-    public class IHTMLScriptElement : IHTMLDOMNode
+    public interface IHTMLScriptElement
     {
-        public string text { get; set; }
-        public string type { get; set; }
+        string text { get; set; }
+
+        string type { get; set; }
     }
 }

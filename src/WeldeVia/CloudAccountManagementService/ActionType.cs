@@ -1,17 +1,12 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
-namespace WeldeVia.CloudAccountManagementService
-{
-    public enum ActionType
-    {
-        Api,
-        Url,
+namespace WeldeVia.CloudAccountManagementService {
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="ActionType", Namespace="http://schemas.datacontract.org/2004/07/Accman")]
+    public enum ActionType : int {
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Api = 0,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Url = 1,
     }
 }

@@ -1,24 +1,68 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using MSHTML;
-using STUICore.UpdateService;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
-namespace WeldeVia.CloudAccountManagementService
-{
-    public class CloudAccountManagementClient
-    {
-        public CloudAccountManagementClient() { }
-        public ServiceResponse CancelSubscription(string a0, string a1, string a2) { throw new NotImplementedException(); }
-        public AccountInformation GetAccountInformation(string a0, string a1, string a2) { throw new NotImplementedException(); }
-        public FreeCloudServiceResponse GetFreeTrialAvailabilityInformation(string a0, string a1, object a2, Brand a3, string a4, object a5, Architecture a6, bool a7, string a8) { throw new NotImplementedException(); }
-        public UpgradeUrlServiceResponse GetUpgradeUri(string a0, string a1, string a2, Brand a3, string a4) { throw new NotImplementedException(); }
-        public ServiceResponse ReinstateSubscription(string a0, string a1, string a2) { throw new NotImplementedException(); }
-        public RenewalServiceResponse RenewSubscription(string a0, string a1, string a2) { throw new NotImplementedException(); }
+namespace WeldeVia.CloudAccountManagementService {
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.ServiceContractAttribute(Name="ICloudAccountManagement", ConfigurationName="CloudAccountManagementService.ICloudAccountManagement")]
+    public interface ICloudAccountManagement {
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ICloudAccountManagement/GetAccountInformation", ReplyAction="http://tempuri.org/ICloudAccountManagement/GetAccountInformationResponse")]
+        WeldeVia.CloudAccountManagementService.AccountInformation GetAccountInformation(string referenceNumber, string serviceTag, string key1);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ICloudAccountManagement/CancelSubscription", ReplyAction="http://tempuri.org/ICloudAccountManagement/CancelSubscriptionResponse")]
+        WeldeVia.CloudAccountManagementService.ServiceResponse CancelSubscription(string referenceNumber, string serviceTag, string key1);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ICloudAccountManagement/RenewSubscription", ReplyAction="http://tempuri.org/ICloudAccountManagement/RenewSubscriptionResponse")]
+        WeldeVia.CloudAccountManagementService.RenewalServiceResponse RenewSubscription(string referenceNumber, string serviceTag, string key1);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ICloudAccountManagement/ReinstateSubscription", ReplyAction="http://tempuri.org/ICloudAccountManagement/ReinstateSubscriptionResponse")]
+        WeldeVia.CloudAccountManagementService.ServiceResponse ReinstateSubscription(string referenceNumber, string serviceTag, string key1);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ICloudAccountManagement/GetUpgradeUri", ReplyAction="http://tempuri.org/ICloudAccountManagement/GetUpgradeUriResponse")]
+        WeldeVia.CloudAccountManagementService.UpgradeUrlServiceResponse GetUpgradeUri(string referenceNumber, string serviceTag, string key1, STUICore.UpdateService.Brand brand, string language);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ICloudAccountManagement/GetFreeTrialAvailabilityInformation", ReplyAction="http://tempuri.org/ICloudAccountManagement/GetFreeTrialAvailabilityInformationResponse")]
+        WeldeVia.CloudAccountManagementService.FreeCloudServiceResponse GetFreeTrialAvailabilityInformation(string serviceTag, string key1, object softwareRevision, STUICore.UpdateService.Brand brand, string lineOfBusiness, object systemModel, STUICore.UpdateService.Architecture architecture, bool isPremium, string language);
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public interface ICloudAccountManagementChannel : WeldeVia.CloudAccountManagementService.ICloudAccountManagement, System.ServiceModel.IClientChannel {
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public partial class CloudAccountManagementClient : System.ServiceModel.ClientBase<WeldeVia.CloudAccountManagementService.ICloudAccountManagement>, WeldeVia.CloudAccountManagementService.ICloudAccountManagement {
+        
+        public CloudAccountManagementClient() {
+        }
+        
+        public CloudAccountManagementClient(string endpointConfigurationName) : 
+                base(endpointConfigurationName) {
+        }
+        
+        public CloudAccountManagementClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(binding, remoteAddress) {
+        }
+        
+        public WeldeVia.CloudAccountManagementService.AccountInformation GetAccountInformation(string referenceNumber, string serviceTag, string key1) {
+            return base.Channel.GetAccountInformation(referenceNumber, serviceTag, key1);
+        }
+        
+        public WeldeVia.CloudAccountManagementService.ServiceResponse CancelSubscription(string referenceNumber, string serviceTag, string key1) {
+            return base.Channel.CancelSubscription(referenceNumber, serviceTag, key1);
+        }
+        
+        public WeldeVia.CloudAccountManagementService.RenewalServiceResponse RenewSubscription(string referenceNumber, string serviceTag, string key1) {
+            return base.Channel.RenewSubscription(referenceNumber, serviceTag, key1);
+        }
+        
+        public WeldeVia.CloudAccountManagementService.ServiceResponse ReinstateSubscription(string referenceNumber, string serviceTag, string key1) {
+            return base.Channel.ReinstateSubscription(referenceNumber, serviceTag, key1);
+        }
+        
+        public WeldeVia.CloudAccountManagementService.UpgradeUrlServiceResponse GetUpgradeUri(string referenceNumber, string serviceTag, string key1, STUICore.UpdateService.Brand brand, string language) {
+            return base.Channel.GetUpgradeUri(referenceNumber, serviceTag, key1, brand, language);
+        }
+        
+        public WeldeVia.CloudAccountManagementService.FreeCloudServiceResponse GetFreeTrialAvailabilityInformation(string serviceTag, string key1, object softwareRevision, STUICore.UpdateService.Brand brand, string lineOfBusiness, object systemModel, STUICore.UpdateService.Architecture architecture, bool isPremium, string language) {
+            return base.Channel.GetFreeTrialAvailabilityInformation(serviceTag, key1, softwareRevision, brand, lineOfBusiness, systemModel, architecture, isPremium, language);
+        }
     }
 }

@@ -1,19 +1,56 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUIMvvmCommon.ViewModel;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace WeldeVia.Implementation
 {
-    public class CleverbridgePopupViewModel : STUIMvvmCommon.ViewModel.ViewModelBase
+    using System;
+    using STUIMvvmCommon.ViewModel;
+
+    /// <summary>
+    /// View model of the Cleverbridge purchase page popup: the page to show and the browser that shows it
+    /// </summary>
+    public class CleverbridgePopupViewModel : ViewModelBase
     {
-        public CleverbridgePopupViewModel(Type a0) { }
-        public object FrameContent { get; set; }
-        public Uri FrameSource { get; set; }
+        private Uri frameSource;
+
+        private object frameContent;
+
+        /// <summary>
+        /// The type of the view model that opened the popup
+        /// </summary>
+        private readonly Type caller;
+
+        public CleverbridgePopupViewModel(Type caller)
+        {
+            this.caller = caller;
+        }
+
+        public Uri FrameSource
+        {
+            get
+            {
+                return this.frameSource;
+            }
+
+            set
+            {
+                this.frameSource = value;
+                this.OnPropertyChanged("FrameSource");
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the browser control showing the page (set by the view, read to scrape the page)
+        /// </summary>
+        public object FrameContent
+        {
+            get
+            {
+                return this.frameContent;
+            }
+
+            set
+            {
+                this.frameContent = value;
+                this.OnPropertyChanged("FrameContent");
+            }
+        }
     }
 }

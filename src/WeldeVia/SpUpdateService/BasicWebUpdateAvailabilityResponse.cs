@@ -1,15 +1,17 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
-namespace WeldeVia.SpUpdateService
-{
-    public class BasicWebUpdateAvailabilityResponse
-    {
+namespace WeldeVia.SpUpdateService {
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="BasicWebUpdateAvailabilityResponse", WrapperNamespace="http://tempuri.org/", IsWrapped=true)]
+    public partial class BasicWebUpdateAvailabilityResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://tempuri.org/", Order=0)]
+        public STUICore.UpdateService.WebUpdateInfo webUpdateInfo;
+        
+        public BasicWebUpdateAvailabilityResponse() {
+        }
+        
+        public BasicWebUpdateAvailabilityResponse(STUICore.UpdateService.WebUpdateInfo webUpdateInfo) {
+            this.webUpdateInfo = webUpdateInfo;
+        }
     }
 }

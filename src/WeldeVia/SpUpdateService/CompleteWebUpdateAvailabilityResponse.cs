@@ -1,15 +1,17 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
-namespace WeldeVia.SpUpdateService
-{
-    public class CompleteWebUpdateAvailabilityResponse
-    {
+namespace WeldeVia.SpUpdateService {
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="CompleteWebUpdateAvailabilityResponse", WrapperNamespace="http://tempuri.org/", IsWrapped=true)]
+    public partial class CompleteWebUpdateAvailabilityResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://tempuri.org/", Order=0)]
+        public STUICore.UpdateService.WebUpdateInfo webUpdateInfo;
+        
+        public CompleteWebUpdateAvailabilityResponse() {
+        }
+        
+        public CompleteWebUpdateAvailabilityResponse(STUICore.UpdateService.WebUpdateInfo webUpdateInfo) {
+            this.webUpdateInfo = webUpdateInfo;
+        }
     }
 }
