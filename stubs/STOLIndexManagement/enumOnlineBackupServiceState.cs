@@ -1,12 +1,10 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// State of the online backup Windows service (stand-in: OLBackupServiceManager).
 namespace STOLIndexManagement
 {
     public enum enumOnlineBackupServiceState
     {
-        OL_BK_SERVICE_STATE_STARTED,
-        Running,
+        OL_BK_SERVICE_STATE_STOPPED = 0,
+        OL_BK_SERVICE_STATE_STARTED = 1,
+        Running = OL_BK_SERVICE_STATE_STARTED,
     }
 }

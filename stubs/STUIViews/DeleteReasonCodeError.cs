@@ -1,14 +1,11 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Result of deleting files from the cloud store (OLAccountManager.OnDeleteEnd).
 namespace STUIViews
 {
     public enum DeleteReasonCodeError
     {
+        NoError,
         ErrorInList,
         ErrorNotFound,
         ErrorProcess,
-        NoError,
     }
 }

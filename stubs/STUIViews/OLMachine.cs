@@ -1,13 +1,13 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// A machine bound to a cloud account, as the online backup engine lists it (OLCoreMapper.GetMachinesEx,
+// OLAccountManager.DoMigrationAccount).
 namespace STUIViews
 {
     public class OLMachine
     {
         public int Archive { get; set; }
+
         public string LicenseCode { get; set; }
+
         public string MachineAuth { get; set; }
     }
 }

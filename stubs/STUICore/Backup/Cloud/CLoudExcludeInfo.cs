@@ -1,13 +1,44 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// The file extensions the cloud backup leaves out, kept in "CloudExclusions.xml" in the data folder
+// (read by the online backup service stand-in).
 namespace STUICore.Backup.Cloud
 {
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Xml.Linq;
+    using STUICore.Core;
+
     public class CLoudExcludeInfo
     {
-        public void SaveInfo(CloudProfileInfo a0) { }
+        public CLoudExcludeInfo()
+        {
+            this.ListExcludedExtensions = new List<string>();
+        }
+
         public List<string> ListExcludedExtensions { get; set; }
-        public static CLoudExcludeInfo GetExcludeInfo() { throw new NotImplementedException(); }
+
+        private static string FilePath
+        {
+            get { return DataFolder.Combine("CloudExclusions.xml"); }
+        }
+
+        public static CLoudExcludeInfo GetExcludeInfo()
+        {
+            var info = new CLoudExcludeInfo();
+            if (File.Exists(FilePath))
+            {
+                info.ListExcludedExtensions = XDocument.Load(FilePath).Root.Elements("Extension").Select(e => e.Value).ToList();
+            }
+
+            return info;
+        }
+
+        /// <summary>
+        /// Saves the excluded extensions (the profile's other settings are saved by CloudProfileManagement)
+        /// </summary>
+        public void SaveInfo(CloudProfileInfo profile)
+        {
+            new XElement("CloudExclusions", this.ListExcludedExtensions.Distinct().Select(e => new XElement("Extension", e))).Save(FilePath);
+        }
     }
 }

@@ -1,15 +1,12 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Share of the processor the online backup service may use, in percent.
 namespace STUICore.Backup.Cloud
 {
     public enum CloudBackupCPUAllocation
     {
-        High,
-        Higher,
-        Low,
-        MEDIUM,
-        Medium,
+        Low = 25,
+        Medium = 50,
+        MEDIUM = Medium,
+        High = 75,
+        Higher = 100,
     }
 }

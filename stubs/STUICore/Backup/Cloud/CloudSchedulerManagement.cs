@@ -1,12 +1,13 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUICore.Backup.Common;
-
+// The schedule of the cloud backup: kept with the cloud profile (CloudProfileManagement).
 namespace STUICore.Backup.Cloud
 {
+    using STUICore.Backup.Common;
+
     public static class CloudSchedulerManagement
     {
-        public static SchedulerInfo LoadSchedulerInfo() { throw new NotImplementedException(); }
+        public static SchedulerInfo LoadSchedulerInfo()
+        {
+            return CloudProfileManagement.LoadProfileInfo().SchedulerInfo;
+        }
     }
 }

@@ -1,0 +1,9 @@
+// The online backup engine's archive flag of a machine bound to a cloud account (OLMachine.Archive).
+namespace STUIViews
+{
+    public enum OlArchiveEnum
+    {
+        OLArchiveFlag_no = 0,
+        OLArchiveFlag_yes = 1,
+    }
+}
