@@ -1,16 +1,13 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIViews
 {
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// An extension of a GpExt.xml category, without the dot
+    /// </summary>
     public class ExtensionFBExtension
     {
+        [XmlAttribute]
         public string extName { get; set; }
     }
 }

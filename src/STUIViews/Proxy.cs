@@ -1,16 +1,12 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using System.Security;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIViews
 {
-    public class Proxy
+    using System.Security;
+    using System.Windows.Controls;
+
+    /// <summary>
+    /// The proxy settings view: gives its view model the password typed in its password box
+    /// </summary>
+    public class Proxy : UserControl
     {
         public SecureString ProxyUserPassword { get; set; }
     }

@@ -1,17 +1,15 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUICore.Backup.Common;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
 namespace STUIViews.Backup.CloudBackup.Schedule
 {
+    using STUICore.Backup.Common;
+
+    /// <summary>
+    /// Schedule kinds as the cloud schedule screens name them
+    /// </summary>
     public static class ESchedule
     {
-        public static ScheduleType Random { get; set; }
+        /// <summary>
+        /// No fixed time: the cloud backup runs only when asked (no next backup to show)
+        /// </summary>
+        public const ScheduleType Random = ScheduleType.None;
     }
 }
