@@ -1,0 +1,157 @@
+namespace WeldeVia.Tests
+{
+    using System;
+    using System.Configuration;
+    using System.Globalization;
+    using System.IO;
+    using System.Net;
+    using System.Net.Sockets;
+    using System.Reflection;
+    using System.ServiceModel;
+    using System.Threading;
+    using CloudAccountService;
+    using STCommonData.Context;
+    using STOLIndexManagement;
+    using STUICore.Backup.Cloud;
+    using STUICore.Backup.Common;
+    using STUICore.Core;
+    using STUICore.UpdateService;
+    using WeldeVia.CloudAccountManagementService;
+    using WeldeVia.Implementation.Backup.CloudBackup.CDP;
+    using WeldeVia.Implementation.Backup.CloudBackup.Schedule;
+    using Xunit;
+
+    [Collection("DataFolder")]
+    public class CloudTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "WeldeViaCloud" + Guid.NewGuid().ToString("N"));
+
+        public CloudTests()
+        {
+            Directory.CreateDirectory(this.folder);
+            DataFolder.Path = this.folder;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            CloudAccountStore.TrialStorageSize = 0;
+            CloudAccountStore.TrialDuration = 0;
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(this.folder, true);
+        }
+
+        // C3: the frequency page shows the saved cloud schedule; the minutes it takes are quarters only
+        [Fact]
+        public void C3_FrequencyShowsTheSavedScheduleAndKeepsQuarterMinutes()
+        {
+            var profile = CloudProfileManagement.LoadProfileInfo();
+            profile.SchedulerInfo = new SchedulerInfo { Type = ScheduleType.Monthly, Day = 15, Time = DateTime.Today.AddHours(21).AddMinutes(30) };
+            Assert.True(CloudProfileManagement.SaveProfileInfo(profile));
+
+            var vm = new CloudBackupFrequencyViewModel();
+            Assert.True(vm.IsScheduled);
+            Assert.Equal(ScheduleType.Monthly, vm.ScheduleType);
+            Assert.Equal(15, vm.ScheduledDay);
+            Assert.Equal(21, vm.Schedule.Time.Hour);
+            Assert.Equal(30, vm.Minute);
+            vm.Minute = 50;
+            Assert.Equal(0, vm.Minute);
+            vm.Minute = 45;
+            Assert.Equal(45, vm.Minute);
+            Assert.Equal(21, vm.Schedule.Time.Hour);
+        }
+
+        // C5: the continuous cloud backup settings page shows the saved versions, temp folder and block-out hours
+        // (saved from Sunday, shown from Monday) and offers as many delays as the setting lists
+        [Fact]
+        public void C5_CdpSettingsShowTheSavedProfile()
+        {
+            SetAppSetting("DelaysBetweenVersions", "15;30;60");
+            var profile = CloudProfileManagement.LoadProfileInfo();
+            profile.VersionCount = 7;
+            profile.TempFolderPath = this.folder;
+            profile.hours[0] = true;
+            profile.hours[24 + 5] = true;
+            Assert.True(CloudProfileManagement.SaveProfileInfo(profile));
+
+            var vm = new CloudBackupCDPSettingsViewModel();
+            Assert.Equal(2, vm.DelaysBetweenVersions);
+            Assert.Equal(7, vm.VersionCountSelectedItem);
+            Assert.True(vm.BEnableTemporaryFolder);
+            Assert.True(vm.BlockOutFlags[24 * 6]);
+            Assert.True(vm.BlockOutFlags[5]);
+            Assert.Equal(2, Array.FindAll(vm.BlockOutFlags, h => h).Length);
+        }
+
+        // C1: sign-in succeeds only with the account's own name and password
+        [Fact]
+        public void C1_SignInNeedsTheAccountsOwnPassword()
+        {
+            var account = new OLAccount { Login = "alice", PassWord = "Secret-1" };
+            Assert.True(new OLAccountManager().UpdateAccount(account, new OLAccountSettings { servicetag = "TAG1", licensekey = "K1" }));
+            Assert.False(new OLAccountManager().CanCreateUser("Alice"));
+
+            foreach (var password in new[] { "secret-1", string.Empty, "Secret-1" })
+            {
+                WorkContext.Instance.ContextSettings["OLLogin"] = "alice";
+                WorkContext.Instance.ContextSettings["OLPassword"] = password;
+                var manager = new OLAccountManager();
+                manager.RefreshCurrentAccountInfoExtended(false);
+                Assert.Equal(password == "Secret-1" ? "alice" : null, manager.CurrentAccount.Login);
+            }
+        }
+
+        // F5, C7, C2: through the client, the account service answers unpaid: no subscription to cancel, renew or
+        // reinstate, a purchase page without a key, no free trial; only a recorded purchase enables cancelling
+        [Fact]
+        public void F5_SubscriptionAnswersUnpaidUntilAPurchaseIsRecorded()
+        {
+            int port = FreePort();
+            var host = CloudAccountServer.Start(port);
+            var client = new CloudAccountManagementClient(new BasicHttpBinding(), new EndpointAddress("http://127.0.0.1:" + port + "/CloudAccountManagement"));
+            try
+            {
+                var account = new OLAccount { Login = "bob", PassWord = "pw" };
+                new OLAccountManager().UpdateAccount(account, new OLAccountSettings { servicetag = "TAG2", CleverBridgeRefID = "REF2" });
+
+                var info = client.GetAccountInformation("REF2", "TAG2", "K1");
+                Assert.False(info.IsCancelEnable || info.IsReinstateEnable || info.IsRenewalEnable);
+                Assert.False(client.CancelSubscription("REF2", "TAG2", "K1").IsSuccess);
+                Assert.False(client.RenewSubscription("REF2", "TAG2", "K1").IsSuccess);
+                Assert.False(client.ReinstateSubscription("REF2", "TAG2", "K1").IsSuccess);
+                Assert.False(client.GetFreeTrialAvailabilityInformation("TAG2", "K1", "1.0", Brand.Torritix, "CSMB", "M", Architecture.x64, false, "en").IsSuccess);
+                string page = File.ReadAllText(new Uri(client.GetUpgradeUri("REF2", "TAG2", "K1", Brand.Torritix, "en").Url).LocalPath);
+                Assert.DoesNotContain("<KEY2>", page);
+
+                CloudAccountStore.RecordPurchase("bob", "REF2", 1L << 30, DateTime.Now.AddYears(1), false);
+                Assert.True(client.GetAccountInformation("REF2", "TAG2", "K1").IsCancelEnable);
+                Assert.True(client.CancelSubscription("REF2", "TAG2", "K1").IsSuccess);
+                Assert.True(client.GetAccountInformation("REF2", "TAG2", "K1").IsReinstateEnable);
+            }
+            finally
+            {
+                client.Abort();
+                host.Close();
+            }
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static void SetAppSetting(string key, string value)
+        {
+            // Mono builds ConfigurationManager.AppSettings from the loaded configuration at each call and never reloads
+            // the file: add the setting to that loaded configuration
+            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var configuration = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system, null);
+            configuration.AppSettings.Settings.Remove(key);
+            configuration.AppSettings.Settings.Add(key, value);
+        }
+    }
+}
