@@ -1,16 +1,18 @@
 // Stand-in for the cloud account management web service (Accman: subscription state, cancel / renew / reinstate,
-// the purchase page address, the free-trial offer). A WCF service host (BasicHttpBinding) on loopback, started with
-// CloudAccountServer.Start(port) or Start() (port from the app setting "CloudAccountServicePort"), answering from the
-// accounts kept by CloudAccountStore. It declares its own copy of the program's contract (same names and namespaces).
-// The billing side stays unpaid: no subscription to cancel, renew or reinstate, no trial, unless a test records one.
+// the purchase page address, the free-trial offer) and for the web pages around it (Cleverbridge purchase pages,
+// the online backup portal). A WCF service host (BasicHttpBinding) at http://127.0.0.1:port/CloudAccountManagement
+// and plain pages under http://127.0.0.1:port+1/Web/, started with CloudAccountServer.Start(port) or Start() (port from
+// the app setting "CloudAccountServicePort"), answering from the accounts kept by CloudAccountStore. It declares its
+// own copy of the program's contract (same names and namespaces). The billing side stays unpaid: no subscription to
+// cancel, renew or reinstate, no trial, and the purchase pages sell nothing (no KEY2 in them), unless a test records one.
 namespace CloudAccountService
 {
     using System;
     using System.Configuration;
-    using System.IO;
+    using System.Net;
+    using System.Text;
     using System.Runtime.Serialization;
     using System.ServiceModel;
-    using STUICore.Core;
     using STUICore.UpdateService;
 
     [DataContract(Name = "ActionType", Namespace = "http://schemas.datacontract.org/2004/07/Accman")]
@@ -116,19 +118,26 @@ namespace CloudAccountService
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
     public class CloudAccountServer : ICloudAccountManagement
     {
+        private string pagesUrl;
+
         public static ServiceHost Start()
         {
             return Start(int.Parse(ConfigurationManager.AppSettings["CloudAccountServicePort"]));
         }
 
         /// <summary>
-        /// Opens the service at http://127.0.0.1:port/CloudAccountManagement; Close() the host to stop it
+        /// Opens the service on the port and the pages on the next port; Close() the host to stop both
         /// </summary>
         public static ServiceHost Start(int port)
         {
-            var host = new ServiceHost(new CloudAccountServer(), new Uri("http://127.0.0.1:" + port + "/CloudAccountManagement"));
+            var pages = new HttpListener();
+            pages.Prefixes.Add("http://127.0.0.1:" + (port + 1) + "/Web/");
+            var host = new ServiceHost(new CloudAccountServer { pagesUrl = "http://127.0.0.1:" + (port + 1) + "/Web/" }, new Uri("http://127.0.0.1:" + port + "/CloudAccountManagement"));
             host.AddServiceEndpoint(typeof(ICloudAccountManagement), new BasicHttpBinding(), string.Empty);
+            pages.Start();
+            pages.BeginGetContext(Answer, pages);
             host.Open();
+            host.Closed += (sender, e) => pages.Close();
             return host;
         }
 
@@ -166,12 +175,12 @@ namespace CloudAccountService
             }
 
             // Renewing is a purchase: the answer is the purchase page, which takes no payment here
-            return new RenewalServiceResponse { IsSuccess = true, ActionType = ActionType.Url, Url = PurchasePage(referenceNumber, serviceTag, "renew") };
+            return new RenewalServiceResponse { IsSuccess = true, ActionType = ActionType.Url, Url = this.PurchasePage(referenceNumber, serviceTag, "renew") };
         }
 
         public UpgradeUrlServiceResponse GetUpgradeUri(string referenceNumber, string serviceTag, string key1, Brand brand, string language)
         {
-            return new UpgradeUrlServiceResponse { Url = PurchasePage(referenceNumber, serviceTag, "upgrade-" + brand + "-" + language) };
+            return new UpgradeUrlServiceResponse { Url = this.PurchasePage(referenceNumber, serviceTag, "upgrade-" + brand + "-" + language) };
         }
 
         public FreeCloudServiceResponse GetFreeTrialAvailabilityInformation(string serviceTag, string key1, object softwareRevision, Brand brand, string lineOfBusiness, object systemModel, Architecture architecture, bool isPremium, string language)
@@ -190,15 +199,33 @@ namespace CloudAccountService
         }
 
         /// <summary>
-        /// Stand-in for the Cleverbridge purchase pages: a local page saying that no purchase can be made, with the
-        /// request in its address. It carries none of the markers (KEY2, DBRPRODUCTID...) a paid order page has.
+        /// Answers every page (purchase, renewal, portal...) with a page that says what was asked and that nothing is sold
         /// </summary>
-        private static string PurchasePage(string referenceNumber, string serviceTag, string action)
+        private static void Answer(IAsyncResult result)
         {
-            string path = DataFolder.Combine("PurchasePage.html");
-            File.WriteAllText(path, "<html><head><title>Purchase</title></head><body><p>Purchases are not available: nothing was bought.</p></body></html>");
-            return new Uri(path).AbsoluteUri + "?action=" + Uri.EscapeDataString(action)
-                + "&ref=" + Uri.EscapeDataString(referenceNumber ?? string.Empty) + "&tag=" + Uri.EscapeDataString(serviceTag ?? string.Empty);
+            var pages = (HttpListener)result.AsyncState;
+            HttpListenerContext context;
+            try
+            {
+                context = pages.EndGetContext(result);
+                pages.BeginGetContext(Answer, pages);
+            }
+            catch (Exception)
+            {
+                return;
+            }
+
+            byte[] page = Encoding.UTF8.GetBytes("<html><head><title>WeldeVia</title></head><body><p>" + WebUtility.HtmlEncode(context.Request.Url.PathAndQuery)
+                + "</p><p>Stand-in page: nothing can be bought here.</p></body></html>");
+            context.Response.ContentType = "text/html; charset=utf-8";
+            context.Response.OutputStream.Write(page, 0, page.Length);
+            context.Response.Close();
+        }
+
+        private string PurchasePage(string referenceNumber, string serviceTag, string action)
+        {
+            return this.pagesUrl + "Purchase/" + Uri.EscapeDataString(action) + "?ref=" + Uri.EscapeDataString(referenceNumber ?? string.Empty)
+                + "&tag=" + Uri.EscapeDataString(serviceTag ?? string.Empty);
         }
 
         private bool SetCancelled(string referenceNumber, bool cancelled)

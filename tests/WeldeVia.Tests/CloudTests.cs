@@ -120,7 +120,8 @@ namespace WeldeVia.Tests
                 Assert.False(client.RenewSubscription("REF2", "TAG2", "K1").IsSuccess);
                 Assert.False(client.ReinstateSubscription("REF2", "TAG2", "K1").IsSuccess);
                 Assert.False(client.GetFreeTrialAvailabilityInformation("TAG2", "K1", "1.0", Brand.Torritix, "CSMB", "M", Architecture.x64, false, "en").IsSuccess);
-                string page = File.ReadAllText(new Uri(client.GetUpgradeUri("REF2", "TAG2", "K1", Brand.Torritix, "en").Url).LocalPath);
+                string page = new WebClient().DownloadString(client.GetUpgradeUri("REF2", "TAG2", "K1", Brand.Torritix, "en").Url);
+                Assert.Contains("REF2", page);
                 Assert.DoesNotContain("<KEY2>", page);
 
                 CloudAccountStore.RecordPurchase("bob", "REF2", 1L << 30, DateTime.Now.AddYears(1), false);
@@ -137,11 +138,24 @@ namespace WeldeVia.Tests
 
         private static int FreePort()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
+            // The account service takes the port and its pages the next one
+            while (true)
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                var next = new TcpListener(IPAddress.Loopback, port + 1);
+                try
+                {
+                    next.Start();
+                    next.Stop();
+                    return port;
+                }
+                catch (SocketException)
+                {
+                }
+            }
         }
 
         private static void SetAppSetting(string key, string value)
