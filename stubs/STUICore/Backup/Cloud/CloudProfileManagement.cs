@@ -187,7 +187,8 @@ namespace STUICore.Backup.Cloud
         }
 
         /// <summary>
-        /// Fills the session context from the profile and the remembered account; true when an account is bound to this machine
+        /// Fills the session context from the profile and the remembered account; true when an account (remembered or signed
+        /// in during this session) is bound to this machine
         /// </summary>
         public static bool InitContext()
         {
@@ -214,7 +215,8 @@ namespace STUICore.Backup.Cloud
                 context["OLServerURL"] = profile.ServerURL ?? string.Empty;
             }
 
-            return credentials != null && !string.IsNullOrEmpty(machineId);
+            string login;
+            return context.TryGetValue("OLLogin", out login) && !string.IsNullOrEmpty(login) && !string.IsNullOrEmpty(machineId);
         }
 
         /// <summary>
