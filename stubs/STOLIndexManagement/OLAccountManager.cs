@@ -323,8 +323,20 @@ namespace STOLIndexManagement
             }
         }
 
+        /// <summary>
+        /// The path of an item to delete: a saved version's copy (BackupPath) or file, a file, a folder, a path
+        /// </summary>
         private static string ItemPath(object item)
         {
+            var copy = item == null ? null : item.GetType().GetProperty("BackupPath");
+            string copyPath = copy == null ? null : copy.GetValue(item, null) as string;
+            if (!string.IsNullOrEmpty(copyPath))
+            {
+                return copyPath;
+            }
+
+            var version = item as IFileVersion;
+            item = version != null ? version.File : item;
             var folder = item as IFolder;
             var file = item as IFile;
             var info = item as FileSystemInfo;
@@ -338,13 +350,7 @@ namespace STOLIndexManagement
                 return file.ParentFolder == null ? file.Name : Path.Combine(file.ParentFolder.FullPath, file.Name);
             }
 
-            if (info != null)
-            {
-                return info.FullName;
-            }
-
-            var property = item == null ? null : new[] { "FullPath", "FullName", "Path" }.Select(n => item.GetType().GetProperty(n)).FirstOrDefault(p => p != null && p.PropertyType == typeof(string));
-            return property != null ? (string)property.GetValue(item, null) : Convert.ToString(item);
+            return info != null ? info.FullName : Convert.ToString(item);
         }
 
         private static CloudAccount SignedInAccount()
