@@ -1,19 +1,11 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-using ViewBase = STUIMvvmCommon.View.ViewBase;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
-using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
-using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
-
+// The tabs of the Restore screen, in their order (RestoreMainViewModel.SelectedFeatureIndex).
 namespace STUIViews
 {
     public enum DataFeature
     {
-        AdrRestore,
-        DataRestore,
-        MyTorritixDownload,
         SystemRestore,
+        DataRestore,
+        AdrRestore,
+        MyTorritixDownload,
     }
 }

@@ -1,10 +1,8 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Raised by the restore engines when the number of files to restore is known.
 namespace STUIViews
 {
     public class ExtractionRangeChangedEventArgs
     {
+        public int Range { get; set; }
     }
 }

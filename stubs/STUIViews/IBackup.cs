@@ -1,12 +1,10 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// A backup as the index knows it: the archive its files come from (an index file, "LD_ST_CDP" or "ONLINE") and the volume that holds it.
 namespace STUIViews
 {
     public interface IBackup
     {
         string ArchiveName { get; set; }
+
         LBVolume TargetVolume { get; }
     }
 }

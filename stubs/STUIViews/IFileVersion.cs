@@ -1,15 +1,16 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STCommonData.BackupManagement;
-
+// One saved version of a file in a backup.
 namespace STUIViews
 {
+    using STCommonData.BackupManagement;
+
     public interface IFileVersion
     {
         IBackup Backup { get; }
+
         IFile File { get; set; }
+
         int Id { get; }
+
         object ModificationDateTime { get; }
     }
 }

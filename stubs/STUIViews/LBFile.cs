@@ -1,17 +1,16 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STCommonData.BackupManagement;
-
-
+// A file known by the index.
 namespace STUIViews
 {
+    using STCommonData.BackupManagement;
+
     public class LBFile : IFile
     {
-        public LBFile() { }
         public string Extension { get; set; }
+
         public MachineInfo Machine { get; set; }
+
         public string Name { get; set; }
+
         public IFolder ParentFolder { get; set; }
     }
 }

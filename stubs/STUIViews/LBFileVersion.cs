@@ -1,17 +1,19 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STCommonData.BackupManagement;
-
-
+// A saved version of a file: BackupPath is where the saved copy lies (empty for a browsed archive, where the
+// archive's index file tells it).
 namespace STUIViews
 {
+    using STCommonData.BackupManagement;
+
     public class LBFileVersion : IFileVersion
     {
-        public LBFileVersion() { }
         public IBackup Backup { get; set; }
+
         public IFile File { get; set; }
+
         public int Id { get; set; }
+
         public object ModificationDateTime { get; set; }
+
+        public string BackupPath { get; set; }
     }
 }

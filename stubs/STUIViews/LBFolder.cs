@@ -1,15 +1,12 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STCommonData.BackupManagement;
-
-
+// A folder known by the index.
 namespace STUIViews
 {
+    using STCommonData.BackupManagement;
+
     public class LBFolder : IFolder
     {
-        public LBFolder() { }
         public string FullPath { get; set; }
+
         public string Name { get; set; }
     }
 }

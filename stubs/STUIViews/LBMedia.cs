@@ -1,14 +1,10 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUICore.Backup.SystemBackup;
-
+// The medium (disk) that holds a backup volume.
 namespace STUIViews
 {
     public class LBMedia
     {
-        public LBMedia() { }
         public string Description { get; set; }
+
         public string Name { get; set; }
     }
 }

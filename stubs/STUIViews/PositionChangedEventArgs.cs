@@ -1,13 +1,11 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using WCFComm;
-
+// Raised by the restore engines after each file: newPosition is the percentage done; the view model answers
+// in ResponseCode (WCFComm.ResponseCode.Abort stops the restore).
 namespace STUIViews
 {
     public class PositionChangedEventArgs
     {
         public byte ResponseCode { get; set; }
+
         public float newPosition { get; set; }
     }
 }

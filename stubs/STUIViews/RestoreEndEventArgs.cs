@@ -1,10 +1,8 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Raised by the restore engines when a restore has run to its end.
 namespace STUIViews
 {
     public class RestoreEndEventArgs
     {
+        public int RestoredCount { get; set; }
     }
 }

@@ -1,24 +1,17 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUIComponents.DataBackup;
-using STUIComponents.Indexer;
-using STUIComponents.RecoveryMedia;
-using STUIComponents.RescueDisk;
-using STUIComponents.SystemBackup;
-using STUIComponents.Upgrade;
-using STUIViews.Restore;
-using WCFComm;
-
+// Raised by the restore engines for a file that cannot be restored. ErrorCode: "206" target path too long,
+// "666" saved copy (archive) not found, "5" other error. The view model answers in ResponseCode.
 namespace STUIViews
 {
     public class RestoreErrorEventArgs
     {
-        public RestoreErrorEventArgs() { }
         public string ArchiveTargetFileName { get; set; }
+
         public string ErrorCode { get; set; }
+
         public string ErrorMessage { get; set; }
+
         public byte ResponseCode { get; set; }
+
         public string RestoreTargetFileName { get; set; }
     }
 }

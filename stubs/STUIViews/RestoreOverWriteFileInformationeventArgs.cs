@@ -1,12 +1,11 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using WCFComm;
-
+// Raised by the restore engines before a restored file replaces an existing one: the view model answers in
+// ResponseCode (WCFComm.ResponseCode.Continue overwrites, Abort stops the restore).
 namespace STUIViews
 {
     public class RestoreOverWriteFileInformationeventArgs
     {
+        public string FileName { get; set; }
+
         public byte ResponseCode { get; set; }
     }
 }

@@ -1,20 +1,17 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUIComponents.SelectiveRecovery;
-using STUIViews;
-
+// The engine that restores from the local continuous-protection (CDP) store: "<CDP destination>\<path without the colon>".
 namespace WCFComm
 {
-    public class CDPRecoveryHandler
+    using System.IO;
+    using STCommonData.Context;
+    using STUIViews;
+
+    public class CDPRecoveryHandler : RestoreEngine
     {
-        public CDPRecoveryHandler() { }
-        public void RestoreFiles(FileRestorationProfile a0) { }
-        public Action<STUIComponents.SelectiveRecovery.CancelEventArgs> Cancelled { get; set; }
-        public Action<PositionChangedEventArgs> PositionChanged { get; set; }
-        public Action<ExtractionRangeChangedEventArgs> RangeChanged { get; set; }
-        public Action<RestoreEndEventArgs> RestoreEndEvent { get; set; }
-        public Action<RestoreErrorEventArgs> RestoreErrorEvent { get; set; }
-        public Action<RestoreOverWriteFileInformationeventArgs> RestoreOverwrite { get; set; }
+        public void RestoreFiles(FileRestorationProfile profile)
+        {
+            string store;
+            WorkContext.Instance.ContextSettings.TryGetValue("CDPTargetPath", out store);
+            this.Restore(profile.Items(original => Path.Combine(store ?? string.Empty, ArchiveIndex.StorePath(original))), profile.TargetPath, profile.RestorationType);
+        }
     }
 }

@@ -1,22 +1,33 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUIComponents.SelectiveRecovery;
-using STUIViews;
-using eu.velrabex.windows.progress;
-
+// Stands in for the online-backup service's restore: it downloads from the cloud store kept by the online-backup
+// stand-in, DataFolder\CloudStore\<path without the colon>, reporting each file's preparation and download.
 namespace WCFComm
 {
-    public class OnlineRecoveryHandler
+    using System;
+    using System.IO;
+    using eu.velrabex.windows.progress;
+    using STUICore.Core;
+    using STUIViews;
+
+    public class OnlineRecoveryHandler : RestoreEngine
     {
-        public OnlineRecoveryHandler() { }
         public event Action<OLRestoreProgressEventArgs> OnFileRestoreProgress;
-        public void RestoreFiles(FileRestorationProfile a0) { }
-        public Action<STUIComponents.SelectiveRecovery.CancelEventArgs> Cancelled { get; set; }
-        public Action<PositionChangedEventArgs> PositionChanged { get; set; }
-        public Action<ExtractionRangeChangedEventArgs> RangeChanged { get; set; }
-        public Action<RestoreEndEventArgs> RestoreEndEvent { get; set; }
-        public Action<RestoreErrorEventArgs> RestoreErrorEvent { get; set; }
-        public Action<RestoreOverWriteFileInformationeventArgs> RestoreOverwrite { get; set; }
+
+        protected override string ErrorPrefix
+        {
+            get { return "ONLINE_"; }
+        }
+
+        public void RestoreFiles(FileRestorationProfile profile)
+        {
+            var store = DataFolder.Combine("CloudStore");
+            this.Restore(profile.Items(original => Path.Combine(store, ArchiveIndex.StorePath(original))), profile.TargetPath, profile.RestorationType);
+        }
+
+        protected override void OnFileRestoring(RestoreItem item, long size)
+        {
+            var name = Path.GetFileName(item.OriginalPath);
+            this.OnFileRestoreProgress?.Invoke(new OLRestoreProgressEventArgs { FileName = name, Step = RestoreStep.PREPARE_FILE });
+            this.OnFileRestoreProgress?.Invoke(new OLRestoreProgressEventArgs { FileName = name, Step = RestoreStep.RESTORE_FILE, ProgressBytes = (ulong)size, ProgressRangeBytes = (ulong)size, ProgressPct = 100 });
+        }
     }
 }

@@ -1,13 +1,10 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// The view model's answer to a restore engine's event.
 namespace WCFComm
 {
-    public enum ResponseCode
+    public enum ResponseCode : byte
     {
-        Abort,
         Continue,
+        Abort,
         RetryWithAlternateTarget,
     }
 }

@@ -1,7 +1,4 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Step of a cloud file restore reported by OnlineRecoveryHandler.OnFileRestoreProgress.
 namespace WCFComm
 {
     public enum RestoreStep

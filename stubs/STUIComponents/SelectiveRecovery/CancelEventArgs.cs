@@ -1,9 +1,8 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Raised by the restore engines when the view model has aborted a restore.
 namespace STUIComponents.SelectiveRecovery
 {
+    using System;
+
     public class CancelEventArgs : EventArgs
     {
     }

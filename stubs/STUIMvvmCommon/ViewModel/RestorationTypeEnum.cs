@@ -1,14 +1,13 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Which versions a restore writes: ByDate the newest version of each file, SelectedVersion each chosen version,
+// AllWithConflict every chosen version, an existing file being kept and the restored copy renamed with its date,
+// Default as ByDate.
 namespace STUIMvvmCommon.ViewModel
 {
     public enum RestorationTypeEnum
     {
-        AllWithConflict,
         ByDate,
-        Default,
+        AllWithConflict,
         SelectedVersion,
+        Default,
     }
 }

@@ -1,11 +1,9 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Result of an application / driver / utility installation.
 namespace STUIViews.Restore
 {
     public enum ErrorCode
     {
+        Success,
         Error,
     }
 }

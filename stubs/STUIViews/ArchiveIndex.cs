@@ -1,0 +1,66 @@
+// The index file of a backup archive ("*.inp", written next to the saved files by the backup engine's stand-in):
+// one line per saved file, "<original path>" optionally followed by "|" (or a tab) and the saved copy's path,
+// absolute or relative to the index file's folder. Without it the copy lies at
+// "<index folder>\<original path without the colon>", the layout of the stores.
+namespace STUIViews
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+
+    internal static class ArchiveIndex
+    {
+        public static List<KeyValuePair<string, string>> Read(string indexPath)
+        {
+            var entries = new List<KeyValuePair<string, string>>();
+            var folder = Path.GetDirectoryName(indexPath);
+            foreach (var line in File.ReadAllLines(indexPath))
+            {
+                var fields = line.Split('|', '\t');
+                var original = fields[0].Trim();
+                if (original.Length == 0)
+                {
+                    continue;
+                }
+
+                var saved = fields.Length > 1 && fields[1].Trim().Length > 0 ? Path.Combine(folder, fields[1].Trim()) : Path.Combine(folder, StorePath(original));
+                entries.Add(new KeyValuePair<string, string>(original, saved));
+            }
+
+            return entries;
+        }
+
+        public static string SavedCopy(string indexPath, string originalPath)
+        {
+            if (File.Exists(indexPath))
+            {
+                foreach (var entry in Read(indexPath))
+                {
+                    if (string.Equals(entry.Key, originalPath, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return entry.Value;
+                    }
+                }
+            }
+
+            return Path.Combine(Path.GetDirectoryName(indexPath) ?? string.Empty, StorePath(originalPath));
+        }
+
+        // "C:\Users\me\a.txt" -> "C\Users\me\a.txt" (the stores' layout).
+        public static string StorePath(string originalPath)
+        {
+            return originalPath.Replace(":", string.Empty).TrimStart('\\', '/');
+        }
+
+        // Inverse of StorePath.
+        public static string OriginalPath(string storePath)
+        {
+            if (Path.DirectorySeparatorChar == '\\')
+            {
+                return storePath.Substring(0, 1) + ":" + storePath.Substring(1);
+            }
+
+            return Path.DirectorySeparatorChar + storePath;
+        }
+    }
+}

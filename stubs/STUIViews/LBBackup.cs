@@ -1,0 +1,16 @@
+// A local backup (data-backup store, local CDP store, cloud store or a browsed archive).
+namespace STUIViews
+{
+    public class LBBackup : IBackup
+    {
+        public string ArchiveName { get; set; }
+
+        public string GUID { get; set; }
+
+        public int Id { get; set; }
+
+        public LBVolume TargetVolume { get; set; }
+
+        public int Type { get; set; }
+    }
+}
