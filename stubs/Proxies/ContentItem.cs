@@ -1,7 +1,4 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// An item of the index database's content (named by IndexContentViewModel only).
 namespace Proxies
 {
     public class ContentItem

@@ -1,10 +1,10 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// The kind of a search result item (named by IndexContentViewModel only).
 namespace STDataManagementLogic.ViewModels
 {
     public enum SearchResultItemType
     {
+        Folder,
+        File,
+        Version,
     }
 }

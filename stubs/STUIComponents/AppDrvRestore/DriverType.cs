@@ -1,17 +1,14 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// The driver categories of the recovery partition.
 namespace STUIComponents.AppDrvRestore
 {
     public enum DriverType
     {
-        Display,
-        Input,
-        Network,
-        Others,
-        Printer,
-        Sound,
         Unknown,
+        Network,
+        Input,
+        Printer,
+        Display,
+        Sound,
+        Others,
     }
 }

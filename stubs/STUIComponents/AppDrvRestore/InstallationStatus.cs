@@ -1,8 +1,4 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
-
+// How an application / driver / utility installation ended (Error until one reports otherwise).
 namespace STUIComponents.AppDrvRestore
 {
     public enum InstallationStatus

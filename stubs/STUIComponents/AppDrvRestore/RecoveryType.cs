@@ -1,17 +1,14 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// The kind of item reinstalled from the recovery partition (both spellings are used by the view models).
 namespace STUIComponents.AppDrvRestore
 {
     public enum RecoveryType
     {
-        APPLICATION,
-        Application,
-        DRIVER,
-        Driver,
         None,
-        UTILITY,
+        Application,
+        Driver,
         Utility,
+        APPLICATION = Application,
+        DRIVER = Driver,
+        UTILITY = Utility,
     }
 }

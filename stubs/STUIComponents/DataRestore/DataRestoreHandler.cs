@@ -1,25 +1,112 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUIComponents.DataBackup;
-using STUIComponents.Indexer;
-using STUIComponents.RecoveryMedia;
-using STUIComponents.RescueDisk;
-using STUIComponents.SystemBackup;
-using STUIComponents.Upgrade;
-using STUICore.Backup.DataBackup;
-using STUICore.Restore.Common;
-using STUIViews.Restore;
-
+// Restores the files-and-folders backup (the data-backup store <destination>\<profile name>, read through its
+// index file "*.inp" when there is one) into RestoreProfile.DestinationFolder\<profile name>\<path without the colon>:
+// the saved files at or under the chosen ListFiles entries, and those of the chosen categories.
 namespace STUIComponents.DataRestore
 {
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using STUIComponents.DataBackup;
+    using STUICore.Backup.DataBackup;
+    using STUICore.Restore.Common;
+    using STUIViews;
+
     public class DataRestoreHandler
     {
-        public DataRestoreHandler() { }
-        public void CancelBackup() { }
-        public void RestoreBackup(ProfileInfo a0, RestoreProfile a1) { }
-        public Action<STUIComponents.DataBackup.ErrorCode> BackupEndFunc { get; set; }
+        private static readonly string[] Pictures = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".tif", ".tiff", ".raw" };
+        private static readonly string[] Audio = { ".mp3", ".wav", ".wma", ".aac", ".flac", ".m4a", ".ogg" };
+        private static readonly string[] Videos = { ".avi", ".mp4", ".mov", ".wmv", ".mkv", ".mpg", ".mpeg" };
+        private static readonly string[] Documents = { ".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx", ".pdf", ".txt", ".rtf", ".odt", ".ods" };
+        private static readonly string[] Emails = { ".pst", ".ost", ".eml", ".msg", ".dbx" };
+        private static readonly string[] Financial = { ".qdf", ".qbw", ".ofx", ".qfx", ".tax" };
+
+        private volatile bool cancelled;
+
+        public Action<ErrorCode> BackupEndFunc { get; set; }
+
         public Action<int> BackupProgressFunc { get; set; }
+
         public Action BackupStartFunc { get; set; }
+
+        public void CancelBackup()
+        {
+            this.cancelled = true;
+        }
+
+        public void RestoreBackup(ProfileInfo profile, RestoreProfile restoreProfile)
+        {
+            this.cancelled = false;
+            this.BackupStartFunc?.Invoke();
+            var store = profile == null || string.IsNullOrEmpty(profile.DestinationFolder) ? null : Path.Combine(profile.DestinationFolder, profile.ProfileName ?? string.Empty);
+            if (store == null || !Directory.Exists(store) || string.IsNullOrEmpty(restoreProfile.DestinationFolder))
+            {
+                this.BackupEndFunc?.Invoke(ErrorCode.TargetMissing);
+                return;
+            }
+
+            var chosen = (restoreProfile.ListFiles ?? new List<object>()).Select(x => x is FileSystemInfo ? ((FileSystemInfo)x).FullName : Convert.ToString(x)).ToList();
+            var extensions = new List<string>();
+            if (restoreProfile.IsPicture) extensions.AddRange(Pictures);
+            if (restoreProfile.IsAudio) extensions.AddRange(Audio);
+            if (restoreProfile.IsVideo) extensions.AddRange(Videos);
+            if (restoreProfile.IsDocument) extensions.AddRange(Documents);
+            if (restoreProfile.IsEmail) extensions.AddRange(Emails);
+            if (restoreProfile.IsFinancial) extensions.AddRange(Financial);
+
+            var files = SavedFiles(store).Where(x => chosen.Any(c => IsAtOrUnder(x.Key, c)) || extensions.Contains(Path.GetExtension(x.Key).ToLowerInvariant())).ToList();
+            if (files.Count == 0)
+            {
+                this.BackupEndFunc?.Invoke(ErrorCode.Error);
+                return;
+            }
+
+            var result = ErrorCode.Success;
+            var target = Path.Combine(restoreProfile.DestinationFolder, profile.ProfileName ?? string.Empty);
+            for (int i = 0; i < files.Count; i++)
+            {
+                if (this.cancelled)
+                {
+                    this.BackupEndFunc?.Invoke(ErrorCode.BackupCanceled);
+                    return;
+                }
+
+                try
+                {
+                    var destination = Path.Combine(target, ArchiveIndex.StorePath(files[i].Key));
+                    Directory.CreateDirectory(Path.GetDirectoryName(destination));
+                    File.Copy(files[i].Value, destination, true);
+                }
+                catch (Exception)
+                {
+                    result = ErrorCode.Error;
+                }
+
+                this.BackupProgressFunc?.Invoke((i + 1) * 100 / files.Count);
+            }
+
+            this.BackupEndFunc?.Invoke(result);
+        }
+
+        // (original path, saved copy) of every file of the store.
+        private static List<KeyValuePair<string, string>> SavedFiles(string store)
+        {
+            var index = Directory.GetFiles(store, "*.inp").OrderBy(x => x).FirstOrDefault();
+            if (index != null)
+            {
+                return ArchiveIndex.Read(index);
+            }
+
+            return Directory.GetFiles(store, "*", SearchOption.AllDirectories)
+                .Select(x => new KeyValuePair<string, string>(ArchiveIndex.OriginalPath(x.Substring(store.TrimEnd('\\', '/').Length + 1)), x))
+                .ToList();
+        }
+
+        private static bool IsAtOrUnder(string path, string chosen)
+        {
+            chosen = chosen.TrimEnd('\\', '/');
+            return string.Equals(path, chosen, StringComparison.OrdinalIgnoreCase)
+                || path.StartsWith(chosen + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

@@ -1,17 +1,79 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using STUICore.Backup.SystemBackup;
-
+// Stands in for the system restore by restart: the recovery points are the factory image of the recovery
+// partition stand-in (Id 0), the recovery disc (Id -1) and the system-backup catalogue's points (their Id + 1, as
+// SystemRestoreMainViewModel numbers them). Selecting one records it in DataFolder\SystemRestore.xml;
+// RestartComputer records the restart request there and does not restart. Partition protection is a flag.
 namespace STUIComponents.SystemRestore
 {
+    using System;
+    using System.IO;
+    using System.Linq;
+    using System.Xml.Linq;
+    using STUICore.Backup.SystemBackup;
+    using STUICore.Core;
+
     public class RestoreHandler
     {
-        public RestoreHandler() { }
-        public Description GetFactoryRecoveryPointInfo() { throw new NotImplementedException(); }
-        public void RestartComputer() { }
-        public void SelectRecoveryPoint(int a0) { }
         public Action<bool, bool> GetSelectRecoveryPoint { get; set; }
-        public static void ProtectAllSystemDiskPartitions(bool a0) { }
+
+        public static bool SystemPartitionsProtected { get; private set; } = true;
+
+        public static void ProtectAllSystemDiskPartitions(bool protect)
+        {
+            SystemPartitionsProtected = protect;
+        }
+
+        public Description GetFactoryRecoveryPointInfo()
+        {
+            var factory = RecoveryPartition.Combine("Factory");
+            if (!Directory.Exists(factory))
+            {
+                return null;
+            }
+
+            return new Description { Id = 0, CreationDate = Directory.GetCreationTime(factory), Value = "Factory image" };
+        }
+
+        // Throws when the point does not exist (the caller then reports the failed selection).
+        public void SelectRecoveryPoint(int id)
+        {
+            var chain = id > 0 ? STImageManagement.LoadImageList().SelectMany(x => x.Chain).ToList() : new System.Collections.Generic.List<Description>();
+            Description point;
+            if (id == 0)
+            {
+                point = this.GetFactoryRecoveryPointInfo();
+            }
+            else if (id == -1)
+            {
+                point = new Description { Id = -1, Value = "Recovery disc", CreationDate = DateTime.Now };
+            }
+            else
+            {
+                point = chain.FirstOrDefault(x => x.Id == id - 1);
+            }
+
+            if (point == null)
+            {
+                this.GetSelectRecoveryPoint?.Invoke(false, false);
+                throw new InvalidOperationException("No recovery point " + id);
+            }
+
+            bool mostRecent = id != 0 && id != -1 && !chain.Any(x => x.CreationDate > point.CreationDate);
+            new XElement(
+                "SystemRestore",
+                new XAttribute("Id", id),
+                new XAttribute("Value", point.Value ?? string.Empty),
+                new XAttribute("CreationDate", point.CreationDate.ToString("o")),
+                new XAttribute("Restart", false)).Save(DataFolder.Combine("SystemRestore.xml"));
+            this.GetSelectRecoveryPoint?.Invoke(true, mostRecent);
+        }
+
+        public void RestartComputer()
+        {
+            var path = DataFolder.Combine("SystemRestore.xml");
+            var record = File.Exists(path) ? XElement.Load(path) : new XElement("SystemRestore");
+            record.SetAttributeValue("Restart", true);
+            record.SetAttributeValue("RestartRequested", DateTime.Now.ToString("o"));
+            record.Save(path);
+        }
     }
 }

@@ -1,13 +1,13 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-using System.IO;
-
+// The file-and-folder selection tree as the content view models use it (see STUIMvvmCommon.View.ItemViewModel).
 namespace eu_me_Class_Lib.IViewModel
 {
+    using System.Collections.Generic;
+    using System.IO;
+
     public interface IItemViewModel
     {
-        void DoDefaultPreSelectionItem(object a0);
-        void GetSelectedItems(ref List<FileSystemInfo> a0, ref List<FileSystemInfo> a1);
+        void DoDefaultPreSelectionItem(object parameter);
+
+        void GetSelectedItems(ref List<FileSystemInfo> selectedItems, ref List<FileSystemInfo> partlySelectedItems);
     }
 }
