@@ -9,6 +9,7 @@ namespace STUIViews
     using System.ComponentModel;
     using System.IO;
     using System.Linq;
+    using STCommonData.Context;
     using STUICore.Backup.Cdp;
     using STUICore.Backup.DataBackup;
     using STUICore.Core;
@@ -65,7 +66,7 @@ namespace STUIViews
             if (!this.cloudOnly)
             {
                 this.ReadDataBackup(sources);
-                this.ReadStore(sources, "Continuous protection", CdpArchive, () => CDPProfileManagement.LoadProfileInfo().DestinationFolder);
+                this.ReadStore(sources, "Continuous protection", CdpArchive, CdpStore);
             }
 
             this.ReadStore(sources, "Cloud", OnlineArchive, () => DataFolder.Combine("CloudStore"));
@@ -132,6 +133,18 @@ namespace STUIViews
             }
 
             this.OnPropertyChanged("SearchResult");
+        }
+
+        // The CDP store as IndexContentViewModel sets it in the work context, else the CDP profile's.
+        private static string CdpStore()
+        {
+            string store;
+            if (WorkContext.Instance.ContextSettings.TryGetValue("CDPTargetPath", out store) && !string.IsNullOrEmpty(store))
+            {
+                return store;
+            }
+
+            return CDPProfileManagement.LoadProfileInfo().DestinationFolder;
         }
 
         private static LBVolume VolumeOf(string path)

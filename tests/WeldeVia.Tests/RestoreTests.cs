@@ -1,0 +1,299 @@
+namespace WeldeVia.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using STCommonData.Context;
+    using STUIComponents.AppDrvRestore;
+    using STUIComponents.DataBackup;
+    using STUIComponents.DataRestore;
+    using STUICore;
+    using STUICore.Backup.DataBackup;
+    using STUICore.Core;
+    using STUICore.Restore.Common;
+    using STUIMvvmCommon.View;
+    using STUIMvvmCommon.ViewModel;
+    using STUIViews;
+    using WCFComm;
+    using WeldeVia.Implementation;
+    using WeldeVia.Implementation.Restore.Adr;
+    using WeldeVia.Implementation.Restore.Data;
+    using Xunit;
+
+    public class RestoreTests : IDisposable
+    {
+        private readonly string temp = Path.Combine(Path.GetTempPath(), "RestoreTests_" + Guid.NewGuid().ToString("N"));
+
+        public RestoreTests()
+        {
+            Directory.CreateDirectory(this.temp);
+            DataFolder.Path = Path.Combine(this.temp, "Data");
+            try { WorkContext.Instance.ContextSettings.Remove("CDPTargetPath"); } catch (NullReferenceException) { }
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(this.temp, true);
+        }
+
+        // D2: the search finds the saved files of the cloud and CDP stores, the checked ones go to the basket,
+        // and the engines the process screen uses copy them under the chosen folder.
+        [Fact]
+        public void D2_SearchedFilesOfCloudAndCdpStoresAreRestoredToChosenFolder()
+        {
+            var cloudFile = this.Original("docs", "report.txt");
+            var cdpFile = this.Original("work", "report-2.txt");
+            this.Save(DataFolder.Combine("CloudStore"), cloudFile, "cloud");
+            this.Save(Path.Combine(this.temp, "Cdp"), cdpFile, "cdp");
+            this.Save(DataFolder.Combine("CloudStore"), this.Original("docs", "other.txt"), "x");
+            WorkContext.Instance.ContextSettings["CDPTargetPath"] = Path.Combine(this.temp, "Cdp");
+
+            var index = new VMDataIndexManager();
+            index.SearchRoot.Query.FileNameConstraint = "report";
+            index.SearchRoot.RequestSearch();
+            Assert.Equal(2, index.SearchResult.SelectMany(x => x.Children).Count());
+
+            index.StartBuildRestoreList(true, true);
+            Assert.Empty(index.RestoreList);
+            index.SearchResult.ForEach(x => x.IsChecked = true);
+            index.StartBuildRestoreList(true, true);
+
+            var chosen = Directory.CreateDirectory(Path.Combine(this.temp, "Chosen")).FullName;
+            var settings = new DataRestoreSettingsViewModel(new FileRestorationProfile { VersionsToRestore = index.RestoreList });
+            settings.RestoreTargetPath = chosen;
+            settings.RestoreTargetType = RestoreTargetPathEnum.Custom;
+            Assert.True(settings.IsNextAllowed);
+
+            var profile = new FileRestorationProfile { VersionsToRestore = index.RestoreList, TargetPath = chosen };
+            foreach (var part in profile.SplitByArchivePath())
+            {
+                if (part.VersionsToRestore[0].Backup.ArchiveName == "ONLINE")
+                {
+                    new OnlineRecoveryHandler().RestoreFiles(part);
+                }
+                else
+                {
+                    new CDPRecoveryHandler().RestoreFiles(part);
+                }
+            }
+
+            Assert.Equal("cloud", File.ReadAllText(Path.Combine(chosen, StorePath(cloudFile))));
+            Assert.Equal("cdp", File.ReadAllText(Path.Combine(chosen, StorePath(cdpFile))));
+        }
+
+        // D3: the content of a browsed archive comes from its index file, and a file of it is restored to its place.
+        [Fact]
+        public void D3_BrowsedArchiveContentIsListedAndRestoredToOriginalLocation()
+        {
+            var archive = Path.Combine(this.temp, "Backup", "PROFILE_Mine");
+            var file = this.Original("docs", "plan.txt");
+            this.Save(archive, file, "saved");
+            File.WriteAllText(Path.Combine(archive, "PROFILE_Mine_FFB.inp"), file + Environment.NewLine);
+
+            RecoveryImageFileCollection content = null;
+            new PhSelectRecoveryHandler { EnumerateContentDoneFunc = x => content = x }.EnumerateFFBContent(archive, "PROFILE_Mine_FFB");
+            Assert.Equal(new[] { file }, content.Select(x => x.ArchiveFileName));
+
+            var version = new LBFileVersion
+            {
+                Backup = new LBBackup { ArchiveName = Path.Combine(archive, "PROFILE_Mine_FFB.inp"), TargetVolume = new LBVolume() },
+                File = new LBFile { Name = "plan.txt", ParentFolder = new LBFolder { FullPath = Path.GetDirectoryName(file) } }
+            };
+            var profile = new FileRestorationProfile { VersionsToRestore = new List<IFileVersion> { version }, TargetPath = "ORIGINAL_LOCATION" };
+            var ended = false;
+            new PhSelectRecoveryHandler { RestoreEndEvent = e => ended = true }.ExtractFiles(new RestorationFileCreator().CreateFileForRestoration(profile));
+
+            Assert.True(ended);
+            Assert.Equal("saved", File.ReadAllText(file));
+        }
+
+        // D4: the data-backup profile is restored to the destination: the chosen files and those of the chosen categories.
+        [Fact]
+        public void D4_DataProfileRestoresChosenFilesAndCategoriesToDestination()
+        {
+            var store = Path.Combine(this.temp, "Backup", "MyProfile");
+            var chosen = this.Original("docs", "a.txt");
+            var picture = this.Original("photos", "b.jpg");
+            var other = this.Original("music", "c.mp3");
+            this.Save(store, chosen, "a");
+            this.Save(store, picture, "b");
+            this.Save(store, other, "c");
+            var desktop = Path.Combine(this.temp, "Desktop");
+            var result = ErrorCode.Error;
+
+            new DataRestoreHandler { BackupEndFunc = x => result = x }.RestoreBackup(
+                new ProfileInfo { DestinationFolder = Path.Combine(this.temp, "Backup"), ProfileName = "MyProfile" },
+                new RestoreProfile { DestinationFolder = desktop, ListFiles = new List<object> { Path.GetDirectoryName(chosen) }, IsPicture = true });
+
+            Assert.Equal(ErrorCode.Success, result);
+            Assert.True(File.Exists(Path.Combine(desktop, "MyProfile", StorePath(chosen))));
+            Assert.True(File.Exists(Path.Combine(desktop, "MyProfile", StorePath(picture))));
+            Assert.False(File.Exists(Path.Combine(desktop, "MyProfile", StorePath(other))));
+
+            new DataRestoreHandler { BackupEndFunc = x => result = x }.RestoreBackup(
+                new ProfileInfo { DestinationFolder = Path.Combine(this.temp, "Missing"), ProfileName = "MyProfile" },
+                new RestoreProfile { DestinationFolder = desktop, ListFiles = new List<object> { chosen } });
+            Assert.Equal(ErrorCode.TargetMissing, result);
+        }
+
+        // D5: the counts and the lists of applications, drivers and utilities come from the recovery partition.
+        [Fact]
+        public void D5_AdrScreensListTheRecoveryPartitionItems()
+        {
+            foreach (var folder in new[] { "Applications/AppA", "Applications/AppB", "Drivers/Network/Lan", "Drivers/Sound/Audio", "Utilities/Tool" })
+            {
+                Directory.CreateDirectory(Path.Combine(DataFolder.Combine("RecoveryPartition"), folder));
+            }
+
+            var main = new AdrRestoreMainViewModel();
+            Assert.Equal(new[] { 2, 2, 1 }, new[] { main.AppsCount, main.DriversCount, main.UtilsCount });
+
+            var selection = ApplicationEnvironment.GetInstance().AppDrvRestoreUserSelection;
+            selection.RecoveryType = RecoveryType.Driver;
+            selection.DriverType = DriverType.Sound;
+            var list = new AdrListViewModel();
+            Assert.Single(list.ItemsList);
+            Assert.Same(list.ItemsList[0], list.SelectedItem);
+
+            Assert.Equal(STUIViews.Restore.ErrorCode.Error, new AppDrvHandler().InstallDriver(5));
+        }
+
+        // The view model's answer to the overwrite question: Continue replaces the file, Abort cancels the restore.
+        [Theory]
+        [InlineData(ResponseCode.Continue, "new", true)]
+        [InlineData(ResponseCode.Abort, "old", false)]
+        public void ExistingFileIsReplacedOnlyWhenTheAnswerIsContinue(ResponseCode answer, string expected, bool ended)
+        {
+            var file = this.Original("docs", "a.txt");
+            File.WriteAllText(file, "old");
+            var saved = Path.Combine(this.temp, "saved.txt");
+            File.WriteAllText(saved, "new");
+            bool cancelled = false, end = false;
+
+            this.Handler(e => e.ResponseCode = (byte)answer, () => cancelled = true, () => end = true)
+                .ExtractFiles(this.RestorationFile(RestorationTypeEnum.ByDate, "ORIGINAL_LOCATION", Tuple.Create(file, saved, DateTime.Now)));
+
+            Assert.Equal(expected, File.ReadAllText(file));
+            Assert.Equal(ended, end);
+            Assert.Equal(!ended, cancelled);
+        }
+
+        // A saved copy that is missing is reported (code 666) and the other files are still restored.
+        [Fact]
+        public void MissingSavedCopyIsReportedAndTheOthersAreRestored()
+        {
+            var saved = Path.Combine(this.temp, "saved.txt");
+            File.WriteAllText(saved, "x");
+            var errors = new List<string>();
+            var handler = new PhSelectRecoveryHandler { RestoreErrorEvent = e => errors.Add(e.ErrorCode) };
+
+            handler.ExtractFiles(this.RestorationFile(
+                RestorationTypeEnum.SelectedVersion,
+                Path.Combine(this.temp, "Out"),
+                Tuple.Create(this.Original("a", "gone.txt"), Path.Combine(this.temp, "gone.txt"), DateTime.Now),
+                Tuple.Create(this.Original("a", "here.txt"), saved, DateTime.Now)));
+
+            Assert.Equal(new[] { "666" }, errors);
+            Assert.True(File.Exists(Path.Combine(this.temp, "Out", StorePath(this.Original("a", "here.txt")))));
+        }
+
+        // ByDate restores the newest version; AllWithConflict keeps the existing file and adds the restored copy beside it.
+        [Fact]
+        public void RestorationTypeDecidesWhichVersionsAreWritten()
+        {
+            var file = this.Original("docs", "v.txt");
+            var older = Path.Combine(this.temp, "v1.txt");
+            var newer = Path.Combine(this.temp, "v2.txt");
+            File.WriteAllText(older, "v1");
+            File.WriteAllText(newer, "v2");
+            var versions = new[] { Tuple.Create(file, newer, new DateTime(2024, 2, 1)), Tuple.Create(file, older, new DateTime(2024, 1, 1)) };
+
+            new PhSelectRecoveryHandler().ExtractFiles(this.RestorationFile(RestorationTypeEnum.ByDate, "ORIGINAL_LOCATION", versions));
+            Assert.Equal("v2", File.ReadAllText(file));
+
+            new PhSelectRecoveryHandler().ExtractFiles(this.RestorationFile(RestorationTypeEnum.AllWithConflict, "ORIGINAL_LOCATION", versions));
+            Assert.Equal("v2", File.ReadAllText(file));
+            Assert.Equal(new[] { "v.txt", "v (2024-01-01 000000).txt", "v (2024-02-01 000000).txt" }.OrderBy(x => x), Directory.GetFiles(Path.GetDirectoryName(file)).Select(Path.GetFileName).OrderBy(x => x));
+        }
+
+        // The restore target: the original place is always allowed, a chosen folder only when it exists.
+        [Fact]
+        public void TargetFolderMustExistUnlessTheOriginalPlaceIsChosen()
+        {
+            var settings = new DataRestoreSettingsViewModel(new FileRestorationProfile());
+            settings.RestoreTargetPath = Path.Combine(this.temp, "Nowhere");
+            settings.RestoreTargetType = RestoreTargetPathEnum.Custom;
+            Assert.False(settings.IsNextAllowed);
+
+            settings.RestoreTargetType = RestoreTargetPathEnum.Origin;
+            Assert.True(settings.IsNextAllowed);
+            Assert.Equal(RestorationTypeEnum.ByDate, settings.RestoreTypeListEx.Single(x => x.IsSelected).RestoreTypeEnum);
+        }
+
+        // The selection tree: checking a folder checks what it holds, a partly checked folder is undetermined,
+        // and the selection is the checked files and whole folders.
+        [Fact]
+        public void SelectionTreeChecksFollowParentsAndChildren()
+        {
+            var docs = Directory.CreateDirectory(Path.Combine(this.temp, "Tree", "docs")).FullName;
+            File.WriteAllText(Path.Combine(docs, "a.txt"), "a");
+            File.WriteAllText(Path.Combine(docs, "b.txt"), "b");
+            var root = new ItemViewModel(new DirectoryInfo(Path.Combine(this.temp, "Tree")), null);
+            var folder = root.Children.Single();
+
+            folder.Children.First().IsChecked = true;
+            Assert.Null(folder.IsChecked);
+            Assert.Null(root.IsChecked);
+
+            folder.Children.Last().IsChecked = true;
+            Assert.True(root.IsChecked);
+
+            folder.Children.First().IsChecked = false;
+            List<FileSystemInfo> selected = null, partly = null;
+            root.GetSelectedItems(ref selected, ref partly);
+            Assert.Equal(new[] { "b.txt" }, selected.Select(x => x.Name));
+            Assert.Equal(new[] { "Tree", "docs" }, partly.Select(x => x.Name));
+        }
+
+        private static string StorePath(string original)
+        {
+            return original.Replace(":", string.Empty).TrimStart('\\', '/');
+        }
+
+        private string Original(string folder, string name)
+        {
+            return Path.Combine(Directory.CreateDirectory(Path.Combine(this.temp, "Machine", folder)).FullName, name);
+        }
+
+        private void Save(string store, string original, string content)
+        {
+            var path = Path.Combine(store, StorePath(original));
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, content);
+        }
+
+        private PhSelectRecoveryHandler Handler(Action<RestoreOverWriteFileInformationeventArgs> overwrite, Action cancelled, Action ended)
+        {
+            return new PhSelectRecoveryHandler { RestoreOverwrite = overwrite, Cancelled = e => cancelled(), RestoreEndEvent = e => ended() };
+        }
+
+        // A restoration file as RestorationFileCreator writes it: (original path, saved copy, date) per version.
+        private string RestorationFile(RestorationTypeEnum type, string target, params Tuple<string, string, DateTime>[] versions)
+        {
+            var profile = new FileRestorationProfile { RestorationType = type, TargetPath = target };
+            foreach (var version in versions)
+            {
+                profile.VersionsToRestore.Add(new LBFileVersion
+                {
+                    Backup = new LBBackup { ArchiveName = "archive" },
+                    BackupPath = version.Item2,
+                    ModificationDateTime = version.Item3,
+                    File = new LBFile { Name = Path.GetFileName(version.Item1), ParentFolder = new LBFolder { FullPath = Path.GetDirectoryName(version.Item1) } }
+                });
+            }
+
+            return new RestorationFileCreator().CreateFileForRestoration(profile);
+        }
+    }
+}
