@@ -143,7 +143,7 @@ namespace WeldeVia.Tests
         {
             foreach (var folder in new[] { "Applications/AppA", "Applications/AppB", "Drivers/Network/Lan", "Drivers/Sound/Audio", "Utilities/Tool" })
             {
-                Directory.CreateDirectory(Path.Combine(DataFolder.Combine("RecoveryPartition"), folder));
+                Directory.CreateDirectory(Path.Combine(DataFolder.Combine("RecoveryPartition", "ADR"), folder));
             }
 
             var main = new AdrRestoreMainViewModel();

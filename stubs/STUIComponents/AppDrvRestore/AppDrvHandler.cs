@@ -1,6 +1,6 @@
 // Stands in for the application / driver / utility reinstallation from the recovery partition: the items are
-// the entries of the recovery partition stand-in's "Applications", "Drivers\<type>" and "Utilities" folders
-// (see STUIComponents.SystemRestore.RecoveryPartition); installing one records it in DataFolder\AdrInstalled.txt.
+// the entries of the recovery partition stand-in's "ADR\Applications", "ADR\Drivers\<type>" and "ADR\Utilities"
+// folders (see STUIComponents.SystemRestore.RecoveryPartition); installing one records it in DataFolder\AdrInstalled.txt.
 namespace STUIComponents.AppDrvRestore
 {
     using System;
@@ -95,7 +95,7 @@ namespace STUIComponents.AppDrvRestore
 
         private static List<string> Entries(params string[] folder)
         {
-            var path = RecoveryPartition.Combine(folder);
+            var path = RecoveryPartition.Combine(new[] { "ADR" }.Concat(folder).ToArray());
             return Directory.Exists(path) ? Directory.GetFileSystemEntries(path).OrderBy(x => x, StringComparer.OrdinalIgnoreCase).ToList() : new List<string>();
         }
 

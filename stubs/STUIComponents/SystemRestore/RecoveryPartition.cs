@@ -1,10 +1,12 @@
 // Stands in for the machine's hidden recovery partition: a folder (app setting "RecoveryPartitionFolder",
-// by default DataFolder\RecoveryPartition) holding "Factory\" (the factory image), "Applications\<name>",
-// "Drivers\<Network|Input|Printer|Display|Sound|Others>\<name>" and "Utilities\<name>".
+// by default DataFolder\RecoveryPartition) holding the factory image (every file but those of "OsMedia" and "ADR"),
+// and in "ADR": "Applications\<name>", "Drivers\<Network|Input|Printer|Display|Sound|Others>\<name>", "Utilities\<name>".
 namespace STUIComponents.SystemRestore
 {
     using System;
     using System.Configuration;
+    using System.IO;
+    using System.Linq;
     using STUICore.Core;
 
     internal static class RecoveryPartition
@@ -15,6 +17,17 @@ namespace STUIComponents.SystemRestore
             {
                 var setting = ConfigurationManager.AppSettings["RecoveryPartitionFolder"];
                 return string.IsNullOrEmpty(setting) ? DataFolder.Combine("RecoveryPartition") : Environment.ExpandEnvironmentVariables(setting);
+            }
+        }
+
+        public static bool HasFactoryImage
+        {
+            get
+            {
+                var folder = Folder;
+                return Directory.Exists(folder)
+                    && (Directory.GetFiles(folder).Length > 0
+                        || Directory.GetDirectories(folder).Any(x => !new[] { "OsMedia", "ADR" }.Contains(Path.GetFileName(x), StringComparer.OrdinalIgnoreCase) && Directory.GetFiles(x, "*", SearchOption.AllDirectories).Length > 0));
             }
         }
 

@@ -24,13 +24,12 @@ namespace STUIComponents.SystemRestore
 
         public Description GetFactoryRecoveryPointInfo()
         {
-            var factory = RecoveryPartition.Combine("Factory");
-            if (!Directory.Exists(factory))
+            if (!RecoveryPartition.HasFactoryImage)
             {
                 return null;
             }
 
-            return new Description { Id = 0, CreationDate = Directory.GetCreationTime(factory), Value = "Factory image" };
+            return new Description { Id = 0, CreationDate = Directory.GetCreationTime(RecoveryPartition.Folder), Value = "Factory image" };
         }
 
         // Throws when the point does not exist (the caller then reports the failed selection).
