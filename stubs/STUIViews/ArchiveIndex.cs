@@ -36,7 +36,9 @@ namespace STUIViews
             {
                 foreach (var entry in Read(indexPath))
                 {
-                    if (string.Equals(entry.Key, originalPath, StringComparison.OrdinalIgnoreCase))
+                    // a system backup's index names its files without the drive letter (":\Users\...")
+                    if (string.Equals(entry.Key, originalPath, StringComparison.OrdinalIgnoreCase)
+                        || (entry.Key.StartsWith(":") && string.Equals(entry.Key, originalPath.Substring(1), StringComparison.OrdinalIgnoreCase)))
                     {
                         return entry.Value;
                     }
