@@ -1,10 +1,14 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
+using STUICore.Core;
 
 namespace DsProtectionIndex.ProtectionIndexItems
 {
-    public class CloudActivationProtectionIndeItem
+    // The cloud backup account activated on this machine.
+    public class CloudActivationProtectionIndeItem : ProtectionIndexItem
     {
+        public CloudActivationProtectionIndeItem(int availablePoint, Func<bool> isAvailable, Func<double> completion)
+            : base(ProtectionIndexType.CloudActivation, availablePoint, isAvailable, completion)
+        {
+        }
     }
 }

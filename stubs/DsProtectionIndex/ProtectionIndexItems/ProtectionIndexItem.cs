@@ -1,16 +1,36 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
-using System.Windows;
 using STUICore.Core;
 
 namespace DsProtectionIndex.ProtectionIndexItems
 {
+    // One recommended protection: the points it gives once done, whether this machine offers it, and the points earned now
+    // (its share done, from 0 to 1, times its points).
     public class ProtectionIndexItem
     {
-        public object AvailablePoint { get; set; }
-        public bool IsAvailable { get; set; }
-        public object Point { get; set; }
-        public ProtectionIndexType Type { get; set; }
+        private readonly Func<bool> isAvailable;
+
+        private readonly Func<double> completion;
+
+        public ProtectionIndexItem(ProtectionIndexType type, int availablePoint, Func<bool> isAvailable, Func<double> completion)
+        {
+            this.Type = type;
+            this.AvailablePoint = availablePoint;
+            this.isAvailable = isAvailable;
+            this.completion = completion;
+        }
+
+        public ProtectionIndexType Type { get; private set; }
+
+        public int AvailablePoint { get; private set; }
+
+        public int Point { get; private set; }
+
+        public bool IsAvailable { get; private set; }
+
+        public void Refresh()
+        {
+            this.IsAvailable = this.isAvailable();
+            this.Point = this.IsAvailable ? (int)Math.Round(this.AvailablePoint * Math.Min(1, Math.Max(0, this.completion()))) : 0;
+        }
     }
 }

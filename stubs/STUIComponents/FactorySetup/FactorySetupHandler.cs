@@ -1,25 +1,93 @@
-// SKELETON (generated from the inventory): to be written for real.
+// STAND-IN for the factory setup tool (split of the factory image, configuration of the recovery environment). The factory
+// image is read in the folder that plays the recovery partition (see STUICore.RecoveryMedia.RecoveryPartition): a "*.wim"
+// too large for a FAT32 USB medium is split into "*.swm" parts, and "WinRE.cfg" lists the parts the recovery environment uses.
 using System;
-using System.Collections.Generic;
-using STUIComponents.DataBackup;
-using STUIComponents.Indexer;
-using STUIComponents.RecoveryMedia;
-using STUIComponents.RescueDisk;
-using STUIComponents.SystemBackup;
-using STUIComponents.Upgrade;
-using STUIViews.Restore;
+using System.IO;
+using System.Linq;
+using STUICore.RecoveryMedia;
 
 namespace STUIComponents.FactorySetup
 {
     public class FactorySetupHandler
     {
-        public FactorySetupHandler() { }
-        public void SplitBaseWim() { }
-        public void WinReCfg() { }
-        public int ErrorCode { get; set; }
-        public FactorySetupHandler.ProgessionReportCallBack ProgessionReport { get; set; }
-        public static bool IsWimTooLarge() { throw new NotImplementedException(); }
+        // Largest file a FAT32 medium holds.
+        private const long MaxWimSize = uint.MaxValue;
 
-        public delegate void ProgessionReportCallBack(int a0);
+        public delegate void ProgessionReportCallBack(int progression);
+
+        public int ErrorCode { get; private set; }
+
+        public ProgessionReportCallBack ProgessionReport { get; set; }
+
+        public static bool IsWimTooLarge()
+        {
+            var folder = RecoveryPartition.Folder;
+            return Directory.Exists(folder) && Directory.GetFiles(folder, "*.wim").Any(f => new FileInfo(f).Length > MaxWimSize);
+        }
+
+        public void SplitBaseWim()
+        {
+            if (!Directory.Exists(RecoveryPartition.Folder))
+            {
+                this.ErrorCode = 2;
+                return;
+            }
+
+            try
+            {
+                foreach (var wim in Directory.GetFiles(RecoveryPartition.Folder, "*.wim").Where(f => new FileInfo(f).Length > MaxWimSize))
+                {
+                    this.Split(wim);
+                    File.Delete(wim);
+                }
+            }
+            catch (IOException)
+            {
+                this.ErrorCode = 1;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                this.ErrorCode = 5;
+            }
+        }
+
+        public void WinReCfg()
+        {
+            if (this.ErrorCode != 0)
+            {
+                return;
+            }
+
+            var parts = Directory.GetFiles(RecoveryPartition.Folder, "*.swm").Select(Path.GetFileName).OrderBy(p => p.Length).ThenBy(p => p);
+            File.WriteAllLines(Path.Combine(RecoveryPartition.Folder, "WinRE.cfg"), parts);
+        }
+
+        // base.wim -> base.swm, base2.swm, base3.swm ... each at most MaxWimSize bytes.
+        private void Split(string wim)
+        {
+            var name = Path.Combine(Path.GetDirectoryName(wim), Path.GetFileNameWithoutExtension(wim));
+            var buffer = new byte[1 << 20];
+            using (var source = File.OpenRead(wim))
+            {
+                int part = 1;
+                while (source.Position < source.Length)
+                {
+                    using (var target = File.Create(part == 1 ? name + ".swm" : name + part + ".swm"))
+                    {
+                        int read;
+                        while (target.Length < MaxWimSize && (read = source.Read(buffer, 0, (int)Math.Min(buffer.Length, MaxWimSize - target.Length))) > 0)
+                        {
+                            target.Write(buffer, 0, read);
+                            if (this.ProgessionReport != null)
+                            {
+                                this.ProgessionReport((int)(source.Position * 100 / source.Length));
+                            }
+                        }
+                    }
+
+                    part++;
+                }
+            }
+        }
     }
 }

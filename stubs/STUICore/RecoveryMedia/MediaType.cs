@@ -1,16 +1,18 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
 
 namespace STUICore.RecoveryMedia
 {
+    // Kind of medium; a rewritable disc carries both rewritable bits (DVDPLUSRW).
+    [Flags]
     public enum MediaType
     {
-        DVDPLUSRW,
-        DvdPlusRw,
-        DvdRw,
-        NOTHING,
-        NoMedia,
-        None,
+        None = 0,
+        NOTHING = None,
+        NoMedia = 0x1,
+        Dvd = 0x2,
+        DvdRw = 0x4,
+        DvdPlusRw = 0x8,
+        DVDPLUSRW = DvdRw | DvdPlusRw,
+        Usb = 0x10
     }
 }

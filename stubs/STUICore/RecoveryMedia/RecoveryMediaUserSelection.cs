@@ -1,13 +1,10 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.RecoveryMedia
 {
+    // What the user chose for the recovery media being created: USB or optical, and the drive.
     public class RecoveryMediaUserSelection
     {
-        public RecoveryMediaUserSelection() { }
         public bool IsUsb { get; set; }
+
         public RmcDrvInfo SelectedDrive { get; set; }
     }
 }

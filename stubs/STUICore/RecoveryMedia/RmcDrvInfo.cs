@@ -1,23 +1,34 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
+using System.ComponentModel;
 using STUICore.Core;
-using STUIViews;
 
 namespace STUICore.RecoveryMedia
 {
-    public class RmcDrvInfo : DrvInfo
+    // A drive that can receive recovery media (USB drive or optical drive) and what the medium in it allows.
+    public class RmcDrvInfo : DrvInfo, INotifyPropertyChanged
     {
-        public RmcDrvInfo() { }
-        public bool CompareDriveLetter(DrvInfo a0) { throw new NotImplementedException(); }
-        public void NotifyProperties() { }
-        public long Capacity { get; set; }
-        public object DeviceIndex { get; set; }
-        public string DriveLetter { get; set; }
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public string DriveName { get; set; }
-        public bool MediaAllowed { get; set; }
-        public MediaStatus MediaStatus { get; set; }
+
+        public long Capacity { get; set; }
+
+        public int DeviceIndex { get; set; }
+
         public MediaType MediaType { get; set; }
-        public object TotalMedia { get; set; }
+
+        public MediaStatus MediaStatus { get; set; }
+
+        public bool MediaAllowed { get; set; }
+
+        public int TotalMedia { get; set; }
+
+        public void NotifyProperties()
+        {
+            var handler = this.PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(string.Empty));
+            }
+        }
     }
 }

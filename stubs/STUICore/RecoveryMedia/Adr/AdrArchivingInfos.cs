@@ -1,12 +1,22 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
 using System.Collections.Generic;
-using STUIViews;
+using System.Linq;
 
 namespace STUICore.RecoveryMedia.Adr
 {
+    // The applications and drivers of the recovery partition and their archiving to media (kept in the data folder).
     public class AdrArchivingInfos
     {
-        public List<DescItem> GetOverArchiveLimitItems() { throw new NotImplementedException(); }
+        public AdrArchivingInfos()
+        {
+            this.Items = new List<DescItem>();
+        }
+
+        public List<DescItem> Items { get; set; }
+
+        // Items archived as often as allowed: they are no longer burnt, only their disk space can be recovered.
+        public List<DescItem> GetOverArchiveLimitItems()
+        {
+            return this.Items.Where(i => !i.Deleted && i.ArchivingEvents.Count >= AdrArchiveCountManagement.ArchiveLimit).ToList();
+        }
     }
 }

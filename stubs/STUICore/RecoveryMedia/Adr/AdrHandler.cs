@@ -1,13 +1,19 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
+using System.Linq;
 using STUIComponents.RecoveryMedia;
 
 namespace STUICore.RecoveryMedia.Adr
 {
+    // Disk space taken by the applications and drivers already archived to media (the space a recovery frees).
     public class AdrHandler
     {
-        public AdrHandler(DeviceType a0) { }
-        public object GetContentSize() { throw new NotImplementedException(); }
+        public AdrHandler(DeviceType deviceType)
+        {
+        }
+
+        public long GetContentSize()
+        {
+            return AdrArchiveCountManagement.GetAdrArchivingInfos().GetOverArchiveLimitItems()
+                .Sum(i => RecoveryPartition.GetSize(AdrArchiveCountManagement.GetFolder(i)));
+        }
     }
 }
