@@ -1,11 +1,8 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace ShellLib
 {
+    // The place of the folder dialog where a filter of the shown drives is set.
     public interface IFolderFilterSite
     {
-        void SetFilter(StfFilter a0);
+        void SetFilter(StfFilter filter);
     }
 }

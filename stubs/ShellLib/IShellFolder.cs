@@ -1,11 +1,10 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
 
 namespace ShellLib
 {
+    // A shell folder that names the items ("pidl") the folder dialog reports.
     public interface IShellFolder
     {
-        void GetDisplayNameOf(IntPtr a0, uint a1, ref ShellApi.STRRET a2);
+        void GetDisplayNameOf(IntPtr pidl, uint flags, ref ShellApi.STRRET name);
     }
 }

@@ -1,20 +1,24 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
 
 namespace ShellLib
 {
     public static class ShellApi
     {
-        public static void StrRetToBSTR(ref ShellApi.STRRET a0, IntPtr a1, ref string a2) { }
-
+        // Roots of the folder dialog.
         public enum CSIDL
         {
-            CSIDL_DESKTOP,
+            CSIDL_DESKTOP = 0x0000
         }
 
+        // A display name handed back by a shell folder.
         public struct STRRET
         {
+            public string Value;
+        }
+
+        public static void StrRetToBSTR(ref STRRET strret, IntPtr pidl, ref string name)
+        {
+            name = strret.Value;
         }
     }
 }

@@ -1,11 +1,9 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
 
 namespace ShellLib
 {
     public static class ShellGUIDs
     {
-        public static Guid IID_IFolderFilterSite;
+        public static Guid IID_IFolderFilterSite = new Guid("C0A651F5-B48B-11d2-B5ED-006097C686F6");
     }
 }

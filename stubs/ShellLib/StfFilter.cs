@@ -1,11 +1,28 @@
-// SKELETON (generated from the inventory): to be written for real.
 using System;
-using System.Collections.Generic;
+using System.IO;
 
 namespace ShellLib
 {
+    // Which folders the folder dialog accepts: removable and network drives only when asked for.
     public class StfFilter
     {
-        public StfFilter() { }
+        public bool ShowRemovableDrive { get; set; }
+
+        public bool ShowNetworkDrive { get; set; }
+
+        public bool ShouldShow(string path)
+        {
+            DriveType type;
+            try
+            {
+                type = new DriveInfo(Path.GetPathRoot(path)).DriveType;
+            }
+            catch (ArgumentException)
+            {
+                return true;
+            }
+
+            return (type != DriveType.Removable || this.ShowRemovableDrive) && (type != DriveType.Network || this.ShowNetworkDrive);
+        }
     }
 }

@@ -1,11 +1,10 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUIComponents.Upgrade
 {
+    // Answer of the licence server to a Premium key.
     public enum ErrorCode
     {
         Success,
+        InvalidKey,
+        KeyRefused
     }
 }

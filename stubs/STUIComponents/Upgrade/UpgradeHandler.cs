@@ -1,17 +1,44 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
+// STAND-IN for the licence server and the Premium licence of this machine. The server refuses every key: a malformed key
+// (not four groups of five letters or digits joined by "-") is InvalidKey, a well-formed one KeyRefused. The machine is
+// never Premium: only a test's own call on SetUpgradedForTests changes that. Key1 is the machine key the computer holds.
+using System.Text.RegularExpressions;
+using STUICore.Core;
 
 namespace STUIComponents.Upgrade
 {
     public class UpgradeHandler
     {
-        public UpgradeHandler() { }
-        public void GetKey1() { }
-        public ErrorCode UpgradeComputer(string a0) { throw new NotImplementedException(); }
-        public UpgradeHandler.GetKey1Event GetKey1Handler { get; set; }
-        public static bool IsSystemUpgraded() { throw new NotImplementedException(); }
+        private static readonly Regex KeyForm = new Regex("^[A-Z0-9]{5}(-[A-Z0-9]{5}){3}$");
 
-        public delegate void GetKey1Event(string a0);
+        private static bool upgraded;
+
+        public delegate void GetKey1Event(string key1);
+
+        public GetKey1Event GetKey1Handler { get; set; }
+
+        public static bool IsSystemUpgraded()
+        {
+            return upgraded;
+        }
+
+        // For tests only: nothing in the program calls it.
+        public static void SetUpgradedForTests(bool value)
+        {
+            upgraded = value;
+        }
+
+        public void GetKey1()
+        {
+            var key1 = new ComputerDataCollector().GetKey1() ?? string.Empty;
+            if (this.GetKey1Handler != null)
+            {
+                this.GetKey1Handler(key1);
+            }
+        }
+
+        public ErrorCode UpgradeComputer(string key2)
+        {
+            return key2 != null && KeyForm.IsMatch(key2) ? ErrorCode.KeyRefused : ErrorCode.InvalidKey;
+        }
     }
 }

@@ -1,11 +1,7 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace Microsoft.WindowsAPICodePack.Shell
 {
     public enum DisplayNameType
     {
-        Default,
+        Default
     }
 }

@@ -1,9 +1,6 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace Microsoft.WindowsAPICodePack.Shell
 {
+    // A folder of a Windows library.
     public class ShellFileSystemFolder
     {
         public string Path { get; set; }

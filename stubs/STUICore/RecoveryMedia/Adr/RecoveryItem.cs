@@ -1,11 +1,8 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUICore.RecoveryMedia.Adr
 {
+    // An application, driver or utility of the recovery partition that can be reinstalled, by its index in the list.
     public class RecoveryItem
     {
-        public object Index { get; set; }
+        public int Index { get; set; }
     }
 }

@@ -1,16 +1,18 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
 using WCFComm;
 
 namespace eu.velrabex.windows.progress
 {
+    // Progress of the restore of one file from the cloud.
     public class OLRestoreProgressEventArgs
     {
-        public string FileName { get; set; }
-        public ValueType ProgressBytes { get; set; }
-        public float ProgressPct { get; set; }
-        public ulong ProgressRangeBytes { get; set; }
         public RestoreStep Step { get; set; }
+
+        public string FileName { get; set; }
+
+        public ulong ProgressBytes { get; set; }
+
+        public ulong ProgressRangeBytes { get; set; }
+
+        public float ProgressPct { get; set; }
     }
 }
