@@ -33,7 +33,7 @@ namespace STUICore.RecoveryMedia.Adr
             var infos = GetAdrArchivingInfos();
             if (Directory.Exists(RecoveryPartition.AdrFolder))
             {
-                foreach (var name in Directory.GetDirectories(RecoveryPartition.AdrFolder).Select(Path.GetFileName))
+                foreach (var name in Directory.GetDirectories(RecoveryPartition.AdrFolder).Select(Path.GetFileName).OrderBy(n => n))
                 {
                     if (!infos.Items.Any(i => string.Equals(i.Desc, name, StringComparison.OrdinalIgnoreCase)))
                     {

@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DsProtectionIndex.Core;
+using STUIComponents.RecoveryMedia;
+using STUIComponents.Upgrade;
+using STUICore.Core;
+using STUICore.RecoveryMedia;
+using STUICore.RecoveryMedia.Adr;
+using STUICore.RecoveryMedia.OsMedia;
+using STUICore.RecoveryMedia.Rmc;
+using TranslateFrmk;
+using WeldeVia;
+using WeldeVia.Implementation.Common.Burning;
+using WeldeVia.Implementation.ProtectionIndex;
+using WeldeVia.Implementation.RecoveryMedia.ADR;
+using Xunit;
+using ErrorCode = STUIComponents.RecoveryMedia.ErrorCode;
+using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
+
+namespace WeldeVia.Tests
+{
+    // Recovery media (E1-E3), Premium licence (G1-G3) and protection score (H2). The media creation, upgrade and Home
+    // view models hold WPF fields (Visibility, CommandBindingCollection, FlowDirection) and cannot load under Mono:
+    // their work is driven here the way they drive it.
+    [Collection("DataFolder")]
+    public class MediaTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "media-" + Guid.NewGuid().ToString("N"));
+
+        private readonly List<string> messages = new List<string>();
+
+        public MediaTests()
+        {
+            DataFolder.Path = Path.Combine(this.root, "data");
+            UpgradeHandler.SetUpgradedForTests(false);
+            var shown = this.messages;
+            ViewModelFactory.ShowMessageBox = (caption, buttons, callback) =>
+            {
+                lock (shown)
+                {
+                    shown.Add(caption);
+                }
+            };
+        }
+
+        private static string RecoveryPartition
+        {
+            get { return DataFolder.Combine("RecoveryPartition"); }
+        }
+
+        public void Dispose()
+        {
+            UpgradeHandler.SetUpgradedForTests(false);
+            if (Directory.Exists(this.root))
+            {
+                Directory.Delete(this.root, true);
+            }
+        }
+
+        [Fact]
+        public void E1_RecoveryMediaIsWrittenToTheUsbDriveAndItsCreationsAreCapped()
+        {
+            Write(RecoveryPartition, "base.wim", 3000);
+            Write(Path.Combine(RecoveryPartition, "Tools"), "tool.exe", 500);
+            var usb = Write(Path.Combine(this.root, "usb"), "old.txt", 10);
+
+            Assert.True(new WeldeVia.Implementation.RecoveryMedia.RMC.DeviceTypeSelectionViewModel().CanSelect);
+            for (int i = 0; i < RmcManagement.LimitCount(); i++)
+            {
+                // What the media creation view model runs, then does on success.
+                var steps = new List<string>();
+                var handler = new RecoveryMediaHandler { BurningNotifier = Notifier(steps) };
+                handler.SetDeviceType(DeviceType.Usb);
+                var drive = new RmcDrvInfo { DriveLetter = usb };
+                Assert.Same(ErrorCode.Success, handler.StartArchiving(drive, ArchiverMode.Large));
+                Assert.Equal(new[] { "init", "copy", "copied", "burn", "verify" }, steps);
+                RmcManagement.CreateRmcFlags();
+            }
+
+            Assert.Equal(3000, new FileInfo(Path.Combine(usb, "base.wim")).Length);
+            Assert.True(File.Exists(Path.Combine(usb, "Tools", "tool.exe")));
+            Assert.False(File.Exists(Path.Combine(usb, "old.txt")));
+
+            Assert.False(new WeldeVia.Implementation.RecoveryMedia.RMC.DeviceTypeSelectionViewModel().CanSelect);
+            Assert.Contains(string.Format(GenericTranslateManager.GetInstance().getValueByKey("IDS_RMC_136_BIS"), RmcManagement.LimitCount()), this.messages);
+        }
+
+        [Fact]
+        public void E2_OsMediaIsOfferedUntilItsMediaIsCreatedUnlessKept()
+        {
+            Write(Path.Combine(RecoveryPartition, "OsMedia"), "install.wim", 800);
+            var dvd = Directory.CreateDirectory(Path.Combine(this.root, "dvd")).FullName;
+            Assert.True(OsMediaManagement.OsMediaAvailable(false));
+
+            var handler = new RecoveryMediaHandler();
+            handler.SetDeviceType(DeviceType.Odd);
+            handler.StartMediaDetection(ArchiverMode.ArchiverModeRead);
+            var drive = new RmcDrvInfo { DriveLetter = dvd };
+            Assert.True(handler.GetMediaInformation(ref drive));
+            Assert.Equal(MediaStatus.Blank, drive.MediaStatus);
+            Assert.True(drive.MediaAllowed);
+            Assert.Equal(800, handler.GetContentSize());
+
+            Assert.Same(ErrorCode.Success, handler.StartArchiving(drive, ArchiverMode.REMOTE_RECOVERY_MEDIA));
+            Assert.True(File.Exists(Path.Combine(dvd, "install.wim")));
+            Assert.True(OsMediaManagement.OsMediaAvailable(true));
+            Assert.False(OsMediaManagement.OsMediaAvailable(false));
+
+            // A written disc is no longer a blank medium.
+            Assert.True(handler.GetMediaInformation(ref drive));
+            Assert.Equal(MediaStatus.Written, drive.MediaStatus);
+            Assert.False(drive.MediaAllowed);
+        }
+
+        [Fact]
+        public void E3_ArchivedAppsAndDriversAreExcludedThenTheirSpaceIsRecovered()
+        {
+            Write(Path.Combine(RecoveryPartition, "ADR", "Audio driver"), "setup.exe", 700);
+            Write(Path.Combine(RecoveryPartition, "ADR", "Office"), "setup.exe", 300);
+            AdrArchiveCountManagement.InitFile();
+            AdrArchiveCountManagement.ScanForAppsDrivers();
+            Assert.Equal(2, AdrArchiveCountManagement.GetAdrArchivingInfos2Burn().Count);
+
+            var usb = Directory.CreateDirectory(Path.Combine(this.root, "usb")).FullName;
+            var handler = new RecoveryMediaHandler();
+            handler.StartMediaDetection(ArchiverMode.WinRE);
+            Assert.Equal(1000, handler.GetContentSize());
+            Assert.Same(ErrorCode.Success, handler.StartArchiving(new RmcDrvInfo { DriveLetter = usb }, ArchiverMode.Usb));
+            Assert.True(File.Exists(Path.Combine(usb, "ADR", "Office", "setup.exe")));
+            var burnt = new DateTime(2026, 3, 4, 5, 6, 7);
+            AdrArchiveCountManagement.IncrementAdrArchivingCount(burnt);
+            Assert.Empty(AdrArchiveCountManagement.GetAdrArchivingInfos2Burn());
+
+            var excluded = new ExcludedViewViewModel();
+            Assert.Equal(new[] { "Audio driver", "Office" }, excluded.ExcludedList.Select(i => i.Description));
+            Assert.Equal(burnt.ToString(System.Globalization.CultureInfo.InvariantCulture), excluded.ExcludedList[0].LastArchivingDate);
+
+            // What the recover-space screen runs (it cannot load under Mono: its callback type nests in the WPF MainWindow).
+            Assert.True(AdrArchiveCountManagement.DeleteAdrContent());
+            Assert.False(Directory.Exists(Path.Combine(RecoveryPartition, "ADR", "Office")));
+            Assert.Empty(AdrArchiveCountManagement.GetAdrArchivingInfos().GetOverArchiveLimitItems());
+        }
+
+        [Fact]
+        public void G1_G2_G3_TheLicenceServerRefusesEveryKeyAndTheMachineStaysUnpaid()
+        {
+            var upgrade = new UpgradeHandler();
+            Assert.Equal(STUIComponents.Upgrade.ErrorCode.KeyRefused, upgrade.UpgradeComputer("ABCDE-12345-FGHIJ-67890"));
+            Assert.Equal(STUIComponents.Upgrade.ErrorCode.InvalidKey, upgrade.UpgradeComputer("ABCDE-12345-FGHIJ"));
+            Assert.Equal(STUIComponents.Upgrade.ErrorCode.InvalidKey, upgrade.UpgradeComputer("abcde-12345-fghij-67890"));
+            Assert.Equal(STUIComponents.Upgrade.ErrorCode.InvalidKey, upgrade.UpgradeComputer(string.Empty));
+            Assert.False(UpgradeHandler.IsSystemUpgraded());
+
+            string key1 = null;
+            new UpgradeHandler { GetKey1Handler = k => key1 = k }.GetKey1();
+            Assert.NotNull(key1);
+        }
+
+        [Fact]
+        public void H2_TheProtectionScoreSumsThePointsOfWhatIsDone()
+        {
+            var environment = SystemEnvironment.GetInstance();
+            bool good = environment.GoodSystemEnvironment;
+            var cdp = new[] { "LocalCDPEnabled", "OnlineCDPEnabled" }.ToDictionary(v => v, RegistryHelper.ReadInRegistryDataSafe);
+            try
+            {
+                environment.GoodSystemEnvironment = true;
+                RegistryHelper.WriteInRegistryDataSafe("LocalCDPEnabled", "False");
+                RegistryHelper.WriteInRegistryDataSafe("OnlineCDPEnabled", "False");
+                Write(RecoveryPartition, "base.wim", 10);
+                var before = new ProtectionIndexMainViewModel();
+                Assert.Equal(9, before.LstProtectionIndexItem.Count);
+                Assert.False(before.LstProtectionIndexItem.Single(i => i.Type == ProtectionIndexType.Upgrade).IsPerformed);
+
+                RmcManagement.CreateRmcFlags();
+                RegistryHelper.WriteInRegistryDataSafe("LocalCDPEnabled", "True");
+                var after = new ProtectionIndexMainViewModel();
+                Assert.Equal(before.ProtectionIndex + 15 + 10, after.ProtectionIndex);
+                Assert.True(after.LstProtectionIndexItem.Where(i => i.Type == ProtectionIndexType.Rmc || i.Type == ProtectionIndexType.Cdp).All(i => i.IsPerformed));
+                var performed = after.LstProtectionIndexItem.Select(i => i.IsPerformed).ToList();
+                Assert.Equal(performed.OrderBy(p => p), performed);
+
+                environment.GoodSystemEnvironment = false;
+                ProtectionIndexHelper.InitiliazeItems();
+                Assert.Equal(
+                    new[] { ProtectionIndexType.Upgrade, ProtectionIndexType.CloudActivation, ProtectionIndexType.Cdp },
+                    DsProtectionIndex.ProtectionIndex.ProtectionIndexItems.Select(i => i.Type));
+            }
+            finally
+            {
+                environment.GoodSystemEnvironment = good;
+                foreach (var value in cdp)
+                {
+                    RegistryHelper.WriteInRegistryDataSafe(value.Key, value.Value ?? string.Empty);
+                }
+
+                ProtectionIndexHelper.InitiliazeItems();
+            }
+        }
+
+        [Theory]
+        [InlineData(1000, 999, false)]
+        [InlineData(1000, 1000, true)]
+        [InlineData(0, 4000, false)]
+        public void AUsbDriveIsAllowedOnlyWhenItHoldsTheContent(long contentSize, long capacity, bool allowed)
+        {
+            var selection = new UsbSelection { ContentSize = contentSize };
+            selection.SelectedDrive = new RmcDrvInfo { DriveLetter = "F:\\", Capacity = capacity };
+            Assert.Equal(allowed, selection.IsBurningAllowed);
+        }
+
+        [Fact]
+        public void ARecoveryMediaRunStopsOnAbortAndOnAMissingDrive()
+        {
+            Write(RecoveryPartition, "a.wim", 10);
+            Write(RecoveryPartition, "b.wim", 10);
+            var usb = Directory.CreateDirectory(Path.Combine(this.root, "usb")).FullName;
+            RecoveryMediaHandler handler = null;
+            handler = new RecoveryMediaHandler { BurningNotifier = new BurningNotifier { CopyProgression = p => handler.AbortProcess() } };
+            Assert.Same(ErrorCode.Aborted, handler.StartArchiving(new RmcDrvInfo { DriveLetter = usb }, ArchiverMode.Large));
+            Assert.Same(ErrorCode.Error, handler.StartArchiving(new RmcDrvInfo { DriveLetter = Path.Combine(this.root, "unplugged") }, ArchiverMode.Large));
+            Directory.Delete(RecoveryPartition, true);
+            Assert.Same(ErrorCode.Error, handler.StartArchiving(new RmcDrvInfo { DriveLetter = usb }, ArchiverMode.Large));
+        }
+
+        private static string Write(string folder, string name, int size)
+        {
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, name), new byte[size]);
+            return folder;
+        }
+
+        private static BurningNotifier Notifier(List<string> steps)
+        {
+            return new BurningNotifier
+            {
+                InitializingStartedHandler = () => steps.Add("init"),
+                CopyStartedHandler = () => steps.Add("copy"),
+                CopyFinishedHandler = () => steps.Add("copied"),
+                BurningStartedHandler = () => steps.Add("burn"),
+                VerifyingFinishedHandler = () => steps.Add("verify")
+            };
+        }
+
+        private class UsbSelection : UsbDriveSelectionBase
+        {
+        }
+    }
+}
