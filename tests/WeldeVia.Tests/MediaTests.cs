@@ -13,6 +13,7 @@ using STUICore.RecoveryMedia.Rmc;
 using TranslateFrmk;
 using WeldeVia;
 using WeldeVia.Implementation.Common.Burning;
+using WeldeVia.Implementation.DiskMaster;
 using WeldeVia.Implementation.ProtectionIndex;
 using WeldeVia.Implementation.RecoveryMedia.ADR;
 using Xunit;
@@ -90,28 +91,38 @@ namespace WeldeVia.Tests
         [Fact]
         public void E2_OsMediaIsOfferedUntilItsMediaIsCreatedUnlessKept()
         {
-            Write(Path.Combine(RecoveryPartition, "OsMedia"), "install.wim", 800);
-            var dvd = Directory.CreateDirectory(Path.Combine(this.root, "dvd")).FullName;
-            Assert.True(OsMediaManagement.OsMediaAvailable(false));
+            var environment = SystemEnvironment.GetInstance();
+            bool good = environment.GoodSystemEnvironment;
+            environment.GoodSystemEnvironment = true;
+            try
+            {
+                Write(Path.Combine(RecoveryPartition, "OsMedia", "sources"), "install.wim", 800);
+                var dvd = Directory.CreateDirectory(Path.Combine(this.root, "dvd")).FullName;
+                Assert.True(new DiskMasterMainViewModel(false).IsOsMediaVisible);
 
-            var handler = new RecoveryMediaHandler();
-            handler.SetDeviceType(DeviceType.Odd);
-            handler.StartMediaDetection(ArchiverMode.ArchiverModeRead);
-            var drive = new RmcDrvInfo { DriveLetter = dvd };
-            Assert.True(handler.GetMediaInformation(ref drive));
-            Assert.Equal(MediaStatus.Blank, drive.MediaStatus);
-            Assert.True(drive.MediaAllowed);
-            Assert.Equal(800, handler.GetContentSize());
+                var handler = new RecoveryMediaHandler();
+                handler.SetDeviceType(DeviceType.Odd);
+                handler.StartMediaDetection(ArchiverMode.ArchiverModeRead);
+                var drive = new RmcDrvInfo { DriveLetter = dvd };
+                Assert.True(handler.GetMediaInformation(ref drive));
+                Assert.Equal(MediaStatus.Blank, drive.MediaStatus);
+                Assert.True(drive.MediaAllowed);
+                Assert.Equal(800, handler.GetContentSize());
 
-            Assert.Same(ErrorCode.Success, handler.StartArchiving(drive, ArchiverMode.REMOTE_RECOVERY_MEDIA));
-            Assert.True(File.Exists(Path.Combine(dvd, "install.wim")));
-            Assert.True(OsMediaManagement.OsMediaAvailable(true));
-            Assert.False(OsMediaManagement.OsMediaAvailable(false));
+                Assert.Same(ErrorCode.Success, handler.StartArchiving(drive, ArchiverMode.REMOTE_RECOVERY_MEDIA));
+                Assert.True(File.Exists(Path.Combine(dvd, "sources", "install.wim")));
+                Assert.True(OsMediaManagement.OsMediaAvailable(true));
+                Assert.False(new DiskMasterMainViewModel(false).IsOsMediaVisible);
 
-            // A written disc is no longer a blank medium.
-            Assert.True(handler.GetMediaInformation(ref drive));
-            Assert.Equal(MediaStatus.Written, drive.MediaStatus);
-            Assert.False(drive.MediaAllowed);
+                // A written disc is no longer a blank medium.
+                Assert.True(handler.GetMediaInformation(ref drive));
+                Assert.Equal(MediaStatus.Written, drive.MediaStatus);
+                Assert.False(drive.MediaAllowed);
+            }
+            finally
+            {
+                environment.GoodSystemEnvironment = good;
+            }
         }
 
         [Fact]

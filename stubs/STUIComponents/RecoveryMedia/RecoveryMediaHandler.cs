@@ -1,7 +1,8 @@
 // STAND-IN for the burning engine (optical burner) and the USB writer. The content of each kind of media is read in the
 // folder that plays the recovery partition (see STUICore.RecoveryMedia.RecoveryPartition) or in the system backups;
 // "writing" a medium copies that content as files to the chosen drive's folder (a USB drive is emptied first, as the real
-// writer formats it), with the step and progress callbacks of the real engine. Drives are looked up in DriveInfo
+// writer formats it), with the step and progress callbacks of the real engine. An archive of the system backups puts the
+// recovery points in "PRELOAD" with "Images.lst" and "MASTER.log", as the system restore looks for them. Drives are looked up in DriveInfo
 // (removable drives as USB media, optical drives as DVD); a drive that is a plain folder takes the handler's device type.
 using System;
 using System.Collections.Generic;
@@ -18,6 +19,9 @@ namespace STUIComponents.RecoveryMedia
     public class RecoveryMediaHandler
     {
         private const MediaType Optical = MediaType.Dvd | MediaType.DVDPLUSRW;
+
+        // Folder of the recovery points on an archive disc.
+        private const string Preload = "PRELOAD";
 
         private DeviceType deviceType = DeviceType.Usb;
 
@@ -239,6 +243,13 @@ namespace STUIComponents.RecoveryMedia
                 OsMediaManagement.RecordCreation();
             }
 
+            if (mode == ArchiverMode.All || mode == ArchiverMode.Archiving || mode == ArchiverMode.Delete)
+            {
+                // An archive disc: the list of its recovery points and the log of its creation.
+                File.WriteAllLines(Path.Combine(drive.DriveLetter, "Images.lst"), Directory.GetDirectories(Path.Combine(drive.DriveLetter, Preload)).Select(Path.GetFileName));
+                File.WriteAllText(Path.Combine(drive.DriveLetter, "MASTER.log"), DateTime.Now.ToString("o", System.Globalization.CultureInfo.InvariantCulture));
+            }
+
             return ErrorCode.Success;
         }
 
@@ -262,7 +273,7 @@ namespace STUIComponents.RecoveryMedia
                     return STImageManagement.LoadImageList().SelectMany(image => image.Chain)
                         .Select(point => Convert.ToString(point.Location))
                         .Where(Directory.Exists)
-                        .SelectMany(folder => Relative(Path.GetDirectoryName(folder.TrimEnd('\\', '/')), Directory.GetFiles(folder, "*", SearchOption.AllDirectories), string.Empty))
+                        .SelectMany(folder => Relative(Path.GetDirectoryName(folder.TrimEnd('\\', '/')), Directory.GetFiles(folder, "*", SearchOption.AllDirectories), Preload))
                         .ToList();
                 default:
                     return Relative(RecoveryPartition.Folder, RecoveryPartition.FactoryFiles(), string.Empty);
