@@ -246,7 +246,7 @@ namespace STUIComponents.RecoveryMedia
             if (mode == ArchiverMode.All || mode == ArchiverMode.Archiving || mode == ArchiverMode.Delete)
             {
                 // An archive disc: the list of its recovery points and the log of its creation.
-                File.WriteAllLines(Path.Combine(drive.DriveLetter, "Images.lst"), Directory.GetDirectories(Path.Combine(drive.DriveLetter, Preload)).Select(Path.GetFileName));
+                File.WriteAllLines(Path.Combine(drive.DriveLetter, "Images.lst"), Directory.CreateDirectory(Path.Combine(drive.DriveLetter, Preload)).GetDirectories().Select(d => d.Name));
                 File.WriteAllText(Path.Combine(drive.DriveLetter, "MASTER.log"), DateTime.Now.ToString("o", System.Globalization.CultureInfo.InvariantCulture));
             }
 
