@@ -151,7 +151,7 @@ namespace STUIComponents.RecoveryMedia
             {
                 if (!optical)
                 {
-                    foreach (var entry in new DirectoryInfo(drive.DriveLetter).GetFileSystemInfos())
+                    foreach (var entry in new DirectoryInfo(drive.DriveLetter).GetFileSystemInfos().Where(e => (e.Attributes & FileAttributes.System) == 0))
                     {
                         if (entry is DirectoryInfo)
                         {
