@@ -1,21 +1,20 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
 namespace STUIComponents.RecoveryMedia
 {
+    // What the burner writes: factory recovery media (Large, Bur, ArchiverModeWrite), Windows reinstallation media
+    // (REMOTE_RECOVERY_MEDIA, ArchiverModeRead), applications and drivers (WinRE, MODE_ODM, Usb) or an archive of the
+    // system backups (All, Archiving, Delete).
     public enum ArchiverMode
     {
-        All,
-        ArchiverModeRead,
-        ArchiverModeWrite,
-        Archiving,
-        Bur,
-        Delete,
         Large,
-        MODE_ODM,
+        Bur,
+        ArchiverModeWrite,
         REMOTE_RECOVERY_MEDIA,
-        Usb,
+        ArchiverModeRead,
         WinRE,
+        MODE_ODM,
+        Usb,
+        All,
+        Archiving,
+        Delete
     }
 }
