@@ -36,14 +36,15 @@ namespace WeldeVia.Tests
         {
             DataFolder.Path = Path.Combine(this.root, "data");
             UpgradeHandler.SetUpgradedForTests(false);
-            var shown = this.messages;
-            ViewModelFactory.ShowMessageBox = (caption, buttons, callback) =>
+            try
             {
-                lock (shown)
-                {
-                    shown.Add(caption);
-                }
-            };
+                CaptureMessages(this.messages);
+            }
+            catch (TypeLoadException)
+            {
+                // Mono fails once on the callback type nested in the WPF MainWindow, then loads it.
+                CaptureMessages(this.messages);
+            }
         }
 
         private static string RecoveryPartition
@@ -234,6 +235,17 @@ namespace WeldeVia.Tests
             Assert.Same(ErrorCode.Error, handler.StartArchiving(new RmcDrvInfo { DriveLetter = Path.Combine(this.root, "unplugged") }, ArchiverMode.Large));
             Directory.Delete(RecoveryPartition, true);
             Assert.Same(ErrorCode.Error, handler.StartArchiving(new RmcDrvInfo { DriveLetter = usb }, ArchiverMode.Large));
+        }
+
+        private static void CaptureMessages(List<string> shown)
+        {
+            ViewModelFactory.ShowMessageBox = (caption, buttons, callback) =>
+            {
+                lock (shown)
+                {
+                    shown.Add(caption);
+                }
+            };
         }
 
         private static string Write(string folder, string name, int size)
