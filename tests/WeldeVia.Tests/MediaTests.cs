@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using DsProtectionIndex.Core;
@@ -35,6 +36,7 @@ namespace WeldeVia.Tests
         public MediaTests()
         {
             DataFolder.Path = Path.Combine(this.root, "data");
+            SetRecoveryPartition(Directory.CreateDirectory(RecoveryPartition).FullName);
             UpgradeHandler.SetUpgradedForTests(false);
             try
             {
@@ -47,13 +49,14 @@ namespace WeldeVia.Tests
             }
         }
 
-        private static string RecoveryPartition
+        private string RecoveryPartition
         {
-            get { return DataFolder.Combine("RecoveryPartition"); }
+            get { return Path.Combine(this.root, "RecoveryPartition"); }
         }
 
         public void Dispose()
         {
+            SetRecoveryPartition(null);
             UpgradeHandler.SetUpgradedForTests(false);
             if (Directory.Exists(this.root))
             {
@@ -92,38 +95,28 @@ namespace WeldeVia.Tests
         [Fact]
         public void E2_OsMediaIsOfferedUntilItsMediaIsCreatedUnlessKept()
         {
-            var environment = SystemEnvironment.GetInstance();
-            bool good = environment.GoodSystemEnvironment;
-            environment.GoodSystemEnvironment = true;
-            try
-            {
-                Write(Path.Combine(RecoveryPartition, "OsMedia", "sources"), "install.wim", 800);
-                var dvd = Directory.CreateDirectory(Path.Combine(this.root, "dvd")).FullName;
-                Assert.True(new DiskMasterMainViewModel(false).IsOsMediaVisible);
+            Write(Path.Combine(RecoveryPartition, "OsMedia", "sources"), "install.wim", 800);
+            var dvd = Directory.CreateDirectory(Path.Combine(this.root, "dvd")).FullName;
+            Assert.True(new DiskMasterMainViewModel(false).IsOsMediaVisible);
 
-                var handler = new RecoveryMediaHandler();
-                handler.SetDeviceType(DeviceType.Odd);
-                handler.StartMediaDetection(ArchiverMode.ArchiverModeRead);
-                var drive = new RmcDrvInfo { DriveLetter = dvd };
-                Assert.True(handler.GetMediaInformation(ref drive));
-                Assert.Equal(MediaStatus.Blank, drive.MediaStatus);
-                Assert.True(drive.MediaAllowed);
-                Assert.Equal(800, handler.GetContentSize());
+            var handler = new RecoveryMediaHandler();
+            handler.SetDeviceType(DeviceType.Odd);
+            handler.StartMediaDetection(ArchiverMode.ArchiverModeRead);
+            var drive = new RmcDrvInfo { DriveLetter = dvd };
+            Assert.True(handler.GetMediaInformation(ref drive));
+            Assert.Equal(MediaStatus.Blank, drive.MediaStatus);
+            Assert.True(drive.MediaAllowed);
+            Assert.Equal(1, handler.GetContentSize());
 
-                Assert.Same(ErrorCode.Success, handler.StartArchiving(drive, ArchiverMode.REMOTE_RECOVERY_MEDIA));
-                Assert.True(File.Exists(Path.Combine(dvd, "sources", "install.wim")));
-                Assert.True(OsMediaManagement.OsMediaAvailable(true));
-                Assert.False(new DiskMasterMainViewModel(false).IsOsMediaVisible);
+            Assert.Same(ErrorCode.Success, handler.StartArchiving(drive, ArchiverMode.REMOTE_RECOVERY_MEDIA));
+            Assert.True(File.Exists(Path.Combine(dvd, "sources", "install.wim")));
+            Assert.True(OsMediaManagement.OsMediaAvailable(true));
+            Assert.False(new DiskMasterMainViewModel(false).IsOsMediaVisible);
 
-                // A written disc is no longer a blank medium.
-                Assert.True(handler.GetMediaInformation(ref drive));
-                Assert.Equal(MediaStatus.Written, drive.MediaStatus);
-                Assert.False(drive.MediaAllowed);
-            }
-            finally
-            {
-                environment.GoodSystemEnvironment = good;
-            }
+            // A written disc is no longer a blank medium.
+            Assert.True(handler.GetMediaInformation(ref drive));
+            Assert.Equal(MediaStatus.Written, drive.MediaStatus);
+            Assert.False(drive.MediaAllowed);
         }
 
         [Fact]
@@ -138,7 +131,7 @@ namespace WeldeVia.Tests
             var usb = Directory.CreateDirectory(Path.Combine(this.root, "usb")).FullName;
             var handler = new RecoveryMediaHandler();
             handler.StartMediaDetection(ArchiverMode.WinRE);
-            Assert.Equal(1000, handler.GetContentSize());
+            Assert.Equal(1, handler.GetContentSize());
             Assert.Same(ErrorCode.Success, handler.StartArchiving(new RmcDrvInfo { DriveLetter = usb }, ArchiverMode.Usb));
             Assert.True(File.Exists(Path.Combine(usb, "ADR", "Office", "setup.exe")));
             var burnt = new DateTime(2026, 3, 4, 5, 6, 7);
@@ -173,12 +166,9 @@ namespace WeldeVia.Tests
         [Fact]
         public void H2_TheProtectionScoreSumsThePointsOfWhatIsDone()
         {
-            var environment = SystemEnvironment.GetInstance();
-            bool good = environment.GoodSystemEnvironment;
             var cdp = new[] { "LocalCDPEnabled", "OnlineCDPEnabled" }.ToDictionary(v => v, RegistryHelper.ReadInRegistryDataSafe);
             try
             {
-                environment.GoodSystemEnvironment = true;
                 RegistryHelper.WriteInRegistryDataSafe("LocalCDPEnabled", "False");
                 RegistryHelper.WriteInRegistryDataSafe("OnlineCDPEnabled", "False");
                 Write(RecoveryPartition, "base.wim", 10);
@@ -194,7 +184,7 @@ namespace WeldeVia.Tests
                 var performed = after.LstProtectionIndexItem.Select(i => i.IsPerformed).ToList();
                 Assert.Equal(performed.OrderBy(p => p), performed);
 
-                environment.GoodSystemEnvironment = false;
+                SetRecoveryPartition(null);
                 ProtectionIndexHelper.InitiliazeItems();
                 Assert.Equal(
                     new[] { ProtectionIndexType.Upgrade, ProtectionIndexType.CloudActivation, ProtectionIndexType.Cdp },
@@ -202,7 +192,6 @@ namespace WeldeVia.Tests
             }
             finally
             {
-                environment.GoodSystemEnvironment = good;
                 foreach (var value in cdp)
                 {
                     RegistryHelper.WriteInRegistryDataSafe(value.Key, value.Value ?? string.Empty);
@@ -235,6 +224,22 @@ namespace WeldeVia.Tests
             Assert.Same(ErrorCode.Error, handler.StartArchiving(new RmcDrvInfo { DriveLetter = Path.Combine(this.root, "unplugged") }, ArchiverMode.Large));
             Directory.Delete(RecoveryPartition, true);
             Assert.Same(ErrorCode.Error, handler.StartArchiving(new RmcDrvInfo { DriveLetter = usb }, ArchiverMode.Large));
+        }
+
+        // The recovery partition is the folder the app setting names.
+        private static void SetRecoveryPartition(string folder)
+        {
+            var file = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
+            var config = ConfigurationManager.OpenMappedExeConfiguration(file, ConfigurationUserLevel.None);
+            config.AppSettings.Settings.Remove("RecoveryPartitionFolder");
+            if (folder != null)
+            {
+                config.AppSettings.Settings.Add("RecoveryPartitionFolder", folder);
+            }
+
+            config.Save(ConfigurationSaveMode.Modified);
+            ConfigurationManager.RefreshSection("appSettings");
+            SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
         }
 
         private static void CaptureMessages(List<string> shown)

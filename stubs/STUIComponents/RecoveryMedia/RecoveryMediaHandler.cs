@@ -20,6 +20,8 @@ namespace STUIComponents.RecoveryMedia
     {
         private const MediaType Optical = MediaType.Dvd | MediaType.DVDPLUSRW;
 
+        private const long Mb = 1024 * 1024;
+
         // Folder of the recovery points on an archive disc.
         private const string Preload = "PRELOAD";
 
@@ -53,9 +55,10 @@ namespace STUIComponents.RecoveryMedia
             this.volumeName = Convert.ToString(firstMedia);
         }
 
+        // In MB, as drive capacities are.
         public long GetContentSize()
         {
-            return GetContent(this.detectionMode).Sum(c => new FileInfo(c.Key).Length);
+            return (GetContent(this.detectionMode).Sum(c => new FileInfo(c.Key).Length) + Mb - 1) / Mb;
         }
 
         public uint GetDeviceMediaType(string driveLetter)
@@ -81,7 +84,7 @@ namespace STUIComponents.RecoveryMedia
             long free = 0;
             try
             {
-                free = present ? new DriveInfo(Path.GetPathRoot(Path.GetFullPath(drive.DriveLetter))).AvailableFreeSpace : 0;
+                free = present ? new DriveInfo(Path.GetPathRoot(Path.GetFullPath(drive.DriveLetter))).AvailableFreeSpace / Mb : 0;
             }
             catch (Exception ex) when (ex is IOException || ex is ArgumentException || ex is UnauthorizedAccessException)
             {
@@ -146,7 +149,7 @@ namespace STUIComponents.RecoveryMedia
 
             bool optical = this.deviceType == DeviceType.Odd;
             long total = Math.Max(1, content.Sum(c => new FileInfo(c.Key).Length));
-            long perMedium = optical && drive.Capacity > 0 ? drive.Capacity : long.MaxValue;
+            long perMedium = optical && drive.Capacity > 0 ? drive.Capacity * Mb : long.MaxValue;
             try
             {
                 if (!optical)
@@ -260,7 +263,7 @@ namespace STUIComponents.RecoveryMedia
             {
                 case ArchiverMode.ArchiverModeRead:
                 case ArchiverMode.REMOTE_RECOVERY_MEDIA:
-                    return Relative(RecoveryPartition.OsMediaFolder, Directory.GetFiles(RecoveryPartition.OsMediaFolder, "*", SearchOption.AllDirectories), string.Empty);
+                    return Relative(RecoveryPartition.OsMediaFolder, RecoveryPartition.OsMediaFiles(), string.Empty);
                 case ArchiverMode.WinRE:
                 case ArchiverMode.MODE_ODM:
                 case ArchiverMode.Usb:

@@ -1,10 +1,9 @@
-// STAND-IN for the recovery partition of the factory disk: a folder of this machine plays it, named by the app setting
-// "RecoveryPartitionFolder" (default: "RecoveryPartition" in the data folder). Its root holds the factory image (the
-// recovery media content), its "OsMedia" subfolder the Windows reinstallation media, its "ADR" subfolder one folder per
+// STAND-IN for the content of the recovery partition of the factory disk. The partition is the folder that the app setting
+// "RecoveryPartitionFolder" names (SystemEnvironment.RecoveryPartition). Its root holds the factory image (the recovery
+// media content), its "OsMedia" subfolder the Windows reinstallation media, its "ADR" subfolder one folder per
 // application or driver.
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using STUICore.Core;
@@ -15,11 +14,7 @@ namespace STUICore.RecoveryMedia
     {
         public static string Folder
         {
-            get
-            {
-                var setting = ConfigurationManager.AppSettings["RecoveryPartitionFolder"];
-                return string.IsNullOrEmpty(setting) ? DataFolder.Combine("RecoveryPartition") : Environment.ExpandEnvironmentVariables(setting);
-            }
+            get { return SystemEnvironment.GetInstance().RecoveryPartition.GetLetterPath(); }
         }
 
         public static string OsMediaFolder
@@ -36,6 +31,11 @@ namespace STUICore.RecoveryMedia
         public static IEnumerable<string> FactoryFiles()
         {
             var root = Folder;
+            if (!Directory.Exists(root))
+            {
+                throw new DirectoryNotFoundException(root);
+            }
+
             var files = Directory.GetFiles(root).AsEnumerable();
             foreach (var dir in Directory.GetDirectories(root))
             {
@@ -46,6 +46,16 @@ namespace STUICore.RecoveryMedia
             }
 
             return files;
+        }
+
+        public static IEnumerable<string> OsMediaFiles()
+        {
+            if (!Directory.Exists(OsMediaFolder))
+            {
+                throw new DirectoryNotFoundException(OsMediaFolder);
+            }
+
+            return Directory.GetFiles(OsMediaFolder, "*", SearchOption.AllDirectories);
         }
 
         public static long GetSize(string folder)

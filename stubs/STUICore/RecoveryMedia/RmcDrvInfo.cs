@@ -10,6 +10,7 @@ namespace STUICore.RecoveryMedia
 
         public string DriveName { get; set; }
 
+        // In MB, as the drive lists give it.
         public long Capacity { get; set; }
 
         public int DeviceIndex { get; set; }
