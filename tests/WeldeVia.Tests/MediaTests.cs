@@ -29,6 +29,10 @@ namespace WeldeVia.Tests
     [Collection("DataFolder")]
     public class MediaTests : IDisposable
     {
+        // The folder that plays the recovery partition: the app setting is written once (Mono's configuration
+        // does not see a second change within the same second), the folder is made afresh for each test.
+        private static readonly string RecoveryPartition = Path.Combine(Path.GetTempPath(), "media-partition-" + Guid.NewGuid().ToString("N"));
+
         private readonly string root = Path.Combine(Path.GetTempPath(), "media-" + Guid.NewGuid().ToString("N"));
 
         private readonly List<string> messages = new List<string>();
@@ -36,7 +40,7 @@ namespace WeldeVia.Tests
         public MediaTests()
         {
             DataFolder.Path = Path.Combine(this.root, "data");
-            SetRecoveryPartition(Directory.CreateDirectory(RecoveryPartition).FullName);
+            SetRecoveryPartition(true);
             UpgradeHandler.SetUpgradedForTests(false);
             try
             {
@@ -49,14 +53,19 @@ namespace WeldeVia.Tests
             }
         }
 
-        private string RecoveryPartition
+        static MediaTests()
         {
-            get { return Path.Combine(this.root, "RecoveryPartition"); }
+            var file = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
+            var config = ConfigurationManager.OpenMappedExeConfiguration(file, ConfigurationUserLevel.None);
+            config.AppSettings.Settings.Remove("RecoveryPartitionFolder");
+            config.AppSettings.Settings.Add("RecoveryPartitionFolder", RecoveryPartition);
+            config.Save(ConfigurationSaveMode.Modified);
+            ConfigurationManager.RefreshSection("appSettings");
         }
 
         public void Dispose()
         {
-            SetRecoveryPartition(null);
+            SetRecoveryPartition(false);
             UpgradeHandler.SetUpgradedForTests(false);
             if (Directory.Exists(this.root))
             {
@@ -184,7 +193,7 @@ namespace WeldeVia.Tests
                 var performed = after.LstProtectionIndexItem.Select(i => i.IsPerformed).ToList();
                 Assert.Equal(performed.OrderBy(p => p), performed);
 
-                SetRecoveryPartition(null);
+                SetRecoveryPartition(false);
                 ProtectionIndexHelper.InitiliazeItems();
                 Assert.Equal(
                     new[] { ProtectionIndexType.Upgrade, ProtectionIndexType.CloudActivation, ProtectionIndexType.Cdp },
@@ -226,19 +235,18 @@ namespace WeldeVia.Tests
             Assert.Same(ErrorCode.Error, handler.StartArchiving(new RmcDrvInfo { DriveLetter = usb }, ArchiverMode.Large));
         }
 
-        // The recovery partition is the folder the app setting names.
-        private static void SetRecoveryPartition(string folder)
+        private static void SetRecoveryPartition(bool present)
         {
-            var file = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
-            var config = ConfigurationManager.OpenMappedExeConfiguration(file, ConfigurationUserLevel.None);
-            config.AppSettings.Settings.Remove("RecoveryPartitionFolder");
-            if (folder != null)
+            if (Directory.Exists(RecoveryPartition))
             {
-                config.AppSettings.Settings.Add("RecoveryPartitionFolder", folder);
+                Directory.Delete(RecoveryPartition, true);
             }
 
-            config.Save(ConfigurationSaveMode.Modified);
-            ConfigurationManager.RefreshSection("appSettings");
+            if (present)
+            {
+                Directory.CreateDirectory(RecoveryPartition);
+            }
+
             SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
         }
 
