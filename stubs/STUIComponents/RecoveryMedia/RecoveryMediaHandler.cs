@@ -1,9 +1,10 @@
 // STAND-IN for the burning engine (optical burner) and the USB writer. The content of each kind of media is read in the
 // folder that plays the recovery partition (see STUICore.RecoveryMedia.RecoveryPartition) or in the system backups;
-// "writing" a medium copies that content as files to the chosen drive's folder (a USB drive is emptied first, as the real
-// writer formats it), with the step and progress callbacks of the real engine. An archive of the system backups puts the
-// recovery points in "PRELOAD" with "Images.lst" and "MASTER.log", as the system restore looks for them. Drives are looked up in DriveInfo
-// (removable drives as USB media, optical drives as DVD); a drive that is a plain folder takes the handler's device type.
+// "writing" a medium copies that content as files to the chosen drive's folder (a USB drive is emptied first, as the
+// real writer formats it), with the step and progress callbacks of the real engine; the first volume name goes to
+// "volume.txt". An archive of the system backups puts the recovery points in "PRELOAD" with "Images.lst" and
+// "MASTER.log", where the system restore looks for them. Drives are looked up in DriveInfo (removable drives as USB
+// media, optical drives as DVD); a drive that is a plain folder takes the handler's device type.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
