@@ -1,11 +1,21 @@
-// SKELETON (generated from the inventory): to be written for real.
+// Activity-log entries of local continuous data protection (turned on or off).
 using System;
-using System.Collections.Generic;
+using STUICore.ActivityLog;
+using STUIViews;
 
 namespace STUICore.Backup.Cdp
 {
     public static class WriteLogCdpHandler
     {
-        public static void AddActivitylog(string a0, bool a1, bool a2) { }
+        public static void AddActivitylog(string message, bool enabled, bool disabled)
+        {
+            ActivityLogHandler.Instance.AddActivity(new LogInfo
+            {
+                ComponentID = Component.FILE_FOLDER_BACKUP,
+                Date = DateTime.Now,
+                ErrorMessage = message,
+                Success = enabled || disabled
+            });
+        }
     }
 }

@@ -61,12 +61,14 @@ namespace STUICore.Backup.DataBackup
                 Time = (DateTime)schedule.Attribute("Time"),
                 Last = (DateTime)schedule.Attribute("Last")
             };
+            profile.SchedulerInfo.Next = SchedulerManagement.GetNextDate(profile.SchedulerInfo, DateTime.Now);
             return profile;
         }
 
         public static bool SaveProfileInfo(ProfileInfo profile)
         {
             var schedule = profile.SchedulerInfo ?? new SchedulerInfo();
+            schedule.Next = SchedulerManagement.GetNextDate(schedule, DateTime.Now);
             new XElement(
                 "Profile",
                 new XElement("DestinationFolder", profile.DestinationFolder ?? string.Empty),
