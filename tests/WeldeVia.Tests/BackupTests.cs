@@ -38,6 +38,8 @@ namespace WeldeVia.Tests
     [Collection("DataFolder")]
     public class BackupTests : IDisposable
     {
+        private string partition;
+
         private readonly string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "WeldeVia.Backup." + Guid.NewGuid().ToString("N"));
 
         public BackupTests()
@@ -49,8 +51,12 @@ namespace WeldeVia.Tests
         {
             DataFolder.Path = null;
             ApplicationEnvironment.GetInstance().FsbLocation = null;
-            SetAppSetting("RecoveryPartitionFolder", null);
-            SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
+            if (this.partition != null)
+            {
+                SetAppSetting("RecoveryPartitionFolder", this.partition);
+                SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
+            }
+
             Directory.Delete(this.folder, true);
         }
 
@@ -157,6 +163,7 @@ namespace WeldeVia.Tests
         {
             var factory = this.Write("factory", "boot.wim", 100);
             this.Write("factory", "setup.xml", 10);
+            this.partition = ConfigurationManager.AppSettings["RecoveryPartitionFolder"] ?? string.Empty;
             SetAppSetting("RecoveryPartitionFolder", System.IO.Path.GetDirectoryName(factory));
             SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
             Directory.CreateDirectory(this.In("disk"));
