@@ -30,9 +30,7 @@ using SystemBackup = WeldeVia.Implementation.Backup.System;
 namespace WeldeVia.Tests
 {
     // Not runnable under Mono (WPF absent): A1's backup itself and B4 (the process view models touch the task bar
-    // state and Application.Current in their workers), A2 (the location screen's constructor calls ShowMessageBox,
-    // whose delegate type is nested in the WPF main window), B1 (content validation unlocks the view first), B2 and
-    // B5 (their view models hold a FrameworkPropertyMetadata; CDP's service update calls Application.Current on the
+    // state and Application.Current in their workers), B1 (content validation unlocks the view first), B2 and B5 (their view models hold a FrameworkPropertyMetadata; CDP's service update calls Application.Current on the
     // thread pool), E4 (process view model), E5 (it names the rescue disk by its drive letter), F2, F3, F4 (the
     // location callback of their main view models calls Application.Current on their own thread).
     [Collection("DataFolder")]
@@ -75,6 +73,31 @@ namespace WeldeVia.Tests
 
             Assert.Equal(expected, Field<ReservedSpaceEnum>(vm, "reservedSpace"));
             Assert.Equal(200, Field<int>(vm, "usedSpace"));
+        }
+
+        // A2: the location screen offers the current system-backup location first and selects it.
+        [Fact]
+        public void A2_LocationScreen_OffersTheCurrentLocationFirst()
+        {
+            this.CreateRecoveryPoints(1, 10);
+            SetAppSetting("RescueDiskCapacityLimit", "-1");
+            this.UseRecoveryPartition(this.In("source"));
+
+            SystemBackup.LocationViewModel vm;
+            try
+            {
+                vm = new SystemBackup.LocationViewModel();
+            }
+            catch (TypeLoadException)
+            {
+                // Mono fails once on the message-box callback type nested in the WPF main window, then loads it.
+                vm = new SystemBackup.LocationViewModel();
+            }
+
+            WaitFor(() => !vm.IsLoadingDrives && vm.SelectedDrive != null);
+            Assert.Equal(this.In("fsb"), vm.AvailableDrivesList[0].DriveLetter);
+            Assert.Same(vm.AvailableDrivesList[0], vm.SelectedDrive);
+            Assert.True(vm.IsDriveAvailable);
         }
 
         // A3: the schedule and the exclusions of the system backups are saved and shown on the system backup screen.
@@ -163,9 +186,7 @@ namespace WeldeVia.Tests
         {
             var factory = this.Write("factory", "boot.wim", 100);
             this.Write("factory", "setup.xml", 10);
-            this.partition = ConfigurationManager.AppSettings["RecoveryPartitionFolder"] ?? string.Empty;
-            SetAppSetting("RecoveryPartitionFolder", System.IO.Path.GetDirectoryName(factory));
-            SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
+            this.UseRecoveryPartition(System.IO.Path.GetDirectoryName(factory));
             Directory.CreateDirectory(this.In("disk"));
             var handler = new StMasterDiskHandler();
             Assert.Same(RescueError.Success, handler.CreateBackupDisk(this.In("disk")));
@@ -214,6 +235,14 @@ namespace WeldeVia.Tests
 
             Assert.Equal(BackupError.Success, new LocalBackupHandler().DeleteAllRecoveryPoint(drive));
             Assert.Equal(0, STImageManagement.GetFsbCount());
+        }
+
+        // The folder that plays the recovery partition (set back as it was after the test).
+        private void UseRecoveryPartition(string partitionFolder)
+        {
+            this.partition = ConfigurationManager.AppSettings["RecoveryPartitionFolder"] ?? string.Empty;
+            SetAppSetting("RecoveryPartitionFolder", partitionFolder);
+            SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
         }
 
         private string In(string name)
