@@ -30,7 +30,8 @@ using SystemBackup = WeldeVia.Implementation.Backup.System;
 namespace WeldeVia.Tests
 {
     // Not runnable under Mono (WPF absent): A1's backup itself and B4 (the process view models touch the task bar
-    // state and Application.Current in their workers), B1 (content validation unlocks the view first), B2 and B5 (their view models hold a FrameworkPropertyMetadata; CDP's service update calls Application.Current on the
+    // state and Application.Current in their workers), B1 (content validation unlocks the view first), B2 and B5
+    // (their view models hold a FrameworkPropertyMetadata; CDP's service update calls Application.Current on the
     // thread pool), E4 (process view model), E5 (it names the rescue disk by its drive letter), F2, F3, F4 (the
     // location callback of their main view models calls Application.Current on their own thread).
     [Collection("DataFolder")]
