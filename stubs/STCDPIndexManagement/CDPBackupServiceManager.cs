@@ -2,7 +2,8 @@
 // started it copies, in this process and on a background timer, each file of the CDP profile that changed
 // to <CDP destination folder>\<path of the file without the colon>, leaving out the excluded kinds and
 // extensions, and notes each copy in localDB.db of the destination. It passes every 5 seconds when the
-// profile keeps versions continuously, otherwise every DelayBetweenVersions hours.
+// profile keeps versions continuously, otherwise every DelayBetweenVersions hours. A file in use is copied
+// at a later pass.
 using System;
 using System.Globalization;
 using System.IO;
@@ -104,12 +105,19 @@ namespace STCDPIndexManagement
                         continue;
                     }
 
-                    Directory.CreateDirectory(copy.DirectoryName);
-                    file.CopyTo(copy.FullName, true);
-                    File.SetLastWriteTimeUtc(copy.FullName, file.LastWriteTimeUtc);
-                    File.AppendAllText(
-                        Path.Combine(profile.DestinationFolder, CDPProfileManagement.DatabaseFiles[0]),
-                        file.FullName + "\t" + copy.FullName + "\t" + DateTime.Now.ToString("o", CultureInfo.InvariantCulture) + Environment.NewLine);
+                    try
+                    {
+                        Directory.CreateDirectory(copy.DirectoryName);
+                        file.CopyTo(copy.FullName, true);
+                        File.SetLastWriteTimeUtc(copy.FullName, file.LastWriteTimeUtc);
+                        File.AppendAllText(
+                            Path.Combine(profile.DestinationFolder, CDPProfileManagement.DatabaseFiles[0]),
+                            file.FullName + "\t" + copy.FullName + "\t" + DateTime.Now.ToString("o", CultureInfo.InvariantCulture) + Environment.NewLine);
+                    }
+                    catch (IOException)
+                    {
+                        // in use or gone: copied at a next pass
+                    }
                 }
             }
         }
