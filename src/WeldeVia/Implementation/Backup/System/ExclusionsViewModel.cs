@@ -31,7 +31,7 @@ namespace WeldeVia.Implementation.Backup.System
         /// <summary>
         /// Size limits offered, in bytes
         /// </summary>
-        public static long[] SizeList
+        public long[] SizeList
         {
             get { return sizeList; }
         }
