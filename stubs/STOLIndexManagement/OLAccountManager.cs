@@ -232,8 +232,10 @@ namespace STOLIndexManagement
                 SubscriptionId = cloudAccount.SubscriptionId,
                 expireTime = cloudAccount.ExpireTime,
                 AccountIsMigrated = machine != null && machine.Archive != (int)OlArchiveEnum.OLArchiveFlag_no,
-                StatusFlags = OLBackupServiceManager.StoreSize() >= cloudAccount.StorageSize ? UserStatusEnum.OL_US_MY_DATA_IS_FILLED_UP : UserStatusEnum.Member
+                StorageSize = cloudAccount.StorageSize,
+                StorageUsed = OLBackupServiceManager.StoreSize()
             };
+            this.CurrentAccount.StatusFlags = this.CurrentAccount.StorageUsed >= cloudAccount.StorageSize ? UserStatusEnum.OL_US_MY_DATA_IS_FILLED_UP : UserStatusEnum.Member;
         }
 
         public bool ServerIsReadyToUse()
