@@ -1,3 +1,6 @@
+// DataFolder.Path, the registry and the work context are shared by every area's tests: none may run at the same time
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WeldeVia.Tests
 {
     using System;
@@ -21,7 +24,6 @@ namespace WeldeVia.Tests
     using WeldeVia.Implementation.Backup.CloudBackup.Schedule;
     using Xunit;
 
-    [Collection("DataFolder")]
     public class CloudTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "WeldeViaCloud" + Guid.NewGuid().ToString("N"));
