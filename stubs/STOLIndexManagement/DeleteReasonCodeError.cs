@@ -1,0 +1,11 @@
+// Result of deleting files from the cloud store, as the online backup engine reports it (OLAccountManager.OnDeleteEnd).
+namespace STOLIndexManagement
+{
+    public enum DeleteReasonCodeError
+    {
+        NoError,
+        ErrorInList,
+        ErrorNotFound,
+        ErrorProcess,
+    }
+}
