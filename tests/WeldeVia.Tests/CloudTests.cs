@@ -1,6 +1,3 @@
-// DataFolder.Path, the registry and the work context are shared by every area's tests: none may run at the same time
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
-
 namespace WeldeVia.Tests
 {
     using System;
