@@ -21,7 +21,6 @@ namespace WeldeVia.Tests
     using WeldeVia.Implementation.Backup.CloudBackup.Schedule;
     using Xunit;
 
-    [Collection("DataFolder")]
     public class CloudTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "WeldeViaCloud" + Guid.NewGuid().ToString("N"));
