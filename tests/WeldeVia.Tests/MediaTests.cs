@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using DsProtectionIndex.Core;
 using STUIComponents.RecoveryMedia;
 using STUIComponents.Upgrade;
@@ -29,18 +30,16 @@ namespace WeldeVia.Tests
     [Collection("DataFolder")]
     public class MediaTests : IDisposable
     {
-        // The folder that plays the recovery partition: the app setting is written once (Mono's configuration
-        // does not see a second change within the same second), the folder is made afresh for each test.
-        private static readonly string RecoveryPartition = Path.Combine(Path.GetTempPath(), "media-partition-" + Guid.NewGuid().ToString("N"));
-
         private readonly string root = Path.Combine(Path.GetTempPath(), "media-" + Guid.NewGuid().ToString("N"));
+
+        private readonly string previousPartition = ConfigurationManager.AppSettings["RecoveryPartitionFolder"];
 
         private readonly List<string> messages = new List<string>();
 
         public MediaTests()
         {
             DataFolder.Path = Path.Combine(this.root, "data");
-            SetRecoveryPartition(true);
+            SetRecoveryPartition(Directory.CreateDirectory(this.RecoveryPartition).FullName);
             UpgradeHandler.SetUpgradedForTests(false);
             try
             {
@@ -53,19 +52,14 @@ namespace WeldeVia.Tests
             }
         }
 
-        static MediaTests()
+        private string RecoveryPartition
         {
-            var file = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
-            var config = ConfigurationManager.OpenMappedExeConfiguration(file, ConfigurationUserLevel.None);
-            config.AppSettings.Settings.Remove("RecoveryPartitionFolder");
-            config.AppSettings.Settings.Add("RecoveryPartitionFolder", RecoveryPartition);
-            config.Save(ConfigurationSaveMode.Modified);
-            ConfigurationManager.RefreshSection("appSettings");
+            get { return Path.Combine(this.root, "RecoveryPartition"); }
         }
 
         public void Dispose()
         {
-            SetRecoveryPartition(false);
+            SetRecoveryPartition(this.previousPartition);
             UpgradeHandler.SetUpgradedForTests(false);
             if (Directory.Exists(this.root))
             {
@@ -131,8 +125,8 @@ namespace WeldeVia.Tests
         [Fact]
         public void E3_ArchivedAppsAndDriversAreExcludedThenTheirSpaceIsRecovered()
         {
-            Write(Path.Combine(RecoveryPartition, "ADR", "Audio driver"), "setup.exe", 700);
-            Write(Path.Combine(RecoveryPartition, "ADR", "Office"), "setup.exe", 300);
+            Write(Path.Combine(RecoveryPartition, "ADR", "Drivers", "Sound", "Audio driver"), "setup.exe", 700);
+            Write(Path.Combine(RecoveryPartition, "ADR", "Applications", "Office"), "setup.exe", 300);
             AdrArchiveCountManagement.InitFile();
             AdrArchiveCountManagement.ScanForAppsDrivers();
             Assert.Equal(2, AdrArchiveCountManagement.GetAdrArchivingInfos2Burn().Count);
@@ -142,18 +136,18 @@ namespace WeldeVia.Tests
             handler.StartMediaDetection(ArchiverMode.WinRE);
             Assert.Equal(1, handler.GetContentSize());
             Assert.Same(ErrorCode.Success, handler.StartArchiving(new RmcDrvInfo { DriveLetter = usb }, ArchiverMode.Usb));
-            Assert.True(File.Exists(Path.Combine(usb, "ADR", "Office", "setup.exe")));
+            Assert.True(File.Exists(Path.Combine(usb, "ADR", "Applications", "Office", "setup.exe")));
             var burnt = new DateTime(2026, 3, 4, 5, 6, 7);
             AdrArchiveCountManagement.IncrementAdrArchivingCount(burnt);
             Assert.Empty(AdrArchiveCountManagement.GetAdrArchivingInfos2Burn());
 
             var excluded = new ExcludedViewViewModel();
-            Assert.Equal(new[] { "Audio driver", "Office" }, excluded.ExcludedList.Select(i => i.Description));
+            Assert.Equal(new[] { "Office", "Audio driver" }, excluded.ExcludedList.Select(i => i.Description));
             Assert.Equal(burnt.ToString(System.Globalization.CultureInfo.InvariantCulture), excluded.ExcludedList[0].LastArchivingDate);
 
             // What the recover-space screen runs (it cannot load under Mono: its callback type nests in the WPF MainWindow).
             Assert.True(AdrArchiveCountManagement.DeleteAdrContent());
-            Assert.False(Directory.Exists(Path.Combine(RecoveryPartition, "ADR", "Office")));
+            Assert.False(Directory.Exists(Path.Combine(RecoveryPartition, "ADR", "Applications", "Office")));
             Assert.Empty(AdrArchiveCountManagement.GetAdrArchivingInfos().GetOverArchiveLimitItems());
         }
 
@@ -193,11 +187,12 @@ namespace WeldeVia.Tests
                 var performed = after.LstProtectionIndexItem.Select(i => i.IsPerformed).ToList();
                 Assert.Equal(performed.OrderBy(p => p), performed);
 
-                SetRecoveryPartition(false);
+                Directory.Delete(this.RecoveryPartition, true);
+                SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
                 ProtectionIndexHelper.InitiliazeItems();
                 Assert.Equal(
                     new[] { ProtectionIndexType.Upgrade, ProtectionIndexType.CloudActivation, ProtectionIndexType.Cdp },
-                    DsProtectionIndex.ProtectionIndex.ProtectionIndexItems.Select(i => i.Type));
+                    DsProtectionIndex.ProtectionIndex.ProtectionIndexItems.Select(i => i.Type).ToArray());
             }
             finally
             {
@@ -235,16 +230,16 @@ namespace WeldeVia.Tests
             Assert.Same(ErrorCode.Error, handler.StartArchiving(new RmcDrvInfo { DriveLetter = usb }, ArchiverMode.Large));
         }
 
-        private static void SetRecoveryPartition(bool present)
+        // The recovery partition is the folder the app setting names (Mono builds AppSettings from the loaded
+        // configuration at each call: the setting is changed there).
+        private static void SetRecoveryPartition(string folder)
         {
-            if (Directory.Exists(RecoveryPartition))
+            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var configuration = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system, null);
+            configuration.AppSettings.Settings.Remove("RecoveryPartitionFolder");
+            if (folder != null)
             {
-                Directory.Delete(RecoveryPartition, true);
-            }
-
-            if (present)
-            {
-                Directory.CreateDirectory(RecoveryPartition);
+                configuration.AppSettings.Settings.Add("RecoveryPartitionFolder", folder);
             }
 
             SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();

@@ -1,7 +1,7 @@
 // STAND-IN for the content of the recovery partition of the factory disk. The partition is the folder that the app setting
 // "RecoveryPartitionFolder" names (SystemEnvironment.RecoveryPartition). Its root holds the factory image (the recovery
-// media content), its "OsMedia" subfolder the Windows reinstallation media, its "ADR" subfolder one folder per
-// application or driver.
+// media content), its "OsMedia" subfolder the Windows reinstallation media, its "ADR" subfolder the applications, drivers
+// and utilities ("Applications\<name>", "Drivers\<type>\<name>", "Utilities\<name>").
 using System;
 using System.Collections.Generic;
 using System.IO;

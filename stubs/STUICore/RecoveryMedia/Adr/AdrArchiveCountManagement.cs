@@ -7,8 +7,9 @@ using STUICore.Core;
 
 namespace STUICore.RecoveryMedia.Adr
 {
-    // Counts how often each application or driver of the recovery partition ("ADR" folder) was archived to media,
-    // in "AdrArchiveCount.xml" of the data folder, and frees the disk space of the archived ones.
+    // Counts how often each application, driver or utility of the recovery partition ("ADR\Applications\<name>",
+    // "ADR\Drivers\<type>\<name>", "ADR\Utilities\<name>") was archived to media, in "AdrArchiveCount.xml" of the data
+    // folder, and frees the disk space of the archived ones.
     public static class AdrArchiveCountManagement
     {
         internal const int ArchiveLimit = 1;
@@ -31,14 +32,16 @@ namespace STUICore.RecoveryMedia.Adr
         public static void ScanForAppsDrivers()
         {
             var infos = GetAdrArchivingInfos();
-            if (Directory.Exists(RecoveryPartition.AdrFolder))
+            var adr = RecoveryPartition.AdrFolder;
+            var drivers = Path.Combine(adr, "Drivers");
+            var folders = SubFolders(Path.Combine(adr, "Applications"))
+                .Concat(SubFolders(Path.Combine(adr, "Utilities")))
+                .Concat(SubFolders(drivers).SelectMany(SubFolders));
+            foreach (var folder in folders.Select(f => f.Substring(adr.Length).TrimStart(Path.DirectorySeparatorChar)).OrderBy(f => f))
             {
-                foreach (var name in Directory.GetDirectories(RecoveryPartition.AdrFolder).Select(Path.GetFileName).OrderBy(n => n))
+                if (!infos.Items.Any(i => string.Equals(i.Folder, folder, StringComparison.OrdinalIgnoreCase)))
                 {
-                    if (!infos.Items.Any(i => string.Equals(i.Desc, name, StringComparison.OrdinalIgnoreCase)))
-                    {
-                        infos.Items.Add(new DescItem { Desc = name });
-                    }
+                    infos.Items.Add(new DescItem { Desc = Path.GetFileName(folder), Folder = folder });
                 }
             }
 
@@ -101,7 +104,12 @@ namespace STUICore.RecoveryMedia.Adr
 
         internal static string GetFolder(DescItem item)
         {
-            return Path.Combine(RecoveryPartition.AdrFolder, item.Desc);
+            return Path.Combine(RecoveryPartition.AdrFolder, item.Folder);
+        }
+
+        private static IEnumerable<string> SubFolders(string folder)
+        {
+            return Directory.Exists(folder) ? Directory.GetDirectories(folder) : Enumerable.Empty<string>();
         }
 
         private static bool TryDelete(string folder)

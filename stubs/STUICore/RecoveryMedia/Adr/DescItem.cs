@@ -2,7 +2,8 @@ using System.Collections.Generic;
 
 namespace STUICore.RecoveryMedia.Adr
 {
-    // An application or driver of the recovery partition (its folder name) and the times it was archived to media.
+    // An application, driver or utility of the recovery partition (its name and its folder under "ADR") and the times
+    // it was archived to media.
     public class DescItem
     {
         public DescItem()
@@ -11,6 +12,8 @@ namespace STUICore.RecoveryMedia.Adr
         }
 
         public string Desc { get; set; }
+
+        public string Folder { get; set; }
 
         public bool Deleted { get; set; }
 
