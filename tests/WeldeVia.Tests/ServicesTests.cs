@@ -9,7 +9,6 @@ using STUICore.DashBoard;
 using STUICore.Logging;
 using STUICore.Notification;
 using STUICore.Pulse;
-using STUICore.UpdateService;
 using WCFComm;
 using WeldeVia.Implementation.ActivityLog;
 using WeldeVia.Implementation.Manage.Archive;
@@ -97,23 +96,24 @@ namespace WeldeVia.Tests
             Assert.Equal(NotificationType.TipsTricks, NotificationManager.Instance.GetNotifs().Single().Type);
         }
 
-        // H1: the up-to-date or what's-new answer follows the version that the update feed offers.
+        // H1: the up-to-date or what's-new answer follows the version that the update feed on this machine offers.
         [Theory]
         [InlineData("999.0.0.0", true)]
         [InlineData("0.0.1.0", false)]
         public void UpdateCheck_FollowsTheVersionOfTheUpdateFeed(string offered, bool available)
         {
-            File.WriteAllText(DataFolder.Combine("UpdateFeed.xml"), "<UpdateFeed><Version>" + offered + "</Version><DescriptionUrl>http://localhost/whatsnew.html</DescriptionUrl></UpdateFeed>");
+            File.WriteAllText(DataFolder.Combine("WebUpdate.xml"), "<WebUpdate><VersionNumber>" + offered + "</VersionNumber><VersionDescriptionUrl>http://localhost/new.html</VersionDescriptionUrl></WebUpdate>");
 
-            var info = WebUpdateInfo.ReadFeed();
+            var info = UpdateManager.GetInstance().GetWebUpdateInfo();
+            UpdateManager.GetInstance().CheckForUpdate(info);
             Assert.Equal(available, info.IsUpdateAvailable);
 
-            if (available)
-            {
-                var whatsNewType = typeof(ActivityLogViewModel).Assembly.GetType("WeldeVia.Implementation.Update.WhatsNewPopupViewModel");
-                var whatsNew = Activator.CreateInstance(whatsNewType, info);
-                Assert.Equal(new Uri("http://localhost/whatsnew.html"), whatsNewType.GetProperty("FrameSource").GetValue(whatsNew));
-            }
+            var whatsNewType = typeof(ActivityLogViewModel).Assembly.GetType("WeldeVia.Implementation.Update.WhatsNewPopupViewModel");
+            var whatsNew = Activator.CreateInstance(whatsNewType);
+            Assert.Equal(new Uri("http://localhost/new.html"), whatsNewType.GetProperty("FrameSource").GetValue(whatsNew));
+            Assert.Equal(
+                string.Format(TranslateFrmk.GenericTranslateManager.GetInstance().getValueByKey("IDS_UPDATES_003"), offered),
+                whatsNewType.GetProperty("WebUpdateDescription").GetValue(whatsNew));
         }
 
         // H8: "don't remind me" on the merge and archive reminders is kept for the next start, and can be undone.
