@@ -1,15 +1,9 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
+using STUIViews;
 
 namespace STUICore.RecoveryMedia.Adr
 {
-    public class RestorationADRInfo
+    // Activity log entry of an application or driver reinstallation.
+    public class RestorationADRInfo : LogInfo
     {
-        public RestorationADRInfo() { }
-        public object ComponentID { get; set; }
-        public DateTime Date { get; set; }
-        public string ErrorMessage { get; set; }
-        public bool Success { get; set; }
     }
 }
