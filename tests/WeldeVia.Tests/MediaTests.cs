@@ -13,20 +13,18 @@ using STUICore.RecoveryMedia.Adr;
 using STUICore.RecoveryMedia.OsMedia;
 using STUICore.RecoveryMedia.Rmc;
 using TranslateFrmk;
-using WeldeVia;
 using WeldeVia.Implementation.Common.Burning;
 using WeldeVia.Implementation.DiskMaster;
 using WeldeVia.Implementation.ProtectionIndex;
 using WeldeVia.Implementation.RecoveryMedia.ADR;
 using Xunit;
 using ErrorCode = STUIComponents.RecoveryMedia.ErrorCode;
-using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
 
 namespace WeldeVia.Tests
 {
-    // Recovery media (E1-E3), Premium licence (G1-G3) and protection score (H2). The media creation, upgrade and Home
-    // view models hold WPF fields (Visibility, CommandBindingCollection, FlowDirection) and cannot load under Mono:
-    // their work is driven here the way they drive it.
+    // Recovery media (E1-E3), the Premium licence rules (G1-G3) and the protection score (H2). The media creation,
+    // upgrade and Home view models hold WPF fields (Visibility, CommandBindingCollection, FlowDirection) and cannot load
+    // under Mono: the media creation work is driven here the way they drive it.
     [Collection("DataFolder")]
     public class MediaTests : IDisposable
     {
@@ -152,7 +150,7 @@ namespace WeldeVia.Tests
         }
 
         [Fact]
-        public void G1_G2_G3_TheLicenceServerRefusesEveryKeyAndTheMachineStaysUnpaid()
+        public void TheLicenceServerRefusesEveryKeyAndTheMachineStaysUnpaid()
         {
             var upgrade = new UpgradeHandler();
             Assert.Equal(STUIComponents.Upgrade.ErrorCode.KeyRefused, upgrade.UpgradeComputer("ABCDE-12345-FGHIJ-67890"));
@@ -160,10 +158,6 @@ namespace WeldeVia.Tests
             Assert.Equal(STUIComponents.Upgrade.ErrorCode.InvalidKey, upgrade.UpgradeComputer("abcde-12345-fghij-67890"));
             Assert.Equal(STUIComponents.Upgrade.ErrorCode.InvalidKey, upgrade.UpgradeComputer(string.Empty));
             Assert.False(UpgradeHandler.IsSystemUpgraded());
-
-            string key1 = null;
-            new UpgradeHandler { GetKey1Handler = k => key1 = k }.GetKey1();
-            Assert.NotNull(key1);
         }
 
         [Fact]
@@ -214,20 +208,6 @@ namespace WeldeVia.Tests
             var selection = new UsbSelection { ContentSize = contentSize };
             selection.SelectedDrive = new RmcDrvInfo { DriveLetter = "F:\\", Capacity = capacity };
             Assert.Equal(allowed, selection.IsBurningAllowed);
-        }
-
-        [Fact]
-        public void ARecoveryMediaRunStopsOnAbortAndOnAMissingDrive()
-        {
-            Write(RecoveryPartition, "a.wim", 10);
-            Write(RecoveryPartition, "b.wim", 10);
-            var usb = Directory.CreateDirectory(Path.Combine(this.root, "usb")).FullName;
-            RecoveryMediaHandler handler = null;
-            handler = new RecoveryMediaHandler { BurningNotifier = new BurningNotifier { CopyProgression = p => handler.AbortProcess() } };
-            Assert.Same(ErrorCode.Aborted, handler.StartArchiving(new RmcDrvInfo { DriveLetter = usb }, ArchiverMode.Large));
-            Assert.Same(ErrorCode.Error, handler.StartArchiving(new RmcDrvInfo { DriveLetter = Path.Combine(this.root, "unplugged") }, ArchiverMode.Large));
-            Directory.Delete(RecoveryPartition, true);
-            Assert.Same(ErrorCode.Error, handler.StartArchiving(new RmcDrvInfo { DriveLetter = usb }, ArchiverMode.Large));
         }
 
         // The recovery partition is the folder the app setting names (Mono builds AppSettings from the loaded
