@@ -30,7 +30,7 @@ namespace DsProtectionIndex.ProtectionIndexItems
         public void Refresh()
         {
             this.IsAvailable = this.isAvailable();
-            this.Point = this.IsAvailable ? (int)Math.Round(this.AvailablePoint * Math.Min(1, Math.Max(0, this.completion()))) : 0;
+            this.Point = this.IsAvailable ? (int)Math.Round(this.AvailablePoint * this.completion()) : 0;
         }
     }
 }
