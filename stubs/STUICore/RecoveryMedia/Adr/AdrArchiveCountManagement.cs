@@ -16,6 +16,8 @@ namespace STUICore.RecoveryMedia.Adr
 
         private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(AdrArchivingInfos));
 
+        private static readonly object Sync = new object();
+
         private static string FilePath
         {
             get { return DataFolder.Combine("AdrArchiveCount.xml"); }
@@ -59,14 +61,17 @@ namespace STUICore.RecoveryMedia.Adr
 
         public static AdrArchivingInfos GetAdrArchivingInfos()
         {
-            if (!File.Exists(FilePath))
+            lock (Sync)
             {
-                return new AdrArchivingInfos();
-            }
+                if (!File.Exists(FilePath))
+                {
+                    return new AdrArchivingInfos();
+                }
 
-            using (var stream = File.OpenRead(FilePath))
-            {
-                return (AdrArchivingInfos)Serializer.Deserialize(stream);
+                using (var stream = File.OpenRead(FilePath))
+                {
+                    return (AdrArchivingInfos)Serializer.Deserialize(stream);
+                }
             }
         }
 
@@ -135,9 +140,12 @@ namespace STUICore.RecoveryMedia.Adr
 
         private static void Save(AdrArchivingInfos infos)
         {
-            using (var stream = File.Create(FilePath))
+            lock (Sync)
             {
-                Serializer.Serialize(stream, infos);
+                using (var stream = File.Create(FilePath))
+                {
+                    Serializer.Serialize(stream, infos);
+                }
             }
         }
     }
