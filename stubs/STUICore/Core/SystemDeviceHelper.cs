@@ -336,6 +336,7 @@ namespace STUICore.Core
                 TotalSpace = (int)(drive.TotalSize / 1024 / 1024),
                 FreeSpace = (int)(drive.AvailableFreeSpace / 1024 / 1024),
                 ExtendedVolumeData = volume,
+                Type = BkpDrvInfo.TypeOf(drive),
                 MediaAllowed = true,
             };
         }
