@@ -353,9 +353,7 @@ namespace STUICore.Core
 
         private static RmcDrvInfo NewRmcDrvInfo(string root)
         {
-            var info = new RmcDrvInfo { DriveLetter = root, DriveName = root };
-            ((DrvInfo)info).DriveLetter = root;
-            return info;
+            return new RmcDrvInfo { DriveLetter = root, DriveName = root };
         }
     }
 }
