@@ -1,5 +1,8 @@
 namespace STUICore
 {
+    /// <summary>
+    /// A file kept in the cloud backups (the restore screens tell the cloud's versions by this type)
+    /// </summary>
     public class OLFile
     {
     }

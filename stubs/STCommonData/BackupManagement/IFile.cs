@@ -1,13 +1,13 @@
-using System;
-using System.Collections.Generic;
-
 namespace STCommonData.BackupManagement
 {
     public interface IFile
     {
         string Extension { get; set; }
+
         MachineInfo Machine { get; }
+
         string Name { get; set; }
+
         IFolder ParentFolder { get; set; }
     }
 }

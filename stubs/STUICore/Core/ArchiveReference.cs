@@ -4,11 +4,14 @@ namespace STUICore.Core
 {
     public class ArchiveReference
     {
-        public ArchiveReference() { }
         public DateTime ArchiveDate { get; set; }
+
         public string ArchiveDescription { get; set; }
+
         public string ArchiveFolderPath { get; set; }
+
         public bool? IsSelected { get; set; }
+
         public string SourceVolumeRoot { get; set; }
     }
 }
