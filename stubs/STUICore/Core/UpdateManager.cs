@@ -1,10 +1,12 @@
-// Stands in for the update check against the web update server: what the server offers is read from the update
-// feed on this machine (WebUpdateInfo.ReadFeed, app setting "UpdateFeedFile"); an unreadable feed is an unreachable
-// server. An update is available when the offered version is above the program's.
+// Stands in for the web update server: the latest version it offers is read from WebUpdate.xml in the data folder
+// (<WebUpdate><VersionNumber>..</VersionNumber><VersionDescriptionUrl>..</VersionDescriptionUrl></WebUpdate>);
+// without that file no update is offered. An update is available when that version is above the program's.
 namespace STUICore.Core
 {
     using System;
+    using System.IO;
     using System.Threading.Tasks;
+    using System.Xml.Linq;
     using STUICore.UpdateService;
 
     public class UpdateManager
@@ -47,7 +49,16 @@ namespace STUICore.Core
 
         public WebUpdateInfo GetWebUpdateInfo()
         {
-            return WebUpdateInfo.ReadFeed();
+            var info = new WebUpdateInfo { VersionNumber = Helper.GetVersion() };
+            var file = DataFolder.Combine("WebUpdate.xml");
+            if (File.Exists(file))
+            {
+                var root = XDocument.Load(file).Root;
+                info.VersionNumber = (string)root.Element("VersionNumber") ?? info.VersionNumber;
+                info.VersionDescriptionUrl = (string)root.Element("VersionDescriptionUrl");
+            }
+
+            return info;
         }
 
         /// <summary>
