@@ -34,6 +34,7 @@ namespace WeldeVia.Tests
 
         public void Dispose()
         {
+            SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
             Directory.Delete(this.temp, true);
         }
 
@@ -143,8 +144,11 @@ namespace WeldeVia.Tests
         {
             foreach (var folder in new[] { "Applications/AppA", "Applications/AppB", "Drivers/Network/Lan", "Drivers/Sound/Audio", "Utilities/Tool" })
             {
-                Directory.CreateDirectory(Path.Combine(DataFolder.Combine("RecoveryPartition", "ADR"), folder));
+                Directory.CreateDirectory(Path.Combine(this.temp, "Recovery", "ADR", folder));
             }
+
+            // the partition is this folder until Dispose reads the setting again (the setting is left alone)
+            typeof(PartitionInfo).GetProperty("Letter").SetValue(SystemEnvironment.GetInstance().RecoveryPartition, Path.Combine(this.temp, "Recovery") + Path.DirectorySeparatorChar);
 
             var main = new AdrRestoreMainViewModel();
             Assert.Equal(new[] { 2, 2, 1 }, new[] { main.AppsCount, main.DriversCount, main.UtilsCount });

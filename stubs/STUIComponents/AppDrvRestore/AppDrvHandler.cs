@@ -1,14 +1,14 @@
 // Stands in for the application / driver / utility reinstallation from the recovery partition: the items are
 // the entries of the recovery partition stand-in's "ADR\Applications", "ADR\Drivers\<type>" and "ADR\Utilities"
-// folders (see STUIComponents.SystemRestore.RecoveryPartition); installing one records it in DataFolder\AdrInstalled.txt.
+// folders (see STUICore.RecoveryMedia.RecoveryPartition); installing one records it in DataFolder\AdrInstalled.txt.
 namespace STUIComponents.AppDrvRestore
 {
     using System;
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using STUIComponents.SystemRestore;
     using STUICore.Core;
+    using STUICore.RecoveryMedia;
     using STUICore.RecoveryMedia.Adr;
 
     public class AppDrvHandler
@@ -95,7 +95,7 @@ namespace STUIComponents.AppDrvRestore
 
         private static List<string> Entries(params string[] folder)
         {
-            var path = RecoveryPartition.Combine(new[] { "ADR" }.Concat(folder).ToArray());
+            var path = Path.Combine(new[] { RecoveryPartition.AdrFolder }.Concat(folder).ToArray());
             return Directory.Exists(path) ? Directory.GetFileSystemEntries(path).OrderBy(x => x, StringComparer.OrdinalIgnoreCase).ToList() : new List<string>();
         }
 

@@ -1,6 +1,6 @@
 // Stands in for the system restore by restart: the recovery points are the factory image of the recovery
-// partition stand-in (Id 0), the recovery disc (Id -1) and the system-backup catalogue's points (their Id + 1, as
-// SystemRestoreMainViewModel numbers them). Selecting one records it in DataFolder\SystemRestore.xml;
+// partition stand-in (Id 0, see STUICore.RecoveryMedia.RecoveryPartition), the recovery disc (Id -1) and the
+// system-backup catalogue's points (their Id + 1, as SystemRestoreMainViewModel numbers them). Selecting one records it in DataFolder\SystemRestore.xml;
 // RestartComputer records the restart request there and does not restart. Partition protection is a flag.
 namespace STUIComponents.SystemRestore
 {
@@ -10,6 +10,7 @@ namespace STUIComponents.SystemRestore
     using System.Xml.Linq;
     using STUICore.Backup.SystemBackup;
     using STUICore.Core;
+    using STUICore.RecoveryMedia;
 
     public class RestoreHandler
     {
@@ -24,7 +25,7 @@ namespace STUIComponents.SystemRestore
 
         public Description GetFactoryRecoveryPointInfo()
         {
-            if (!RecoveryPartition.HasFactoryImage)
+            if (!Directory.Exists(RecoveryPartition.Folder) || !RecoveryPartition.FactoryFiles().Any())
             {
                 return null;
             }
