@@ -1,17 +1,12 @@
-// SKELETON (generated from the inventory): to be written for real.
-using System;
-using System.Collections.Generic;
-
+// Activity-log record of a restore of files from the cloud.
 namespace WCFComm
 {
-    public class CloudRestoreFilesInfo
+    using STUIViews;
+
+    public class CloudRestoreFilesInfo : LogInfo
     {
-        public CloudRestoreFilesInfo() { }
-        public object ComponentID { get; set; }
-        public DateTime Date { get; set; }
-        public string ErrorMessage { get; set; }
-        public bool Success { get; set; }
-        public ulong TotalSize { get; set; }
         public int nbFile { get; set; }
+
+        public ulong TotalSize { get; set; }
     }
 }
