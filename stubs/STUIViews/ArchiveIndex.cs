@@ -1,15 +1,42 @@
-// The index file of a backup archive ("*.inp", written next to the saved files by the backup engine's stand-in):
-// one line per saved file, "<original path>" optionally followed by "|" (or a tab) and the saved copy's path,
-// absolute or relative to the index file's folder. Without it the copy lies at
-// "<index folder>\<original path without the colon>", the layout of the stores.
+// The index file of a backup archive ("Index.lst" written next to a data backup by the backup engine's
+// stand-in, or an archive's "*.inp"): one line per saved file, "<original path>" optionally followed by a tab
+// (or "|") and the saved copy's path, absolute or relative to the index file's folder. Without it the copy lies
+// at "<index folder>\<original path without the colon>", the layout of the stores.
 namespace STUIViews
 {
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using System.Linq;
 
     internal static class ArchiveIndex
     {
+        public const string IndexName = "Index.lst";
+
+        // The index file of a backup folder, null when it has none.
+        public static string Find(string folder)
+        {
+            var index = Path.Combine(folder, IndexName);
+            return File.Exists(index) ? index : Directory.GetFiles(folder, "*.inp").OrderBy(x => x).FirstOrDefault();
+        }
+
+        // (original path, saved copy) of every file of a backup folder, from its index or else its layout.
+        public static List<KeyValuePair<string, string>> SavedFiles(string folder)
+        {
+            var index = Find(folder);
+            if (index != null)
+            {
+                return Read(index);
+            }
+
+            // the files at the folder's root are the store's own (CDP database...), not saved copies
+            return Directory.GetFiles(folder, "*", SearchOption.AllDirectories)
+                .Select(x => new { Relative = x.Substring(folder.TrimEnd('\\', '/').Length + 1), Saved = x })
+                .Where(x => x.Relative.IndexOfAny(new[] { '\\', '/' }) > 0)
+                .Select(x => new KeyValuePair<string, string>(OriginalPath(x.Relative), x.Saved))
+                .ToList();
+        }
+
         public static List<KeyValuePair<string, string>> Read(string indexPath)
         {
             var entries = new List<KeyValuePair<string, string>>();

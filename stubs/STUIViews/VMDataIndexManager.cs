@@ -1,6 +1,6 @@
 // The search over what the backups saved, and the lists built from its checked results: the restore basket
 // (RestoreList) and, for the cloud, the list of files to delete. It reads the data-backup store
-// (<destination>\<profile name>, through its index file "*.inp" when there is one), the local CDP store and the
+// (<destination>\<profile name>, through its index file Index.lst when there is one), the local CDP store and the
 // cloud store (DataFolder\CloudStore); a manager made for ManageTargetType.OLBackup reads the cloud store only.
 namespace STUIViews
 {
@@ -194,22 +194,12 @@ namespace STUIViews
 
                 var source = new VMSavedItemTreeViewItem { Name = profile.ProfileName };
                 var volume = VolumeOf(root);
-                var index = Directory.GetFiles(root, "*.inp").OrderBy(x => x).FirstOrDefault();
-                if (index != null)
+                var index = ArchiveIndex.Find(root);
+                var backup = new LBBackup { ArchiveName = index, TargetVolume = volume, Type = 1 };
+                foreach (var entry in ArchiveIndex.SavedFiles(root))
                 {
-                    var backup = new LBBackup { ArchiveName = index, TargetVolume = volume, Type = 1 };
-                    foreach (var entry in ArchiveIndex.Read(index))
-                    {
-                        source.AddChild(NewVersion(backup, entry.Key, entry.Value));
-                    }
-                }
-                else
-                {
-                    foreach (var saved in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
-                    {
-                        var original = ArchiveIndex.OriginalPath(saved.Substring(root.Length + 1));
-                        source.AddChild(NewVersion(new LBBackup { ArchiveName = saved, TargetVolume = volume, Type = 1 }, original, saved));
-                    }
+                    // the archive of a version must be a file: the index, else the saved copy itself
+                    source.AddChild(NewVersion(index != null ? backup : new LBBackup { ArchiveName = entry.Value, TargetVolume = volume, Type = 1 }, entry.Key, entry.Value));
                 }
 
                 sources.Add(source);
@@ -232,9 +222,9 @@ namespace STUIViews
 
                 var source = new VMSavedItemTreeViewItem { Name = name };
                 var backup = new LBBackup { ArchiveName = archive, TargetVolume = VolumeOf(root) };
-                foreach (var saved in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
+                foreach (var entry in ArchiveIndex.SavedFiles(root))
                 {
-                    source.AddChild(NewVersion(backup, ArchiveIndex.OriginalPath(saved.Substring(root.TrimEnd('\\', '/').Length + 1)), saved));
+                    source.AddChild(NewVersion(backup, entry.Key, entry.Value));
                 }
 
                 sources.Add(source);

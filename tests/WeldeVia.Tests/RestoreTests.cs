@@ -8,6 +8,8 @@ namespace WeldeVia.Tests
     using STUIComponents.AppDrvRestore;
     using STUIComponents.DataBackup;
     using STUIComponents.DataRestore;
+    using ErrorCode = STUIComponents.DataBackup.ErrorCode;
+    using IndexerHandler = STUIComponents.Indexer.IndexerHandler;
     using STUICore;
     using STUICore.Backup.DataBackup;
     using STUICore.Core;
@@ -38,13 +40,22 @@ namespace WeldeVia.Tests
             Directory.Delete(this.temp, true);
         }
 
-        // D2: the search finds the saved files of the cloud and CDP stores, the checked ones go to the basket,
-        // and the engines the process screen uses copy them under the chosen folder.
+        // D2: the search finds the saved files of the data backup (through the index the backup engine writes),
+        // of the CDP store and of the cloud store; the checked ones go to the basket, and the engines the process
+        // screen uses copy them under the chosen folder.
         [Fact]
-        public void D2_SearchedFilesOfCloudAndCdpStoresAreRestoredToChosenFolder()
+        public void D2_SearchedFilesOfTheBackupsAreRestoredToChosenFolder()
         {
-            var cloudFile = this.Original("docs", "report.txt");
-            var cdpFile = this.Original("work", "report-2.txt");
+            var localFile = this.Original("docs", "report-1.txt");
+            File.WriteAllText(localFile, "local");
+            var profile = ProfileManagement.LoadProfileInfo();
+            profile.DestinationFolder = Directory.CreateDirectory(Path.Combine(this.temp, "Backup")).FullName;
+            profile.ListFiles = new List<FileSystemInfo> { new FileInfo(localFile) };
+            ProfileManagement.SaveProfileInfo(profile);
+            new DataBackupHandler { BackupEndFunc = (code, count) => { } }.CreateBackup(profile);
+            new IndexerHandler().IndexDataBackup(Path.Combine(profile.DestinationFolder, profile.ProfileName));
+            var cloudFile = this.Original("docs", "report-2.txt");
+            var cdpFile = this.Original("work", "report-3.txt");
             this.Save(DataFolder.Combine("CloudStore"), cloudFile, "cloud");
             this.Save(Path.Combine(this.temp, "Cdp"), cdpFile, "cdp");
             this.Save(DataFolder.Combine("CloudStore"), this.Original("docs", "other.txt"), "x");
@@ -53,7 +64,7 @@ namespace WeldeVia.Tests
             var index = new VMDataIndexManager();
             index.SearchRoot.Query.FileNameConstraint = "report";
             index.SearchRoot.RequestSearch();
-            Assert.Equal(2, index.SearchResult.SelectMany(x => x.Children).Count());
+            Assert.Equal(3, index.SearchResult.SelectMany(x => x.Children).Count());
 
             index.StartBuildRestoreList(true, true);
             Assert.Empty(index.RestoreList);
@@ -66,19 +77,25 @@ namespace WeldeVia.Tests
             settings.RestoreTargetType = RestoreTargetPathEnum.Custom;
             Assert.True(settings.IsNextAllowed);
 
-            var profile = new FileRestorationProfile { VersionsToRestore = index.RestoreList, TargetPath = chosen };
-            foreach (var part in profile.SplitByArchivePath())
+            var restore = new FileRestorationProfile { VersionsToRestore = index.RestoreList, TargetPath = chosen };
+            foreach (var part in restore.SplitByArchivePath())
             {
-                if (part.VersionsToRestore[0].Backup.ArchiveName == "ONLINE")
+                var archive = part.VersionsToRestore[0].Backup.ArchiveName;
+                if (archive == "ONLINE")
                 {
                     new OnlineRecoveryHandler().RestoreFiles(part);
                 }
-                else
+                else if (archive == "LD_ST_CDP")
                 {
                     new CDPRecoveryHandler().RestoreFiles(part);
                 }
+                else
+                {
+                    new PhSelectRecoveryHandler().ExtractFiles(new RestorationFileCreator().CreateFileForRestoration(part));
+                }
             }
 
+            Assert.Equal("local", File.ReadAllText(Path.Combine(chosen, StorePath(localFile))));
             Assert.Equal("cloud", File.ReadAllText(Path.Combine(chosen, StorePath(cloudFile))));
             Assert.Equal("cdp", File.ReadAllText(Path.Combine(chosen, StorePath(cdpFile))));
         }

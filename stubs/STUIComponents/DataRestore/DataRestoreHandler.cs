@@ -1,5 +1,5 @@
 // Restores the files-and-folders backup (the data-backup store <destination>\<profile name>, read through its
-// index file "*.inp" when there is one) into RestoreProfile.DestinationFolder\<profile name>\<path without the colon>:
+// index file Index.lst when there is one) into RestoreProfile.DestinationFolder\<profile name>\<path without the colon>:
 // the saved files at or under the chosen ListFiles entries, and those of the chosen categories.
 namespace STUIComponents.DataRestore
 {
@@ -54,7 +54,7 @@ namespace STUIComponents.DataRestore
             if (restoreProfile.IsEmail) extensions.AddRange(Emails);
             if (restoreProfile.IsFinancial) extensions.AddRange(Financial);
 
-            var files = SavedFiles(store).Where(x => chosen.Any(c => IsAtOrUnder(x.Key, c)) || extensions.Contains(Path.GetExtension(x.Key).ToLowerInvariant())).ToList();
+            var files = ArchiveIndex.SavedFiles(store).Where(x => chosen.Any(c => IsAtOrUnder(x.Key, c)) || extensions.Contains(Path.GetExtension(x.Key).ToLowerInvariant())).ToList();
             if (files.Count == 0)
             {
                 this.BackupEndFunc?.Invoke(ErrorCode.Error);
@@ -86,20 +86,6 @@ namespace STUIComponents.DataRestore
             }
 
             this.BackupEndFunc?.Invoke(result);
-        }
-
-        // (original path, saved copy) of every file of the store.
-        private static List<KeyValuePair<string, string>> SavedFiles(string store)
-        {
-            var index = Directory.GetFiles(store, "*.inp").OrderBy(x => x).FirstOrDefault();
-            if (index != null)
-            {
-                return ArchiveIndex.Read(index);
-            }
-
-            return Directory.GetFiles(store, "*", SearchOption.AllDirectories)
-                .Select(x => new KeyValuePair<string, string>(ArchiveIndex.OriginalPath(x.Substring(store.TrimEnd('\\', '/').Length + 1)), x))
-                .ToList();
         }
 
         private static bool IsAtOrUnder(string path, string chosen)
