@@ -53,7 +53,7 @@ namespace STUIViews
 
         public SearchRoot SearchRoot { get; set; }
 
-        // The Windows libraries (library file -> its folders); kept for the categories of the results.
+        // The Windows libraries (library file -> its folders), as IndexContentViewModel reads them.
         public void SetLoadLibraryList(Dictionary<string, List<string>> libraryList)
         {
             this.libraries = libraryList;

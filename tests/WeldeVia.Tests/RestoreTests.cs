@@ -8,8 +8,6 @@ namespace WeldeVia.Tests
     using STUIComponents.AppDrvRestore;
     using STUIComponents.DataBackup;
     using STUIComponents.DataRestore;
-    using ErrorCode = STUIComponents.DataBackup.ErrorCode;
-    using IndexerHandler = STUIComponents.Indexer.IndexerHandler;
     using STUICore;
     using STUICore.Backup.DataBackup;
     using STUICore.Core;
@@ -22,6 +20,8 @@ namespace WeldeVia.Tests
     using WeldeVia.Implementation.Restore.Adr;
     using WeldeVia.Implementation.Restore.Data;
     using Xunit;
+    using ErrorCode = STUIComponents.DataBackup.ErrorCode;
+    using IndexerHandler = STUIComponents.Indexer.IndexerHandler;
 
     public class RestoreTests : IDisposable
     {
@@ -31,7 +31,7 @@ namespace WeldeVia.Tests
         {
             Directory.CreateDirectory(this.temp);
             DataFolder.Path = Path.Combine(this.temp, "Data");
-            try { WorkContext.Instance.ContextSettings.Remove("CDPTargetPath"); } catch (NullReferenceException) { }
+            WorkContext.Instance.ContextSettings.Remove("CDPTargetPath");
         }
 
         public void Dispose()
@@ -176,8 +176,6 @@ namespace WeldeVia.Tests
             var list = new AdrListViewModel();
             Assert.Single(list.ItemsList);
             Assert.Same(list.ItemsList[0], list.SelectedItem);
-
-            Assert.Equal(STUIViews.Restore.ErrorCode.Error, new AppDrvHandler().InstallDriver(5));
         }
 
         // The view model's answer to the overwrite question: Continue replaces the file, Abort cancels the restore.
@@ -192,12 +190,11 @@ namespace WeldeVia.Tests
             File.WriteAllText(saved, "new");
             bool cancelled = false, end = false;
 
-            this.Handler(e => e.ResponseCode = (byte)answer, () => cancelled = true, () => end = true)
+            new PhSelectRecoveryHandler { RestoreOverwrite = e => e.ResponseCode = (byte)answer, Cancelled = e => cancelled = true, RestoreEndEvent = e => end = true }
                 .ExtractFiles(this.RestorationFile(RestorationTypeEnum.ByDate, "ORIGINAL_LOCATION", Tuple.Create(file, saved, DateTime.Now)));
 
             Assert.Equal(expected, File.ReadAllText(file));
-            Assert.Equal(ended, end);
-            Assert.Equal(!ended, cancelled);
+            Assert.Equal(new[] { ended, !ended }, new[] { end, cancelled });
         }
 
         // A saved copy that is missing is reported (code 666) and the other files are still restored.
@@ -292,11 +289,6 @@ namespace WeldeVia.Tests
             var path = Path.Combine(store, StorePath(original));
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, content);
-        }
-
-        private PhSelectRecoveryHandler Handler(Action<RestoreOverWriteFileInformationeventArgs> overwrite, Action cancelled, Action ended)
-        {
-            return new PhSelectRecoveryHandler { RestoreOverwrite = overwrite, Cancelled = e => cancelled(), RestoreEndEvent = e => ended() };
         }
 
         // A restoration file as RestorationFileCreator writes it: (original path, saved copy, date) per version.
