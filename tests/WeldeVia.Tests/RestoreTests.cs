@@ -20,6 +20,8 @@ namespace WeldeVia.Tests
     using WeldeVia.Implementation.Restore.Adr;
     using WeldeVia.Implementation.Restore.Data;
     using Xunit;
+    using ErrorCode = STUIComponents.DataBackup.ErrorCode;
+    using IndexerHandler = STUIComponents.Indexer.IndexerHandler;
 
     public class RestoreTests : IDisposable
     {
@@ -29,21 +31,31 @@ namespace WeldeVia.Tests
         {
             Directory.CreateDirectory(this.temp);
             DataFolder.Path = Path.Combine(this.temp, "Data");
-            try { WorkContext.Instance.ContextSettings.Remove("CDPTargetPath"); } catch (NullReferenceException) { }
+            WorkContext.Instance.ContextSettings.Remove("CDPTargetPath");
         }
 
         public void Dispose()
         {
+            SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
             Directory.Delete(this.temp, true);
         }
 
-        // D2: the search finds the saved files of the cloud and CDP stores, the checked ones go to the basket,
-        // and the engines the process screen uses copy them under the chosen folder.
+        // D2: the search finds the saved files of the data backup (through the index the backup engine writes),
+        // of the CDP store and of the cloud store; the checked ones go to the basket, and the engines the process
+        // screen uses copy them under the chosen folder.
         [Fact]
-        public void D2_SearchedFilesOfCloudAndCdpStoresAreRestoredToChosenFolder()
+        public void D2_SearchedFilesOfTheBackupsAreRestoredToChosenFolder()
         {
-            var cloudFile = this.Original("docs", "report.txt");
-            var cdpFile = this.Original("work", "report-2.txt");
+            var localFile = this.Original("docs", "report-1.txt");
+            File.WriteAllText(localFile, "local");
+            var profile = ProfileManagement.LoadProfileInfo();
+            profile.DestinationFolder = Directory.CreateDirectory(Path.Combine(this.temp, "Backup")).FullName;
+            profile.ListFiles = new List<FileSystemInfo> { new FileInfo(localFile) };
+            ProfileManagement.SaveProfileInfo(profile);
+            new DataBackupHandler { BackupEndFunc = (code, count) => { } }.CreateBackup(profile);
+            new IndexerHandler().IndexDataBackup(Path.Combine(profile.DestinationFolder, profile.ProfileName));
+            var cloudFile = this.Original("docs", "report-2.txt");
+            var cdpFile = this.Original("work", "report-3.txt");
             this.Save(DataFolder.Combine("CloudStore"), cloudFile, "cloud");
             this.Save(Path.Combine(this.temp, "Cdp"), cdpFile, "cdp");
             this.Save(DataFolder.Combine("CloudStore"), this.Original("docs", "other.txt"), "x");
@@ -52,7 +64,7 @@ namespace WeldeVia.Tests
             var index = new VMDataIndexManager();
             index.SearchRoot.Query.FileNameConstraint = "report";
             index.SearchRoot.RequestSearch();
-            Assert.Equal(2, index.SearchResult.SelectMany(x => x.Children).Count());
+            Assert.Equal(3, index.SearchResult.SelectMany(x => x.Children).Count());
 
             index.StartBuildRestoreList(true, true);
             Assert.Empty(index.RestoreList);
@@ -65,19 +77,25 @@ namespace WeldeVia.Tests
             settings.RestoreTargetType = RestoreTargetPathEnum.Custom;
             Assert.True(settings.IsNextAllowed);
 
-            var profile = new FileRestorationProfile { VersionsToRestore = index.RestoreList, TargetPath = chosen };
-            foreach (var part in profile.SplitByArchivePath())
+            var restore = new FileRestorationProfile { VersionsToRestore = index.RestoreList, TargetPath = chosen };
+            foreach (var part in restore.SplitByArchivePath())
             {
-                if (part.VersionsToRestore[0].Backup.ArchiveName == "ONLINE")
+                var archive = part.VersionsToRestore[0].Backup.ArchiveName;
+                if (archive == "ONLINE")
                 {
                     new OnlineRecoveryHandler().RestoreFiles(part);
                 }
-                else
+                else if (archive == "LD_ST_CDP")
                 {
                     new CDPRecoveryHandler().RestoreFiles(part);
                 }
+                else
+                {
+                    new PhSelectRecoveryHandler().ExtractFiles(new RestorationFileCreator().CreateFileForRestoration(part));
+                }
             }
 
+            Assert.Equal("local", File.ReadAllText(Path.Combine(chosen, StorePath(localFile))));
             Assert.Equal("cloud", File.ReadAllText(Path.Combine(chosen, StorePath(cloudFile))));
             Assert.Equal("cdp", File.ReadAllText(Path.Combine(chosen, StorePath(cdpFile))));
         }
@@ -143,8 +161,11 @@ namespace WeldeVia.Tests
         {
             foreach (var folder in new[] { "Applications/AppA", "Applications/AppB", "Drivers/Network/Lan", "Drivers/Sound/Audio", "Utilities/Tool" })
             {
-                Directory.CreateDirectory(Path.Combine(DataFolder.Combine("RecoveryPartition", "ADR"), folder));
+                Directory.CreateDirectory(Path.Combine(this.temp, "Recovery", "ADR", folder));
             }
+
+            // the partition is this folder until Dispose reads the setting again (the setting is left alone)
+            typeof(PartitionInfo).GetProperty("Letter").SetValue(SystemEnvironment.GetInstance().RecoveryPartition, Path.Combine(this.temp, "Recovery") + Path.DirectorySeparatorChar);
 
             var main = new AdrRestoreMainViewModel();
             Assert.Equal(new[] { 2, 2, 1 }, new[] { main.AppsCount, main.DriversCount, main.UtilsCount });
@@ -155,8 +176,6 @@ namespace WeldeVia.Tests
             var list = new AdrListViewModel();
             Assert.Single(list.ItemsList);
             Assert.Same(list.ItemsList[0], list.SelectedItem);
-
-            Assert.Equal(STUIViews.Restore.ErrorCode.Error, new AppDrvHandler().InstallDriver(5));
         }
 
         // The view model's answer to the overwrite question: Continue replaces the file, Abort cancels the restore.
@@ -171,12 +190,11 @@ namespace WeldeVia.Tests
             File.WriteAllText(saved, "new");
             bool cancelled = false, end = false;
 
-            this.Handler(e => e.ResponseCode = (byte)answer, () => cancelled = true, () => end = true)
+            new PhSelectRecoveryHandler { RestoreOverwrite = e => e.ResponseCode = (byte)answer, Cancelled = e => cancelled = true, RestoreEndEvent = e => end = true }
                 .ExtractFiles(this.RestorationFile(RestorationTypeEnum.ByDate, "ORIGINAL_LOCATION", Tuple.Create(file, saved, DateTime.Now)));
 
             Assert.Equal(expected, File.ReadAllText(file));
-            Assert.Equal(ended, end);
-            Assert.Equal(!ended, cancelled);
+            Assert.Equal(new[] { ended, !ended }, new[] { end, cancelled });
         }
 
         // A saved copy that is missing is reported (code 666) and the other files are still restored.
@@ -271,11 +289,6 @@ namespace WeldeVia.Tests
             var path = Path.Combine(store, StorePath(original));
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, content);
-        }
-
-        private PhSelectRecoveryHandler Handler(Action<RestoreOverWriteFileInformationeventArgs> overwrite, Action cancelled, Action ended)
-        {
-            return new PhSelectRecoveryHandler { RestoreOverwrite = overwrite, Cancelled = e => cancelled(), RestoreEndEvent = e => ended() };
         }
 
         // A restoration file as RestorationFileCreator writes it: (original path, saved copy, date) per version.

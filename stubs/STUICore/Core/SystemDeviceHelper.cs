@@ -336,6 +336,7 @@ namespace STUICore.Core
                 TotalSpace = (int)(drive.TotalSize / 1024 / 1024),
                 FreeSpace = (int)(drive.AvailableFreeSpace / 1024 / 1024),
                 ExtendedVolumeData = volume,
+                Type = BkpDrvInfo.TypeOf(drive),
                 MediaAllowed = true,
             };
         }
@@ -352,9 +353,7 @@ namespace STUICore.Core
 
         private static RmcDrvInfo NewRmcDrvInfo(string root)
         {
-            var info = new RmcDrvInfo { DriveLetter = root, DriveName = root };
-            ((DrvInfo)info).DriveLetter = root;
-            return info;
+            return new RmcDrvInfo { DriveLetter = root, DriveName = root };
         }
     }
 }
