@@ -52,7 +52,7 @@ namespace WeldeVia.Tests
             ApplicationEnvironment.GetInstance().FsbLocation = null;
             if (this.partition != null)
             {
-                SetAppSetting("RecoveryPartitionFolder", this.partition);
+                TestSettings.Set("RecoveryPartitionFolder", this.partition);
                 SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
             }
 
@@ -81,7 +81,7 @@ namespace WeldeVia.Tests
         public void A2_LocationScreen_OffersTheCurrentLocationFirst()
         {
             this.CreateRecoveryPoints(1, 10);
-            SetAppSetting("RescueDiskCapacityLimit", "-1");
+            TestSettings.Set("RescueDiskCapacityLimit", "-1");
             this.UseRecoveryPartition(this.In("source"));
 
             SystemBackup.LocationViewModel vm;
@@ -152,7 +152,7 @@ namespace WeldeVia.Tests
         [InlineData(true, "cdp", null)]
         public void B6_CdpSettings_NeedContentAndAnExistingDestination(bool withFile, string destination, string tooltip)
         {
-            SetAppSetting("LocalDelaysBetweenVersions", "0;1;4");
+            TestSettings.Set("LocalDelaysBetweenVersions", "0;1;4");
             Directory.CreateDirectory(this.In("cdp"));
             var profile = CDPProfileManagement.LoadProfileInfo();
             profile.DestinationFolder = destination == null ? null : this.In(destination);
@@ -242,7 +242,7 @@ namespace WeldeVia.Tests
         private void UseRecoveryPartition(string partitionFolder)
         {
             this.partition = ConfigurationManager.AppSettings["RecoveryPartitionFolder"] ?? string.Empty;
-            SetAppSetting("RecoveryPartitionFolder", partitionFolder);
+            TestSettings.Set("RecoveryPartitionFolder", partitionFolder);
             SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
         }
 
@@ -267,7 +267,7 @@ namespace WeldeVia.Tests
         private void CreateRecoveryPoints(int count, long size)
         {
             this.Write("source", "file.bin", size);
-            SetAppSetting("SystemBackupSource", this.In("source"));
+            TestSettings.Set("SystemBackupSource", this.In("source"));
             Directory.CreateDirectory(this.In("fsb"));
             var handler = new LocalBackupHandler { MoveEndFunc = code => { } };
             handler.SetMoveInfo(null, new BkpDrvInfo { DriveLetter = this.In("fsb") });
@@ -316,18 +316,6 @@ namespace WeldeVia.Tests
         private static T Field<T>(object target, string name)
         {
             return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-        }
-
-        private static void SetAppSetting(string key, string value)
-        {
-            // Mono builds ConfigurationManager.AppSettings from the loaded configuration at each call: add the setting there
-            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            var configuration = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system, null);
-            configuration.AppSettings.Settings.Remove(key);
-            if (value != null)
-            {
-                configuration.AppSettings.Settings.Add(key, value);
-            }
         }
     }
 }

@@ -1,12 +1,10 @@
 namespace WeldeVia.Tests
 {
     using System;
-    using System.Configuration;
     using System.Globalization;
     using System.IO;
     using System.Net;
     using System.Net.Sockets;
-    using System.Reflection;
     using System.ServiceModel;
     using System.Threading;
     using CloudAccountService;
@@ -65,7 +63,7 @@ namespace WeldeVia.Tests
         [Fact]
         public void C5_CdpSettingsShowTheSavedProfile()
         {
-            SetAppSetting("DelaysBetweenVersions", "15;30;60");
+            TestSettings.Set("DelaysBetweenVersions", "15;30;60");
             var profile = CloudProfileManagement.LoadProfileInfo();
             profile.VersionCount = 7;
             profile.TempFolderPath = this.folder;
@@ -155,16 +153,6 @@ namespace WeldeVia.Tests
                 {
                 }
             }
-        }
-
-        private static void SetAppSetting(string key, string value)
-        {
-            // Mono builds ConfigurationManager.AppSettings from the loaded configuration at each call and never reloads
-            // the file: add the setting to that loaded configuration
-            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            var configuration = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system, null);
-            configuration.AppSettings.Settings.Remove(key);
-            configuration.AppSettings.Settings.Add(key, value);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using DsProtectionIndex.Core;
 using STUIComponents.RecoveryMedia;
 using STUIComponents.Upgrade;
@@ -210,18 +209,10 @@ namespace WeldeVia.Tests
             Assert.Equal(allowed, selection.IsBurningAllowed);
         }
 
-        // The recovery partition is the folder the app setting names (Mono builds AppSettings from the loaded
-        // configuration at each call: the setting is changed there).
+        // The recovery partition is the folder the app setting names.
         private static void SetRecoveryPartition(string folder)
         {
-            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            var configuration = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system, null);
-            configuration.AppSettings.Settings.Remove("RecoveryPartitionFolder");
-            if (folder != null)
-            {
-                configuration.AppSettings.Settings.Add("RecoveryPartitionFolder", folder);
-            }
-
+            TestSettings.Set("RecoveryPartitionFolder", folder);
             SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
         }
 

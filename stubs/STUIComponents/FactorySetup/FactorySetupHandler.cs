@@ -4,6 +4,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using STUICore.Core;
 using STUICore.RecoveryMedia;
 
 namespace STUIComponents.FactorySetup
@@ -18,6 +19,18 @@ namespace STUIComponents.FactorySetup
         public int ErrorCode { get; private set; }
 
         public ProgessionReportCallBack ProgessionReport { get; set; }
+
+        /// <summary>
+        /// The factory setup's last step on a real machine: it marks the environment ready ("envFinalized"), which the
+        /// program's startup router waits for. Here the machine's stand-in (SystemEnvironment) runs it when it comes up.
+        /// </summary>
+        public static void FinalizeEnvironment()
+        {
+            if (string.IsNullOrEmpty(RegistryHelper.ReadInRegistryDataSafe("envFinalized")))
+            {
+                RegistryHelper.WriteInRegistryDataSafe("envFinalized", bool.TrueString);
+            }
+        }
 
         public static bool IsWimTooLarge()
         {

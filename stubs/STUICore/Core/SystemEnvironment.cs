@@ -16,6 +16,7 @@ namespace STUICore.Core
             this.RecoveryPartition = new PartitionInfo("RecoveryPartitionFolder");
             this.RecoveryImagePartition = new PartitionInfo("RecoveryImagePartitionFolder");
             this.EspPartition = new PartitionInfo("EspPartitionFolder");
+            STUIComponents.FactorySetup.FactorySetupHandler.FinalizeEnvironment();
         }
 
         public PartitionInfo RecoveryPartition { get; private set; }
