@@ -1,3 +1,4 @@
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): written from what the program calls.
 namespace STUIViews
 {
     /// <summary>

@@ -1,3 +1,4 @@
+// Working replacement for the product's ShellLib library, which is not available (ShellLib): written from what the program calls.
 namespace ShellLib
 {
     // The place of the folder dialog where a filter of the shown drives is set.

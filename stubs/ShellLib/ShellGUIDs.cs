@@ -1,3 +1,4 @@
+// Working replacement for the product's ShellLib library, which is not available (ShellLib): written from what the program calls.
 using System;
 
 namespace ShellLib

@@ -1,3 +1,4 @@
+// Working replacement for the product's DsProtectionIndex library, which is not available (DsProtectionIndex.Core): written from what the program calls.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

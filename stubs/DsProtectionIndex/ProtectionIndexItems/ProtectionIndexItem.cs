@@ -1,3 +1,4 @@
+// Working replacement for the product's DsProtectionIndex library, which is not available (DsProtectionIndex.ProtectionIndexItems): written from what the program calls.
 using System;
 using STUICore.Core;
 

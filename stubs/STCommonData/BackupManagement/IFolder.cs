@@ -1,3 +1,4 @@
+// Working replacement for the product's STCommonData library, which is not available (STCommonData.BackupManagement): written from what the program calls.
 namespace STCommonData.BackupManagement
 {
     public interface IFolder

@@ -1,3 +1,4 @@
+// Working replacement for the product's STCommonData library, which is not available (STCommonData.Context): written from what the program calls.
 namespace STCommonData.Context
 {
     using STUICore.Logging;

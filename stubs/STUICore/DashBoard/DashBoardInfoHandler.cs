@@ -1,3 +1,4 @@
+// Working replacement for the product's STUICore library, which is not available (STUICore.DashBoard): written from what the program calls.
 using System.IO;
 using System.Xml.Linq;
 using STUICore.ActivityLog;

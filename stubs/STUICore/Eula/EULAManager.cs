@@ -1,3 +1,4 @@
+// Working replacement for the product's STUICore library, which is not available (STUICore.Eula): written from what the program calls.
 using System.IO;
 using System.Xml.Linq;
 using STUICore.Core;

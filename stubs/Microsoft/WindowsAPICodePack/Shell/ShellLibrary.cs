@@ -1,3 +1,4 @@
+// Working replacement for the product's Microsoft library, which is not available (Microsoft.WindowsAPICodePack.Shell): written from what the program calls.
 using System;
 using System.Collections;
 using System.Collections.Generic;

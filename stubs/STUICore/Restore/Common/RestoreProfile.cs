@@ -1,3 +1,4 @@
+// Working replacement for the product's STUICore library, which is not available (STUICore.Restore.Common): written from what the program calls.
 using System.Collections.Generic;
 using STUICore.Core;
 

@@ -1,3 +1,4 @@
+// Working replacement for the product's eu library, which is not available (eu.velrabex.windows.progress): written from what the program calls.
 using WCFComm;
 
 namespace eu.velrabex.windows.progress
