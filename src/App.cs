@@ -21,6 +21,9 @@ namespace WeldeVia
         public static void Main(string[] args)
         {
             var app = new App();
+
+            // The screens' background work reports to this thread (BackgroundWorker), whose dispatcher only runs from app.Run.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Windows.Threading.DispatcherSynchronizationContext());
             var mainWindow = new MainWindow { VM = ViewModelFactory.GetViewModel(ViewModelEnum.mainWindow) };
             ViewModelFactory.ShowMessageBox = mainWindow.ShowMessageBox;
             ViewModelFactory.ShowMessageBoxExtended = mainWindow.ShowMessageBoxExtended;
