@@ -10,6 +10,7 @@ using STUICore.Logging;
 using STUICore.Notification;
 using STUICore.Pulse;
 using WCFComm;
+using WeldeVia.Implementation;
 using WeldeVia.Implementation.ActivityLog;
 using WeldeVia.Implementation.Manage.Archive;
 using WeldeVia.Implementation.Manage.Merge;
@@ -108,6 +109,12 @@ namespace WeldeVia.Tests
             UpdateManager.GetInstance().CheckForUpdate(info);
             Assert.Equal(available, info.IsUpdateAvailable);
 
+            // Home's background check turns its "update available" banner on through the registry.
+            RegistryHelper.WriteInRegistryDataSafe("DisplayWebUpdateAvailable", "false");
+            UpdateManager.GetInstance().BeginUpdateCheck();
+            UpdateManager.GetInstance().WaitForEndCheck();
+            Assert.Equal(available, bool.Parse(RegistryHelper.ReadInRegistryDataSafe("DisplayWebUpdateAvailable")));
+
             var whatsNewType = typeof(ActivityLogViewModel).Assembly.GetType("WeldeVia.Implementation.Update.WhatsNewPopupViewModel");
             var whatsNew = Activator.CreateInstance(whatsNewType);
             Assert.Equal(new Uri("http://localhost/new.html"), whatsNewType.GetProperty("FrameSource").GetValue(whatsNew));
@@ -127,6 +134,29 @@ namespace WeldeVia.Tests
 
             Assert.Equal(notRemindMe, new MergeNotificationModel().IsNotRemindMe);
             Assert.Equal(!notRemindMe, new ArchiveNotificationModel().IsNotRemindMe);
+        }
+
+        // H8: the startup router goes on to its first screen only once the factory setup has marked the environment ready.
+        [Fact]
+        public void StartupRouter_WaitsUntilTheEnvironmentIsMarkedReady()
+        {
+            var posted = new ManualResetEventSlim();
+            var previous = SynchronizationContext.Current;
+            RegistryHelper.DeleteInRegistryDataSafe("envFinalized");
+            try
+            {
+                SynchronizationContext.SetSynchronizationContext(new CapturingContext(posted));
+                new FinalizeEnvViewModel();
+                Assert.False(posted.Wait(500));
+
+                STUIComponents.FactorySetup.FactorySetupHandler.FinalizeEnvironment();
+                Assert.True(posted.Wait(2000));
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+                STUIComponents.FactorySetup.FactorySetupHandler.FinalizeEnvironment();
+            }
         }
 
         // The main window moves the dashboard's dates into Pulse where Pulse has none, and keeps Pulse's own.
@@ -151,6 +181,30 @@ namespace WeldeVia.Tests
             Assert.Equal(new DateTime(2025, 5, 1), pulse.LastFfb);
             Assert.Equal(new DateTime(2026, 1, 1), pulse.LastFsb);
             Assert.Equal(2, pulse.NbRmcUsb);
+        }
+
+        // Keeps the router's next step (it creates the WPF screens) from running: only records that it was reached.
+        private sealed class CapturingContext : SynchronizationContext
+        {
+            private readonly ManualResetEventSlim posted;
+
+            public CapturingContext(ManualResetEventSlim posted)
+            {
+                this.posted = posted;
+            }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                this.posted.Set();
+            }
+
+            public override void OperationStarted()
+            {
+            }
+
+            public override void OperationCompleted()
+            {
+            }
         }
 
         private static ActivityLogViewModel Loaded(ActivityLogViewModel vm)

@@ -22,10 +22,16 @@ namespace STUIComponents.FactorySetup
 
         /// <summary>
         /// The factory setup's last step on a real machine: it marks the environment ready ("envFinalized"), which the
-        /// program's startup router waits for. Here the machine's stand-in (SystemEnvironment) runs it when it comes up.
+        /// program's startup router waits for, and names the program's folder ("InstallPath", where the help pages are).
+        /// Here the machine's stand-in (SystemEnvironment) runs it when it comes up.
         /// </summary>
         public static void FinalizeEnvironment()
         {
+            if (!Directory.Exists(RegistryHelper.ReadInRegistryDataSafe("InstallPath")))
+            {
+                RegistryHelper.WriteInRegistryDataSafe("InstallPath", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/'));
+            }
+
             if (string.IsNullOrEmpty(RegistryHelper.ReadInRegistryDataSafe("envFinalized")))
             {
                 RegistryHelper.WriteInRegistryDataSafe("envFinalized", bool.TrueString);
