@@ -197,14 +197,6 @@ namespace WeldeVia.Tests
             {
                 this.posted.Set();
             }
-
-            public override void OperationStarted()
-            {
-            }
-
-            public override void OperationCompleted()
-            {
-            }
         }
 
         private static ActivityLogViewModel Loaded(ActivityLogViewModel vm)
