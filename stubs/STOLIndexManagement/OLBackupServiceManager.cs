@@ -3,6 +3,10 @@
 // extensions) to DataFolder.Combine("CloudStore") + \<path of the file without the colon>, reporting progress.
 // The end code comes from the input: not signed in or expired, server unreachable (the context's OLServerURL does not answer),
 // server in maintenance, or the account's storage exceeded (OL_B_SERVER_IS_FULL).
+// While the service is started it also runs the continuous cloud backup (the OnlineCDP Backup.exe): when the registry
+// value OnlineCDPEnabled is True and an account is signed in, every 5 seconds (and at once on NotifySettingsUpdate) it
+// copies the changed files of the continuous selection (CloudProfileInfo.FolderInfo) to the same store, except in the
+// profile's block-out hours (hours[24 * day of week from Sunday + hour]) and within the account's storage.
 namespace STOLIndexManagement
 {
     using System;
@@ -20,14 +24,13 @@ namespace STOLIndexManagement
 
     public class OLBackupServiceManager
     {
-        /// <summary>
-        /// End code of a backup that went through (the engine's enumeration lists only the failure codes callers test)
-        /// </summary>
-        public const KD_last_status_code BackupSucceeded = (KD_last_status_code)(-1);
-
         private static enumOnlineBackupServiceState state;
 
         private static volatile bool stopRequested;
+
+        private static readonly object Sync = new object();
+
+        private static Timer continuous;
 
         public delegate void BackupHandler(KD_last_status_code statusCode);
 
@@ -80,16 +83,43 @@ namespace STOLIndexManagement
         {
             stopRequested = false;
             state = enumOnlineBackupServiceState.OL_BK_SERVICE_STATE_STARTED;
+            lock (Sync)
+            {
+                if (continuous == null)
+                {
+                    continuous = new Timer(o => Protect(), null, 0, Timeout.Infinite);
+                }
+            }
         }
 
         public void StopService()
         {
             stopRequested = true;
             state = enumOnlineBackupServiceState.OL_BK_SERVICE_STATE_STOPPED;
+            lock (Sync)
+            {
+                if (continuous != null)
+                {
+                    continuous.Dispose();
+                    continuous = null;
+                }
+            }
         }
 
+        /// The settings changed: the service (a Windows service that runs with the product) is started if it was not,
+        /// and a continuous pass runs now with the saved profile.
         public void NotifySettingsUpdate()
         {
+            lock (Sync)
+            {
+                if (continuous != null)
+                {
+                    continuous.Change(0, Timeout.Infinite);
+                    return;
+                }
+            }
+
+            this.StartService();
         }
 
         /// <summary>
@@ -198,10 +228,52 @@ namespace STOLIndexManagement
                 return KD_last_status_code.OL_B_CLOUD_IN_MAINTENANCE_ONLY_RESUME_ALLOWED;
             }
 
-            var profile = CloudProfileManagement.LoadProfileInfo();
+            return this.Send(CloudProfileManagement.LoadProfileInfo().ListFiles, account.StorageSize);
+        }
+
+        /// <summary>
+        /// A pass of the continuous cloud backup
+        /// </summary>
+        private static void Protect()
+        {
+            try
+            {
+                bool enabled;
+                bool.TryParse(RegistryHelper.ReadInRegistryDataSafe("OnlineCDPEnabled"), out enabled);
+                var profile = CloudProfileManagement.LoadProfileInfo();
+                DateTime now = DateTime.Now;
+                int hour = (24 * (int)now.DayOfWeek) + now.Hour;
+                if (enabled && CloudProfileManagement.InitContext() && !(hour < profile.hours.Length && profile.hours[hour]))
+                {
+                    var account = CloudAccountStore.SignIn(Context("OLLogin"), Context("OLPassword"));
+                    if (account != null && (account.StorageSize == 0 || account.ExpireTime >= now))
+                    {
+                        new OLBackupServiceManager().Send(profile.FolderInfo, account.StorageSize);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                // a file in use or gone: sent at a next pass
+            }
+
+            lock (Sync)
+            {
+                if (continuous != null)
+                {
+                    continuous.Change(TimeSpan.FromSeconds(5), TimeSpan.FromMilliseconds(-1));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Copies the changed files of the selection, minus the excluded extensions, to the store
+        /// </summary>
+        private KD_last_status_code Send(List<FileSystemInfo> selection, long storageSize)
+        {
             var excluded = CLoudExcludeInfo.GetExcludeInfo().ListExcludedExtensions;
             var files = new List<FileInfo>();
-            foreach (var item in profile.ListFiles)
+            foreach (var item in selection)
             {
                 if (Directory.Exists(item.FullName))
                 {
@@ -227,7 +299,7 @@ namespace STOLIndexManagement
                 string target = StorePath(files[i].FullName);
                 var existing = new FileInfo(target);
                 long added = files[i].Length - (existing.Exists ? existing.Length : 0);
-                if (used + added > account.StorageSize)
+                if (used + added > storageSize)
                 {
                     return KD_last_status_code.OL_B_SERVER_IS_FULL;
                 }
@@ -236,6 +308,7 @@ namespace STOLIndexManagement
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(target));
                     files[i].CopyTo(target, true);
+                    File.SetLastWriteTimeUtc(target, files[i].LastWriteTimeUtc);
                     used += added;
                 }
 
@@ -252,7 +325,7 @@ namespace STOLIndexManagement
                 }
             }
 
-            return BackupSucceeded;
+            return KD_last_status_code.OL_B_SUCCESS;
         }
 
         private void Step(string step)

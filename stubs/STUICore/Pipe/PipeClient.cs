@@ -1,6 +1,9 @@
 // STAND-IN for the named pipe to the product's Windows service and tray (toaster) process: each message
-// is only recorded in the program's log (UILoger), nothing is sent.
+// is recorded in the program's log (UILoger); the continuous cloud backup's on/off (ORBROfflineCDPChanged) reaches
+// the online backup service, which re-reads its settings.
+using STOLIndexManagement;
 using STUICore.Logging;
+using WCFComm;
 
 namespace STUICore.Pipe
 {
@@ -9,6 +12,10 @@ namespace STUICore.Pipe
         public static void sendMsg(string message)
         {
             UILoger.Log("PipeClient message: " + message);
+            if (message == ToasterMessageEnum.ORBROfflineCDPChanged.ToString())
+            {
+                new OLBackupServiceManager().NotifySettingsUpdate();
+            }
         }
     }
 }
