@@ -13,6 +13,7 @@ namespace WeldeVia.Tests
     using STUICore.Backup.Cloud;
     using STUICore.Backup.Common;
     using STUICore.Core;
+    using STUICore.Pipe;
     using STUICore.UpdateService;
     using WeldeVia.CloudAccountManagementService;
     using WeldeVia.Implementation.Backup.CloudBackup.CDP;
@@ -78,6 +79,49 @@ namespace WeldeVia.Tests
             Assert.True(vm.BlockOutFlags[24 * 6]);
             Assert.True(vm.BlockOutFlags[5]);
             Assert.Equal(2, Array.FindAll(vm.BlockOutFlags, h => h).Length);
+        }
+
+        // C5: the continuous cloud backup runs only while it is on: what its on/off switch sends (registry OnlineCDPEnabled, then
+        // the pipe message ORBROfflineCDPChanged) makes the online backup service send the continuous selection to the cloud
+        // store (the switch and the settings page's save reach WPF at once and cannot run under Mono)
+        [Fact]
+        public void C5_ContinuousBackupSendsTheSelectionOnlyWhileOn()
+        {
+            string file = Path.Combine(this.folder, "Docs", "a.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "continuous");
+            var account = new OLAccount { Login = "carol", PassWord = "pw" };
+            Assert.True(new OLAccountManager().UpdateAccount(account, new OLAccountSettings { servicetag = "TAG3", CleverBridgeRefID = "REF3" }));
+            CloudAccountStore.RecordPurchase("carol", "REF3", 1L << 20, DateTime.Now.AddYears(1), false);
+            WorkContext.Instance.ContextSettings["OLLogin"] = "carol";
+            WorkContext.Instance.ContextSettings["OLPassword"] = "pw";
+            var profile = CloudProfileManagement.LoadProfileInfo();
+            profile.MachineAuth = account.CurrentMachineAuth;
+            profile.FolderInfo.Add(new DirectoryInfo(Path.GetDirectoryName(file)));
+            Assert.True(CloudProfileManagement.SaveProfileInfo(profile));
+            string enabled = RegistryHelper.ReadInRegistryDataSafe("OnlineCDPEnabled");
+            string sent = OLBackupServiceManager.StorePath(file);
+            try
+            {
+                foreach (bool on in new[] { false, true })
+                {
+                    RegistryHelper.WriteInRegistryDataSafe("OnlineCDPEnabled", on.ToString());
+                    PipeClient.sendMsg(WCFComm.ToasterMessageEnum.ORBROfflineCDPChanged.ToString());
+                    for (int i = 0; i < 20 && !File.Exists(sent); i++)
+                    {
+                        Thread.Sleep(250);
+                    }
+
+                    Assert.Equal(on, File.Exists(sent));
+                }
+
+                Assert.Equal("continuous", File.ReadAllText(sent));
+            }
+            finally
+            {
+                new OLBackupServiceManager().StopService();
+                RegistryHelper.WriteInRegistryDataSafe("OnlineCDPEnabled", enabled);
+            }
         }
 
         // C1: sign-in succeeds only with the account's own name and password
