@@ -199,7 +199,8 @@ namespace STUICore.Backup.Cloud
             }
 
             var profile = LoadProfileInfo();
-            string[] credentials = Unwrap(ReadSecure("RememberID"), CredentialsMarker);
+            // the account page wraps the remembered credentials in CredentialsMarker, the free-trial popup in ProxyMarker
+            string[] credentials = Unwrap(ReadSecure("RememberID"), CredentialsMarker) ?? Unwrap(ReadSecure("RememberID"), ProxyMarker);
             string machineId = string.IsNullOrEmpty(profile.MachineAuth) ? Read("MachineID") : profile.MachineAuth;
             if (credentials != null)
             {
@@ -268,11 +269,12 @@ namespace STUICore.Backup.Cloud
         }
 
         /// <summary>
-        /// Writes the cloud machine id (the machine auth of this machine's account binding) for the online backup service
+        /// Writes the cloud machine id (the machine auth of this machine's account binding, registry MachineID, which the
+        /// account page and the free-trial popup write just before, while the profile is saved after) for the online backup service
         /// </summary>
         public static void CreateCMID()
         {
-            File.WriteAllText(Path.Combine(GetProfilesFolderPath(), "CMID"), LoadProfileInfo().MachineAuth ?? string.Empty);
+            File.WriteAllText(Path.Combine(GetProfilesFolderPath(), "CMID"), Read("MachineID") ?? string.Empty);
         }
 
         public static string ConvertToUnsecureString(SecureString secure)
