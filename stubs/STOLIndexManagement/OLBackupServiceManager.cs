@@ -132,7 +132,8 @@ namespace STOLIndexManagement
                 return false;
             }
 
-            new Thread(() => this.Raise(this.Backup())) { IsBackground = true }.Start();
+            // the service takes the job after it has answered: the caller stores the answer before the end can come
+            new Thread(() => { Thread.Sleep(500); this.Raise(this.Backup()); }) { IsBackground = true }.Start();
             return true;
         }
 
