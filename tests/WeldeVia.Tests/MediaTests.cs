@@ -142,8 +142,14 @@ namespace WeldeVia.Tests
             Assert.Equal(new[] { "Office", "Audio driver" }, excluded.ExcludedList.Select(i => i.Description));
             Assert.Equal(burnt.ToString(System.Globalization.CultureInfo.InvariantCulture), excluded.ExcludedList[0].LastArchivingDate);
 
-            // What the recover-space screen runs (it cannot load under Mono: its callback type nests in the WPF MainWindow).
-            Assert.True(AdrArchiveCountManagement.DeleteAdrContent());
+            // The recover-space screen shows the space the archived items take, then removes them (its end message
+            // passes a callback of the WPF MainWindow's delegate type, which Mono cannot load).
+            var recover = new RecoverSpaceViewModel();
+            WaitFor(() => recover.RecoverSpaceDescription != null);
+            Assert.Equal(string.Format(GenericTranslateManager.Instance.getValueByKey("IDS_ERR_032"), new DbrResources.Converters.SizeToTextConverter().Convert(1000L, null, null, null)), recover.RecoverSpaceDescription);
+            var work = new System.ComponentModel.DoWorkEventArgs(null);
+            typeof(RecoverSpaceViewModel).GetMethod("BgwRecoverDoWork", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(recover, new object[] { null, work });
+            Assert.Equal(true, work.Result);
             Assert.False(Directory.Exists(Path.Combine(RecoveryPartition, "ADR", "Applications", "Office")));
             Assert.Empty(AdrArchiveCountManagement.GetAdrArchivingInfos().GetOverArchiveLimitItems());
         }
@@ -225,6 +231,16 @@ namespace WeldeVia.Tests
                     shown.Add(caption);
                 }
             };
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+            {
+                System.Threading.Thread.Sleep(50);
+            }
+
+            Assert.True(condition());
         }
 
         private static string Write(string folder, string name, int size)
