@@ -205,6 +205,39 @@ namespace WeldeVia.Tests
             Assert.True(File.Exists(copy));
         }
 
+        // E4: the drives offered for a rescue disk: with RescueDiskCapacityLimit (GB) those larger than it, with -1 (no
+        // limit) those with room for the content (500 MB).
+        [Theory]
+        [InlineData("-1", "A")]
+        [InlineData("2", "B")]
+        [InlineData("3", null)]
+        public void E4_RescueDiskDrives_FollowTheCapacityLimit(string limit, string offered)
+        {
+            TestSettings.Set("RescueDiskCapacityLimit", limit);
+            var selection = ApplicationEnvironment.GetInstance().RescueDiskUserSelection;
+            selection.Initialize();
+            selection.ContentSize = 500;
+            var vm = new WeldeVia.Implementation.DiskMaster.Create.CreateMainViewModel();
+            try
+            {
+                WaitFor(() => !vm.IsLoadingDrive);
+                vm.PreSelectedDrive = null;
+                var drives = new System.Collections.ObjectModel.ObservableCollection<BkpDrvInfo>
+                {
+                    new BkpDrvInfo { DriveLetter = "A", TotalSpace = 1500, FreeSpace = 1000 },
+                    new BkpDrvInfo { DriveLetter = "B", TotalSpace = 3000, FreeSpace = 100 },
+                };
+                Call(vm, "UpdateAvailableDriveList", drives);
+                Assert.Equal(offered, vm.PreSelectedDrive == null ? null : vm.PreSelectedDrive.DriveLetter);
+            }
+            finally
+            {
+                vm.CancelAction();
+                selection.Initialize();
+                TestSettings.Set("RescueDiskCapacityLimit", "-1");
+            }
+        }
+
         // F1: the quota screen shows the saved quota between the default bounds 5 and 30.
         [Fact]
         public void F1_QuotaScreen_ShowsTheSavedQuota()

@@ -28,11 +28,12 @@ namespace STUIComponents.RescueDisk
 
         public Action<bool> IsDiskMasterDiskDone { get; set; }
 
-        /// Drives that can become a rescue disk: fixed drives other than the system drive, not named DBR_ROOT.
+        /// Drives that can become a rescue disk: the external hard disks the drive list offers too, not named DBR_ROOT.
         public void GetAvailableDrivesList(long contentSize)
         {
-            this.GetAvailableDrivesListDone(new ObservableCollection<BkpDrvInfo>(
-                Roots().Select(BkpDrvInfo.FromPath).Where(d => d.Type == DriveTypeEnum.Fixed && d.DriveName != "DBR_ROOT")));
+            var drives = STUICore.Core.SystemDeviceHelper.GetInstance();
+            drives.RetrieveAllDrivesInfo();
+            this.GetAvailableDrivesListDone(new ObservableCollection<BkpDrvInfo>(drives.ExternalHardDiskMediaList.Where(d => d.DriveName != "DBR_ROOT")));
         }
 
         public void GetMasterDiskDrivesList()

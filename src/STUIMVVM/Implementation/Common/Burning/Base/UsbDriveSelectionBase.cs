@@ -158,7 +158,6 @@ namespace WeldeVia.Implementation.Common.Burning
 
                 ObservableCollectionEx<BkpDrvInfo> exHardDiskList = SystemEnvironment.GetInstance().SystemDeviceHelper.ExternalHardDiskMediaList;
 
-                UsbDrivesList = new ObservableCollection<RmcDrvInfo>();
                 //copy references into the members list
                 foreach (BkpDrvInfo bDrvInfo in exHardDiskList)
                 {
