@@ -32,8 +32,8 @@ namespace WeldeVia.Tests
     // Not runnable under Mono (WPF absent): A1's backup itself and B4 (the process view models touch the task bar
     // state and Application.Current in their workers), B1 (content validation unlocks the view first), B2 and B5
     // (their view models hold a FrameworkPropertyMetadata; CDP's service update calls Application.Current on the
-    // thread pool), E4 (process view model), E5 (it names the rescue disk by its drive letter), F2, F3, F4 (the
-    // location callback of their main view models calls Application.Current on their own thread).
+    // thread pool), E4 (process view model), F2, F3, F4 (the location callback of their main view models calls
+    // Application.Current on their own thread).
     [Collection("DataFolder")]
     public class BackupTests : IDisposable
     {
@@ -235,6 +235,39 @@ namespace WeldeVia.Tests
                 vm.CancelAction();
                 selection.Initialize();
                 TestSettings.Set("RescueDiskCapacityLimit", "-1");
+            }
+        }
+
+        // E5: the manage screen lists the computers of the chosen rescue disk, named by its drive letter (here the folder
+        // "Z:" of the working folder plays drive Z), and removes the chosen one.
+        [Fact]
+        public void E5_Manage_RemovesAnotherComputersEntry()
+        {
+            var previous = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Directory.CreateDirectory(this.In("drives")).FullName);
+            var selection = ApplicationEnvironment.GetInstance().RescueDiskUserSelection;
+            try
+            {
+                Directory.CreateDirectory("Z:");
+                var handler = new StMasterDiskHandler();
+                Assert.Same(RescueError.Success, handler.CreateBackupDisk("Z"));
+                File.WriteAllText(System.IO.Path.Combine("Z:", "StMasterDisk", "Computers.xml"), "<Computers><Computer Name=\"OTHER-PC\" /><Computer Name=\"" + Environment.MachineName + "\" /></Computers>");
+                selection.SelectedDrive = new BkpDrvInfo { DriveLetter = "Z:" + System.IO.Path.DirectorySeparatorChar };
+
+                var vm = new WeldeVia.Implementation.DiskMaster.Manage.ManageViewModel();
+                WaitFor(() => vm.IsDeleteCommandEnable);
+                Assert.Equal(2, vm.ComputersList.Count);
+                var work = new DoWorkEventArgs(vm.SelectedComputerInfo.Path);
+                Call(vm, "BgwDeleteEntryDoWork", null, work);
+
+                Assert.Same(RescueError.Success, work.Result);
+                Assert.Contains(Environment.MachineName, File.ReadAllText(System.IO.Path.Combine("Z:", "StMasterDisk", "Computers.xml")));
+                Assert.DoesNotContain("OTHER-PC", File.ReadAllText(System.IO.Path.Combine("Z:", "StMasterDisk", "Computers.xml")));
+            }
+            finally
+            {
+                selection.Initialize();
+                Directory.SetCurrentDirectory(previous);
             }
         }
 

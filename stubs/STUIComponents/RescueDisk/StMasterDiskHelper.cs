@@ -102,7 +102,7 @@ namespace STUIComponents.RescueDisk
 
         internal static List<string> Entries(string root)
         {
-            return IsMasterDisk(root) ? XElement.Load(ListPath(root)).Elements("Computer").Select(c => (string)c.Attribute("Name")).ToList() : new List<string>();
+            return IsMasterDisk(root) ? XElement.Parse(File.ReadAllText(ListPath(root))).Elements("Computer").Select(c => (string)c.Attribute("Name")).ToList() : new List<string>();
         }
 
         internal static void SaveEntries(string root, IEnumerable<string> names)
