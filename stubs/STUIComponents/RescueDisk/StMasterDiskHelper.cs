@@ -28,12 +28,15 @@ namespace STUIComponents.RescueDisk
 
         public Action<bool> IsDiskMasterDiskDone { get; set; }
 
-        /// Drives that can become a rescue disk: the external hard disks the drive list offers too, not named DBR_ROOT.
+        /// Drives that can become a rescue disk: the external hard disks the drive list offers too, not named DBR_ROOT;
+        /// those that already are one say so.
         public void GetAvailableDrivesList(long contentSize)
         {
             var drives = STUICore.Core.SystemDeviceHelper.GetInstance();
             drives.RetrieveAllDrivesInfo();
-            this.GetAvailableDrivesListDone(new ObservableCollection<BkpDrvInfo>(drives.ExternalHardDiskMediaList.Where(d => d.DriveName != "DBR_ROOT")));
+            var offered = drives.ExternalHardDiskMediaList.Where(d => d.DriveName != "DBR_ROOT").ToList();
+            offered.ForEach(d => d.IsMasterDisk = IsMasterDisk(d.DriveLetter));
+            this.GetAvailableDrivesListDone(new ObservableCollection<BkpDrvInfo>(offered));
         }
 
         public void GetMasterDiskDrivesList()
