@@ -347,7 +347,6 @@ namespace STUICore.Core
             var info = NewRmcDrvInfo(drive.RootDirectory.FullName);
             info.DriveName = ready && !string.IsNullOrEmpty(drive.VolumeLabel) ? drive.VolumeLabel : drive.Name;
             info.Capacity = ready ? drive.TotalSize / 1024 / 1024 : 0;
-            info.MediaAllowed = ready;
             return info;
         }
 
