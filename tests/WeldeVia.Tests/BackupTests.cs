@@ -32,8 +32,8 @@ namespace WeldeVia.Tests
     // Not runnable under Mono (WPF absent): A1's backup itself and B4 (the process view models touch the task bar
     // state and Application.Current in their workers), B1 (content validation unlocks the view first), B2 and B5
     // (their view models hold a FrameworkPropertyMetadata; CDP's service update calls Application.Current on the
-    // thread pool), E4 (process view model), E5 (it names the rescue disk by its drive letter), F2, F3, F4 (the
-    // location callback of their main view models calls Application.Current on their own thread).
+    // thread pool), E4 (process view model), F2, F3, F4 (the location callback of their main view models calls
+    // Application.Current on their own thread).
     [Collection("DataFolder")]
     public class BackupTests : IDisposable
     {
@@ -203,6 +203,72 @@ namespace WeldeVia.Tests
             Assert.Same(RescueError.Success, work.Result);
             Assert.Equal(1, Field<long>(vm, "numberOfFile"));
             Assert.True(File.Exists(copy));
+        }
+
+        // E4: the drives offered for a rescue disk: with RescueDiskCapacityLimit (GB) those larger than it, with -1 (no
+        // limit) those with room for the content (500 MB).
+        [Theory]
+        [InlineData("-1", "A")]
+        [InlineData("2", "B")]
+        [InlineData("3", null)]
+        public void E4_RescueDiskDrives_FollowTheCapacityLimit(string limit, string offered)
+        {
+            TestSettings.Set("RescueDiskCapacityLimit", limit);
+            var selection = ApplicationEnvironment.GetInstance().RescueDiskUserSelection;
+            selection.Initialize();
+            selection.ContentSize = 500;
+            var vm = new WeldeVia.Implementation.DiskMaster.Create.CreateMainViewModel();
+            try
+            {
+                WaitFor(() => !vm.IsLoadingDrive);
+                vm.PreSelectedDrive = null;
+                var drives = new System.Collections.ObjectModel.ObservableCollection<BkpDrvInfo>
+                {
+                    new BkpDrvInfo { DriveLetter = "A", TotalSpace = 1500, FreeSpace = 1000 },
+                    new BkpDrvInfo { DriveLetter = "B", TotalSpace = 3000, FreeSpace = 100 },
+                };
+                Call(vm, "UpdateAvailableDriveList", drives);
+                Assert.Equal(offered, vm.PreSelectedDrive == null ? null : vm.PreSelectedDrive.DriveLetter);
+            }
+            finally
+            {
+                vm.CancelAction();
+                selection.Initialize();
+                TestSettings.Set("RescueDiskCapacityLimit", "-1");
+            }
+        }
+
+        // E5: the manage screen lists the computers of the chosen rescue disk, named by its drive letter (here the folder
+        // "Z:" of the working folder plays drive Z), and removes the chosen one.
+        [Fact]
+        public void E5_Manage_RemovesAnotherComputersEntry()
+        {
+            var previous = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Directory.CreateDirectory(this.In("drives")).FullName);
+            var selection = ApplicationEnvironment.GetInstance().RescueDiskUserSelection;
+            try
+            {
+                Directory.CreateDirectory("Z:");
+                var handler = new StMasterDiskHandler();
+                Assert.Same(RescueError.Success, handler.CreateBackupDisk("Z"));
+                File.WriteAllText(System.IO.Path.Combine("Z:", "StMasterDisk", "Computers.xml"), "<Computers><Computer Name=\"OTHER-PC\" /><Computer Name=\"" + Environment.MachineName + "\" /></Computers>");
+                selection.SelectedDrive = new BkpDrvInfo { DriveLetter = "Z:" + System.IO.Path.DirectorySeparatorChar };
+
+                var vm = new WeldeVia.Implementation.DiskMaster.Manage.ManageViewModel();
+                WaitFor(() => vm.IsDeleteCommandEnable);
+                Assert.Equal(2, vm.ComputersList.Count);
+                var work = new DoWorkEventArgs(vm.SelectedComputerInfo.Path);
+                Call(vm, "BgwDeleteEntryDoWork", null, work);
+
+                Assert.Same(RescueError.Success, work.Result);
+                Assert.Contains(Environment.MachineName, File.ReadAllText(System.IO.Path.Combine("Z:", "StMasterDisk", "Computers.xml")));
+                Assert.DoesNotContain("OTHER-PC", File.ReadAllText(System.IO.Path.Combine("Z:", "StMasterDisk", "Computers.xml")));
+            }
+            finally
+            {
+                selection.Initialize();
+                Directory.SetCurrentDirectory(previous);
+            }
         }
 
         // F1: the quota screen shows the saved quota between the default bounds 5 and 30.
