@@ -13,11 +13,12 @@ namespace STUIViews
     {
         public const string IndexName = "Index.lst";
 
-        // The index file of a backup folder, null when it has none.
+        // The index file of a backup folder, null when it has none: Index.lst, else the archive's index as
+        // BrowseArchiveContentViewModel picks it (Base.inp, <folder name>_FFB.inp, *_FFB.inp), else any *.inp.
         public static string Find(string folder)
         {
-            var index = Path.Combine(folder, IndexName);
-            return File.Exists(index) ? index : Directory.GetFiles(folder, "*.inp").OrderBy(x => x).FirstOrDefault();
+            return new[] { IndexName, "Base.inp", Path.GetFileName(folder.TrimEnd('\\', '/')) + "_FFB.inp" }.Select(x => Path.Combine(folder, x)).FirstOrDefault(File.Exists)
+                ?? Directory.GetFiles(folder, "*_FFB.inp").Concat(Directory.GetFiles(folder, "*.inp")).FirstOrDefault();
         }
 
         // (original path, saved copy) of every file of a backup folder, from its index or else its layout.

@@ -177,7 +177,11 @@ namespace STUIViews
                 Extension = Path.GetExtension(originalPath),
                 ParentFolder = new LBFolder { FullPath = folder, Name = Path.GetFileName(folder) }
             };
-            var version = new LBFileVersion { Backup = backup, File = file, BackupPath = savedCopy, ModificationDateTime = File.GetLastWriteTime(savedCopy) };
+            var version = backup.ArchiveName == OnlineArchive ? new STUICore.OLFileVersion() : new LBFileVersion();
+            version.Backup = backup;
+            version.File = file;
+            version.BackupPath = savedCopy;
+            version.ModificationDateTime = File.GetLastWriteTime(savedCopy);
             return new VMSavedItemTreeViewItem { Name = file.Name, Version = version };
         }
 

@@ -76,6 +76,7 @@ namespace WeldeVia.Tests
             settings.RestoreTargetPath = chosen;
             settings.RestoreTargetType = RestoreTargetPathEnum.Custom;
             Assert.True(settings.IsNextAllowed);
+            Assert.True((bool)typeof(DataRestoreSettingsViewModel).GetField("hasOlFile", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(settings)); // the cloud login step
 
             var restore = new FileRestorationProfile { VersionsToRestore = index.RestoreList, TargetPath = chosen };
             foreach (var part in restore.SplitByArchivePath())

@@ -1,5 +1,5 @@
 // Stands in for the system restore by restart: the recovery points are the factory image of the recovery
-// partition stand-in (Id 0, see STUICore.RecoveryMedia.RecoveryPartition), the recovery disc (Id -1) and the
+// partition stand-in (Id 0, see STUICore.RecoveryMedia.RecoveryPartition), the recovery disc in an optical drive (Id -1) and the
 // system-backup catalogue's points (their Id + 1, as SystemRestoreMainViewModel numbers them). Selecting one records it in DataFolder\SystemRestore.xml;
 // RestartComputer records the restart request there and does not restart. Partition protection is a flag.
 namespace STUIComponents.SystemRestore
@@ -44,7 +44,10 @@ namespace STUIComponents.SystemRestore
             }
             else if (id == -1)
             {
-                point = new Description { Id = -1, Value = "Recovery disc", CreationDate = DateTime.Now };
+                // the recovery disc in an optical drive, as SystemRestoreMainViewModel finds it
+                var disc = SystemDeviceHelper.GetInstance().OpticalDriveList.Select(x => x.DriveLetter)
+                    .FirstOrDefault(x => Directory.Exists(Path.Combine(x, "PRELOAD")) && File.Exists(Path.Combine(x, "Images.lst")));
+                point = disc == null ? null : new Description { Id = -1, Value = "Recovery disc", CreationDate = File.GetCreationTime(Path.Combine(disc, "MASTER.log")) };
             }
             else
             {
