@@ -2,14 +2,20 @@ namespace WeldeVia.Tests
 {
     using System;
     using System.Collections.Generic;
+    using System.ComponentModel;
     using System.IO;
     using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Serialization;
     using STCommonData.Context;
     using STUIComponents.AppDrvRestore;
     using STUIComponents.DataBackup;
     using STUIComponents.DataRestore;
+    using STUIComponents.SystemBackup;
+    using STUIComponents.SystemRestore;
     using STUICore;
     using STUICore.Backup.DataBackup;
+    using STUICore.Backup.SystemBackup;
     using STUICore.Core;
     using STUICore.Restore.Common;
     using STUIMvvmCommon.View;
@@ -22,6 +28,8 @@ namespace WeldeVia.Tests
     using Xunit;
     using ErrorCode = STUIComponents.DataBackup.ErrorCode;
     using IndexerHandler = STUIComponents.Indexer.IndexerHandler;
+    using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
+    using SystemRestoreMainViewModel = WeldeVia.Implementation.Restore.System.SystemRestoreMainViewModel;
 
     public class RestoreTests : IDisposable
     {
@@ -38,6 +46,42 @@ namespace WeldeVia.Tests
         {
             SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
             Directory.Delete(this.temp, true);
+        }
+
+        // D1: the screen (whose constructor, list and message boxes need WPF) selects the newest catalogue point,
+        // numbered as it lists them (Id + 1), as the most recent one (IDS_FR_126); Yes requests the restart.
+        // A recovery disc that is not in a drive cannot be selected (IDS_ERR_025).
+        [Fact]
+        public void D1_CataloguePointIsSelectedAndTheRestartRequested()
+        {
+            var source = Directory.CreateDirectory(Path.Combine(this.temp, "Source")).FullName;
+            File.WriteAllText(Path.Combine(source, "f.txt"), "x");
+            TestSettings.Set("SystemBackupSource", source);
+            var backup = new LocalBackupHandler { MoveEndFunc = code => { }, BackupDoneFunc = code => { } };
+            backup.SetMoveInfo(null, new BkpDrvInfo { DriveLetter = Directory.CreateDirectory(Path.Combine(this.temp, "Fsb")).FullName });
+            backup.MoveFsb();
+            backup.CreateRecoveryPoint();
+            backup.CreateRecoveryPoint();
+            var vm = (SystemRestoreMainViewModel)FormatterServices.GetUninitializedObject(typeof(SystemRestoreMainViewModel));
+            var selected = typeof(SystemRestoreMainViewModel).GetMethod("GetSelectRecoveryPoint", BindingFlags.NonPublic | BindingFlags.Instance);
+            typeof(SystemRestoreMainViewModel).GetField("restoreHandler", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(vm, new RestoreHandler { GetSelectRecoveryPoint = (Action<bool, bool>)Delegate.CreateDelegate(typeof(Action<bool, bool>), vm, selected) });
+
+            Call(vm, "BgwSelectRepoDoWork", null, new DoWorkEventArgs(STImageManagement.LoadImageList()[0].Chain.Last().Id + 1));
+            Assert.Equal(new[] { true, true }, new[] { Field<bool>(vm, "isRepoSelected"), Field<bool>(vm, "isRepoMostRecent") });
+            Call(vm, "ConfirmRestartCallback", MessageBoxResult.Yes);
+            Assert.True(vm.IsRestarting);
+            var record = DataFolder.Combine("SystemRestore.xml");
+            for (var i = 0; i < 50 && !File.ReadAllText(record).Contains("Restart=\"true\""); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+
+            Assert.Contains("Restart=\"true\"", File.ReadAllText(record));
+
+            vm.GetType().GetField("isRepoSelected", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, false);
+            Assert.ThrowsAny<Exception>(() => Call(vm, "BgwSelectRepoDoWork", null, new DoWorkEventArgs(-1)));
+            Assert.False(Field<bool>(vm, "isRepoSelected"));
         }
 
         // D2: the search finds the saved files of the data backup (through the index the backup engine writes),
@@ -273,6 +317,16 @@ namespace WeldeVia.Tests
             root.GetSelectedItems(ref selected, ref partly);
             Assert.Equal(new[] { "b.txt" }, selected.Select(x => x.Name));
             Assert.Equal(new[] { "Tree", "docs" }, partly.Select(x => x.Name));
+        }
+
+        private static void Call(object target, string method, params object[] arguments)
+        {
+            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, arguments);
+        }
+
+        private static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
         }
 
         private static string StorePath(string original)
