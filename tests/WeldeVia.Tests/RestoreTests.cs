@@ -221,6 +221,45 @@ namespace WeldeVia.Tests
             var list = new AdrListViewModel();
             Assert.Single(list.ItemsList);
             Assert.Same(list.ItemsList[0], list.SelectedItem);
+
+            // install: OpenInstallAdr (which Mono cannot compile, as it makes a view) hands the chosen item to the
+            // process screen, whose background work installs it
+            selection.RestoreItem = list.SelectedItem;
+            var work = new DoWorkEventArgs(null);
+            Call(FormatterServices.GetUninitializedObject(typeof(WeldeVia.Implementation.Restore.Adr.RestoreProcessViewModel)), "BgwInstallAdrDoWork", null, work);
+            Assert.Equal(STUIViews.Restore.ErrorCode.Success, work.Result);
+            Assert.StartsWith("Driver|Audio|", File.ReadAllText(DataFolder.Combine("AdrInstalled.txt")));
+        }
+
+        // D6: the MyTorritix download tab shows only when the machine's SDR file names a part number of section DbrDwPartNumbers.
+        [Theory]
+        [InlineData("SKU XN4-42 A00", true)]
+        [InlineData("SKU XN5-10 A00", false)]
+        public void D6_DownloadTabShowsOnlyForListedPartNumbers(string sdr, bool shown)
+        {
+            var system = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var configuration = (System.Configuration.Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system, null);
+            var section = configuration.GetSection("DbrDwPartNumbers") as WeldeVia.DbrPartNumber.DbrPartNumberConfigSection;
+            if (section == null)
+            {
+                configuration.Sections.Add("DbrDwPartNumbers", section = new WeldeVia.DbrPartNumber.DbrPartNumberConfigSection());
+            }
+
+            Call(section.DbrPartNumberCollection, "BaseAdd", new WeldeVia.DbrPartNumber.DbrPartNumberElement { Value = "XN4-42" });
+            File.WriteAllText(Path.Combine(this.temp, "SDR.xml"), sdr);
+            TestSettings.Set("SdrFile", Path.Combine(this.temp, "SDR.xml"));
+            var vm = (WeldeVia.Implementation.Restore.RestoreMainViewModel)FormatterServices.GetUninitializedObject(typeof(WeldeVia.Implementation.Restore.RestoreMainViewModel));
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => Call(vm, "Init")); // at the first tab's view
+            }
+            finally
+            {
+                Call(section.DbrPartNumberCollection, "BaseClear");
+                TestSettings.Set("SdrFile", null);
+            }
+
+            Assert.Equal(shown, vm.IsMyTorritixDw);
         }
 
         // The view model's answer to the overwrite question: Continue replaces the file, Abort cancels the restore.
@@ -321,7 +360,7 @@ namespace WeldeVia.Tests
 
         private static void Call(object target, string method, params object[] arguments)
         {
-            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, arguments);
+            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, arguments.Select(x => x == null ? typeof(object) : x.GetType()).ToArray(), null).Invoke(target, arguments);
         }
 
         private static T Field<T>(object target, string name)
