@@ -29,6 +29,8 @@ namespace WeldeVia.Tests
     using ErrorCode = STUIComponents.DataBackup.ErrorCode;
     using IndexerHandler = STUIComponents.Indexer.IndexerHandler;
     using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
+    using AdrRestoreProcessViewModel = WeldeVia.Implementation.Restore.Adr.RestoreProcessViewModel;
+    using DataRestoreProcessViewModel = WeldeVia.Implementation.Restore.Data.RestoreProcessViewModel;
     using SystemRestoreMainViewModel = WeldeVia.Implementation.Restore.System.SystemRestoreMainViewModel;
 
     public class RestoreTests : IDisposable
@@ -171,33 +173,40 @@ namespace WeldeVia.Tests
             Assert.Equal("saved", File.ReadAllText(file));
         }
 
-        // D4: the data-backup profile is restored to the destination: the chosen files and those of the chosen categories.
+        // D4: the data backup of the profile is restored by the restore screen's background work (its constructor needs
+        // WPF) to <user>\Desktop\<profile name>: the chosen files and those of the chosen categories; no backup: TargetMissing.
         [Fact]
-        public void D4_DataProfileRestoresChosenFilesAndCategoriesToDestination()
+        public void D4_DataProfileRestoresChosenFilesAndCategoriesToDesktop()
         {
-            var store = Path.Combine(this.temp, "Backup", "MyProfile");
-            var chosen = this.Original("docs", "a.txt");
-            var picture = this.Original("photos", "b.jpg");
-            var other = this.Original("music", "c.mp3");
-            this.Save(store, chosen, "a");
-            this.Save(store, picture, "b");
-            this.Save(store, other, "c");
-            var desktop = Path.Combine(this.temp, "Desktop");
-            var result = ErrorCode.Error;
+            var files = new[] { this.Original("docs", "a.txt"), this.Original("photos", "b.jpg"), this.Original("music", "c.mp3") };
+            files.ToList().ForEach(x => File.WriteAllText(x, "x"));
+            var profile = ProfileManagement.LoadProfileInfo();
+            profile.DestinationFolder = Directory.CreateDirectory(Path.Combine(this.temp, "Backup")).FullName;
+            profile.ListFiles = files.Select(x => (FileSystemInfo)new FileInfo(x)).ToList();
+            ProfileManagement.SaveProfileInfo(profile);
+            new DataBackupHandler { BackupEndFunc = (code, count) => { } }.CreateBackup(profile);
+            ApplicationEnvironment.GetInstance().RestoreProfile = new RestoreProfile { ListFiles = new List<object> { Path.GetDirectoryName(files[0]) }, IsPicture = true };
+            var desktop = Path.Combine(PathHelper.GetUserPath(), "Desktop", profile.ProfileName);
+            var desktopExisted = Directory.Exists(desktop);
+            var vm = FormatterServices.GetUninitializedObject(typeof(DataRestoreProcessViewModel));
+            var end = typeof(DataRestoreProcessViewModel).GetMethod("BackupEnd", BindingFlags.NonPublic | BindingFlags.Instance);
+            typeof(DataRestoreProcessViewModel).GetField("dataRestoreHandler", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(vm, new DataRestoreHandler { BackupEndFunc = (Action<ErrorCode>)Delegate.CreateDelegate(typeof(Action<ErrorCode>), vm, end) });
+            try
+            {
+                Call(vm, "BgwRestoreFfbDoWork", null, new DoWorkEventArgs(null));
+                Assert.Equal(ErrorCode.Success, Field<ErrorCode>(vm, "creationErrorCode"));
+                Assert.Equal(new[] { true, true, false }, files.Select(x => File.Exists(Path.Combine(desktop, StorePath(x)))));
+            }
+            finally
+            {
+                Directory.Delete(desktopExisted ? Path.Combine(desktop, StorePath(this.temp)) : desktop, true);
+            }
 
-            new DataRestoreHandler { BackupEndFunc = x => result = x }.RestoreBackup(
-                new ProfileInfo { DestinationFolder = Path.Combine(this.temp, "Backup"), ProfileName = "MyProfile" },
-                new RestoreProfile { DestinationFolder = desktop, ListFiles = new List<object> { Path.GetDirectoryName(chosen) }, IsPicture = true });
-
-            Assert.Equal(ErrorCode.Success, result);
-            Assert.True(File.Exists(Path.Combine(desktop, "MyProfile", StorePath(chosen))));
-            Assert.True(File.Exists(Path.Combine(desktop, "MyProfile", StorePath(picture))));
-            Assert.False(File.Exists(Path.Combine(desktop, "MyProfile", StorePath(other))));
-
-            new DataRestoreHandler { BackupEndFunc = x => result = x }.RestoreBackup(
-                new ProfileInfo { DestinationFolder = Path.Combine(this.temp, "Missing"), ProfileName = "MyProfile" },
-                new RestoreProfile { DestinationFolder = desktop, ListFiles = new List<object> { chosen } });
-            Assert.Equal(ErrorCode.TargetMissing, result);
+            profile.DestinationFolder = Path.Combine(this.temp, "Missing");
+            ProfileManagement.SaveProfileInfo(profile);
+            Call(vm, "BgwRestoreFfbDoWork", null, new DoWorkEventArgs(null));
+            Assert.Equal(ErrorCode.TargetMissing, Field<ErrorCode>(vm, "creationErrorCode"));
         }
 
         // D5: the counts and the lists of applications, drivers and utilities come from the recovery partition.
@@ -226,7 +235,7 @@ namespace WeldeVia.Tests
             // process screen, whose background work installs it
             selection.RestoreItem = list.SelectedItem;
             var work = new DoWorkEventArgs(null);
-            Call(FormatterServices.GetUninitializedObject(typeof(WeldeVia.Implementation.Restore.Adr.RestoreProcessViewModel)), "BgwInstallAdrDoWork", null, work);
+            Call(FormatterServices.GetUninitializedObject(typeof(AdrRestoreProcessViewModel)), "BgwInstallAdrDoWork", null, work);
             Assert.Equal(STUIViews.Restore.ErrorCode.Success, work.Result);
             Assert.StartsWith("Driver|Audio|", File.ReadAllText(DataFolder.Combine("AdrInstalled.txt")));
         }
