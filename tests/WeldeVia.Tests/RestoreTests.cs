@@ -187,7 +187,7 @@ namespace WeldeVia.Tests
             new DataBackupHandler { BackupEndFunc = (code, count) => { } }.CreateBackup(profile);
             ApplicationEnvironment.GetInstance().RestoreProfile = new RestoreProfile { ListFiles = new List<object> { Path.GetDirectoryName(files[0]) }, IsPicture = true };
             var desktop = Path.Combine(PathHelper.GetUserPath(), "Desktop", profile.ProfileName);
-            var desktopExisted = Directory.Exists(desktop);
+            var created = new[] { Path.GetDirectoryName(desktop), desktop }.FirstOrDefault(x => !Directory.Exists(x)) ?? Path.Combine(desktop, StorePath(this.temp));
             var vm = FormatterServices.GetUninitializedObject(typeof(DataRestoreProcessViewModel));
             var end = typeof(DataRestoreProcessViewModel).GetMethod("BackupEnd", BindingFlags.NonPublic | BindingFlags.Instance);
             typeof(DataRestoreProcessViewModel).GetField("dataRestoreHandler", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -200,7 +200,7 @@ namespace WeldeVia.Tests
             }
             finally
             {
-                Directory.Delete(desktopExisted ? Path.Combine(desktop, StorePath(this.temp)) : desktop, true);
+                Directory.Delete(created, true);
             }
 
             profile.DestinationFolder = Path.Combine(this.temp, "Missing");
