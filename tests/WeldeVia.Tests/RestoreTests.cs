@@ -50,9 +50,9 @@ namespace WeldeVia.Tests
             Directory.Delete(this.temp, true);
         }
 
-        // D1: the screen (whose constructor, list and message boxes need WPF) selects the newest catalogue point,
-        // numbered as it lists them (Id + 1), as the most recent one (IDS_FR_126); Yes requests the restart.
-        // A recovery disc that is not in a drive cannot be selected (IDS_ERR_025).
+        // D1: the screen (whose constructor, list and message boxes need WPF) cannot select a recovery disc that is not
+        // in a drive (IDS_ERR_025); it selects the newest catalogue point, numbered as it lists them (Id + 1), as the
+        // most recent one (IDS_FR_126); Yes requests the restart.
         [Fact]
         public void D1_CataloguePointIsSelectedAndTheRestartRequested()
         {
@@ -65,10 +65,10 @@ namespace WeldeVia.Tests
             backup.CreateRecoveryPoint();
             backup.CreateRecoveryPoint();
             var vm = (SystemRestoreMainViewModel)FormatterServices.GetUninitializedObject(typeof(SystemRestoreMainViewModel));
-            var selected = typeof(SystemRestoreMainViewModel).GetMethod("GetSelectRecoveryPoint", BindingFlags.NonPublic | BindingFlags.Instance);
-            typeof(SystemRestoreMainViewModel).GetField("restoreHandler", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(vm, new RestoreHandler { GetSelectRecoveryPoint = (Action<bool, bool>)Delegate.CreateDelegate(typeof(Action<bool, bool>), vm, selected) });
+            SetField(vm, "restoreHandler", new RestoreHandler { GetSelectRecoveryPoint = Callback<Action<bool, bool>>(vm, "GetSelectRecoveryPoint") });
 
+            Assert.ThrowsAny<Exception>(() => Call(vm, "BgwSelectRepoDoWork", null, new DoWorkEventArgs(-1)));
+            Assert.False(Field<bool>(vm, "isRepoSelected"));
             Call(vm, "BgwSelectRepoDoWork", null, new DoWorkEventArgs(STImageManagement.LoadImageList()[0].Chain.Last().Id + 1));
             Assert.Equal(new[] { true, true }, new[] { Field<bool>(vm, "isRepoSelected"), Field<bool>(vm, "isRepoMostRecent") });
             Call(vm, "ConfirmRestartCallback", MessageBoxResult.Yes);
@@ -80,10 +80,6 @@ namespace WeldeVia.Tests
             }
 
             Assert.Contains("Restart=\"true\"", File.ReadAllText(record));
-
-            vm.GetType().GetField("isRepoSelected", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, false);
-            Assert.ThrowsAny<Exception>(() => Call(vm, "BgwSelectRepoDoWork", null, new DoWorkEventArgs(-1)));
-            Assert.False(Field<bool>(vm, "isRepoSelected"));
         }
 
         // D2: the search finds the saved files of the data backup (through the index the backup engine writes),
@@ -189,9 +185,7 @@ namespace WeldeVia.Tests
             var desktop = Path.Combine(PathHelper.GetUserPath(), "Desktop", profile.ProfileName);
             var created = new[] { Path.GetDirectoryName(desktop), desktop }.FirstOrDefault(x => !Directory.Exists(x)) ?? Path.Combine(desktop, StorePath(this.temp));
             var vm = FormatterServices.GetUninitializedObject(typeof(DataRestoreProcessViewModel));
-            var end = typeof(DataRestoreProcessViewModel).GetMethod("BackupEnd", BindingFlags.NonPublic | BindingFlags.Instance);
-            typeof(DataRestoreProcessViewModel).GetField("dataRestoreHandler", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(vm, new DataRestoreHandler { BackupEndFunc = (Action<ErrorCode>)Delegate.CreateDelegate(typeof(Action<ErrorCode>), vm, end) });
+            SetField(vm, "dataRestoreHandler", new DataRestoreHandler { BackupEndFunc = Callback<Action<ErrorCode>>(vm, "BackupEnd") });
             try
             {
                 Call(vm, "BgwRestoreFfbDoWork", null, new DoWorkEventArgs(null));
@@ -370,6 +364,17 @@ namespace WeldeVia.Tests
         private static void Call(object target, string method, params object[] arguments)
         {
             target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, arguments.Select(x => x == null ? typeof(object) : x.GetType()).ToArray(), null).Invoke(target, arguments);
+        }
+
+        // The handler a view model's constructor (which needs WPF) makes: set in its field, with the view model's callback.
+        private static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+        }
+
+        private static T Callback<T>(object target, string method)
+        {
+            return (T)(object)Delegate.CreateDelegate(typeof(T), target, target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance));
         }
 
         private static T Field<T>(object target, string name)
