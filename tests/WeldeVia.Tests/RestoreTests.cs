@@ -2,14 +2,20 @@ namespace WeldeVia.Tests
 {
     using System;
     using System.Collections.Generic;
+    using System.ComponentModel;
     using System.IO;
     using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Serialization;
     using STCommonData.Context;
     using STUIComponents.AppDrvRestore;
     using STUIComponents.DataBackup;
     using STUIComponents.DataRestore;
+    using STUIComponents.SystemBackup;
+    using STUIComponents.SystemRestore;
     using STUICore;
     using STUICore.Backup.DataBackup;
+    using STUICore.Backup.SystemBackup;
     using STUICore.Core;
     using STUICore.Restore.Common;
     using STUIMvvmCommon.View;
@@ -22,6 +28,10 @@ namespace WeldeVia.Tests
     using Xunit;
     using ErrorCode = STUIComponents.DataBackup.ErrorCode;
     using IndexerHandler = STUIComponents.Indexer.IndexerHandler;
+    using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
+    using AdrRestoreProcessViewModel = WeldeVia.Implementation.Restore.Adr.RestoreProcessViewModel;
+    using DataRestoreProcessViewModel = WeldeVia.Implementation.Restore.Data.RestoreProcessViewModel;
+    using SystemRestoreMainViewModel = WeldeVia.Implementation.Restore.System.SystemRestoreMainViewModel;
 
     public class RestoreTests : IDisposable
     {
@@ -38,6 +48,38 @@ namespace WeldeVia.Tests
         {
             SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
             Directory.Delete(this.temp, true);
+        }
+
+        // D1: the screen (whose constructor, list and message boxes need WPF) cannot select a recovery disc that is not
+        // in a drive (IDS_ERR_025); it selects the newest catalogue point, numbered as it lists them (Id + 1), as the
+        // most recent one (IDS_FR_126); Yes requests the restart.
+        [Fact]
+        public void D1_CataloguePointIsSelectedAndTheRestartRequested()
+        {
+            var source = Directory.CreateDirectory(Path.Combine(this.temp, "Source")).FullName;
+            File.WriteAllText(Path.Combine(source, "f.txt"), "x");
+            TestSettings.Set("SystemBackupSource", source);
+            var backup = new LocalBackupHandler { MoveEndFunc = code => { }, BackupDoneFunc = code => { } };
+            backup.SetMoveInfo(null, new BkpDrvInfo { DriveLetter = Directory.CreateDirectory(Path.Combine(this.temp, "Fsb")).FullName });
+            backup.MoveFsb();
+            backup.CreateRecoveryPoint();
+            backup.CreateRecoveryPoint();
+            var vm = (SystemRestoreMainViewModel)FormatterServices.GetUninitializedObject(typeof(SystemRestoreMainViewModel));
+            SetField(vm, "restoreHandler", new RestoreHandler { GetSelectRecoveryPoint = Callback<Action<bool, bool>>(vm, "GetSelectRecoveryPoint") });
+
+            Assert.ThrowsAny<Exception>(() => Call(vm, "BgwSelectRepoDoWork", null, new DoWorkEventArgs(-1)));
+            Assert.False(Field<bool>(vm, "isRepoSelected"));
+            Call(vm, "BgwSelectRepoDoWork", null, new DoWorkEventArgs(STImageManagement.LoadImageList()[0].Chain.Last().Id + 1));
+            Assert.Equal(new[] { true, true }, new[] { Field<bool>(vm, "isRepoSelected"), Field<bool>(vm, "isRepoMostRecent") });
+            Call(vm, "ConfirmRestartCallback", MessageBoxResult.Yes);
+            Assert.True(vm.IsRestarting);
+            var record = DataFolder.Combine("SystemRestore.xml");
+            for (var i = 0; i < 50 && !File.ReadAllText(record).Contains("Restart=\"true\""); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+
+            Assert.Contains("Restart=\"true\"", File.ReadAllText(record));
         }
 
         // D2: the search finds the saved files of the data backup (through the index the backup engine writes),
@@ -76,6 +118,7 @@ namespace WeldeVia.Tests
             settings.RestoreTargetPath = chosen;
             settings.RestoreTargetType = RestoreTargetPathEnum.Custom;
             Assert.True(settings.IsNextAllowed);
+            Assert.True((bool)typeof(DataRestoreSettingsViewModel).GetField("hasOlFile", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(settings)); // the cloud login step
 
             var restore = new FileRestorationProfile { VersionsToRestore = index.RestoreList, TargetPath = chosen };
             foreach (var part in restore.SplitByArchivePath())
@@ -126,33 +169,38 @@ namespace WeldeVia.Tests
             Assert.Equal("saved", File.ReadAllText(file));
         }
 
-        // D4: the data-backup profile is restored to the destination: the chosen files and those of the chosen categories.
+        // D4: the data backup of the profile is restored by the restore screen's background work (its constructor needs
+        // WPF) to <user>\Desktop\<profile name>: the chosen files and those of the chosen categories; no backup: TargetMissing.
         [Fact]
-        public void D4_DataProfileRestoresChosenFilesAndCategoriesToDestination()
+        public void D4_DataProfileRestoresChosenFilesAndCategoriesToDesktop()
         {
-            var store = Path.Combine(this.temp, "Backup", "MyProfile");
-            var chosen = this.Original("docs", "a.txt");
-            var picture = this.Original("photos", "b.jpg");
-            var other = this.Original("music", "c.mp3");
-            this.Save(store, chosen, "a");
-            this.Save(store, picture, "b");
-            this.Save(store, other, "c");
-            var desktop = Path.Combine(this.temp, "Desktop");
-            var result = ErrorCode.Error;
+            var files = new[] { this.Original("docs", "a.txt"), this.Original("photos", "b.jpg"), this.Original("music", "c.mp3") };
+            files.ToList().ForEach(x => File.WriteAllText(x, "x"));
+            var profile = ProfileManagement.LoadProfileInfo();
+            profile.DestinationFolder = Directory.CreateDirectory(Path.Combine(this.temp, "Backup")).FullName;
+            profile.ListFiles = files.Select(x => (FileSystemInfo)new FileInfo(x)).ToList();
+            ProfileManagement.SaveProfileInfo(profile);
+            new DataBackupHandler { BackupEndFunc = (code, count) => { } }.CreateBackup(profile);
+            ApplicationEnvironment.GetInstance().RestoreProfile = new RestoreProfile { ListFiles = new List<object> { Path.GetDirectoryName(files[0]) }, IsPicture = true };
+            var desktop = Path.Combine(PathHelper.GetUserPath(), "Desktop", profile.ProfileName);
+            var created = new[] { Path.GetDirectoryName(desktop), desktop }.FirstOrDefault(x => !Directory.Exists(x)) ?? Path.Combine(desktop, StorePath(this.temp));
+            var vm = FormatterServices.GetUninitializedObject(typeof(DataRestoreProcessViewModel));
+            SetField(vm, "dataRestoreHandler", new DataRestoreHandler { BackupEndFunc = Callback<Action<ErrorCode>>(vm, "BackupEnd") });
+            try
+            {
+                Call(vm, "BgwRestoreFfbDoWork", null, new DoWorkEventArgs(null));
+                Assert.Equal(ErrorCode.Success, Field<ErrorCode>(vm, "creationErrorCode"));
+                Assert.Equal(new[] { true, true, false }, files.Select(x => File.Exists(Path.Combine(desktop, StorePath(x)))));
+            }
+            finally
+            {
+                Directory.Delete(created, true);
+            }
 
-            new DataRestoreHandler { BackupEndFunc = x => result = x }.RestoreBackup(
-                new ProfileInfo { DestinationFolder = Path.Combine(this.temp, "Backup"), ProfileName = "MyProfile" },
-                new RestoreProfile { DestinationFolder = desktop, ListFiles = new List<object> { Path.GetDirectoryName(chosen) }, IsPicture = true });
-
-            Assert.Equal(ErrorCode.Success, result);
-            Assert.True(File.Exists(Path.Combine(desktop, "MyProfile", StorePath(chosen))));
-            Assert.True(File.Exists(Path.Combine(desktop, "MyProfile", StorePath(picture))));
-            Assert.False(File.Exists(Path.Combine(desktop, "MyProfile", StorePath(other))));
-
-            new DataRestoreHandler { BackupEndFunc = x => result = x }.RestoreBackup(
-                new ProfileInfo { DestinationFolder = Path.Combine(this.temp, "Missing"), ProfileName = "MyProfile" },
-                new RestoreProfile { DestinationFolder = desktop, ListFiles = new List<object> { chosen } });
-            Assert.Equal(ErrorCode.TargetMissing, result);
+            profile.DestinationFolder = Path.Combine(this.temp, "Missing");
+            ProfileManagement.SaveProfileInfo(profile);
+            Call(vm, "BgwRestoreFfbDoWork", null, new DoWorkEventArgs(null));
+            Assert.Equal(ErrorCode.TargetMissing, Field<ErrorCode>(vm, "creationErrorCode"));
         }
 
         // D5: the counts and the lists of applications, drivers and utilities come from the recovery partition.
@@ -176,6 +224,45 @@ namespace WeldeVia.Tests
             var list = new AdrListViewModel();
             Assert.Single(list.ItemsList);
             Assert.Same(list.ItemsList[0], list.SelectedItem);
+
+            // install: OpenInstallAdr (which Mono cannot compile, as it makes a view) hands the chosen item to the
+            // process screen, whose background work installs it
+            selection.RestoreItem = list.SelectedItem;
+            var work = new DoWorkEventArgs(null);
+            Call(FormatterServices.GetUninitializedObject(typeof(AdrRestoreProcessViewModel)), "BgwInstallAdrDoWork", null, work);
+            Assert.Equal(STUIViews.Restore.ErrorCode.Success, work.Result);
+            Assert.StartsWith("Driver|Audio|", File.ReadAllText(DataFolder.Combine("AdrInstalled.txt")));
+        }
+
+        // D6: the MyTorritix download tab shows only when the machine's SDR file names a part number of section DbrDwPartNumbers.
+        [Theory]
+        [InlineData("SKU XN4-42 A00", true)]
+        [InlineData("SKU XN5-10 A00", false)]
+        public void D6_DownloadTabShowsOnlyForListedPartNumbers(string sdr, bool shown)
+        {
+            var system = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var configuration = (System.Configuration.Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system, null);
+            var section = configuration.GetSection("DbrDwPartNumbers") as WeldeVia.DbrPartNumber.DbrPartNumberConfigSection;
+            if (section == null)
+            {
+                configuration.Sections.Add("DbrDwPartNumbers", section = new WeldeVia.DbrPartNumber.DbrPartNumberConfigSection());
+            }
+
+            Call(section.DbrPartNumberCollection, "BaseAdd", new WeldeVia.DbrPartNumber.DbrPartNumberElement { Value = "XN4-42" });
+            File.WriteAllText(Path.Combine(this.temp, "SDR.xml"), sdr);
+            TestSettings.Set("SdrFile", Path.Combine(this.temp, "SDR.xml"));
+            var vm = (WeldeVia.Implementation.Restore.RestoreMainViewModel)FormatterServices.GetUninitializedObject(typeof(WeldeVia.Implementation.Restore.RestoreMainViewModel));
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => Call(vm, "Init")); // at the first tab's view
+            }
+            finally
+            {
+                Call(section.DbrPartNumberCollection, "BaseClear");
+                TestSettings.Set("SdrFile", null);
+            }
+
+            Assert.Equal(shown, vm.IsMyTorritixDw);
         }
 
         // The view model's answer to the overwrite question: Continue replaces the file, Abort cancels the restore.
@@ -272,6 +359,27 @@ namespace WeldeVia.Tests
             root.GetSelectedItems(ref selected, ref partly);
             Assert.Equal(new[] { "b.txt" }, selected.Select(x => x.Name));
             Assert.Equal(new[] { "Tree", "docs" }, partly.Select(x => x.Name));
+        }
+
+        private static void Call(object target, string method, params object[] arguments)
+        {
+            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, arguments.Select(x => x == null ? typeof(object) : x.GetType()).ToArray(), null).Invoke(target, arguments);
+        }
+
+        // The handler a view model's constructor (which needs WPF) makes: set in its field, with the view model's callback.
+        private static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+        }
+
+        private static T Callback<T>(object target, string method)
+        {
+            return (T)(object)Delegate.CreateDelegate(typeof(T), target, target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance));
+        }
+
+        private static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
         }
 
         private static string StorePath(string original)
