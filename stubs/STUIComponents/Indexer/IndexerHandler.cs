@@ -1,6 +1,7 @@
-// Stands in for the backup engine's indexer: it writes Index.lst next to a backup, one line per backed-up
-// file, "<original path><TAB><where the backup holds it>", that the restore side searches.
-// For a system backup the second column is the recovery-point folder.
+// Stands in for the backup engine's indexer: it writes an index next to a backup, one line per backed-up
+// file, "<original path><TAB><where the backup holds it>", that the restore side searches: Index.lst in the
+// system-backup folder, whose second column is the recovery-point folder, and "<folder name>_FFB.inp" in a
+// data backup folder, as the archive browser reads it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,8 +50,9 @@ namespace STUIComponents.Indexer
         /// Indexes a data backup folder (<destination>\<profile name>), whose files sit at their path without the colon.
         public void IndexDataBackup(string backupFolder)
         {
+            var index = Path.Combine(backupFolder, Path.GetFileName(backupFolder.TrimEnd('\\', '/')) + "_FFB.inp");
             var files = Directory.GetFiles(backupFolder, "*", SearchOption.AllDirectories)
-                .Where(f => Path.GetFileName(f) != IndexName)
+                .Where(f => f != index)
                 .ToList();
             var lines = new List<string>();
             foreach (var file in files)
@@ -59,7 +61,7 @@ namespace STUIComponents.Indexer
                 this.Progress(lines.Count, files.Count);
             }
 
-            File.WriteAllLines(Path.Combine(backupFolder, IndexName), lines);
+            File.WriteAllLines(index, lines);
             this.Done(ErrorCode.Success);
         }
 

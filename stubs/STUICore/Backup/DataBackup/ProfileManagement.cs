@@ -1,4 +1,5 @@
-// The data backup profile, kept as DataBackup.xml in the Profiles folder of the data folder.
+// The data backup profile, kept as PROFILE.xml in the Profiles folder of the data folder. Its name is also the
+// backup folder's under the destination, which the archive browser of the restore side lists as "PROFILE*".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,7 +14,7 @@ namespace STUICore.Backup.DataBackup
 {
     public static class ProfileManagement
     {
-        private const string Name = "DataBackup";
+        private const string Name = "PROFILE";
 
         private static volatile bool updatePulseInProgress;
 
