@@ -9,6 +9,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using STUIComponents.DataRestore;
 using STUIComponents.SystemBackup;
 using STUICore.Backup.Cdp;
 
@@ -128,7 +129,10 @@ namespace STCDPIndexManagement
             return exclusions.ListExcludedExtensions.Any(e => string.Equals("." + e, extension, StringComparison.OrdinalIgnoreCase))
                 || (exclusions.ExcludePictures && LocalBackupHandler.Pictures.Contains(extension))
                 || (exclusions.ExcludeMusic && LocalBackupHandler.Audios.Contains(extension))
-                || (exclusions.ExcludeMovies && LocalBackupHandler.Videos.Contains(extension));
+                || (exclusions.ExcludeMovies && LocalBackupHandler.Videos.Contains(extension))
+                || (exclusions.ExcludeDocuments && DataRestoreHandler.Documents.Contains(extension))
+                || (exclusions.ExcludeEmails && DataRestoreHandler.Emails.Contains(extension))
+                || (exclusions.ExcludeFinancial && DataRestoreHandler.Financial.Contains(extension));
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stands in for the backup engine's data backup (files and folders): it copies each file the profile
 // selects to <destination>\<profile name>\<path of the file without the colon>, a file whose copy is
-// already there with the same size and date being left as it is. It reports the number of files copied.
+// already there with the same size and date being left as it is. It reports the number of files copied
+// and notes the date of the backup in the profile.
 // CreateBackup is synchronous: the view model calls it on its background worker.
 using System;
 using System.IO;
@@ -63,7 +64,8 @@ namespace STUIComponents.DataBackup
 
             var backupFolder = Path.Combine(profile.DestinationFolder, profile.ProfileName);
             var toCopy = ProfileManagement.SelectedFiles(profile).Where(f => IsChanged(f, StorePath(backupFolder, f.FullName))).ToList();
-            if (toCopy.Sum(f => f.Length) > new DriveInfo(profile.DestinationFolder).AvailableFreeSpace)
+            var drive = VolumeDataEx.FindDrive(profile.DestinationFolder);
+            if (drive != null && toCopy.Sum(f => f.Length) > drive.AvailableFreeSpace)
             {
                 this.BackupEndFunc(ErrorCode.NotEnoughSpace, 0);
                 return;
@@ -94,6 +96,9 @@ namespace STUIComponents.DataBackup
                 }
             }
 
+            // the date of the last backup, which the every-2-weeks schedule and the protection index go by
+            profile.SchedulerInfo.Last = DateTime.Now;
+            ProfileManagement.SaveProfileInfo(profile);
             this.BackupEndFunc(ErrorCode.Success, copied);
         }
 

@@ -17,9 +17,9 @@ namespace STUIComponents.DataRestore
         private static readonly string[] Pictures = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".tif", ".tiff", ".raw" };
         private static readonly string[] Audio = { ".mp3", ".wav", ".wma", ".aac", ".flac", ".m4a", ".ogg" };
         private static readonly string[] Videos = { ".avi", ".mp4", ".mov", ".wmv", ".mkv", ".mpg", ".mpeg" };
-        private static readonly string[] Documents = { ".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx", ".pdf", ".txt", ".rtf", ".odt", ".ods" };
-        private static readonly string[] Emails = { ".pst", ".ost", ".eml", ".msg", ".dbx" };
-        private static readonly string[] Financial = { ".qdf", ".qbw", ".ofx", ".qfx", ".tax" };
+        internal static readonly string[] Documents = { ".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx", ".pdf", ".txt", ".rtf", ".odt", ".ods" };
+        internal static readonly string[] Emails = { ".pst", ".ost", ".eml", ".msg", ".dbx" };
+        internal static readonly string[] Financial = { ".qdf", ".qbw", ".ofx", ".qfx", ".tax" };
 
         private volatile bool cancelled;
 
