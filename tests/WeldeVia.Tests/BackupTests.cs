@@ -166,9 +166,10 @@ namespace WeldeVia.Tests
             Assert.Equal(tooltip == null ? null : Text(tooltip), vm.ToolTipErrMessage);
         }
 
-        // B6: excluded extensions lose their dot and duplicates are ignored.
+        // B6: excluded extensions lose their dot and duplicates are ignored; the saved exclusions (kinds and
+        // extensions) are left out of the continuous protection.
         [Fact]
-        public void B6_CdpExclusions_StripTheDotAndIgnoreDuplicates()
+        public void B6_CdpExclusions_StripTheDotIgnoreDuplicates_AndAreLeftOutOfTheProtection()
         {
             var vm = new CDPExcludeViewModel();
             foreach (var extension in new[] { ".mp3", "mp3", "tmp" })
@@ -179,6 +180,29 @@ namespace WeldeVia.Tests
 
             vm.RemoveExtensionCommand.Execute("tmp");
             Assert.Equal(new[] { "mp3" }, vm.CurrentCDPExcludeInfo.ListExcludedExtensions);
+
+            vm.CurrentCDPExcludeInfo.ExcludeDocuments = true;
+            vm.CurrentCDPExcludeInfo.SaveInfo(); // what ValidateCommand does before it makes the CDP screen
+            var profile = CDPProfileManagement.LoadProfileInfo();
+            profile.DestinationFolder = Directory.CreateDirectory(this.In("cdp")).FullName;
+            var copies = new[] { "a.mp3", "b.txt", "c.bin" }
+                .Select(name => System.IO.Path.Combine(profile.DestinationFolder, this.Write("src", name, 10).Replace(":", string.Empty).TrimStart('\\', '/')))
+                .ToArray();
+            profile.ListFiles.Add(new DirectoryInfo(this.In("src")));
+            CDPProfileManagement.SaveProfileInfo(profile);
+            var service = new STCDPIndexManagement.CDPBackupServiceManager();
+            try
+            {
+                service.StartService();
+                WaitFor(() => File.Exists(copies[2]));
+            }
+            finally
+            {
+                service.StopService();
+            }
+
+            Assert.False(File.Exists(copies[0]));
+            Assert.False(File.Exists(copies[1]));
         }
 
         // E6: repair is offered while this computer's rescue disk is plugged in; it copies again what is missing.
