@@ -27,6 +27,13 @@ namespace WeldeVia
             ViewModelFactory.ShowQuotasMessage = mainWindow.ShowQuotasMessage;
             mainWindow.Show();
 
+            // The local continuous-backup service (a Windows service in the product) runs while local CDP is on.
+            if (STUICore.Core.RegistryHelper.ReadInRegistryDataSafe("LocalCDPEnabled") == bool.TrueString
+                && STUICore.Backup.Cdp.CDPProfileManagement.LoadProfileInfo().ListFiles.Count > 0)
+            {
+                new STCDPIndexManagement.CDPBackupServiceManager().StartService();
+            }
+
             var scheduled = Array.Find(args, a => a.StartsWith("/scheduled:", StringComparison.OrdinalIgnoreCase));
             if (scheduled == null)
             {

@@ -50,7 +50,6 @@ namespace STUIComponents.DataBackup
 
         public void CreateBackup(ProfileInfo profile)
         {
-            this.cancelled = false;
             if (this.BackupStartFunc != null)
             {
                 this.BackupStartFunc();
