@@ -1,4 +1,4 @@
-// The local CDP profile, kept as CdpProfile.xml in the CDP folder of the data folder.
+// The local CDP profile, kept as CDPProfile.xml in the CDP folder of the data folder (the name the CDP content screen hands on to the file tree).
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -23,7 +23,7 @@ namespace STUICore.Backup.Cdp
         public static CDPProfileInfo LoadProfileInfo()
         {
             var profile = new CDPProfileInfo();
-            var file = Path.Combine(GetProfilesFolderPath(), "CdpProfile.xml");
+            var file = Path.Combine(GetProfilesFolderPath(), "CDPProfile.xml");
             if (!File.Exists(file))
             {
                 return profile;
@@ -63,7 +63,7 @@ namespace STUICore.Backup.Cdp
                 profile.ListFiles.Select(f => new XElement(
                     "File",
                     new XAttribute("Path", f.FullName),
-                    new XAttribute("Directory", f is DirectoryInfo)))).Save(Path.Combine(GetProfilesFolderPath(), "CdpProfile.xml"));
+                    new XAttribute("Directory", f is DirectoryInfo)))).Save(Path.Combine(GetProfilesFolderPath(), "CDPProfile.xml"));
         }
 
         /// Deletes the CDP store's databases in a destination folder (the copied files stay).
