@@ -124,19 +124,21 @@ namespace WeldeVia.Tests
             Assert.Equal(new[] { Text("IDS_BACK_010") }, main.Exclusions.Select(e => e.Value));
         }
 
-        // B3: the data backup schedule is read from the profile; minutes that are not a multiple of 15 become 0.
+        // B3: the data backup schedule is read from the profile; its next date falls on the week day the screen
+        // lists (1 is Monday); minutes that are not a multiple of 15 become 0.
         [Fact]
         public void B3_DataSchedule_IsReadFromTheProfile_AndMinutesSnapToQuarters()
         {
             var profile = ProfileManagement.LoadProfileInfo();
-            profile.SchedulerInfo = new SchedulerInfo { Type = ScheduleType.Monthly, Day = 12, Time = new DateTime(2026, 1, 1, 8, 30, 0) };
+            profile.SchedulerInfo = new SchedulerInfo { Type = ScheduleType.Weekly, Day = 1, Time = new DateTime(2026, 1, 1, 8, 30, 0) };
             ProfileManagement.SaveProfileInfo(profile);
 
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             var vm = new WeldeVia.Implementation.Backup.Data.FrequencyViewModel();
             Assert.True(vm.IsScheduled);
-            Assert.Equal(ScheduleType.Monthly, vm.ScheduleType);
-            Assert.Equal(12, vm.ScheduledDay);
+            Assert.Equal(ScheduleType.Weekly, vm.ScheduleType);
+            Assert.Equal(Text("IDS_BKP_084"), vm.ScheduledDayList[vm.ScheduledDay]);
+            Assert.Equal(DayOfWeek.Monday, vm.Schedule.Next.DayOfWeek);
             Assert.Equal(30, vm.Minute);
             vm.Minute = 40;
             Assert.Equal(0, vm.Schedule.Time.Minute);

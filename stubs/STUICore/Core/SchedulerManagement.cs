@@ -76,7 +76,8 @@ namespace STUICore.Core
                 case ScheduleType.Daily:
                     return next > now ? next : next.AddDays(1);
                 case ScheduleType.Weekly:
-                    next = next.AddDays(((info.Day - 1 - (int)now.DayOfWeek) + 7) % 7);
+                    // Day: 1 Monday ... 7 Sunday, as the schedule screens list them
+                    next = next.AddDays(((info.Day % 7) - (int)now.DayOfWeek + 7) % 7);
                     return next > now ? next : next.AddDays(7);
                 case ScheduleType.AtEvery2Weeks:
                     if (info.Last == DateTime.MinValue)
