@@ -33,7 +33,8 @@ namespace WeldeVia.Tests
     // state and Application.Current in their workers), B1 (content validation unlocks the view first), B2 and B5
     // (their view models hold a FrameworkPropertyMetadata; CDP's service update calls Application.Current on the
     // thread pool), E4 (process view model), E5 (it names the rescue disk by its drive letter), F2, F3, F4 (the
-    // location callback of their main view models calls Application.Current on their own thread).
+    // location callback of their main view models calls Application.Current on their own thread); the saving of B3's
+    // schedule and B6's settings (the method that saves also declares the next screen's view, so Mono cannot compile it).
     [Collection("DataFolder")]
     public class BackupTests : IDisposable
     {
