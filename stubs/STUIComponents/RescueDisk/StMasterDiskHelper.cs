@@ -28,11 +28,15 @@ namespace STUIComponents.RescueDisk
 
         public Action<bool> IsDiskMasterDiskDone { get; set; }
 
-        /// Drives that can become a rescue disk: fixed drives other than the system drive, not named DBR_ROOT.
+        /// Drives that can become a rescue disk: the external hard disks the drive list offers too, not named DBR_ROOT;
+        /// those that already are one say so.
         public void GetAvailableDrivesList(long contentSize)
         {
-            this.GetAvailableDrivesListDone(new ObservableCollection<BkpDrvInfo>(
-                Roots().Select(BkpDrvInfo.FromPath).Where(d => d.Type == DriveTypeEnum.Fixed && d.DriveName != "DBR_ROOT")));
+            var drives = STUICore.Core.SystemDeviceHelper.GetInstance();
+            drives.RetrieveAllDrivesInfo();
+            var offered = drives.ExternalHardDiskMediaList.Where(d => d.DriveName != "DBR_ROOT").ToList();
+            offered.ForEach(d => d.IsMasterDisk = IsMasterDisk(d.DriveLetter));
+            this.GetAvailableDrivesListDone(new ObservableCollection<BkpDrvInfo>(offered));
         }
 
         public void GetMasterDiskDrivesList()
@@ -101,7 +105,7 @@ namespace STUIComponents.RescueDisk
 
         internal static List<string> Entries(string root)
         {
-            return IsMasterDisk(root) ? XElement.Load(ListPath(root)).Elements("Computer").Select(c => (string)c.Attribute("Name")).ToList() : new List<string>();
+            return IsMasterDisk(root) ? XElement.Parse(File.ReadAllText(ListPath(root))).Elements("Computer").Select(c => (string)c.Attribute("Name")).ToList() : new List<string>();
         }
 
         internal static void SaveEntries(string root, IEnumerable<string> names)
