@@ -33,7 +33,8 @@ namespace WeldeVia.Tests
     // state and Application.Current in their workers), B1 (content validation unlocks the view first), B2 and B5
     // (their view models hold a FrameworkPropertyMetadata; CDP's service update calls Application.Current on the
     // thread pool), E4 (process view model), F2, F3, F4 (the location callback of their main view models calls
-    // Application.Current on their own thread).
+    // Application.Current on their own thread); the saving of B3's schedule and B6's settings (the method that saves
+    // also declares the next screen's view, so Mono cannot compile it).
     [Collection("DataFolder")]
     public class BackupTests : IDisposable
     {
@@ -124,19 +125,21 @@ namespace WeldeVia.Tests
             Assert.Equal(new[] { Text("IDS_BACK_010") }, main.Exclusions.Select(e => e.Value));
         }
 
-        // B3: the data backup schedule is read from the profile; minutes that are not a multiple of 15 become 0.
+        // B3: the data backup schedule is read from the profile; its next date falls on the week day the screen
+        // lists (1 is Monday); minutes that are not a multiple of 15 become 0.
         [Fact]
         public void B3_DataSchedule_IsReadFromTheProfile_AndMinutesSnapToQuarters()
         {
             var profile = ProfileManagement.LoadProfileInfo();
-            profile.SchedulerInfo = new SchedulerInfo { Type = ScheduleType.Monthly, Day = 12, Time = new DateTime(2026, 1, 1, 8, 30, 0) };
+            profile.SchedulerInfo = new SchedulerInfo { Type = ScheduleType.Weekly, Day = 1, Time = new DateTime(2026, 1, 1, 8, 30, 0) };
             ProfileManagement.SaveProfileInfo(profile);
 
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             var vm = new WeldeVia.Implementation.Backup.Data.FrequencyViewModel();
             Assert.True(vm.IsScheduled);
-            Assert.Equal(ScheduleType.Monthly, vm.ScheduleType);
-            Assert.Equal(12, vm.ScheduledDay);
+            Assert.Equal(ScheduleType.Weekly, vm.ScheduleType);
+            Assert.Equal(Text("IDS_BKP_084"), vm.ScheduledDayList[vm.ScheduledDay]);
+            Assert.Equal(DayOfWeek.Monday, vm.Schedule.Next.DayOfWeek);
             Assert.Equal(30, vm.Minute);
             vm.Minute = 40;
             Assert.Equal(0, vm.Schedule.Time.Minute);
@@ -166,9 +169,10 @@ namespace WeldeVia.Tests
             Assert.Equal(tooltip == null ? null : Text(tooltip), vm.ToolTipErrMessage);
         }
 
-        // B6: excluded extensions lose their dot and duplicates are ignored.
+        // B6: excluded extensions lose their dot and duplicates are ignored; the saved exclusions (kinds and
+        // extensions) are left out of the continuous protection.
         [Fact]
-        public void B6_CdpExclusions_StripTheDotAndIgnoreDuplicates()
+        public void B6_CdpExclusions_StripTheDotIgnoreDuplicates_AndAreLeftOutOfTheProtection()
         {
             var vm = new CDPExcludeViewModel();
             foreach (var extension in new[] { ".mp3", "mp3", "tmp" })
@@ -179,6 +183,29 @@ namespace WeldeVia.Tests
 
             vm.RemoveExtensionCommand.Execute("tmp");
             Assert.Equal(new[] { "mp3" }, vm.CurrentCDPExcludeInfo.ListExcludedExtensions);
+
+            vm.CurrentCDPExcludeInfo.ExcludeDocuments = true;
+            vm.CurrentCDPExcludeInfo.SaveInfo(); // what ValidateCommand does before it makes the CDP screen
+            var profile = CDPProfileManagement.LoadProfileInfo();
+            profile.DestinationFolder = Directory.CreateDirectory(this.In("cdp")).FullName;
+            var copies = new[] { "a.mp3", "b.txt", "c.bin" }
+                .Select(name => System.IO.Path.Combine(profile.DestinationFolder, this.Write("src", name, 10).Replace(":", string.Empty).TrimStart('\\', '/')))
+                .ToArray();
+            profile.ListFiles.Add(new DirectoryInfo(this.In("src")));
+            CDPProfileManagement.SaveProfileInfo(profile);
+            var service = new STCDPIndexManagement.CDPBackupServiceManager();
+            try
+            {
+                service.StartService();
+                WaitFor(() => File.Exists(copies[2]));
+            }
+            finally
+            {
+                service.StopService();
+            }
+
+            Assert.False(File.Exists(copies[0]));
+            Assert.False(File.Exists(copies[1]));
         }
 
         // E6: repair is offered while this computer's rescue disk is plugged in; it copies again what is missing.
