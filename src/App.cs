@@ -21,7 +21,7 @@ namespace WeldeVia
         public static void Main(string[] args)
         {
             var app = new App();
-            var mainWindow = new MainWindow { VM = ViewModelFactory.GetViewModel(ViewModelEnum.mainWindow) };
+            var mainWindow = new MainWindowView { VM = ViewModelFactory.GetViewModel(ViewModelEnum.mainWindow) };
             ViewModelFactory.ShowMessageBox = mainWindow.ShowMessageBox;
             ViewModelFactory.ShowMessageBoxExtended = mainWindow.ShowMessageBoxExtended;
             ViewModelFactory.ShowQuotasMessage = mainWindow.ShowQuotasMessage;

@@ -12,9 +12,25 @@ using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
 namespace STUIViews
 {
     /// <summary>
+    /// The main window's callback types and the main window itself, outside the WPF window class: the view models
+    /// name these types and so load without WPF.
+    /// </summary>
+    public static class MainWindow
+    {
+        public delegate bool DialogCallbackDelegate(MessageBoxResult result);
+
+        public delegate bool QuotasDialogCallbackDelegate(MessageBoxResult result, int userSelection);
+
+        public static MainWindowView GetInstance()
+        {
+            return MainWindowView.GetInstance();
+        }
+    }
+
+    /// <summary>
     /// The program's main window: Placeholder holds the current screen. It also shows the program's message popups.
     /// </summary>
-    public class MainWindow : ViewWindow
+    public class MainWindowView : ViewWindow
     {
         private const string SuccessCode = "SUCCESS";
 
@@ -26,9 +42,9 @@ namespace STUIViews
             "Merge my recovery points",
         };
 
-        private static MainWindow instance;
+        private static MainWindowView instance;
 
-        public MainWindow()
+        public MainWindowView()
         {
             instance = this;
             this.Title = "WeldeVia";
@@ -38,13 +54,9 @@ namespace STUIViews
             this.Closing += this.OnClosing;
         }
 
-        public delegate bool DialogCallbackDelegate(MessageBoxResult result);
-
-        public delegate bool QuotasDialogCallbackDelegate(MessageBoxResult result, int userSelection);
-
         public ContentControl Placeholder { get; private set; }
 
-        public static MainWindow GetInstance()
+        public static MainWindowView GetInstance()
         {
             return instance;
         }
@@ -62,7 +74,7 @@ namespace STUIViews
             this.WindowState = WindowState.Normal;
         }
 
-        public void ShowMessageBox(string caption, MessageBoxButton messageBoxButton, DialogCallbackDelegate callback)
+        public void ShowMessageBox(string caption, MessageBoxButton messageBoxButton, MainWindow.DialogCallbackDelegate callback)
         {
             this.ShowMessageBoxExtended(caption, messageBoxButton, callback, SuccessCode);
         }
@@ -71,7 +83,7 @@ namespace STUIViews
         /// Shows the message (already translated by the caller); an error code other than SUCCESS adds its translated
         /// text; the option parameters fill the message's {0}, {1}... The callback gets the button clicked.
         /// </summary>
-        public void ShowMessageBoxExtended(string caption, MessageBoxButton messageBoxButton, DialogCallbackDelegate callback, string idErrorCode = SuccessCode, params object[] optionParams)
+        public void ShowMessageBoxExtended(string caption, MessageBoxButton messageBoxButton, MainWindow.DialogCallbackDelegate callback, string idErrorCode = SuccessCode, params object[] optionParams)
         {
             if (!this.Dispatcher.CheckAccess())
             {
@@ -103,7 +115,7 @@ namespace STUIViews
         /// Not enough space for the system backup: the user picks what to do (0 manage, 1 location, 2 archive, 3 merge;
         /// option is the choice selected first). OK gives the choice, Cancel or closing gives None.
         /// </summary>
-        public void ShowQuotasMessage(string message, QuotasDialogCallbackDelegate callback, int option)
+        public void ShowQuotasMessage(string message, MainWindow.QuotasDialogCallbackDelegate callback, int option)
         {
             if (!this.Dispatcher.CheckAccess())
             {

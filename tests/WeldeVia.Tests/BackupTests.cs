@@ -33,7 +33,7 @@ namespace WeldeVia.Tests
     // state and Application.Current in their workers), B1 (content validation unlocks the view first), B2 and B5
     // (their view models hold a FrameworkPropertyMetadata; CDP's service update calls Application.Current on the
     // thread pool), E4 (process view model), E5 (it names the rescue disk by its drive letter), F2, F3, F4 (the
-    // location callback of their main view models calls Application.Current on their own thread).
+    // location callback of their main view models calls Application.Current, so Mono cannot compile it).
     [Collection("DataFolder")]
     public class BackupTests : IDisposable
     {
@@ -76,32 +76,35 @@ namespace WeldeVia.Tests
             Assert.Equal(200, Field<int>(vm, "usedSpace"));
         }
 
-        // A2: the location screen offers the current system-backup location first and selects it.
+        // A2: the location screen offers the current location first; the move screen's own handler moves the chain to the drive chosen.
         [Fact]
-        public void A2_LocationScreen_OffersTheCurrentLocationFirst()
+        public void A2_LocationScreen_OffersTheCurrentLocationFirst_AndTheChainMovesToTheChosenDrive()
         {
             this.CreateRecoveryPoints(1, 10);
             TestSettings.Set("RescueDiskCapacityLimit", "-1");
             this.UseRecoveryPartition(this.In("source"));
 
-            SystemBackup.LocationViewModel vm;
-            try
-            {
-                vm = new SystemBackup.LocationViewModel();
-            }
-            catch (TypeLoadException)
-            {
-                // Mono fails once on the message-box callback type nested in the WPF main window, then loads it.
-                vm = new SystemBackup.LocationViewModel();
-            }
-
+            var vm = new SystemBackup.LocationViewModel();
             WaitFor(() => !vm.IsLoadingDrives && vm.SelectedDrive != null);
             Assert.Equal(this.In("fsb"), vm.AvailableDrivesList[0].DriveLetter);
             Assert.Same(vm.AvailableDrivesList[0], vm.SelectedDrive);
             Assert.True(vm.IsDriveAvailable);
+
+            // ValidateLocationCommand up to the move screen (Mono cannot compile its method, which makes views).
+            Directory.CreateDirectory(this.In("target"));
+            vm.ClearEvent();
+            Field<LocalBackupHandler>(vm, "localBackupHandler").SetMoveInfo(Field<BkpDrvInfo>(vm, "currentDriveInfo"), new BkpDrvInfo { DriveLetter = this.In("target") });
+            var result = BackupError.Error;
+            new LocalBackupHandler { MoveEndFunc = code => result = code }.MoveFsb();
+
+            Assert.Equal(BackupError.Success, result);
+            Assert.False(Directory.Exists(this.In("fsb/FSB")));
+            Assert.Equal(System.IO.Path.Combine(this.In("target"), "FSB"), MoveManagement.LoadMoveInfos().TargetPath);
+            Assert.Equal(1, STImageManagement.GetFsbCount());
         }
 
-        // A3: the schedule and the exclusions of the system backups are saved and shown on the system backup screen.
+        // A3: the schedule and the exclusions of the system backups are saved and shown on the system backup screen;
+        // week day 3 of the screens' list is Wednesday for the next date as for the schedule's text.
         [Fact]
         public void A3_ScheduleAndExclusions_AreSavedAndShown()
         {
@@ -120,7 +123,9 @@ namespace WeldeVia.Tests
             Assert.Equal(3, schedule.Day);
             Assert.Equal(new TimeSpan(9, 45, 0), schedule.Time.TimeOfDay);
             Assert.True(schedule.Next > DateTime.Now);
+            Assert.Equal(DayOfWeek.Wednesday, schedule.Next.DayOfWeek);
             var main = new SystemBackup.SystemBackupMainViewModel();
+            Assert.Contains(Text("IDS_BKP_086"), main.CurrentSchedule);
             Assert.Equal(new[] { Text("IDS_BACK_010") }, main.Exclusions.Select(e => e.Value));
         }
 
@@ -205,12 +210,15 @@ namespace WeldeVia.Tests
             Assert.True(File.Exists(copy));
         }
 
-        // F1: the quota screen shows the saved quota between the default bounds 5 and 30.
+        // F1: the quota set on the quota screen is saved and shown again between the default bounds 5 and 30.
         [Fact]
-        public void F1_QuotaScreen_ShowsTheSavedQuota()
+        public void F1_QuotaScreen_SavesTheQuota()
         {
-            StQuotaManagement.SaveStQuotaInfos(new StQuotaInfo { AvailableSize = 12 });
-            var vm = new QuotasMainViewModel();
+            // ApplyQuotasCommand saves, then shows Home (Mono cannot compile its method, which makes a view).
+            var vm = new QuotasMainViewModel { QuotasValue = 12 };
+            Call(vm, "SaveQuotas");
+
+            vm = new QuotasMainViewModel();
             Assert.Equal(12, vm.QuotasValue);
             Assert.Equal(5, vm.QuotasMinimum);
             Assert.Equal(30, vm.QuotasMaximum);

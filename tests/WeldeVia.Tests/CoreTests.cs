@@ -65,9 +65,9 @@ namespace WeldeVia.Tests
         [InlineData(ScheduleType.None, 0, 10, 0, "2026-12-10 09:00", null)]
         [InlineData(ScheduleType.Daily, 0, 10, 30, "2026-12-10 09:00", "2026-12-10 10:30")]
         [InlineData(ScheduleType.Daily, 0, 10, 30, "2026-12-10 10:30", "2026-12-11 10:30")]
-        [InlineData(ScheduleType.Weekly, 2, 8, 15, "2026-12-10 09:00", "2026-12-14 08:15")]
-        [InlineData(ScheduleType.Weekly, 5, 20, 0, "2026-12-10 09:00", "2026-12-10 20:00")]
-        [InlineData(ScheduleType.Weekly, 5, 8, 0, "2026-12-10 09:00", "2026-12-17 08:00")]
+        [InlineData(ScheduleType.Weekly, 1, 8, 15, "2026-12-10 09:00", "2026-12-14 08:15")]
+        [InlineData(ScheduleType.Weekly, 4, 20, 0, "2026-12-10 09:00", "2026-12-10 20:00")]
+        [InlineData(ScheduleType.Weekly, 4, 8, 0, "2026-12-10 09:00", "2026-12-17 08:00")]
         [InlineData(ScheduleType.Monthly, 28, 12, 0, "2026-12-10 09:00", "2026-12-28 12:00")]
         [InlineData(ScheduleType.Monthly, 1, 12, 0, "2026-12-10 09:00", "2027-01-01 12:00")]
         public void NextBackupDateFollowsTheScheduleRules(ScheduleType type, int day, int hour, int minute, string now, string expected)

@@ -26,9 +26,10 @@ namespace STUIComponents.SystemBackup
 
         private volatile bool cancelled;
 
-        private string moveSource;
+        // The move asked for by SetMoveInfo, kept by the engine: the move screen's own handler carries it out.
+        private static string moveSource;
 
-        private BkpDrvInfo moveTarget;
+        private static BkpDrvInfo moveTarget;
 
         public delegate void GetFsbLocationDoneFunction(bool isRepoLocationMissing, BkpDrvInfo drvInfo);
 
@@ -243,15 +244,15 @@ namespace STUIComponents.SystemBackup
 
         public void SetMoveInfo(BkpDrvInfo current, BkpDrvInfo target)
         {
-            this.moveSource = current == null ? null : current.FullPathRepoLocation;
-            this.moveTarget = target;
+            moveSource = current == null ? null : current.FullPathRepoLocation;
+            moveTarget = target;
         }
 
         public void SetMoveInfoToRescueDisk(string currentFsbFolder, string targetFsbFolder)
         {
-            this.moveSource = currentFsbFolder;
+            moveSource = currentFsbFolder;
             var masterDiskPath = Path.GetDirectoryName(targetFsbFolder);
-            this.moveTarget = new BkpDrvInfo
+            moveTarget = new BkpDrvInfo
             {
                 DriveLetter = Path.GetPathRoot(targetFsbFolder),
                 IsFsbOnMasterDisk = true,
@@ -261,7 +262,7 @@ namespace STUIComponents.SystemBackup
 
         public bool TargetMoveDriveIsReady()
         {
-            return this.moveTarget != null && this.moveTarget.IsReady;
+            return moveTarget != null && moveTarget.IsReady;
         }
 
         /// Moves the chain to the target given by SetMoveInfo, which becomes the system-backup location.
@@ -273,12 +274,12 @@ namespace STUIComponents.SystemBackup
                 return;
             }
 
-            var target = this.moveTarget.FullPathRepoLocation;
-            if (!string.IsNullOrEmpty(this.moveSource) && Directory.Exists(this.moveSource)
-                && !string.Equals(Path.GetFullPath(this.moveSource), Path.GetFullPath(target), StringComparison.OrdinalIgnoreCase))
+            var target = moveTarget.FullPathRepoLocation;
+            if (!string.IsNullOrEmpty(moveSource) && Directory.Exists(moveSource)
+                && !string.Equals(Path.GetFullPath(moveSource), Path.GetFullPath(target), StringComparison.OrdinalIgnoreCase))
             {
-                var files = Directory.GetFiles(this.moveSource, "*", SearchOption.AllDirectories);
-                if (files.Sum(f => new FileInfo(f).Length) > new DriveInfo(this.moveTarget.DriveLetter).AvailableFreeSpace)
+                var files = Directory.GetFiles(moveSource, "*", SearchOption.AllDirectories);
+                if (files.Sum(f => new FileInfo(f).Length) > new DriveInfo(moveTarget.DriveLetter).AvailableFreeSpace)
                 {
                     this.MoveEndFunc(ErrorCode.NotEnoughSpace);
                     return;
@@ -286,7 +287,7 @@ namespace STUIComponents.SystemBackup
 
                 for (var i = 0; i < files.Length; i++)
                 {
-                    var destination = Path.Combine(target, files[i].Substring(this.moveSource.Length).TrimStart('\\', '/'));
+                    var destination = Path.Combine(target, files[i].Substring(moveSource.Length).TrimStart('\\', '/'));
                     Directory.CreateDirectory(Path.GetDirectoryName(destination));
                     File.Copy(files[i], destination, true);
                     if (this.MoveProgressFunc != null)
@@ -295,11 +296,11 @@ namespace STUIComponents.SystemBackup
                     }
                 }
 
-                Directory.Delete(this.moveSource, true);
+                Directory.Delete(moveSource, true);
             }
 
-            UserCfgTool.SetFsbLocation(this.moveTarget);
-            UserCfgTool.Set("MoveSource", this.moveSource);
+            UserCfgTool.SetFsbLocation(moveTarget);
+            UserCfgTool.Set("MoveSource", moveSource);
             UserCfgTool.Set("MoveTarget", target);
             this.MoveEndFunc(ErrorCode.Success);
         }

@@ -16,10 +16,20 @@ namespace STUICore.Core
             return other != null && this.CompareDriveLetter(other.DriveLetter);
         }
 
+        /// <summary>
+        /// Whether the drive is the one named, or the one a path (such as a rescue disk's folder) lies on
+        /// </summary>
         public bool CompareDriveLetter(string driveLetter)
         {
-            return this.DriveLetter != null && driveLetter != null
-                && string.Equals(Normalize(this.DriveLetter), Normalize(driveLetter), StringComparison.OrdinalIgnoreCase);
+            if (this.DriveLetter == null || driveLetter == null)
+            {
+                return false;
+            }
+
+            string drive = Normalize(this.DriveLetter), other = Normalize(driveLetter);
+            return string.Equals(drive, other, StringComparison.OrdinalIgnoreCase)
+                || other.StartsWith(drive.TrimEnd('/') + "\\", StringComparison.OrdinalIgnoreCase)
+                || other.StartsWith(drive.TrimEnd('/') + "/", StringComparison.OrdinalIgnoreCase);
         }
 
         public DriveInfo GetBaseDriveInfo()

@@ -9,7 +9,7 @@ namespace STUICore.Core
 
     /// <summary>
     /// Schedule of the system backups, kept in Scheduler.xml in the data folder, and the next-date rules of every schedule.
-    /// Week days are 1 (Sunday) to 7 (Saturday); month days 1 to 28.
+    /// Week days are 1 (Monday) to 7 (Sunday), as the schedule screens list them (IDS_BKP_084..090); month days 1 to 28.
     /// </summary>
     public static class SchedulerManagement
     {
@@ -76,7 +76,7 @@ namespace STUICore.Core
                 case ScheduleType.Daily:
                     return next > now ? next : next.AddDays(1);
                 case ScheduleType.Weekly:
-                    next = next.AddDays(((info.Day - 1 - (int)now.DayOfWeek) + 7) % 7);
+                    next = next.AddDays(((info.Day % 7) - (int)now.DayOfWeek + 7) % 7);
                     return next > now ? next : next.AddDays(7);
                 case ScheduleType.AtEvery2Weeks:
                     if (info.Last == DateTime.MinValue)
