@@ -52,6 +52,12 @@ namespace STUIViews
 
         private void OnRequestClose(object sender, EventArgs e)
         {
+            if (!this.Dispatcher.CheckAccess())
+            {
+                this.Dispatcher.Invoke(new Action(() => this.OnRequestClose(sender, e)));
+                return;
+            }
+
             if (!this.closed)
             {
                 this.Close();

@@ -31,8 +31,9 @@ namespace STUIMvvmCommon.View
         {
             get
             {
+                // Also asked from the workers (the end of a scheduled backup): the window is read on its own thread.
                 var application = Application.Current;
-                return application != null && application.MainWindow != null ? application.MainWindow.DataContext : null;
+                return application == null ? null : application.Dispatcher.Invoke(() => application.MainWindow != null ? application.MainWindow.DataContext : null);
             }
         }
 
