@@ -12,8 +12,8 @@ using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
 namespace STUIViews
 {
     /// <summary>
-    /// The main window's callback types and the main window itself, outside the WPF window class: the view models
-    /// name these types and so load without WPF.
+    /// The main window's callback types and the way to the main window, in a class that is not a WPF window: the view
+    /// models that name these types load without WPF.
     /// </summary>
     public static class MainWindow
     {
