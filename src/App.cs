@@ -24,7 +24,7 @@ namespace WeldeVia
 
             // The screens' background work reports to this thread (BackgroundWorker), whose dispatcher only runs from app.Run.
             System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Windows.Threading.DispatcherSynchronizationContext());
-            var mainWindow = new MainWindow { VM = ViewModelFactory.GetViewModel(ViewModelEnum.mainWindow) };
+            var mainWindow = new MainWindowView { VM = ViewModelFactory.GetViewModel(ViewModelEnum.mainWindow) };
             ViewModelFactory.ShowMessageBox = mainWindow.ShowMessageBox;
             ViewModelFactory.ShowMessageBoxExtended = mainWindow.ShowMessageBoxExtended;
             ViewModelFactory.ShowQuotasMessage = mainWindow.ShowQuotasMessage;
