@@ -30,10 +30,8 @@ namespace WeldeVia
             ViewModelFactory.ShowQuotasMessage = mainWindow.ShowQuotasMessage;
             mainWindow.Show();
 
-            // The local continuous-backup service (a Windows service in the product) runs while local CDP (premium) is on.
-            if (STUIComponents.Upgrade.UpgradeHandler.IsSystemUpgraded()
-                && STUICore.Core.RegistryHelper.ReadInRegistryDataSafe("LocalCDPEnabled") == bool.TrueString
-                && STUICore.Backup.Cdp.CDPProfileManagement.LoadProfileInfo().ListFiles.Count > 0)
+            // The local continuous-backup service (a Windows service in the product, here a stand-in) runs while local CDP is on.
+            if (STUICore.Core.RegistryHelper.ReadInRegistryDataSafe("LocalCDPEnabled") == bool.TrueString)
             {
                 new STCDPIndexManagement.CDPBackupServiceManager().StartService();
             }

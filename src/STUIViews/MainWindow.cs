@@ -67,6 +67,7 @@ namespace STUIViews
         public void EndPopup()
         {
             this.Placeholder.Opacity = 1;
+            this.Placeholder.IsHitTestVisible = true;
         }
 
         public void WindowNormalState()
@@ -104,11 +105,7 @@ namespace STUIViews
 
             MessageBoxResult closedResult;
             var buttons = GetButtons(messageBoxButton, out closedResult);
-            MessageBoxResult result = this.ShowPopup(text, null, closedResult, buttons);
-            if (callback != null)
-            {
-                callback(result);
-            }
+            this.ShowPopup(text, null, closedResult, result => callback?.Invoke(result), buttons);
         }
 
         /// <summary>
@@ -133,16 +130,13 @@ namespace STUIViews
                 choices.Children.Add(radioButton);
             }
 
-            MessageBoxResult result = this.ShowPopup(
+            this.ShowPopup(
                 message,
                 choices,
                 MessageBoxResult.None,
+                result => callback?.Invoke(result, userSelection),
                 new KeyValuePair<string, MessageBoxResult>("OK", MessageBoxResult.OK),
                 new KeyValuePair<string, MessageBoxResult>("Cancel", MessageBoxResult.None));
-            if (callback != null)
-            {
-                callback(result, userSelection);
-            }
         }
 
         private static KeyValuePair<string, MessageBoxResult>[] GetButtons(MessageBoxButton messageBoxButton, out MessageBoxResult closedResult)
@@ -186,7 +180,11 @@ namespace STUIViews
             return new[] { ok };
         }
 
-        private MessageBoxResult ShowPopup(string text, UIElement choices, MessageBoxResult closedResult, params KeyValuePair<string, MessageBoxResult>[] buttons)
+        /// <summary>
+        /// Shows the popup over the dimmed screen without waiting for it (a scheduled backup goes on and closes the
+        /// program); the answer goes to done once the popup has closed.
+        /// </summary>
+        private void ShowPopup(string text, UIElement choices, MessageBoxResult closedResult, Action<MessageBoxResult> done, params KeyValuePair<string, MessageBoxResult>[] buttons)
         {
             MessageBoxResult result = closedResult;
             var popup = new Window
@@ -227,10 +225,14 @@ namespace STUIViews
             panel.Children.Add(buttonPanel);
             popup.Content = panel;
 
+            popup.Closed += (sender, e) =>
+            {
+                this.EndPopup();
+                done(result);
+            };
             this.Placeholder.Opacity = 0.5;
-            popup.ShowDialog();
-            this.EndPopup();
-            return result;
+            this.Placeholder.IsHitTestVisible = false;
+            popup.Show();
         }
 
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using STUICore.Backup.SystemBackup;
 using STUICore.RecoveryMedia;
 using STUICore.RecoveryMedia.Adr;
@@ -187,8 +188,14 @@ namespace STUIComponents.RecoveryMedia
                     long length = new FileInfo(file.Key).Length;
                     if (onMedium > 0 && onMedium + length > perMedium)
                     {
+                        // The next disc is in when the drive is blank again (the user's answer only cancels).
                         BurningNotifier.Raise(notifier.InsertNewMediaHandler);
                         onMedium = 0;
+                        while (!this.aborted && Directory.EnumerateFileSystemEntries(drive.DriveLetter).Any())
+                        {
+                            Thread.Sleep(500);
+                        }
+
                         if (this.aborted)
                         {
                             return ErrorCode.Aborted;
