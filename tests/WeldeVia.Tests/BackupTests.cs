@@ -5,7 +5,6 @@ using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
 using STUIComponents.RescueDisk;
@@ -71,10 +70,10 @@ namespace WeldeVia.Tests
             StQuotaManagement.SaveStQuotaInfos(new StQuotaInfo { AvailableSize = quota });
 
             var vm = FormatterServices.GetUninitializedObject(typeof(SystemBackup.CreateProcessViewModel));
-            Call(vm, "BgwQuotasDoWork", null, new DoWorkEventArgs(null));
+            Probe.Call(vm, "BgwQuotasDoWork", null, new DoWorkEventArgs(null));
 
-            Assert.Equal(expected, Field<ReservedSpaceEnum>(vm, "reservedSpace"));
-            Assert.Equal(200, Field<int>(vm, "usedSpace"));
+            Assert.Equal(expected, Probe.Field<ReservedSpaceEnum>(vm, "reservedSpace"));
+            Assert.Equal(200, Probe.Field<int>(vm, "usedSpace"));
         }
 
         // A2: the location screen offers the current location first; the move screen's own handler moves the chain to the drive chosen.
@@ -86,7 +85,7 @@ namespace WeldeVia.Tests
             this.UseRecoveryPartition(this.In("source"));
 
             var vm = new SystemBackup.LocationViewModel();
-            WaitFor(() => !vm.IsLoadingDrives && vm.SelectedDrive != null);
+            Probe.WaitFor(() => !vm.IsLoadingDrives && vm.SelectedDrive != null);
             Assert.Equal(this.In("fsb"), vm.AvailableDrivesList[0].DriveLetter);
             Assert.Same(vm.AvailableDrivesList[0], vm.SelectedDrive);
             Assert.True(vm.IsDriveAvailable);
@@ -94,7 +93,7 @@ namespace WeldeVia.Tests
             // ValidateLocationCommand up to the move screen (Mono cannot compile its method, which makes views).
             Directory.CreateDirectory(this.In("target"));
             vm.ClearEvent();
-            Field<LocalBackupHandler>(vm, "localBackupHandler").SetMoveInfo(Field<BkpDrvInfo>(vm, "currentDriveInfo"), new BkpDrvInfo { DriveLetter = this.In("target") });
+            Probe.Field<LocalBackupHandler>(vm, "localBackupHandler").SetMoveInfo(Probe.Field<BkpDrvInfo>(vm, "currentDriveInfo"), new BkpDrvInfo { DriveLetter = this.In("target") });
             var result = BackupError.Error;
             new LocalBackupHandler { MoveEndFunc = code => result = code }.MoveFsb();
 
@@ -202,7 +201,7 @@ namespace WeldeVia.Tests
             try
             {
                 service.StartService();
-                WaitFor(() => File.Exists(copies[2]));
+                Probe.WaitFor(() => File.Exists(copies[2]));
             }
             finally
             {
@@ -228,12 +227,12 @@ namespace WeldeVia.Tests
             File.Delete(copy);
 
             var vm = new RepairMainViewModel();
-            WaitFor(() => vm.IsRepairCommandEnable);
+            Probe.WaitFor(() => vm.IsRepairCommandEnable);
             var work = new DoWorkEventArgs(null);
-            Call(vm, "BgwRepairRescueDiskDoWork", null, work);
+            Probe.Call(vm, "BgwRepairRescueDiskDoWork", null, work);
 
             Assert.Same(RescueError.Success, work.Result);
-            Assert.Equal(1, Field<long>(vm, "numberOfFile"));
+            Assert.Equal(1, Probe.Field<long>(vm, "numberOfFile"));
             Assert.True(File.Exists(copy));
         }
 
@@ -252,14 +251,14 @@ namespace WeldeVia.Tests
             var vm = new WeldeVia.Implementation.DiskMaster.Create.CreateMainViewModel();
             try
             {
-                WaitFor(() => !vm.IsLoadingDrive);
+                Probe.WaitFor(() => !vm.IsLoadingDrive);
                 vm.PreSelectedDrive = null;
                 var drives = new System.Collections.ObjectModel.ObservableCollection<BkpDrvInfo>
                 {
                     new BkpDrvInfo { DriveLetter = "A", TotalSpace = 1500, FreeSpace = 1000 },
                     new BkpDrvInfo { DriveLetter = "B", TotalSpace = 3000, FreeSpace = 100 },
                 };
-                Call(vm, "UpdateAvailableDriveList", drives);
+                Probe.Call(vm, "UpdateAvailableDriveList", drives);
                 Assert.Equal(offered, vm.PreSelectedDrive == null ? null : vm.PreSelectedDrive.DriveLetter);
             }
             finally
@@ -287,10 +286,10 @@ namespace WeldeVia.Tests
                 selection.SelectedDrive = new BkpDrvInfo { DriveLetter = "Z:" + System.IO.Path.DirectorySeparatorChar };
 
                 var vm = new WeldeVia.Implementation.DiskMaster.Manage.ManageViewModel();
-                WaitFor(() => vm.IsDeleteCommandEnable);
+                Probe.WaitFor(() => vm.IsDeleteCommandEnable);
                 Assert.Equal(2, vm.ComputersList.Count);
                 var work = new DoWorkEventArgs(vm.SelectedComputerInfo.Path);
-                Call(vm, "BgwDeleteEntryDoWork", null, work);
+                Probe.Call(vm, "BgwDeleteEntryDoWork", null, work);
 
                 Assert.Same(RescueError.Success, work.Result);
                 Assert.Contains(Environment.MachineName, File.ReadAllText(System.IO.Path.Combine("Z:", "StMasterDisk", "Computers.xml")));
@@ -309,7 +308,7 @@ namespace WeldeVia.Tests
         {
             // ApplyQuotasCommand saves, then shows Home (Mono cannot compile its method, which makes a view).
             var vm = new QuotasMainViewModel { QuotasValue = 12 };
-            Call(vm, "SaveQuotas");
+            Probe.Call(vm, "SaveQuotas");
 
             vm = new QuotasMainViewModel();
             Assert.Equal(12, vm.QuotasValue);
@@ -397,26 +396,6 @@ namespace WeldeVia.Tests
             catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException)
             {
             }
-        }
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++)
-            {
-                Thread.Sleep(100);
-            }
-
-            Assert.True(condition());
-        }
-
-        private static void Call(object target, string method, params object[] arguments)
-        {
-            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, arguments);
-        }
-
-        private static T Field<T>(object target, string name)
-        {
-            return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
         }
     }
 }

@@ -139,16 +139,17 @@ namespace WeldeVia.Tests
             Assert.Empty(AdrArchiveCountManagement.GetAdrArchivingInfos2Burn());
 
             var excluded = new ExcludedViewViewModel();
+            Probe.WaitFor(() => excluded.RecoverSpaceDescription != null);
             Assert.Equal(new[] { "Office", "Audio driver" }, excluded.ExcludedList.Select(i => i.Description));
             Assert.Equal(burnt.ToString(System.Globalization.CultureInfo.InvariantCulture), excluded.ExcludedList[0].LastArchivingDate);
 
             // The recover-space screen shows the space the archived items take, then removes them (its end message
             // passes a callback of the WPF MainWindow's delegate type, which Mono cannot load).
             var recover = new RecoverSpaceViewModel();
-            WaitFor(() => recover.RecoverSpaceDescription != null);
+            Probe.WaitFor(() => recover.RecoverSpaceDescription != null);
             Assert.Equal(string.Format(GenericTranslateManager.Instance.getValueByKey("IDS_ERR_032"), new DbrResources.Converters.SizeToTextConverter().Convert(1000L, null, null, null)), recover.RecoverSpaceDescription);
             var work = new System.ComponentModel.DoWorkEventArgs(null);
-            typeof(RecoverSpaceViewModel).GetMethod("BgwRecoverDoWork", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(recover, new object[] { null, work });
+            Probe.Call(recover, "BgwRecoverDoWork", null, work);
             Assert.Equal(true, work.Result);
             Assert.False(Directory.Exists(Path.Combine(RecoveryPartition, "ADR", "Applications", "Office")));
             Assert.Empty(AdrArchiveCountManagement.GetAdrArchivingInfos().GetOverArchiveLimitItems());
@@ -231,16 +232,6 @@ namespace WeldeVia.Tests
                     shown.Add(caption);
                 }
             };
-        }
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++)
-            {
-                System.Threading.Thread.Sleep(50);
-            }
-
-            Assert.True(condition());
         }
 
         private static string Write(string folder, string name, int size)

@@ -5,7 +5,6 @@ namespace WeldeVia.Tests
     using System.ComponentModel;
     using System.IO;
     using System.Linq;
-    using System.Reflection;
     using System.Runtime.Serialization;
     using STCommonData.Context;
     using STUIComponents.AppDrvRestore;
@@ -65,13 +64,13 @@ namespace WeldeVia.Tests
             backup.CreateRecoveryPoint();
             backup.CreateRecoveryPoint();
             var vm = (SystemRestoreMainViewModel)FormatterServices.GetUninitializedObject(typeof(SystemRestoreMainViewModel));
-            SetField(vm, "restoreHandler", new RestoreHandler { GetSelectRecoveryPoint = Callback<Action<bool, bool>>(vm, "GetSelectRecoveryPoint") });
+            Probe.SetField(vm, "restoreHandler", new RestoreHandler { GetSelectRecoveryPoint = Probe.Callback<Action<bool, bool>>(vm, "GetSelectRecoveryPoint") });
 
-            Assert.ThrowsAny<Exception>(() => Call(vm, "BgwSelectRepoDoWork", null, new DoWorkEventArgs(-1)));
-            Assert.False(Field<bool>(vm, "isRepoSelected"));
-            Call(vm, "BgwSelectRepoDoWork", null, new DoWorkEventArgs(STImageManagement.LoadImageList()[0].Chain.Last().Id + 1));
-            Assert.Equal(new[] { true, true }, new[] { Field<bool>(vm, "isRepoSelected"), Field<bool>(vm, "isRepoMostRecent") });
-            Call(vm, "ConfirmRestartCallback", MessageBoxResult.Yes);
+            Assert.ThrowsAny<Exception>(() => Probe.Call(vm, "BgwSelectRepoDoWork", null, new DoWorkEventArgs(-1)));
+            Assert.False(Probe.Field<bool>(vm, "isRepoSelected"));
+            Probe.Call(vm, "BgwSelectRepoDoWork", null, new DoWorkEventArgs(STImageManagement.LoadImageList()[0].Chain.Last().Id + 1));
+            Assert.Equal(new[] { true, true }, new[] { Probe.Field<bool>(vm, "isRepoSelected"), Probe.Field<bool>(vm, "isRepoMostRecent") });
+            Probe.Call(vm, "ConfirmRestartCallback", MessageBoxResult.Yes);
             Assert.True(vm.IsRestarting);
             var record = DataFolder.Combine("SystemRestore.xml");
             for (var i = 0; i < 50 && !File.ReadAllText(record).Contains("Restart=\"true\""); i++)
@@ -118,7 +117,7 @@ namespace WeldeVia.Tests
             settings.RestoreTargetPath = chosen;
             settings.RestoreTargetType = RestoreTargetPathEnum.Custom;
             Assert.True(settings.IsNextAllowed);
-            Assert.True((bool)typeof(DataRestoreSettingsViewModel).GetField("hasOlFile", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(settings)); // the cloud login step
+            Assert.True(Probe.Field<bool>(settings, "hasOlFile")); // the cloud login step
 
             var restore = new FileRestorationProfile { VersionsToRestore = index.RestoreList, TargetPath = chosen };
             foreach (var part in restore.SplitByArchivePath())
@@ -185,11 +184,11 @@ namespace WeldeVia.Tests
             var desktop = Path.Combine(PathHelper.GetUserPath(), "Desktop", profile.ProfileName);
             var created = new[] { Path.GetDirectoryName(desktop), desktop }.FirstOrDefault(x => !Directory.Exists(x)) ?? Path.Combine(desktop, StorePath(this.temp));
             var vm = FormatterServices.GetUninitializedObject(typeof(DataRestoreProcessViewModel));
-            SetField(vm, "dataRestoreHandler", new DataRestoreHandler { BackupEndFunc = Callback<Action<ErrorCode>>(vm, "BackupEnd") });
+            Probe.SetField(vm, "dataRestoreHandler", new DataRestoreHandler { BackupEndFunc = Probe.Callback<Action<ErrorCode>>(vm, "BackupEnd") });
             try
             {
-                Call(vm, "BgwRestoreFfbDoWork", null, new DoWorkEventArgs(null));
-                Assert.Equal(ErrorCode.Success, Field<ErrorCode>(vm, "creationErrorCode"));
+                Probe.Call(vm, "BgwRestoreFfbDoWork", null, new DoWorkEventArgs(null));
+                Assert.Equal(ErrorCode.Success, Probe.Field<ErrorCode>(vm, "creationErrorCode"));
                 Assert.Equal(new[] { true, true, false }, files.Select(x => File.Exists(Path.Combine(desktop, StorePath(x)))));
             }
             finally
@@ -199,8 +198,8 @@ namespace WeldeVia.Tests
 
             profile.DestinationFolder = Path.Combine(this.temp, "Missing");
             ProfileManagement.SaveProfileInfo(profile);
-            Call(vm, "BgwRestoreFfbDoWork", null, new DoWorkEventArgs(null));
-            Assert.Equal(ErrorCode.TargetMissing, Field<ErrorCode>(vm, "creationErrorCode"));
+            Probe.Call(vm, "BgwRestoreFfbDoWork", null, new DoWorkEventArgs(null));
+            Assert.Equal(ErrorCode.TargetMissing, Probe.Field<ErrorCode>(vm, "creationErrorCode"));
         }
 
         // D5: the counts and the lists of applications, drivers and utilities come from the recovery partition.
@@ -229,7 +228,7 @@ namespace WeldeVia.Tests
             // process screen, whose background work installs it
             selection.RestoreItem = list.SelectedItem;
             var work = new DoWorkEventArgs(null);
-            Call(FormatterServices.GetUninitializedObject(typeof(AdrRestoreProcessViewModel)), "BgwInstallAdrDoWork", null, work);
+            Probe.Call(FormatterServices.GetUninitializedObject(typeof(AdrRestoreProcessViewModel)), "BgwInstallAdrDoWork", null, work);
             Assert.Equal(STUIViews.Restore.ErrorCode.Success, work.Result);
             Assert.StartsWith("Driver|Audio|", File.ReadAllText(DataFolder.Combine("AdrInstalled.txt")));
         }
@@ -240,25 +239,24 @@ namespace WeldeVia.Tests
         [InlineData("SKU XN5-10 A00", false)]
         public void D6_DownloadTabShowsOnlyForListedPartNumbers(string sdr, bool shown)
         {
-            var system = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            var configuration = (System.Configuration.Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system, null);
+            var configuration = TestSettings.Loaded;
             var section = configuration.GetSection("DbrDwPartNumbers") as WeldeVia.DbrPartNumber.DbrPartNumberConfigSection;
             if (section == null)
             {
                 configuration.Sections.Add("DbrDwPartNumbers", section = new WeldeVia.DbrPartNumber.DbrPartNumberConfigSection());
             }
 
-            Call(section.DbrPartNumberCollection, "BaseAdd", new WeldeVia.DbrPartNumber.DbrPartNumberElement { Value = "XN4-42" });
+            Probe.Call(section.DbrPartNumberCollection, "BaseAdd", new WeldeVia.DbrPartNumber.DbrPartNumberElement { Value = "XN4-42" });
             File.WriteAllText(Path.Combine(this.temp, "SDR.xml"), sdr);
             TestSettings.Set("SdrFile", Path.Combine(this.temp, "SDR.xml"));
             var vm = (WeldeVia.Implementation.Restore.RestoreMainViewModel)FormatterServices.GetUninitializedObject(typeof(WeldeVia.Implementation.Restore.RestoreMainViewModel));
             try
             {
-                Assert.ThrowsAny<Exception>(() => Call(vm, "Init")); // at the first tab's view
+                Assert.ThrowsAny<Exception>(() => Probe.Call(vm, "Init")); // at the first tab's view
             }
             finally
             {
-                Call(section.DbrPartNumberCollection, "BaseClear");
+                Probe.Call(section.DbrPartNumberCollection, "BaseClear");
                 TestSettings.Set("SdrFile", null);
             }
 
@@ -359,27 +357,6 @@ namespace WeldeVia.Tests
             root.GetSelectedItems(ref selected, ref partly);
             Assert.Equal(new[] { "b.txt" }, selected.Select(x => x.Name));
             Assert.Equal(new[] { "Tree", "docs" }, partly.Select(x => x.Name));
-        }
-
-        private static void Call(object target, string method, params object[] arguments)
-        {
-            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, arguments.Select(x => x == null ? typeof(object) : x.GetType()).ToArray(), null).Invoke(target, arguments);
-        }
-
-        // The handler a view model's constructor (which needs WPF) makes: set in its field, with the view model's callback.
-        private static void SetField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-        }
-
-        private static T Callback<T>(object target, string method)
-        {
-            return (T)(object)Delegate.CreateDelegate(typeof(T), target, target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance));
-        }
-
-        private static T Field<T>(object target, string name)
-        {
-            return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
         }
 
         private static string StorePath(string original)
