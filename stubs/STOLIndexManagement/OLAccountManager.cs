@@ -44,18 +44,7 @@ namespace STOLIndexManagement
         /// </summary>
         public bool UpdateAccount(OLAccount account, OLAccountSettings settings)
         {
-            var cloudAccount = new CloudAccount { Login = account.Login, Password = account.PassWord, PurchaseId = settings.CleverBridgeRefID };
-            CopySettings(settings, cloudAccount);
-            var machine = new CloudMachine { MachineAuth = NewAuth(), ServiceTag = settings.servicetag, LicenseCode = settings.licensekey };
-            cloudAccount.Machines.Add(machine);
-            if (!CloudAccountStore.Create(cloudAccount))
-            {
-                return false;
-            }
-
-            account.MemberAuth = cloudAccount.MemberAuth;
-            account.CurrentMachineAuth = machine.MachineAuth;
-            return true;
+            return Create(new CloudAccount { Login = account.Login, Password = account.PassWord, PurchaseId = settings.CleverBridgeRefID }, account, settings);
         }
 
         /// <summary>
@@ -76,6 +65,12 @@ namespace STOLIndexManagement
                 StorageSize = (long)Math.Min(settings.TrialStorageSize, CloudAccountStore.TrialStorageSize) << 30,
                 ExpireTime = DateTime.Now.AddDays(Math.Min(settings.TrialDuration, CloudAccountStore.TrialDuration))
             };
+            return Create(cloudAccount, account, settings);
+        }
+
+        // Creates the account in the store with this machine bound to it; false if the name is taken.
+        private static bool Create(CloudAccount cloudAccount, OLAccount account, OLAccountSettings settings)
+        {
             CopySettings(settings, cloudAccount);
             var machine = new CloudMachine { MachineAuth = NewAuth(), ServiceTag = settings.servicetag, LicenseCode = settings.licensekey };
             cloudAccount.Machines.Add(machine);

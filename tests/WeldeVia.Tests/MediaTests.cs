@@ -38,15 +38,7 @@ namespace WeldeVia.Tests
             DataFolder.Path = Path.Combine(this.root, "data");
             SetRecoveryPartition(Directory.CreateDirectory(this.RecoveryPartition).FullName);
             UpgradeHandler.SetUpgradedForTests(false);
-            try
-            {
-                CaptureMessages(this.messages);
-            }
-            catch (TypeLoadException)
-            {
-                // Mono fails once on the callback type nested in the WPF MainWindow, then loads it.
-                CaptureMessages(this.messages);
-            }
+            CaptureMessages(this.messages);
         }
 
         private string RecoveryPartition

@@ -2,6 +2,7 @@
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using STUICore.Backup.Common;
 using STUICore.Core;
 using STUICore.Pulse;
 
@@ -40,9 +41,7 @@ namespace STUICore.Backup.Cdp
             profile.IsEmail = (bool)root.Element("IsEmail");
             profile.IsFinancial = (bool)root.Element("IsFinancial");
             profile.ExcludedExtensions = root.Elements("Excluded").Select(e => e.Value).ToList();
-            profile.ListFiles = root.Elements("File")
-                .Select(f => (bool)f.Attribute("Directory") ? (FileSystemInfo)new DirectoryInfo((string)f.Attribute("Path")) : new FileInfo((string)f.Attribute("Path")))
-                .ToList();
+            profile.ListFiles = ProfileFilesXml.Read(root);
             return profile;
         }
 
@@ -60,10 +59,7 @@ namespace STUICore.Backup.Cdp
                 new XElement("IsEmail", profile.IsEmail),
                 new XElement("IsFinancial", profile.IsFinancial),
                 (profile.ExcludedExtensions ?? Enumerable.Empty<string>()).Select(e => new XElement("Excluded", e)),
-                profile.ListFiles.Select(f => new XElement(
-                    "File",
-                    new XAttribute("Path", f.FullName),
-                    new XAttribute("Directory", f is DirectoryInfo)))).Save(Path.Combine(GetProfilesFolderPath(), "CDPProfile.xml"));
+                ProfileFilesXml.Write(profile.ListFiles)).Save(Path.Combine(GetProfilesFolderPath(), "CDPProfile.xml"));
         }
 
         /// Deletes the CDP store's databases in a destination folder (the copied files stay).

@@ -51,9 +51,7 @@ namespace STUICore.Backup.DataBackup
             profile.IsDocument = (bool)root.Element("IsDocument");
             profile.IsEmail = (bool)root.Element("IsEmail");
             profile.IsFinancial = (bool)root.Element("IsFinancial");
-            profile.ListFiles = root.Elements("File")
-                .Select(f => (bool)f.Attribute("Directory") ? (FileSystemInfo)new DirectoryInfo((string)f.Attribute("Path")) : new FileInfo((string)f.Attribute("Path")))
-                .ToList();
+            profile.ListFiles = ProfileFilesXml.Read(root);
             var schedule = root.Element("Schedule");
             profile.SchedulerInfo = new SchedulerInfo
             {
@@ -86,10 +84,7 @@ namespace STUICore.Backup.DataBackup
                     new XAttribute("Day", schedule.Day),
                     new XAttribute("Time", schedule.Time),
                     new XAttribute("Last", schedule.Last)),
-                profile.ListFiles.Select(f => new XElement(
-                    "File",
-                    new XAttribute("Path", f.FullName),
-                    new XAttribute("Directory", f is DirectoryInfo)))).Save(profile.ProfileFilePath);
+                ProfileFilesXml.Write(profile.ListFiles)).Save(profile.ProfileFilePath);
             return true;
         }
 

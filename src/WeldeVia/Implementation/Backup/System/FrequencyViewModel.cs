@@ -280,9 +280,8 @@ namespace WeldeVia.Implementation.Backup.System
             Schedule.Type = IsScheduled ? ScheduleType : ScheduleType.None;
             SchedulerManagement.SaveSchedulerInfo(Schedule);
 
-            SchedulerInfo saved = SchedulerManagement.LoadSchedulerInfo();
-            PulseXmlManager.GetInstance().PulseInfo.NextFsbType = (long)saved.Type;
-            PulseXmlManager.GetInstance().PulseInfo.NextFsb = saved.Next;
+            PulseXmlManager.GetInstance().PulseInfo.NextFsbType = (long)Schedule.Type;
+            PulseXmlManager.GetInstance().PulseInfo.NextFsb = SchedulerManagement.GetNextDate(Schedule, DateTime.Now);
             PulseXmlManager.GetInstance().SavePulseInfo();
             PipeClient.sendMsg(WCFComm.ToasterMessageEnum.MSG_ACTION_MODIF_PROFIL.ToString());
 
