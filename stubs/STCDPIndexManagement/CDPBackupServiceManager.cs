@@ -100,7 +100,7 @@ namespace STCDPIndexManagement
                     : (item.Exists ? new[] { (FileInfo)item } : new FileInfo[0]);
                 foreach (var file in files.Where(f => !IsExcluded(f, exclusions)))
                 {
-                    var copy = new FileInfo(Path.Combine(profile.DestinationFolder, file.FullName.Replace(":", string.Empty).TrimStart('\\', '/')));
+                    var copy = new FileInfo(Path.Combine(profile.DestinationFolder, STUICore.Core.StoreLayout.RelativePath(file.FullName)));
                     if (copy.Exists && copy.Length == file.Length && copy.LastWriteTimeUtc == file.LastWriteTimeUtc)
                     {
                         continue;

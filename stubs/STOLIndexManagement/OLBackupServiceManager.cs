@@ -68,7 +68,7 @@ namespace STOLIndexManagement
                 return path;
             }
 
-            return Path.Combine(StoreFolder, path.Replace(":", string.Empty).TrimStart('\\', '/'));
+            return Path.Combine(StoreFolder, StoreLayout.RelativePath(path));
         }
 
         /// <summary>

@@ -1,5 +1,5 @@
-// The index file of a backup archive ("Index.lst" written next to a data backup by the backup engine's
-// stand-in, or an archive's "*.inp"): one line per saved file, "<original path>" optionally followed by a tab
+// The index file of a backup archive (the backup engine's stand-in writes "Index.lst" next to a system backup and
+// "<folder>_FFB.inp" next to a data backup; an archive has its "*.inp"): one line per saved file, "<original path>" optionally followed by a tab
 // (or "|") and the saved copy's path, absolute or relative to the index file's folder. Without it the copy lies
 // at "<index folder>\<original path without the colon>", the layout of the stores.
 namespace STUIViews
@@ -8,6 +8,7 @@ namespace STUIViews
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using STUICore.Core;
 
     internal static class ArchiveIndex
     {
@@ -34,7 +35,7 @@ namespace STUIViews
             return Directory.GetFiles(folder, "*", SearchOption.AllDirectories)
                 .Select(x => new { Relative = x.Substring(folder.TrimEnd('\\', '/').Length + 1), Saved = x })
                 .Where(x => x.Relative.IndexOfAny(new[] { '\\', '/' }) > 0)
-                .Select(x => new KeyValuePair<string, string>(OriginalPath(x.Relative), x.Saved))
+                .Select(x => new KeyValuePair<string, string>(StoreLayout.OriginalPath(x.Relative), x.Saved))
                 .ToList();
         }
 
@@ -51,7 +52,7 @@ namespace STUIViews
                     continue;
                 }
 
-                var saved = fields.Length > 1 && fields[1].Trim().Length > 0 ? Path.Combine(folder, fields[1].Trim()) : Path.Combine(folder, StorePath(original));
+                var saved = fields.Length > 1 && fields[1].Trim().Length > 0 ? Path.Combine(folder, fields[1].Trim()) : Path.Combine(folder, StoreLayout.RelativePath(original));
                 entries.Add(new KeyValuePair<string, string>(original, saved));
             }
 
@@ -73,24 +74,7 @@ namespace STUIViews
                 }
             }
 
-            return Path.Combine(Path.GetDirectoryName(indexPath) ?? string.Empty, StorePath(originalPath));
-        }
-
-        // "C:\Users\me\a.txt" -> "C\Users\me\a.txt" (the stores' layout).
-        public static string StorePath(string originalPath)
-        {
-            return originalPath.Replace(":", string.Empty).TrimStart('\\', '/');
-        }
-
-        // Inverse of StorePath.
-        public static string OriginalPath(string storePath)
-        {
-            if (Path.DirectorySeparatorChar == '\\')
-            {
-                return storePath.Substring(0, 1) + ":" + storePath.Substring(1);
-            }
-
-            return Path.DirectorySeparatorChar + storePath;
+            return Path.Combine(Path.GetDirectoryName(indexPath) ?? string.Empty, StoreLayout.RelativePath(originalPath));
         }
     }
 }

@@ -60,7 +60,7 @@ namespace STUIViews
             {
                 var target = string.IsNullOrEmpty(targetPath) || targetPath == OriginalLocation
                     ? item.OriginalPath
-                    : Path.Combine(targetPath, ArchiveIndex.StorePath(item.OriginalPath));
+                    : Path.Combine(targetPath, STUICore.Core.StoreLayout.RelativePath(item.OriginalPath));
                 if (!this.RestoreFile(item, target, type))
                 {
                     this.Cancelled?.Invoke(new CancelEventArgs());

@@ -11,7 +11,7 @@ namespace WCFComm
         {
             string store;
             WorkContext.Instance.ContextSettings.TryGetValue("CDPTargetPath", out store);
-            this.Restore(profile.Items(original => Path.Combine(store ?? string.Empty, ArchiveIndex.StorePath(original))), profile.TargetPath, profile.RestorationType);
+            this.Restore(profile.Items(original => Path.Combine(store ?? string.Empty, STUICore.Core.StoreLayout.RelativePath(original))), profile.TargetPath, profile.RestorationType);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace WCFComm
         public void RestoreFiles(FileRestorationProfile profile)
         {
             var store = DataFolder.Combine("CloudStore");
-            this.Restore(profile.Items(original => Path.Combine(store, ArchiveIndex.StorePath(original))), profile.TargetPath, profile.RestorationType);
+            this.Restore(profile.Items(original => Path.Combine(store, StoreLayout.RelativePath(original))), profile.TargetPath, profile.RestorationType);
         }
 
         protected override void OnFileRestoring(RestoreItem item, long size)

@@ -40,7 +40,7 @@ namespace STUIComponents.DataBackup
         /// Where the backup of a file is kept under a backup folder.
         internal static string StorePath(string backupFolder, string file)
         {
-            return Path.Combine(backupFolder, file.Replace(":", string.Empty).TrimStart('\\', '/'));
+            return Path.Combine(backupFolder, StoreLayout.RelativePath(file));
         }
 
         public void CancelBackup()

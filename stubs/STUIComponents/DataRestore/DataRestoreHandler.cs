@@ -1,5 +1,5 @@
 // Restores the files-and-folders backup (the data-backup store <destination>\<profile name>, read through its
-// index file Index.lst when there is one) into RestoreProfile.DestinationFolder\<profile name>\<path without the colon>:
+// index file when there is one) into RestoreProfile.DestinationFolder\<profile name>\<path without the colon>:
 // the saved files at or under the chosen ListFiles entries, and those of the chosen categories.
 namespace STUIComponents.DataRestore
 {
@@ -73,7 +73,7 @@ namespace STUIComponents.DataRestore
 
                 try
                 {
-                    var destination = Path.Combine(target, ArchiveIndex.StorePath(files[i].Key));
+                    var destination = Path.Combine(target, STUICore.Core.StoreLayout.RelativePath(files[i].Key));
                     Directory.CreateDirectory(Path.GetDirectoryName(destination));
                     File.Copy(files[i].Value, destination, true);
                 }

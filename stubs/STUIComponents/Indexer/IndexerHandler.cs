@@ -57,7 +57,7 @@ namespace STUIComponents.Indexer
             var lines = new List<string>();
             foreach (var file in files)
             {
-                lines.Add(OriginalPath(file.Substring(backupFolder.Length).TrimStart('\\', '/')) + "\t" + file);
+                lines.Add(STUICore.Core.StoreLayout.OriginalPath(file.Substring(backupFolder.Length).TrimStart('\\', '/')) + "\t" + file);
                 this.Progress(lines.Count, files.Count);
             }
 
@@ -71,16 +71,6 @@ namespace STUIComponents.Indexer
             {
                 File.Delete(Path.Combine(folder, IndexName));
             }
-        }
-
-        private static string OriginalPath(string relative)
-        {
-            if (Path.DirectorySeparatorChar == '\\')
-            {
-                return relative.Length > 1 && relative[1] == '\\' ? relative.Substring(0, 1) + ":" + relative.Substring(1) : "\\\\" + relative;
-            }
-
-            return "/" + relative;
         }
 
         private void IndexChain(string fsbFolder)
