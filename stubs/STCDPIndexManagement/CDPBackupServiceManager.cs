@@ -9,9 +9,8 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using STUIComponents.DataRestore;
-using STUIComponents.SystemBackup;
 using STUICore.Backup.Cdp;
+using STUICore.Core;
 
 namespace STCDPIndexManagement
 {
@@ -127,12 +126,12 @@ namespace STCDPIndexManagement
         {
             var extension = file.Extension.ToLowerInvariant();
             return exclusions.ListExcludedExtensions.Any(e => string.Equals("." + e, extension, StringComparison.OrdinalIgnoreCase))
-                || (exclusions.ExcludePictures && LocalBackupHandler.Pictures.Contains(extension))
-                || (exclusions.ExcludeMusic && LocalBackupHandler.Audios.Contains(extension))
-                || (exclusions.ExcludeMovies && LocalBackupHandler.Videos.Contains(extension))
-                || (exclusions.ExcludeDocuments && DataRestoreHandler.Documents.Contains(extension))
-                || (exclusions.ExcludeEmails && DataRestoreHandler.Emails.Contains(extension))
-                || (exclusions.ExcludeFinancial && DataRestoreHandler.Financial.Contains(extension));
+                || (exclusions.ExcludePictures && FileCategories.Pictures.Contains(extension))
+                || (exclusions.ExcludeMusic && FileCategories.Audio.Contains(extension))
+                || (exclusions.ExcludeMovies && FileCategories.Videos.Contains(extension))
+                || (exclusions.ExcludeDocuments && FileCategories.Documents.Contains(extension))
+                || (exclusions.ExcludeEmails && FileCategories.Emails.Contains(extension))
+                || (exclusions.ExcludeFinancial && FileCategories.Financial.Contains(extension));
         }
     }
 }

@@ -9,18 +9,12 @@ namespace STUIComponents.DataRestore
     using System.Linq;
     using STUIComponents.DataBackup;
     using STUICore.Backup.DataBackup;
+    using STUICore.Core;
     using STUICore.Restore.Common;
     using STUIViews;
 
     public class DataRestoreHandler
     {
-        private static readonly string[] Pictures = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".tif", ".tiff", ".raw" };
-        private static readonly string[] Audio = { ".mp3", ".wav", ".wma", ".aac", ".flac", ".m4a", ".ogg" };
-        private static readonly string[] Videos = { ".avi", ".mp4", ".mov", ".wmv", ".mkv", ".mpg", ".mpeg" };
-        internal static readonly string[] Documents = { ".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx", ".pdf", ".txt", ".rtf", ".odt", ".ods" };
-        internal static readonly string[] Emails = { ".pst", ".ost", ".eml", ".msg", ".dbx" };
-        internal static readonly string[] Financial = { ".qdf", ".qbw", ".ofx", ".qfx", ".tax" };
-
         private volatile bool cancelled;
 
         public Action<ErrorCode> BackupEndFunc { get; set; }
@@ -47,12 +41,12 @@ namespace STUIComponents.DataRestore
 
             var chosen = (restoreProfile.ListFiles ?? new List<object>()).Select(x => x is FileSystemInfo ? ((FileSystemInfo)x).FullName : Convert.ToString(x)).ToList();
             var extensions = new List<string>();
-            if (restoreProfile.IsPicture) extensions.AddRange(Pictures);
-            if (restoreProfile.IsAudio) extensions.AddRange(Audio);
-            if (restoreProfile.IsVideo) extensions.AddRange(Videos);
-            if (restoreProfile.IsDocument) extensions.AddRange(Documents);
-            if (restoreProfile.IsEmail) extensions.AddRange(Emails);
-            if (restoreProfile.IsFinancial) extensions.AddRange(Financial);
+            if (restoreProfile.IsPicture) extensions.AddRange(FileCategories.Pictures);
+            if (restoreProfile.IsAudio) extensions.AddRange(FileCategories.Audio);
+            if (restoreProfile.IsVideo) extensions.AddRange(FileCategories.Videos);
+            if (restoreProfile.IsDocument) extensions.AddRange(FileCategories.Documents);
+            if (restoreProfile.IsEmail) extensions.AddRange(FileCategories.Emails);
+            if (restoreProfile.IsFinancial) extensions.AddRange(FileCategories.Financial);
 
             var files = ArchiveIndex.SavedFiles(store).Where(x => chosen.Any(c => IsAtOrUnder(x.Key, c)) || extensions.Contains(Path.GetExtension(x.Key).ToLowerInvariant())).ToList();
             if (files.Count == 0)

@@ -18,12 +18,6 @@ namespace STUIComponents.SystemBackup
 {
     public class LocalBackupHandler
     {
-        internal static readonly string[] Pictures = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".tif", ".tiff", ".raw" };
-
-        internal static readonly string[] Audios = { ".mp3", ".wav", ".wma", ".aac", ".flac", ".ogg", ".m4a" };
-
-        internal static readonly string[] Videos = { ".avi", ".mp4", ".mkv", ".wmv", ".mov", ".mpg", ".mpeg", ".m4v" };
-
         private volatile bool cancelled;
 
         // The move asked for by SetMoveInfo, kept by the engine: the move screen's own handler carries it out.
@@ -346,9 +340,9 @@ namespace STUIComponents.SystemBackup
             }
 
             var extension = file.Extension.ToLowerInvariant();
-            return (exclusions.IsPictures && Pictures.Contains(extension))
-                || (exclusions.IsAudios && Audios.Contains(extension))
-                || (exclusions.IsVideos && Videos.Contains(extension))
+            return (exclusions.IsPictures && FileCategories.Pictures.Contains(extension))
+                || (exclusions.IsAudios && FileCategories.Audio.Contains(extension))
+                || (exclusions.IsVideos && FileCategories.Videos.Contains(extension))
                 || (exclusions.IsSize && file.Length > Convert.ToInt64(exclusions.Size, CultureInfo.InvariantCulture));
         }
     }
