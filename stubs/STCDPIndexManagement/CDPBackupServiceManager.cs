@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using STUICore.Backup.Cdp;
+using STUICore.Backup.Common;
 using STUICore.Core;
 
 namespace STCDPIndexManagement
@@ -92,32 +93,26 @@ namespace STCDPIndexManagement
 
         private static void CopyChangedFiles(CDPProfileInfo profile, CdpExcludeInfo exclusions)
         {
-            foreach (var item in profile.ListFiles)
+            foreach (var file in ProfileSelection.Files(profile.ListFiles).Where(f => !IsExcluded(f, exclusions)))
             {
-                var files = item is DirectoryInfo
-                    ? (item.Exists ? ((DirectoryInfo)item).GetFiles("*", SearchOption.AllDirectories) : new FileInfo[0])
-                    : (item.Exists ? new[] { (FileInfo)item } : new FileInfo[0]);
-                foreach (var file in files.Where(f => !IsExcluded(f, exclusions)))
+                var copy = new FileInfo(Path.Combine(profile.DestinationFolder, StoreLayout.RelativePath(file.FullName)));
+                if (copy.Exists && copy.Length == file.Length && copy.LastWriteTimeUtc == file.LastWriteTimeUtc)
                 {
-                    var copy = new FileInfo(Path.Combine(profile.DestinationFolder, STUICore.Core.StoreLayout.RelativePath(file.FullName)));
-                    if (copy.Exists && copy.Length == file.Length && copy.LastWriteTimeUtc == file.LastWriteTimeUtc)
-                    {
-                        continue;
-                    }
+                    continue;
+                }
 
-                    try
-                    {
-                        Directory.CreateDirectory(copy.DirectoryName);
-                        file.CopyTo(copy.FullName, true);
-                        File.SetLastWriteTimeUtc(copy.FullName, file.LastWriteTimeUtc);
-                        File.AppendAllText(
-                            Path.Combine(profile.DestinationFolder, CDPProfileManagement.DatabaseFiles[0]),
-                            file.FullName + "\t" + copy.FullName + "\t" + DateTime.Now.ToString("o", CultureInfo.InvariantCulture) + Environment.NewLine);
-                    }
-                    catch (IOException)
-                    {
-                        // in use or gone: copied at a next pass
-                    }
+                try
+                {
+                    Directory.CreateDirectory(copy.DirectoryName);
+                    file.CopyTo(copy.FullName, true);
+                    File.SetLastWriteTimeUtc(copy.FullName, file.LastWriteTimeUtc);
+                    File.AppendAllText(
+                        Path.Combine(profile.DestinationFolder, CDPProfileManagement.DatabaseFiles[0]),
+                        file.FullName + "\t" + copy.FullName + "\t" + DateTime.Now.ToString("o", CultureInfo.InvariantCulture) + Environment.NewLine);
+                }
+                catch (IOException)
+                {
+                    // in use or gone: copied at a next pass
                 }
             }
         }

@@ -19,6 +19,7 @@ namespace STOLIndexManagement
     using CloudAccountService;
     using STCommonData.Context;
     using STUICore.Backup.Cloud;
+    using STUICore.Backup.Common;
     using STUICore.Core;
     using WCFComm;
 
@@ -273,20 +274,7 @@ namespace STOLIndexManagement
         private KD_last_status_code Send(List<FileSystemInfo> selection, long storageSize)
         {
             var excluded = CLoudExcludeInfo.GetExcludeInfo().ListExcludedExtensions;
-            var files = new List<FileInfo>();
-            foreach (var item in selection)
-            {
-                if (Directory.Exists(item.FullName))
-                {
-                    files.AddRange(new DirectoryInfo(item.FullName).GetFiles("*", SearchOption.AllDirectories));
-                }
-                else if (File.Exists(item.FullName))
-                {
-                    files.Add(new FileInfo(item.FullName));
-                }
-            }
-
-            files = files.Where(f => !excluded.Any(e => string.Equals(e.TrimStart('.'), f.Extension.TrimStart('.'), StringComparison.OrdinalIgnoreCase))).ToList();
+            var files = ProfileSelection.Files(selection).Where(f => !excluded.Any(e => string.Equals(e.TrimStart('.'), f.Extension.TrimStart('.'), StringComparison.OrdinalIgnoreCase))).ToList();
             this.Step("Backup");
             long used = StoreSize();
             DateTime start = DateTime.Now;

@@ -41,7 +41,7 @@ namespace STUICore.Backup.Cdp
             profile.IsEmail = (bool)root.Element("IsEmail");
             profile.IsFinancial = (bool)root.Element("IsFinancial");
             profile.ExcludedExtensions = root.Elements("Excluded").Select(e => e.Value).ToList();
-            profile.ListFiles = ProfileFilesXml.Read(root);
+            profile.ListFiles = ProfileSelection.Read(root);
             return profile;
         }
 
@@ -59,7 +59,7 @@ namespace STUICore.Backup.Cdp
                 new XElement("IsEmail", profile.IsEmail),
                 new XElement("IsFinancial", profile.IsFinancial),
                 (profile.ExcludedExtensions ?? Enumerable.Empty<string>()).Select(e => new XElement("Excluded", e)),
-                ProfileFilesXml.Write(profile.ListFiles)).Save(Path.Combine(GetProfilesFolderPath(), "CDPProfile.xml"));
+                ProfileSelection.Write(profile.ListFiles)).Save(Path.Combine(GetProfilesFolderPath(), "CDPProfile.xml"));
         }
 
         /// Deletes the CDP store's databases in a destination folder (the copied files stay).

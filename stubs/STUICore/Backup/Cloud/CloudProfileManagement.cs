@@ -305,7 +305,7 @@ namespace STUICore.Backup.Cloud
             {
                 try
                 {
-                    foreach (var file in Files(selection))
+                    foreach (var file in ProfileSelection.Files(selection))
                     {
                         file.Attributes |= FileAttributes.Archive;
                     }
@@ -340,7 +340,7 @@ namespace STUICore.Backup.Cloud
             {
                 try
                 {
-                    var files = Files(selection).ToList();
+                    var files = ProfileSelection.Files(selection).ToList();
                     var pulse = PulseXmlManager.GetInstance();
                     pulse.PulseInfo.CloudNbFiles = files.Count;
                     pulse.PulseInfo.CloudSize = files.Sum(f => f.Length);
@@ -354,24 +354,6 @@ namespace STUICore.Backup.Cloud
                     Interlocked.Decrement(ref pulseWorking);
                 }
             });
-        }
-
-        private static IEnumerable<FileInfo> Files(IEnumerable<FileSystemInfo> selection)
-        {
-            foreach (var item in selection)
-            {
-                if (Directory.Exists(item.FullName))
-                {
-                    foreach (var file in new DirectoryInfo(item.FullName).GetFiles("*", SearchOption.AllDirectories))
-                    {
-                        yield return file;
-                    }
-                }
-                else if (File.Exists(item.FullName))
-                {
-                    yield return new FileInfo(item.FullName);
-                }
-            }
         }
 
         private static List<FileSystemInfo> Paths(XElement list)

@@ -51,7 +51,7 @@ namespace STUICore.Backup.DataBackup
             profile.IsDocument = (bool)root.Element("IsDocument");
             profile.IsEmail = (bool)root.Element("IsEmail");
             profile.IsFinancial = (bool)root.Element("IsFinancial");
-            profile.ListFiles = ProfileFilesXml.Read(root);
+            profile.ListFiles = ProfileSelection.Read(root);
             var schedule = root.Element("Schedule");
             profile.SchedulerInfo = new SchedulerInfo
             {
@@ -84,7 +84,7 @@ namespace STUICore.Backup.DataBackup
                     new XAttribute("Day", schedule.Day),
                     new XAttribute("Time", schedule.Time),
                     new XAttribute("Last", schedule.Last)),
-                ProfileFilesXml.Write(profile.ListFiles)).Save(profile.ProfileFilePath);
+                ProfileSelection.Write(profile.ListFiles)).Save(profile.ProfileFilePath);
             return true;
         }
 
@@ -112,24 +112,7 @@ namespace STUICore.Backup.DataBackup
         /// Every file the profile selects: the selected files and the files under the selected folders.
         internal static IEnumerable<FileInfo> SelectedFiles(ProfileInfo profile)
         {
-            foreach (var item in profile.ListFiles)
-            {
-                var folder = item as DirectoryInfo;
-                if (folder == null)
-                {
-                    if (item.Exists)
-                    {
-                        yield return (FileInfo)item;
-                    }
-                }
-                else if (folder.Exists)
-                {
-                    foreach (var file in folder.GetFiles("*", SearchOption.AllDirectories))
-                    {
-                        yield return file;
-                    }
-                }
-            }
+            return ProfileSelection.Files(profile.ListFiles);
         }
     }
 }
