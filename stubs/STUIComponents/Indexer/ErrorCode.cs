@@ -1,22 +1,15 @@
 // Result codes of the handler, compared by reference (the view models read them with "as ErrorCode").
 namespace STUIComponents.Indexer
 {
-    public sealed class ErrorCode
+    public sealed class ErrorCode : NamedCode
     {
         public static readonly ErrorCode Success = new ErrorCode("Success");
 
         public static readonly ErrorCode Error = new ErrorCode("Error");
 
-        private readonly string name;
-
         private ErrorCode(string name)
+            : base(name)
         {
-            this.name = name;
-        }
-
-        public override string ToString()
-        {
-            return this.name;
         }
     }
 }

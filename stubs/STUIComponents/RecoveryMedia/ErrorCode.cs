@@ -1,7 +1,7 @@
 // Result codes of the handler, compared by reference (the view models read them with "as ErrorCode").
 namespace STUIComponents.RecoveryMedia
 {
-    public sealed class ErrorCode
+    public sealed class ErrorCode : NamedCode
     {
         public static readonly ErrorCode Success = new ErrorCode("Success");
 
@@ -11,16 +11,9 @@ namespace STUIComponents.RecoveryMedia
 
         public static readonly ErrorCode CopyFailed = new ErrorCode("CopyFailed");
 
-        private readonly string name;
-
         private ErrorCode(string name)
+            : base(name)
         {
-            this.name = name;
-        }
-
-        public override string ToString()
-        {
-            return this.name;
         }
     }
 }
