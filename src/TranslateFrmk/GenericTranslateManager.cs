@@ -1,7 +1,6 @@
 namespace TranslateFrmk
 {
     using System.Collections.Generic;
-    using System.ComponentModel;
     using System.Globalization;
     using System.IO;
     using System.Threading;
@@ -12,7 +11,7 @@ namespace TranslateFrmk
     /// The tables ship as resources "TranslateFrmk.Strings.{language}.xml" (the build puts each in the satellite
     /// assembly of its language); English is the base table.
     /// </summary>
-    public class GenericTranslateManager : INotifyPropertyChanged
+    public class GenericTranslateManager
     {
         private const string DefaultLanguage = "en";
 
@@ -27,8 +26,6 @@ namespace TranslateFrmk
             this.Load(Thread.CurrentThread.CurrentUICulture);
         }
 
-        public event PropertyChangedEventHandler PropertyChanged;
-
         public static GenericTranslateManager Instance
         {
             get { return GetInstance(); }
@@ -40,11 +37,6 @@ namespace TranslateFrmk
         public string BaseLanguage { get; private set; }
 
         public CultureInfo PUCurrentCulture { get; private set; }
-
-        public string this[string key]
-        {
-            get { return this.getValueByKey(key); }
-        }
 
         public static GenericTranslateManager GetInstance()
         {
@@ -59,12 +51,6 @@ namespace TranslateFrmk
             var culture = new CultureInfo(lcid);
             Thread.CurrentThread.CurrentUICulture = culture;
             this.Load(culture);
-
-            var handler = this.PropertyChanged;
-            if (handler != null)
-            {
-                handler(this, new PropertyChangedEventArgs("Item[]"));
-            }
         }
 
         /// <summary>

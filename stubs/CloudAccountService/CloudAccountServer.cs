@@ -4,7 +4,7 @@
 // and plain pages under http://127.0.0.1:port+1/Web/, started with CloudAccountServer.Start(port) or Start() (port from
 // the app setting "CloudAccountServicePort"), answering from the accounts kept by CloudAccountStore. It declares its
 // own copy of the program's contract (same names and namespaces). The billing side stays unpaid: no subscription to
-// cancel, renew or reinstate, no trial, and the purchase pages sell nothing (no KEY2 in them), unless a test records one.
+// cancel, renew or reinstate unless a test records a purchase, no trial, and the purchase pages sell nothing (no KEY2 in them).
 namespace CloudAccountService
 {
     using System;
@@ -185,17 +185,7 @@ namespace CloudAccountService
 
         public FreeCloudServiceResponse GetFreeTrialAvailabilityInformation(string serviceTag, string key1, object softwareRevision, Brand brand, string lineOfBusiness, object systemModel, Architecture architecture, bool isPremium, string language)
         {
-            bool offered = CloudAccountStore.TrialStorageSize > 0 && !string.IsNullOrEmpty(serviceTag)
-                && !CloudAccountStore.Load().Exists(a => a.IsTrial && a.Machines.Exists(m => m.ServiceTag == serviceTag));
-            return new FreeCloudServiceResponse
-            {
-                IsSuccess = offered,
-                IsPosEntitled = false,
-                StorageSize = offered ? (int)CloudAccountStore.TrialStorageSize : 0,
-                Duration = offered ? (int)CloudAccountStore.TrialDuration : 0,
-                Country = string.Empty,
-                Message = offered ? "Trial available" : "No trial offer"
-            };
+            return new FreeCloudServiceResponse { Country = string.Empty, Message = "No trial offer" };
         }
 
         /// <summary>

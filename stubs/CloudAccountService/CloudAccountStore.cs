@@ -1,7 +1,7 @@
 // Stand-in for the online backup servers' account database (the cloud account service, the Kinetic online
 // backup server and the Cleverbridge billing records behind them): the accounts created on this machine, kept in
 // "CloudAccounts.xml" in the data folder. No purchase is ever made here: an account has no paid storage, no
-// subscription that can be renewed and no trial unless a test's own call records one.
+// subscription that can be renewed unless a test's own call records one, and no trial.
 namespace CloudAccountService
 {
     using System;
@@ -20,8 +20,6 @@ namespace CloudAccountService
         public string LicenseCode { get; set; }
 
         public int Archive { get; set; }
-
-        public string Plan { get; set; }
     }
 
     public class CloudAccount
@@ -44,8 +42,6 @@ namespace CloudAccountService
         public List<string> Details { get; set; }
 
         public List<CloudMachine> Machines { get; set; }
-
-        public bool IsTrial { get; set; }
 
         /// <summary>
         /// Storage bought or granted, in bytes (0: nothing paid)
@@ -83,18 +79,6 @@ namespace CloudAccountService
         private static readonly object Sync = new object();
 
         private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(List<CloudAccount>), new XmlRootAttribute("CloudAccounts"));
-
-        /// <summary>
-        /// Gets or sets the free trial the billing side offers (storage in GB, duration in days); none unless a test sets it
-        /// </summary>
-        public static uint TrialStorageSize { get; set; }
-
-        public static uint TrialDuration { get; set; }
-
-        /// <summary>
-        /// Gets or sets whether the online backup server is in maintenance (set by a test)
-        /// </summary>
-        public static bool InMaintenance { get; set; }
 
         public static string FilePath
         {

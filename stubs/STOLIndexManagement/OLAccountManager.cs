@@ -1,8 +1,8 @@
 // Stand-in for the online backup engine's account manager (STOLIndexManagement, talking to the Kinetic online
 // backup server): creates and signs in to the accounts kept by CloudAccountService.CloudAccountStore, binds this
 // machine and its licence key to them, reports the account's storage use (the files in the CloudStore folder of the
-// data folder) and deletes files from that store. Trials and plans come only from the billing records, which stay
-// unpaid unless a test records a purchase or a trial offer.
+// data folder) and deletes files from that store. No trial is offered; storage comes only from the billing records,
+// which stay unpaid unless a test records a purchase.
 namespace STOLIndexManagement
 {
     using System;
@@ -26,12 +26,11 @@ namespace STOLIndexManagement
         public OLAccount CurrentAccount { get; private set; }
 
         /// <summary>
-        /// True when the billing side offers a free trial to this machine (none unless a test sets an offer)
+        /// True when the billing side offers a free trial to this machine: it offers none
         /// </summary>
         public static bool ShowTrialPopup(int appId, string serviceTag)
         {
-            return CloudAccountStore.TrialStorageSize > 0 && !string.IsNullOrEmpty(serviceTag)
-                && !CloudAccountStore.Load().Any(a => a.IsTrial && a.Machines.Any(m => m.ServiceTag == serviceTag));
+            return false;
         }
 
         public bool CanCreateUser(string login)
@@ -48,24 +47,11 @@ namespace STOLIndexManagement
         }
 
         /// <summary>
-        /// Creates a trial account: only when the billing side offers a trial to this machine
+        /// Creates a trial account: only when the billing side offers a trial to this machine, which it does not
         /// </summary>
         public bool CreateTrialCloudAccount(ref OLAccount account, OLAccountSettings settings)
         {
-            if (!ShowTrialPopup(settings.appid, settings.servicetag))
-            {
-                return false;
-            }
-
-            var cloudAccount = new CloudAccount
-            {
-                Login = account.Login,
-                Password = account.PassWord,
-                IsTrial = true,
-                StorageSize = (long)Math.Min(settings.TrialStorageSize, CloudAccountStore.TrialStorageSize) << 30,
-                ExpireTime = DateTime.Now.AddDays(Math.Min(settings.TrialDuration, CloudAccountStore.TrialDuration))
-            };
-            return Create(cloudAccount, account, settings);
+            return false;
         }
 
         // Creates the account in the store with this machine bound to it; false if the name is taken.
@@ -142,13 +128,12 @@ namespace STOLIndexManagement
         }
 
         /// <summary>
-        /// Records on this machine the plan of an order; gives no storage (the billing records decide that)
+        /// True when this machine is bound to the signed-in account; gives no storage (the billing records decide that)
         /// </summary>
         public bool SetMachinePlan(string serviceTag, string productId, string key1, string option, bool isPremium, bool isActive)
         {
             var cloudAccount = SignedInAccount();
-            return cloudAccount != null && cloudAccount.Machines.Any(m => m.ServiceTag == serviceTag)
-                && CloudAccountStore.Update(cloudAccount.Login, a => a.Machines.Where(m => m.ServiceTag == serviceTag).ToList().ForEach(m => m.Plan = isActive ? productId : string.Empty));
+            return cloudAccount != null && cloudAccount.Machines.Any(m => m.ServiceTag == serviceTag);
         }
 
         public bool MachineHaveACloudAccount(string serviceTag, ref bool haveAccount)
@@ -235,12 +220,12 @@ namespace STOLIndexManagement
 
         public bool ServerIsReadyToUse()
         {
-            return !CloudAccountStore.InMaintenance;
+            return true;
         }
 
         public bool WebPortalIsReadyToUse()
         {
-            return !CloudAccountStore.InMaintenance && !string.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["OnlineBackupPortal"]);
+            return !string.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["OnlineBackupPortal"]);
         }
 
         /// <summary>

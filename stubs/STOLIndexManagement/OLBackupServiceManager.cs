@@ -225,11 +225,6 @@ namespace STOLIndexManagement
                 return KD_last_status_code.OL_B_NETWORK_ERROR;
             }
 
-            if (CloudAccountStore.InMaintenance)
-            {
-                return KD_last_status_code.OL_B_CLOUD_IN_MAINTENANCE_ONLY_RESUME_ALLOWED;
-            }
-
             return this.Send(CloudProfileManagement.LoadProfileInfo().ListFiles, account.StorageSize);
         }
 

@@ -3,6 +3,5 @@ namespace STUIViews
 {
     public class RestoreEndEventArgs
     {
-        public int RestoredCount { get; set; }
     }
 }

@@ -76,7 +76,7 @@ namespace STUIViews
                 }
             }
 
-            this.RestoreEndEvent?.Invoke(new RestoreEndEventArgs { RestoredCount = done });
+            this.RestoreEndEvent?.Invoke(new RestoreEndEventArgs());
             return true;
         }
 

@@ -24,8 +24,6 @@ namespace STUIViews
 
         private List<VMSavedItemTreeViewItem> saved = new List<VMSavedItemTreeViewItem>();
 
-        private Dictionary<string, List<string>> libraries = new Dictionary<string, List<string>>();
-
         public VMDataIndexManager()
             : this(null)
         {
@@ -53,10 +51,9 @@ namespace STUIViews
 
         public SearchRoot SearchRoot { get; set; }
 
-        // The Windows libraries (library file -> its folders), as IndexContentViewModel reads them.
+        // The Windows libraries (library file -> its folders), as IndexContentViewModel reads them: the search does not use them.
         public void SetLoadLibraryList(Dictionary<string, List<string>> libraryList)
         {
-            this.libraries = libraryList;
         }
 
         // Reads the stores again.

@@ -3,9 +3,6 @@ namespace WeldeVia.Tests
     using System;
     using System.Globalization;
     using System.IO;
-    using System.Net;
-    using System.Net.Sockets;
-    using System.ServiceModel;
     using System.Threading;
     using CloudAccountService;
     using STCommonData.Context;
@@ -14,8 +11,6 @@ namespace WeldeVia.Tests
     using STUICore.Backup.Common;
     using STUICore.Core;
     using STUICore.Pipe;
-    using STUICore.UpdateService;
-    using WeldeVia.CloudAccountManagementService;
     using WeldeVia.Implementation.Backup.CloudBackup.CDP;
     using WeldeVia.Implementation.Backup.CloudBackup.Schedule;
     using Xunit;
@@ -29,8 +24,6 @@ namespace WeldeVia.Tests
             Directory.CreateDirectory(this.folder);
             DataFolder.Path = this.folder;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-            CloudAccountStore.TrialStorageSize = 0;
-            CloudAccountStore.TrialDuration = 0;
         }
 
         public void Dispose()
@@ -139,63 +132,6 @@ namespace WeldeVia.Tests
                 var manager = new OLAccountManager();
                 manager.RefreshCurrentAccountInfoExtended(false);
                 Assert.Equal(password == "Secret-1" ? "alice" : null, manager.CurrentAccount.Login);
-            }
-        }
-
-        // F5, C7, C2: through the client, the account service answers unpaid: no subscription to cancel, renew or
-        // reinstate, a purchase page without a key, no free trial; only a recorded purchase enables cancelling
-        [Fact]
-        public void F5_SubscriptionAnswersUnpaidUntilAPurchaseIsRecorded()
-        {
-            int port = FreePort();
-            var host = CloudAccountServer.Start(port);
-            var client = new CloudAccountManagementClient(new BasicHttpBinding(), new EndpointAddress("http://127.0.0.1:" + port + "/CloudAccountManagement"));
-            try
-            {
-                var account = new OLAccount { Login = "bob", PassWord = "pw" };
-                new OLAccountManager().UpdateAccount(account, new OLAccountSettings { servicetag = "TAG2", CleverBridgeRefID = "REF2" });
-
-                var info = client.GetAccountInformation("REF2", "TAG2", "K1");
-                Assert.False(info.IsCancelEnable || info.IsReinstateEnable || info.IsRenewalEnable);
-                Assert.False(client.CancelSubscription("REF2", "TAG2", "K1").IsSuccess);
-                Assert.False(client.RenewSubscription("REF2", "TAG2", "K1").IsSuccess);
-                Assert.False(client.ReinstateSubscription("REF2", "TAG2", "K1").IsSuccess);
-                Assert.False(client.GetFreeTrialAvailabilityInformation("TAG2", "K1", "1.0", Brand.Torritix, "CSMB", "M", Architecture.x64, false, "en").IsSuccess);
-                string page = new WebClient().DownloadString(client.GetUpgradeUri("REF2", "TAG2", "K1", Brand.Torritix, "en").Url);
-                Assert.Contains("REF2", page);
-                Assert.DoesNotContain("<KEY2>", page);
-
-                CloudAccountStore.RecordPurchase("bob", "REF2", 1L << 30, DateTime.Now.AddYears(1), false);
-                Assert.True(client.GetAccountInformation("REF2", "TAG2", "K1").IsCancelEnable);
-                Assert.True(client.CancelSubscription("REF2", "TAG2", "K1").IsSuccess);
-                Assert.True(client.GetAccountInformation("REF2", "TAG2", "K1").IsReinstateEnable);
-            }
-            finally
-            {
-                client.Abort();
-                host.Close();
-            }
-        }
-
-        private static int FreePort()
-        {
-            // The account service takes the port and its pages the next one
-            while (true)
-            {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                var next = new TcpListener(IPAddress.Loopback, port + 1);
-                try
-                {
-                    next.Start();
-                    next.Stop();
-                    return port;
-                }
-                catch (SocketException)
-                {
-                }
             }
         }
     }

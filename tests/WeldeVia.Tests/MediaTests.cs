@@ -37,7 +37,6 @@ namespace WeldeVia.Tests
         {
             DataFolder.Path = Path.Combine(this.root, "data");
             SetRecoveryPartition(Directory.CreateDirectory(this.RecoveryPartition).FullName);
-            UpgradeHandler.SetUpgradedForTests(false);
             CaptureMessages(this.messages);
         }
 
@@ -49,7 +48,6 @@ namespace WeldeVia.Tests
         public void Dispose()
         {
             SetRecoveryPartition(this.previousPartition);
-            UpgradeHandler.SetUpgradedForTests(false);
             if (Directory.Exists(this.root))
             {
                 Directory.Delete(this.root, true);

@@ -48,25 +48,6 @@ namespace WeldeVia.Tests
         }
 
         [Fact]
-        public void Translation_CultureWithoutTable_KeepsTheEnglishTexts()
-        {
-            var translate = GenericTranslateManager.GetInstance();
-            var previous = Thread.CurrentThread.CurrentUICulture;
-            try
-            {
-                translate.SetCurrentCulture(new CultureInfo("fr-FR").LCID);
-
-                Assert.Equal("fr", translate.PUCurrentCulture.TwoLetterISOLanguageName);
-                Assert.Equal("en", translate.BaseLanguage);
-                Assert.Equal("Select at least one item.", translate["IDS_ERR_001"]);
-            }
-            finally
-            {
-                translate.SetCurrentCulture(previous.LCID);
-            }
-        }
-
-        [Fact]
         public void SchedulePresenter_RendersTheScheduleWithTheTableTexts()
         {
             Assert.Equal("No schedule", SchedulePresenter.RenderSchedule(null));

@@ -22,23 +22,11 @@ namespace WeldeVia.CloudAccountManagementService {
         WeldeVia.CloudAccountManagementService.FreeCloudServiceResponse GetFreeTrialAvailabilityInformation(string serviceTag, string key1, object softwareRevision, STUICore.UpdateService.Brand brand, string lineOfBusiness, object systemModel, STUICore.UpdateService.Architecture architecture, bool isPremium, string language);
     }
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    public interface ICloudAccountManagementChannel : WeldeVia.CloudAccountManagementService.ICloudAccountManagement, System.ServiceModel.IClientChannel {
-    }
-    
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public partial class CloudAccountManagementClient : System.ServiceModel.ClientBase<WeldeVia.CloudAccountManagementService.ICloudAccountManagement>, WeldeVia.CloudAccountManagementService.ICloudAccountManagement {
         
         public CloudAccountManagementClient() {
-        }
-        
-        public CloudAccountManagementClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
-        }
-        
-        public CloudAccountManagementClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(binding, remoteAddress) {
         }
         
         public WeldeVia.CloudAccountManagementService.AccountInformation GetAccountInformation(string referenceNumber, string serviceTag, string key1) {

@@ -3,15 +3,5 @@ namespace WeldeVia.SpUpdateService {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.MessageContractAttribute(WrapperName="CompleteWebUpdateAvailabilityResponse", WrapperNamespace="http://tempuri.org/", IsWrapped=true)]
     public partial class CompleteWebUpdateAvailabilityResponse {
-        
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://tempuri.org/", Order=0)]
-        public STUICore.UpdateService.WebUpdateInfo webUpdateInfo;
-        
-        public CompleteWebUpdateAvailabilityResponse() {
-        }
-        
-        public CompleteWebUpdateAvailabilityResponse(STUICore.UpdateService.WebUpdateInfo webUpdateInfo) {
-            this.webUpdateInfo = webUpdateInfo;
-        }
     }
 }

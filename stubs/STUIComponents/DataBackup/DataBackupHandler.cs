@@ -6,6 +6,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using STUICore.Backup.Common;
 using STUICore.Backup.DataBackup;
 using STUICore.Core;
 
@@ -62,7 +63,7 @@ namespace STUIComponents.DataBackup
             }
 
             var backupFolder = Path.Combine(profile.DestinationFolder, profile.ProfileName);
-            var toCopy = ProfileManagement.SelectedFiles(profile).Where(f => IsChanged(f, StorePath(backupFolder, f.FullName))).ToList();
+            var toCopy = ProfileSelection.Files(profile.ListFiles).Where(f => IsChanged(f, StorePath(backupFolder, f.FullName))).ToList();
             var drive = VolumeDataEx.FindDrive(profile.DestinationFolder);
             if (drive != null && toCopy.Sum(f => f.Length) > drive.AvailableFreeSpace)
             {

@@ -1,7 +1,7 @@
 // Stands in for the system restore by restart: the recovery points are the factory image of the recovery
 // partition stand-in (Id 0, see STUICore.RecoveryMedia.RecoveryPartition), the recovery disc in an optical drive (Id -1) and the
 // system-backup catalogue's points (their Id + 1, as SystemRestoreMainViewModel numbers them). Selecting one records it in DataFolder\SystemRestore.xml;
-// RestartComputer records the restart request there and does not restart. Partition protection is a flag.
+// RestartComputer records the restart request there and does not restart. Partition protection does nothing.
 namespace STUIComponents.SystemRestore
 {
     using System;
@@ -16,11 +16,8 @@ namespace STUIComponents.SystemRestore
     {
         public Action<bool, bool> GetSelectRecoveryPoint { get; set; }
 
-        public static bool SystemPartitionsProtected { get; private set; } = true;
-
         public static void ProtectAllSystemDiskPartitions(bool protect)
         {
-            SystemPartitionsProtected = protect;
         }
 
         public Description GetFactoryRecoveryPointInfo()

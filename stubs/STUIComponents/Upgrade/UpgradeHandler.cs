@@ -1,6 +1,6 @@
 // STAND-IN for the licence server and the Premium licence of this machine. The server refuses every key: a malformed key
 // (not four groups of five letters or digits joined by "-") is InvalidKey, a well-formed one KeyRefused. The machine is
-// never Premium: only a test's own call on SetUpgradedForTests changes that. Key1 is the machine key the computer holds.
+// never Premium. Key1 is the machine key the computer holds.
 using System.Text.RegularExpressions;
 using STUICore.Core;
 
@@ -10,21 +10,13 @@ namespace STUIComponents.Upgrade
     {
         private static readonly Regex KeyForm = new Regex("^[A-Z0-9]{5}(-[A-Z0-9]{5}){3}$");
 
-        private static bool upgraded;
-
         public delegate void GetKey1Event(string key1);
 
         public GetKey1Event GetKey1Handler { get; set; }
 
         public static bool IsSystemUpgraded()
         {
-            return upgraded;
-        }
-
-        // For tests only: nothing in the program calls it.
-        public static void SetUpgradedForTests(bool value)
-        {
-            upgraded = value;
+            return false;
         }
 
         public void GetKey1()

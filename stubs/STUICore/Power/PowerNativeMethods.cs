@@ -1,19 +1,15 @@
 // STAND-IN for the operating system's power requests (keep the machine awake during a long job, then give
-// the power management back): it only remembers the state asked for.
+// the power management back): it does nothing.
 namespace STUICore.Power
 {
     public static class PowerNativeMethods
     {
-        private static bool continuousPower;
-
         public static void SetContinuousPower()
         {
-            continuousPower = true;
         }
 
         public static void RestorePowerState()
         {
-            continuousPower = false;
         }
     }
 }

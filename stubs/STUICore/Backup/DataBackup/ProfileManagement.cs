@@ -96,7 +96,7 @@ namespace STUICore.Backup.DataBackup
             {
                 try
                 {
-                    var files = SelectedFiles(LoadProfileInfo()).ToList();
+                    var files = ProfileSelection.Files(LoadProfileInfo().ListFiles).ToList();
                     var pulseInfo = PulseXmlManager.GetInstance().PulseInfo;
                     pulseInfo.FfbNbFiles = files.Count;
                     pulseInfo.FfbSize = files.Sum(f => f.Length);
@@ -107,12 +107,6 @@ namespace STUICore.Backup.DataBackup
                     updatePulseInProgress = false;
                 }
             });
-        }
-
-        /// Every file the profile selects: the selected files and the files under the selected folders.
-        internal static IEnumerable<FileInfo> SelectedFiles(ProfileInfo profile)
-        {
-            return ProfileSelection.Files(profile.ListFiles);
         }
     }
 }
