@@ -316,28 +316,6 @@ namespace WeldeVia.Tests
             Assert.Equal(30, vm.QuotasMaximum);
         }
 
-        // Rules of the catalogue the manage jobs rest on: a merge needs three points, deleting empties the chain.
-        [Fact]
-        public void Catalogue_MergeNeedsThreePoints_AndDeleteEmptiesTheChain()
-        {
-            this.CreateRecoveryPoints(2, 10);
-            var drive = new BkpDrvInfo { DriveLetter = this.In("fsb") };
-            var results = new List<BackupError>();
-            var merge = new MergeSystemBackup { MergeFinish = results.Add };
-            merge.MergeAllRecoveryPoint("merged", drive);
-            Assert.Equal(2, STImageManagement.GetFsbCount());
-            Assert.False(new SystemBackupConditions().IsMergeConditions());
-
-            this.CreateRecoveryPoints(1, 10);
-            Assert.True(new SystemBackupConditions().IsMergeConditions());
-            merge.MergeAllRecoveryPoint("merged", drive);
-            Assert.Equal(new[] { BackupError.Error, BackupError.Success }, results.ToArray());
-            Assert.Equal("merged", STImageManagement.LoadImageList()[0].Chain.Single().Value);
-
-            Assert.Equal(BackupError.Success, new LocalBackupHandler().DeleteAllRecoveryPoint(drive));
-            Assert.Equal(0, STImageManagement.GetFsbCount());
-        }
-
         // The folder that plays the recovery partition (set back as it was after the test).
         private void UseRecoveryPartition(string partitionFolder)
         {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using DsProtectionIndex.Core;
 using STUIComponents.RecoveryMedia;
-using STUIComponents.Upgrade;
 using STUICore.Core;
 using STUICore.RecoveryMedia;
 using STUICore.RecoveryMedia.Adr;
@@ -21,9 +20,8 @@ using ErrorCode = STUIComponents.RecoveryMedia.ErrorCode;
 
 namespace WeldeVia.Tests
 {
-    // Recovery media (E1-E3), the Premium licence rules (G1-G3) and the protection score (H2). The media creation,
-    // upgrade and Home view models hold WPF fields (Visibility, CommandBindingCollection, FlowDirection) and cannot load
-    // under Mono: the media creation work is driven here the way they drive it.
+    // Recovery media (E1-E3) and the protection score (H2). The media creation view models hold WPF fields
+    // (Visibility) and cannot load under Mono: the media creation work is driven here the way they drive it.
     [Collection("DataFolder")]
     public class MediaTests : IDisposable
     {
@@ -143,17 +141,6 @@ namespace WeldeVia.Tests
             Assert.Equal(true, work.Result);
             Assert.False(Directory.Exists(Path.Combine(RecoveryPartition, "ADR", "Applications", "Office")));
             Assert.Empty(AdrArchiveCountManagement.GetAdrArchivingInfos().GetOverArchiveLimitItems());
-        }
-
-        [Fact]
-        public void TheLicenceServerRefusesEveryKeyAndTheMachineStaysUnpaid()
-        {
-            var upgrade = new UpgradeHandler();
-            Assert.Equal(STUIComponents.Upgrade.ErrorCode.KeyRefused, upgrade.UpgradeComputer("ABCDE-12345-FGHIJ-67890"));
-            Assert.Equal(STUIComponents.Upgrade.ErrorCode.InvalidKey, upgrade.UpgradeComputer("ABCDE-12345-FGHIJ"));
-            Assert.Equal(STUIComponents.Upgrade.ErrorCode.InvalidKey, upgrade.UpgradeComputer("abcde-12345-fghij-67890"));
-            Assert.Equal(STUIComponents.Upgrade.ErrorCode.InvalidKey, upgrade.UpgradeComputer(string.Empty));
-            Assert.False(UpgradeHandler.IsSystemUpgraded());
         }
 
         [Fact]

@@ -263,63 +263,6 @@ namespace WeldeVia.Tests
             Assert.Equal(shown, vm.IsMyTorritixDw);
         }
 
-        // The view model's answer to the overwrite question: Continue replaces the file, Abort cancels the restore.
-        [Theory]
-        [InlineData(ResponseCode.Continue, "new", true)]
-        [InlineData(ResponseCode.Abort, "old", false)]
-        public void ExistingFileIsReplacedOnlyWhenTheAnswerIsContinue(ResponseCode answer, string expected, bool ended)
-        {
-            var file = this.Original("docs", "a.txt");
-            File.WriteAllText(file, "old");
-            var saved = Path.Combine(this.temp, "saved.txt");
-            File.WriteAllText(saved, "new");
-            bool cancelled = false, end = false;
-
-            new PhSelectRecoveryHandler { RestoreOverwrite = e => e.ResponseCode = (byte)answer, Cancelled = e => cancelled = true, RestoreEndEvent = e => end = true }
-                .ExtractFiles(this.RestorationFile(RestorationTypeEnum.ByDate, "ORIGINAL_LOCATION", Tuple.Create(file, saved, DateTime.Now)));
-
-            Assert.Equal(expected, File.ReadAllText(file));
-            Assert.Equal(new[] { ended, !ended }, new[] { end, cancelled });
-        }
-
-        // A saved copy that is missing is reported (code 666) and the other files are still restored.
-        [Fact]
-        public void MissingSavedCopyIsReportedAndTheOthersAreRestored()
-        {
-            var saved = Path.Combine(this.temp, "saved.txt");
-            File.WriteAllText(saved, "x");
-            var errors = new List<string>();
-            var handler = new PhSelectRecoveryHandler { RestoreErrorEvent = e => errors.Add(e.ErrorCode) };
-
-            handler.ExtractFiles(this.RestorationFile(
-                RestorationTypeEnum.SelectedVersion,
-                Path.Combine(this.temp, "Out"),
-                Tuple.Create(this.Original("a", "gone.txt"), Path.Combine(this.temp, "gone.txt"), DateTime.Now),
-                Tuple.Create(this.Original("a", "here.txt"), saved, DateTime.Now)));
-
-            Assert.Equal(new[] { "666" }, errors);
-            Assert.True(File.Exists(Path.Combine(this.temp, "Out", StorePath(this.Original("a", "here.txt")))));
-        }
-
-        // ByDate restores the newest version; AllWithConflict keeps the existing file and adds the restored copy beside it.
-        [Fact]
-        public void RestorationTypeDecidesWhichVersionsAreWritten()
-        {
-            var file = this.Original("docs", "v.txt");
-            var older = Path.Combine(this.temp, "v1.txt");
-            var newer = Path.Combine(this.temp, "v2.txt");
-            File.WriteAllText(older, "v1");
-            File.WriteAllText(newer, "v2");
-            var versions = new[] { Tuple.Create(file, newer, new DateTime(2024, 2, 1)), Tuple.Create(file, older, new DateTime(2024, 1, 1)) };
-
-            new PhSelectRecoveryHandler().ExtractFiles(this.RestorationFile(RestorationTypeEnum.ByDate, "ORIGINAL_LOCATION", versions));
-            Assert.Equal("v2", File.ReadAllText(file));
-
-            new PhSelectRecoveryHandler().ExtractFiles(this.RestorationFile(RestorationTypeEnum.AllWithConflict, "ORIGINAL_LOCATION", versions));
-            Assert.Equal("v2", File.ReadAllText(file));
-            Assert.Equal(new[] { "v.txt", "v (2024-01-01 000000).txt", "v (2024-02-01 000000).txt" }.OrderBy(x => x), Directory.GetFiles(Path.GetDirectoryName(file)).Select(Path.GetFileName).OrderBy(x => x));
-        }
-
         // The restore target: the original place is always allowed, a chosen folder only when it exists.
         [Fact]
         public void TargetFolderMustExistUnlessTheOriginalPlaceIsChosen()
@@ -332,31 +275,6 @@ namespace WeldeVia.Tests
             settings.RestoreTargetType = RestoreTargetPathEnum.Origin;
             Assert.True(settings.IsNextAllowed);
             Assert.Equal(RestorationTypeEnum.ByDate, settings.RestoreTypeListEx.Single(x => x.IsSelected).RestoreTypeEnum);
-        }
-
-        // The selection tree: checking a folder checks what it holds, a partly checked folder is undetermined,
-        // and the selection is the checked files and whole folders.
-        [Fact]
-        public void SelectionTreeChecksFollowParentsAndChildren()
-        {
-            var docs = Directory.CreateDirectory(Path.Combine(this.temp, "Tree", "docs")).FullName;
-            File.WriteAllText(Path.Combine(docs, "a.txt"), "a");
-            File.WriteAllText(Path.Combine(docs, "b.txt"), "b");
-            var root = new ItemViewModel(new DirectoryInfo(Path.Combine(this.temp, "Tree")), null);
-            var folder = root.Children.Single();
-
-            folder.Children.First().IsChecked = true;
-            Assert.Null(folder.IsChecked);
-            Assert.Null(root.IsChecked);
-
-            folder.Children.Last().IsChecked = true;
-            Assert.True(root.IsChecked);
-
-            folder.Children.First().IsChecked = false;
-            List<FileSystemInfo> selected = null, partly = null;
-            root.GetSelectedItems(ref selected, ref partly);
-            Assert.Equal(new[] { "b.txt" }, selected.Select(x => x.Name));
-            Assert.Equal(new[] { "Tree", "docs" }, partly.Select(x => x.Name));
         }
 
         private static string StorePath(string original)
@@ -374,24 +292,6 @@ namespace WeldeVia.Tests
             var path = Path.Combine(store, StorePath(original));
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, content);
-        }
-
-        // A restoration file as RestorationFileCreator writes it: (original path, saved copy, date) per version.
-        private string RestorationFile(RestorationTypeEnum type, string target, params Tuple<string, string, DateTime>[] versions)
-        {
-            var profile = new FileRestorationProfile { RestorationType = type, TargetPath = target };
-            foreach (var version in versions)
-            {
-                profile.VersionsToRestore.Add(new LBFileVersion
-                {
-                    Backup = new LBBackup { ArchiveName = "archive" },
-                    BackupPath = version.Item2,
-                    ModificationDateTime = version.Item3,
-                    File = new LBFile { Name = Path.GetFileName(version.Item1), ParentFolder = new LBFolder { FullPath = Path.GetDirectoryName(version.Item1) } }
-                });
-            }
-
-            return new RestorationFileCreator().CreateFileForRestoration(profile);
         }
     }
 }

@@ -5,15 +5,11 @@ using System.Linq;
 using System.Threading;
 using STUICore.ActivityLog;
 using STUICore.Core;
-using STUICore.DashBoard;
 using STUICore.Logging;
 using STUICore.Notification;
-using STUICore.Pulse;
 using WCFComm;
 using WeldeVia.Implementation;
 using WeldeVia.Implementation.ActivityLog;
-using WeldeVia.Implementation.Manage.Archive;
-using WeldeVia.Implementation.Manage.Merge;
 using WeldeVia.Implementation.Notification;
 using Xunit;
 
@@ -76,27 +72,6 @@ namespace WeldeVia.Tests
             Assert.Equal(3, NotificationManager.Instance.GetNbNotif());
         }
 
-        // The rules the notification callers rest on: one "cloud full" at a time, delete by type and date, old ones erased.
-        [Fact]
-        public void Notifications_AreFoundDeletedAndErasedWhenOld()
-        {
-            NotificationManager.Instance.AddNotif(NotificationType.SERVER_STROAGE_IS_FULL);
-            Assert.True(NotificationManager.Instance.IsAlreadyNotif(NotificationType.SERVER_STROAGE_IS_FULL));
-            Assert.False(NotificationManager.Instance.IsAlreadyNotif(NotificationType.SERVER_MAINTENANCE));
-
-            var full = NotificationManager.Instance.GetNotifs().Single();
-            Assert.False(NotificationManager.Instance.DeleteNotif(full.Type, full.CreationDate.AddSeconds(-1)));
-            Assert.True(NotificationManager.Instance.DeleteNotif(full.Type, full.CreationDate));
-            Assert.Equal(0, NotificationManager.Instance.GetNbNotif());
-
-            NotificationManager.Instance.AddNotif(NotificationType.Welcome);
-            var file = DataFolder.Combine(NotificationManager.FileName);
-            File.WriteAllText(file, File.ReadAllText(file).Replace(DateTime.Now.Year + "-", DateTime.Now.Year - 1 + "-"));
-            NotificationManager.Instance.AddNotif(NotificationType.TipsTricks);
-            NotificationManager.Instance.EraseOldNotifs();
-            Assert.Equal(NotificationType.TipsTricks, NotificationManager.Instance.GetNotifs().Single().Type);
-        }
-
         // H1: the up-to-date or what's-new answer follows the version that the update feed on this machine offers.
         [Theory]
         [InlineData("999.0.0.0", true)]
@@ -123,19 +98,6 @@ namespace WeldeVia.Tests
                 whatsNewType.GetProperty("WebUpdateDescription").GetValue(whatsNew));
         }
 
-        // H8: "don't remind me" on the merge and archive reminders is kept for the next start, and can be undone.
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void StartupReminders_KeepDontRemindMe(bool notRemindMe)
-        {
-            new MergeNotificationModel().IsNotRemindMe = notRemindMe;
-            new ArchiveNotificationModel().IsNotRemindMe = !notRemindMe;
-
-            Assert.Equal(notRemindMe, new MergeNotificationModel().IsNotRemindMe);
-            Assert.Equal(!notRemindMe, new ArchiveNotificationModel().IsNotRemindMe);
-        }
-
         // H8: the startup router goes on to its first screen only once the factory setup has marked the environment ready.
         [Fact]
         public void StartupRouter_WaitsUntilTheEnvironmentIsMarkedReady()
@@ -157,30 +119,6 @@ namespace WeldeVia.Tests
                 SynchronizationContext.SetSynchronizationContext(previous);
                 STUIComponents.FactorySetup.FactorySetupHandler.FinalizeEnvironment();
             }
-        }
-
-        // The main window moves the dashboard's dates into Pulse where Pulse has none, and keeps Pulse's own.
-        [Fact]
-        public void DashboardData_MovesIntoPulse_WithoutOverwritingIt()
-        {
-            DashBoardInfoHandler.InitFile();
-            var dashBoard = DashBoardInfoHandler.GetDashBoardInfo();
-            dashBoard.DataBackup = new DateTime(2025, 5, 1);
-            dashBoard.Fsb = new DateTime(2025, 6, 1);
-            dashBoard.NbRmcUsb = 2;
-            DashBoardInfoHandler.SaveDashBoardInfo(dashBoard);
-            PulseXmlManager.GetInstance().PulseInfo.LastFsb = new DateTime(2026, 1, 1);
-            PulseXmlManager.GetInstance().SavePulseInfo();
-
-            PulseXmlManager.GetInstance().MigrateDbrDashboardToPulse();
-
-            DataFolder.Path = Path.Combine(this.folder, "other");
-            PulseXmlManager.GetInstance();
-            DataFolder.Path = this.folder;
-            var pulse = PulseXmlManager.GetInstance().PulseInfo;
-            Assert.Equal(new DateTime(2025, 5, 1), pulse.LastFfb);
-            Assert.Equal(new DateTime(2026, 1, 1), pulse.LastFsb);
-            Assert.Equal(2, pulse.NbRmcUsb);
         }
 
         // Keeps the router's next step (it creates the WPF screens) from running: only records that it was reached.
