@@ -1,4 +1,4 @@
-// Stands in for the index database (DMDB.db, path in WorkContext "DBPath"): a text file that records the
+// Stand-in for the index database (DMDB.db, path in WorkContext "DBPath"): a text file that records the
 // drives of the machine ("<drive>|<label>|<format>" lines); the search itself reads the backup stores.
 namespace Proxies
 {

@@ -1,4 +1,4 @@
-// Stands in for the local continuous data protection service (CDPControler.exe, not rebuilt). While it is
+// Stand-in for the local continuous data protection service (CDPControler.exe, not rebuilt). While it is
 // started it copies, in this process and on a background timer, each file of the CDP profile that changed
 // to <CDP destination folder>\<path of the file without the colon>, leaving out the excluded kinds and
 // extensions, and notes each copy in localDB.db of the destination. It passes every 5 seconds when the

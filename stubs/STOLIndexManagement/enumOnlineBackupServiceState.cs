@@ -1,4 +1,4 @@
-// State of the online backup Windows service (stand-in: OLBackupServiceManager).
+// Stand-in for the online backup engine (STOLIndexManagement): state of the online backup Windows service (stand-in: OLBackupServiceManager).
 namespace STOLIndexManagement
 {
     public enum enumOnlineBackupServiceState

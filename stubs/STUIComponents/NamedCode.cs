@@ -1,4 +1,4 @@
-// Base of the handlers' result and kind codes that the view models compare by reference ("as ErrorCode",
+// Working replacement for the product's STUIComponents library, which is not available (STUIComponents): base of the handlers' result and kind codes that the view models compare by reference ("as ErrorCode",
 // "as DeviceType"): each code is one instance with a name.
 namespace STUIComponents
 {

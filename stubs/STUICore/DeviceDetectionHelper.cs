@@ -1,4 +1,4 @@
-// Stands in for the low-level device notification hook: while disabled, SystemDeviceHelper raises no drive events
+// Stand-in for the low-level device notification hook: while disabled, SystemDeviceHelper raises no drive events
 // (the changes are reported once enabled again).
 namespace STUICore
 {

@@ -1,4 +1,4 @@
-// The index file of a backup archive (the backup engine's stand-in writes "Index.lst" next to a system backup and
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): the index file of a backup archive (the backup engine's stand-in writes "Index.lst" next to a system backup and
 // "<folder>_FFB.inp" next to a data backup; an archive has its "*.inp"): one line per saved file, "<original path>" optionally followed by a tab
 // (or "|") and the saved copy's path, absolute or relative to the index file's folder. Without it the copy lies
 // at "<index folder>\<original path without the colon>", the layout of the stores.

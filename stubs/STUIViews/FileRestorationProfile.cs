@@ -1,4 +1,4 @@
-// What to restore (the chosen versions), how (RestorationType) and where (TargetPath: a folder, or
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): what to restore (the chosen versions), how (RestorationType) and where (TargetPath: a folder, or
 // "ORIGINAL_LOCATION" for where the files came from).
 namespace STUIViews
 {

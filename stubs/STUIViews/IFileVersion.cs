@@ -1,4 +1,4 @@
-// One saved version of a file in a backup.
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): one saved version of a file in a backup.
 namespace STUIViews
 {
     using STCommonData.BackupManagement;

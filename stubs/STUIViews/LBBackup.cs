@@ -1,4 +1,4 @@
-// A local backup (data-backup store, local CDP store, cloud store or a browsed archive).
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): a local backup (data-backup store, local CDP store, cloud store or a browsed archive).
 namespace STUIViews
 {
     public class LBBackup : IBackup

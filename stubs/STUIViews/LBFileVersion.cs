@@ -1,4 +1,4 @@
-// A saved version of a file: BackupPath is where the saved copy lies (empty for a browsed archive, where the
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): a saved version of a file: BackupPath is where the saved copy lies (empty for a browsed archive, where the
 // archive's index file tells it).
 namespace STUIViews
 {

@@ -1,4 +1,4 @@
-// A folder known by the index.
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): a folder known by the index.
 namespace STUIViews
 {
     using STCommonData.BackupManagement;

@@ -1,4 +1,4 @@
-// The medium (disk) that holds a backup volume.
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): the medium (disk) that holds a backup volume.
 namespace STUIViews
 {
     public class LBMedia

@@ -1,4 +1,4 @@
-// The volume that holds a backup.
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): the volume that holds a backup.
 namespace STUIViews
 {
     public class LBVolume

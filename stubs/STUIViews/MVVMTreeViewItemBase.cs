@@ -1,4 +1,4 @@
-// An item of the restore trees (search results, restore basket, archive content). Checking an item checks its
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): an item of the restore trees (search results, restore basket, archive content). Checking an item checks its
 // children; a parent is checked when all its children are, unchecked when none is, else undetermined (null).
 namespace STUIViews
 {

@@ -1,4 +1,4 @@
-// A machine bound to a cloud account, as the online backup engine lists it (OLCoreMapper.GetMachinesEx,
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): a machine bound to a cloud account, as the online backup engine lists it (OLCoreMapper.GetMachinesEx,
 // OLAccountManager.DoMigrationAccount).
 namespace STUIViews
 {

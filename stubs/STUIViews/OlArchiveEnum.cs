@@ -1,4 +1,4 @@
-// The online backup engine's archive flag of a machine bound to a cloud account (OLMachine.Archive).
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): the online backup engine's archive flag of a machine bound to a cloud account (OLMachine.Archive).
 namespace STUIViews
 {
     public enum OlArchiveEnum

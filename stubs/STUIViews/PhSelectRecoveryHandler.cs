@@ -1,4 +1,4 @@
-// The engine that restores from local archives (data backups, browsed archives): it lists an archive's content
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): the engine that restores from local archives (data backups, browsed archives): it lists an archive's content
 // from its index file and restores the files a restoration file (RestorationFileCreator) names.
 namespace STUIViews
 {

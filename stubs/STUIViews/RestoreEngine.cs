@@ -1,4 +1,4 @@
-// What the restore engines (PhSelectRecoveryHandler, CDPRecoveryHandler, OnlineRecoveryHandler) share: copying
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): what the restore engines (PhSelectRecoveryHandler, CDPRecoveryHandler, OnlineRecoveryHandler) share: copying
 // saved copies back to their original place or under a chosen folder, raising the events the view models answer.
 namespace STUIViews
 {

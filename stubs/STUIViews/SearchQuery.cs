@@ -1,4 +1,4 @@
-// The search text: a file name, or a pattern with the "*" and "?" wildcards; a text holding "\" is matched
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): the search text: a file name, or a pattern with the "*" and "?" wildcards; a text holding "\" is matched
 // against the whole original path. Empty finds every saved file.
 namespace STUIViews
 {

@@ -1,4 +1,4 @@
-// The search of a VMDataIndexManager: its query, and the command / call that runs it.
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): the search of a VMDataIndexManager: its query, and the command / call that runs it.
 namespace STUIViews
 {
     using System;

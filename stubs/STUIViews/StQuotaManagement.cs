@@ -1,4 +1,4 @@
-// The system-backup quota, kept in Quotas.xml in the data folder.
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): the system-backup quota, kept in Quotas.xml in the data folder.
 using System.Globalization;
 using System.IO;
 using System.Xml.Linq;

@@ -1,4 +1,4 @@
-// The search over what the backups saved, and the lists built from its checked results: the restore basket
+// Working replacement for the product's STUIViews library, which is not available (STUIViews): the search over what the backups saved, and the lists built from its checked results: the restore basket
 // (RestoreList) and, for the cloud, the list of files to delete. It reads the data-backup store
 // (<destination>\<profile name>, through its index file when there is one), the local CDP store and the
 // cloud store (DataFolder\CloudStore); a manager made for ManageTargetType.OLBackup reads the cloud store only.

@@ -1,4 +1,4 @@
-// The engine that restores from the local continuous-protection (CDP) store: "<CDP destination>\<path without the colon>".
+// Working replacement for the product's WCFComm library, which is not available (WCFComm): the engine that restores from the local continuous-protection (CDP) store: "<CDP destination>\<path without the colon>".
 namespace WCFComm
 {
     using System.IO;

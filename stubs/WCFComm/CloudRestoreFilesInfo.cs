@@ -1,4 +1,4 @@
-// Activity-log record of a restore of files from the cloud.
+// Working replacement for the product's WCFComm library, which is not available (WCFComm): activity-log record of a restore of files from the cloud.
 namespace WCFComm
 {
     using STUIViews;

@@ -1,4 +1,4 @@
-// Stands in for the online-backup service's restore: it downloads from the cloud store kept by the online-backup
+// Stand-in for the online-backup service's restore: it downloads from the cloud store kept by the online-backup
 // stand-in, DataFolder\CloudStore\<path without the colon>, reporting each file's preparation and download.
 namespace WCFComm
 {

@@ -1,4 +1,4 @@
-// Writes the restoration file that PhSelectRecoveryHandler.ExtractFiles reads:
+// Working replacement for the product's WCFComm library, which is not available (WCFComm): writes the restoration file that PhSelectRecoveryHandler.ExtractFiles reads:
 // <Restoration Target=".." Type=".."><File Path="original" Source="saved copy" Date=".."/>...</Restoration>
 namespace WCFComm
 {

@@ -1,4 +1,4 @@
-// Step of a cloud file restore reported by OnlineRecoveryHandler.OnFileRestoreProgress.
+// Working replacement for the product's WCFComm library, which is not available (WCFComm): step of a cloud file restore reported by OnlineRecoveryHandler.OnFileRestoreProgress.
 namespace WCFComm
 {
     public enum RestoreStep

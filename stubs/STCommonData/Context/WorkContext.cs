@@ -1,4 +1,4 @@
-// The session's shared state: settings handed between the view models and the handlers, and the log.
+// Working replacement for the product's STCommonData library, which is not available (STCommonData.Context): the session's shared state: settings handed between the view models and the handlers, and the log.
 namespace STCommonData.Context
 {
     using System.Collections.Generic;

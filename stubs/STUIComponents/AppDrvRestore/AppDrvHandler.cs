@@ -1,4 +1,4 @@
-// Stands in for the application / driver / utility reinstallation from the recovery partition: the items are
+// Stand-in for the application / driver / utility reinstallation from the recovery partition: the items are
 // the entries of the recovery partition stand-in's "ADR\Applications", "ADR\Drivers\<type>" and "ADR\Utilities"
 // folders (see STUICore.RecoveryMedia.RecoveryPartition); installing one records it in DataFolder\AdrInstalled.txt.
 namespace STUIComponents.AppDrvRestore

@@ -1,4 +1,4 @@
-// The driver categories of the recovery partition.
+// Stand-in for the reinstallation of applications, drivers and utilities (STUIComponents.AppDrvRestore): the driver categories of the recovery partition.
 namespace STUIComponents.AppDrvRestore
 {
     public enum DriverType

@@ -1,4 +1,4 @@
-// Copies named files from one folder to another with progress, cancel and cleanup (used to move the
+// Working replacement for the product's STUIComponents library, which is not available (STUIComponents.CopyFile): copies named files from one folder to another with progress, cancel and cleanup (used to move the
 // local CDP databases). StartCopy is synchronous and calls its callbacks on the calling thread.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stands in for the backup engine's data backup (files and folders): it copies each file the profile
+// Stand-in for the backup engine's data backup (files and folders): it copies each file the profile
 // selects to <destination>\<profile name>\<path of the file without the colon>, a file whose copy is
 // already there with the same size and date being left as it is. It reports the number of files copied
 // and notes the date of the backup in the profile.

@@ -1,4 +1,4 @@
-// Results of a data backup.
+// Stand-in for the backup engine's data backup (STUIComponents.DataBackup): results of a data backup.
 namespace STUIComponents.DataBackup
 {
     public enum ErrorCode

@@ -1,4 +1,4 @@
-// Restores the files-and-folders backup (the data-backup store <destination>\<profile name>, read through its
+// Working replacement for the product's STUIComponents library, which is not available (STUIComponents.DataRestore): restores the files-and-folders backup (the data-backup store <destination>\<profile name>, read through its
 // index file when there is one) into RestoreProfile.DestinationFolder\<profile name>\<path without the colon>:
 // the saved files at or under the chosen ListFiles entries, and those of the chosen categories.
 namespace STUIComponents.DataRestore

@@ -1,4 +1,4 @@
-// STAND-IN for the factory setup tool (split of the factory image, configuration of the recovery environment). The factory
+// Stand-in for the factory setup tool (split of the factory image, configuration of the recovery environment). The factory
 // image is read in the folder that plays the recovery partition (see STUICore.RecoveryMedia.RecoveryPartition): a "*.wim"
 // too large for a FAT32 USB medium is split into "*.swm" parts, and "WinRE.cfg" lists the parts the recovery environment uses.
 using System;

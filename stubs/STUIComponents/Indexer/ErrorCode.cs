@@ -1,4 +1,4 @@
-// Result codes of the handler, compared by reference (the view models read them with "as ErrorCode").
+// Working replacement for the product's STUIComponents library, which is not available (STUIComponents.Indexer): result codes of the handler, compared by reference (the view models read them with "as ErrorCode").
 namespace STUIComponents.Indexer
 {
     public sealed class ErrorCode : NamedCode

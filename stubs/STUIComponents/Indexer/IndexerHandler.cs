@@ -1,4 +1,4 @@
-// Stands in for the backup engine's indexer: it writes an index next to a backup, one line per backed-up
+// Stand-in for the backup engine's indexer: it writes an index next to a backup, one line per backed-up
 // file, "<original path><TAB><where the backup holds it>", that the restore side searches: Index.lst in the
 // system-backup folder, whose second column is the recovery-point folder, and "<folder name>_FFB.inp" in a
 // data backup folder, as the archive browser reads it.

@@ -1,4 +1,4 @@
-// Stands in for the backup engine's quota check: the recovery points of the catalogue may take the quota's
+// Stand-in for the backup engine's quota check: the recovery points of the catalogue may take the quota's
 // share (StQuotaManagement) of the system-backup drive. The next point is expected
 // to be as large as the last one. Sizes are reported in MB.
 using System;

@@ -1,4 +1,4 @@
-// Working replacement for the product's STUIComponents library, which is not available (STUIComponents.RecoveryMedia): written from what the program calls.
+// Stand-in for the burner and USB writer (STUIComponents.RecoveryMedia): written from what the program calls.
 using System;
 
 namespace STUIComponents.RecoveryMedia

@@ -1,4 +1,4 @@
-// Result codes of the handler, compared by reference (the view models read them with "as DeviceType").
+// Stand-in for the burner and USB writer (STUIComponents.RecoveryMedia): result codes of the handler, compared by reference (the view models read them with "as DeviceType").
 namespace STUIComponents.RecoveryMedia
 {
     public sealed class DeviceType : NamedCode

@@ -1,4 +1,4 @@
-// STAND-IN for the burning engine (optical burner) and the USB writer. The content of each kind of media is read in the
+// Stand-in for the burning engine (optical burner) and the USB writer. The content of each kind of media is read in the
 // folder that plays the recovery partition (see STUICore.RecoveryMedia.RecoveryPartition) or in the system backups;
 // "writing" a medium copies that content as files to the chosen drive's folder (a USB drive is emptied first, as the
 // real writer formats it), with the step and progress callbacks of the real engine; the first volume name goes to

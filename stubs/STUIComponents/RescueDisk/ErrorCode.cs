@@ -1,4 +1,4 @@
-// Result codes of the handler, compared by reference (the view models read them with "as ErrorCode").
+// Stand-in for the rescue-disk engine (STUIComponents.RescueDisk): result codes of the handler, compared by reference (the view models read them with "as ErrorCode").
 namespace STUIComponents.RescueDisk
 {
     public sealed class ErrorCode : NamedCode

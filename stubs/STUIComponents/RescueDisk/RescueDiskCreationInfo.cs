@@ -1,4 +1,4 @@
-// Working replacement for the product's STUIComponents library, which is not available (STUIComponents.RescueDisk): written from what the program calls.
+// Stand-in for the rescue-disk engine (STUIComponents.RescueDisk): written from what the program calls.
 using STUIViews;
 
 namespace STUIComponents.RescueDisk

@@ -1,4 +1,4 @@
-// Stands in for the rescue-disk ("master disk") engine (see StMasterDiskHelper for the layout). Creating a
+// Stand-in for the rescue-disk ("master disk") engine (see StMasterDiskHelper for the layout). Creating a
 // rescue disk does not wipe the drive: it writes the rescue-disk list there. The factory content and the
 // ADR archive copied to this computer's folder are the recovery partition (SystemEnvironment.RecoveryPartition)
 // and its ADR folder. The calls are synchronous.

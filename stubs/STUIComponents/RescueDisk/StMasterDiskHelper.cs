@@ -1,4 +1,4 @@
-// Stands in for the rescue-disk ("master disk") engine's drive queries. A rescue disk is a drive whose root
+// Stand-in for the rescue-disk ("master disk") engine's drive queries. A rescue disk is a drive whose root
 // holds StMasterDisk\Computers.xml, the list of the computers it serves; each computer has its folder
 // StMasterDisk\<computer name> there. The drives are the ready drives of System.IO.DriveInfo plus the
 // rescue disk this computer was last linked to (UserCfg). Sizes are in MB; the calls are synchronous.

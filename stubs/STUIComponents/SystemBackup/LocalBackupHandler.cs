@@ -1,4 +1,4 @@
-// Stands in for the backup engine's system backup (its Windows service is not rebuilt). A recovery point is
+// Stand-in for the backup engine's system backup (its Windows service is not rebuilt). A recovery point is
 // a folder RP<id> in the system-backup folder (BkpDrvInfo.FullPathRepoLocation) holding Image.lst, the list
 // of the files it covers (the folder of app setting "SystemBackupSource", by default the user's profile,
 // less the excluded kinds and the files above the size limit), and an entry in the catalogue that STImageManagement reads.

@@ -1,4 +1,4 @@
-// Stands in for the system restore by restart: the recovery points are the factory image of the recovery
+// Stand-in for the system restore by restart: the recovery points are the factory image of the recovery
 // partition stand-in (Id 0, see STUICore.RecoveryMedia.RecoveryPartition), the recovery disc in an optical drive (Id -1) and the
 // system-backup catalogue's points (their Id + 1, as SystemRestoreMainViewModel numbers them). Selecting one records it in DataFolder\SystemRestore.xml;
 // RestartComputer records the restart request there and does not restart. Partition protection does nothing.

@@ -1,4 +1,4 @@
-// STAND-IN for the licence server and the Premium licence of this machine. The server refuses every key: a malformed key
+// Stand-in for the licence server and the Premium licence of this machine. The server refuses every key: a malformed key
 // (not four groups of five letters or digits joined by "-") is InvalidKey, a well-formed one KeyRefused. The machine is
 // never Premium. Key1 is the machine key the computer holds.
 using System.Text.RegularExpressions;

@@ -1,4 +1,4 @@
-// The one folder where the working replacements and the stand-ins keep their files (profiles, schedules,
+// Working replacement for the product's STUICore library, which is not available (STUICore.Core): the one folder where the working replacements and the stand-ins keep their files (profiles, schedules,
 // logs, catalogues, ...): the app setting "DataFolder", by default "WeldeVia" under the user's application data.
 namespace STUICore.Core
 {

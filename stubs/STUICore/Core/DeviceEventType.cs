@@ -1,4 +1,4 @@
-// What happened to a drive or a medium. The callers name the same two events in several ways
+// Working replacement for the product's STUICore library, which is not available (STUICore.Core): what happened to a drive or a medium. The callers name the same two events in several ways
 // (the Windows notification names and the device-manager names), so the aliases share one value.
 namespace STUICore.Core
 {

@@ -1,4 +1,4 @@
-// The kinds of files the profiles and exclusions name (pictures, audio, video, documents, e-mails, financial), by
+// Working replacement for the product's STUICore library, which is not available (STUICore.Core): the kinds of files the profiles and exclusions name (pictures, audio, video, documents, e-mails, financial), by
 // extension: one list for every stand-in that sorts files by kind.
 namespace STUICore.Core
 {

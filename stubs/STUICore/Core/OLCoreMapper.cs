@@ -1,4 +1,4 @@
-// Stands in for the channel to the online backup server's core: it signs in with the account's name and password
+// Stand-in for the channel to the online backup server's core: it signs in with the account's name and password
 // to the accounts kept by CloudAccountService.CloudAccountStore and answers about the machines bound to it.
 namespace STUICore.Core
 {

@@ -1,4 +1,4 @@
-// Stands in for the hidden partitions of the machine (recovery, recovery image, EFI system partition).
+// Stand-in for the hidden partitions of the machine (recovery, recovery image, EFI system partition).
 // A partition is a folder named by an app setting; without the setting (or the folder) it is absent.
 namespace STUICore.Core
 {

@@ -1,4 +1,4 @@
-// The program's registry values, kept under HKCU\Software\WeldeVia (Mono keeps the registry in files on Linux).
+// Working replacement for the product's STUICore library, which is not available (STUICore.Core): the program's registry values, kept under HKCU\Software\WeldeVia (Mono keeps the registry in files on Linux).
 // Plain values are strings, DWORD values are written as REG_DWORD, secure values are encrypted for the current user.
 namespace STUICore.Core
 {

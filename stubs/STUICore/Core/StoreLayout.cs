@@ -1,4 +1,4 @@
-// The layout the stand-ins' backup stores share (data backup, local CDP, cloud store, and their indexes): a file
+// Working replacement for the product's STUICore library, which is not available (STUICore.Core): the layout the stand-ins' backup stores share (data backup, local CDP, cloud store, and their indexes): a file
 // is kept at "<store>\<its path without the colon>", "C:\Users\me\a.txt" -> "C\Users\me\a.txt".
 namespace STUICore.Core
 {

@@ -1,4 +1,4 @@
-// Stands in for the machine's drives and its device notifications: the drives are those System.IO.DriveInfo lists,
+// Stand-in for the machine's drives and its device notifications: the drives are those System.IO.DriveInfo lists,
 // with their real sizes and kinds; between Start and Stop the list is polled every 2 s and the arrival / removal
 // events are raised when it changes (a removable drive is also reported as an external one). What DriveInfo
 // cannot tell comes from app settings: "ExternalDrives" (roots of fixed drives that are external hard disks) and

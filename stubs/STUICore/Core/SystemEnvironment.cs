@@ -1,4 +1,4 @@
-// Stands in for the machine's recovery environment: its partitions come from app settings
+// Stand-in for the machine's recovery environment: its partitions come from app settings
 // ("RecoveryPartitionFolder", "RecoveryImagePartitionFolder", "EspPartitionFolder": a folder plays the partition),
 // its drives and device notifications from SystemDeviceHelper, the image list is kept in the data folder.
 namespace STUICore.Core

@@ -1,4 +1,4 @@
-// Stands in for the web update server: the latest version it offers is read from WebUpdate.xml in the data folder
+// Stand-in for the web update server: the latest version it offers is read from WebUpdate.xml in the data folder
 // (<WebUpdate><VersionNumber>..</VersionNumber><VersionDescriptionUrl>..</VersionDescriptionUrl></WebUpdate>);
 // without that file no update is offered. An update is available when that version is above the program's.
 namespace STUICore.Core

@@ -1,4 +1,4 @@
-// Identity of the volume that holds a path: the drive found with System.IO.DriveInfo (longest matching root),
+// Working replacement for the product's STUICore library, which is not available (STUICore.Core): identity of the volume that holds a path: the drive found with System.IO.DriveInfo (longest matching root),
 // its ID and serial computed from what the OS tells of it (label, file system, size), so they stay the same
 // when the volume comes back under another letter or mount point.
 namespace STUICore.Core

@@ -1,4 +1,4 @@
-// STAND-IN for the named pipe to the product's Windows service and tray (toaster) process: each message
+// Stand-in for the named pipe to the product's Windows service and tray (toaster) process: each message
 // is recorded in the program's log (UILoger); the continuous cloud backup's on/off (ORBROfflineCDPChanged) reaches
 // the online backup service, which re-reads its settings.
 using STOLIndexManagement;

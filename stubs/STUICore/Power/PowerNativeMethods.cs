@@ -1,4 +1,4 @@
-// STAND-IN for the operating system's power requests (keep the machine awake during a long job, then give
+// Stand-in for the operating system's power requests (keep the machine awake during a long job, then give
 // the power management back): it does nothing.
 namespace STUICore.Power
 {

@@ -1,4 +1,4 @@
-// STAND-IN for the content of the recovery partition of the factory disk. The partition is the folder that the app setting
+// Stand-in for the content of the recovery partition of the factory disk. The partition is the folder that the app setting
 // "RecoveryPartitionFolder" names (SystemEnvironment.RecoveryPartition). Its root holds the factory image (the recovery
 // media content), its "OsMedia" subfolder the Windows reinstallation media, its "ADR" subfolder the applications, drivers
 // and utilities ("Applications\<name>", "Drivers\<type>\<name>", "Utilities\<name>").

@@ -1,4 +1,4 @@
-// A node of the file-and-folder selection tree (the computer, its drives, folders and files). Children load
+// Working replacement for the product's selection-tree control, which is not available (STUIMvvmCommon.View): a node of the file-and-folder selection tree (the computer, its drives, folders and files). Children load
 // when first asked for and take their parent's check state; checking a node checks all below it, and a parent
 // is checked when all its children are, unchecked when none is, else undetermined (null).
 namespace STUIMvvmCommon.View

@@ -1,4 +1,4 @@
-// What the selection tree knows of the machine: the user's libraries (Documents, Pictures, Music, Videos), each
+// Working replacement for the product's eu_me_UserControlWPF library, which is not available (eu_me_UserControlWPF.Core): what the selection tree knows of the machine: the user's libraries (Documents, Pictures, Music, Videos), each
 // with its folders.
 namespace eu_me_UserControlWPF.Core
 {

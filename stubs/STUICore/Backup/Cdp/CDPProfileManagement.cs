@@ -1,4 +1,4 @@
-// The local CDP profile, kept as CDPProfile.xml in the CDP folder of the data folder (the name the CDP content screen hands on to the file tree).
+// Working replacement for the product's STUICore library, which is not available (STUICore.Backup.Cdp): the local CDP profile, kept as CDPProfile.xml in the CDP folder of the data folder (the name the CDP content screen hands on to the file tree).
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;

@@ -1,4 +1,4 @@
-// What local CDP leaves out: kinds of file and extensions (without the dot), kept as CdpExclude.xml in the
+// Working replacement for the product's STUICore library, which is not available (STUICore.Backup.Cdp): what local CDP leaves out: kinds of file and extensions (without the dot), kept as CdpExclude.xml in the
 // CDP folder of the data folder. A new object holds the saved choice.
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Activity-log entries of local continuous data protection (turned on or off).
+// Working replacement for the product's STUICore library, which is not available (STUICore.Backup.Cdp): activity-log entries of local continuous data protection (turned on or off).
 using System;
 using STUICore.ActivityLog;
 using STUIViews;

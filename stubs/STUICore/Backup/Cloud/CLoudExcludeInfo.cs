@@ -1,4 +1,4 @@
-// The file extensions the cloud backup leaves out, kept in "CloudExclusions.xml" in the data folder
+// Working replacement for the product's STUICore library, which is not available (STUICore.Backup.Cloud): the file extensions the cloud backup leaves out, kept in "CloudExclusions.xml" in the data folder
 // (read by the online backup service stand-in).
 namespace STUICore.Backup.Cloud
 {

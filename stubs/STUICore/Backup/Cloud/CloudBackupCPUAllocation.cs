@@ -1,4 +1,4 @@
-// Share of the processor the online backup service may use, in percent.
+// Working replacement for the product's STUICore library, which is not available (STUICore.Backup.Cloud): share of the processor the online backup service may use, in percent.
 namespace STUICore.Backup.Cloud
 {
     public enum CloudBackupCPUAllocation

@@ -1,4 +1,4 @@
-// The cloud backup profile: account binding, what the scheduled backup (ListFiles) and the continuous backup
+// Working replacement for the product's STUICore library, which is not available (STUICore.Backup.Cloud): the cloud backup profile: account binding, what the scheduled backup (ListFiles) and the continuous backup
 // (FolderInfo) contain, schedule, continuous-backup settings, proxy and CPU use. Saved by CloudProfileManagement.
 namespace STUICore.Backup.Cloud
 {

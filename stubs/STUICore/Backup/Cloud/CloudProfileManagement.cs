@@ -1,4 +1,4 @@
-// The cloud backup profile ("Cloud\CloudProfile.xml" in the data folder) and the session context built from it
+// Working replacement for the product's STUICore library, which is not available (STUICore.Backup.Cloud): the cloud backup profile ("Cloud\CloudProfile.xml" in the data folder) and the session context built from it
 // (WorkContext OLLogin / OLPassword / OLMachineID / OLUserID / OLServerURL / OLProxy*): the signed-in account's name
 // and password come from the remembered credentials (registry "RememberID"), the machine from "MachineID".
 namespace STUICore.Backup.Cloud

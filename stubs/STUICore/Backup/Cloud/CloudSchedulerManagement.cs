@@ -1,4 +1,4 @@
-// The schedule of the cloud backup: kept with the cloud profile (CloudProfileManagement).
+// Working replacement for the product's STUICore library, which is not available (STUICore.Backup.Cloud): the schedule of the cloud backup: kept with the cloud profile (CloudProfileManagement).
 namespace STUICore.Backup.Cloud
 {
     using STUICore.Backup.Common;

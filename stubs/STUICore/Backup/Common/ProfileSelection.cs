@@ -1,4 +1,4 @@
-// The selected files and folders of a backup profile: as its XML file keeps them ("File" elements with the path and
+// Working replacement for the product's STUICore library, which is not available (STUICore.Backup.Common): the selected files and folders of a backup profile: as its XML file keeps them ("File" elements with the path and
 // whether it is a folder, for the data-backup and CDP profiles), and the files they stand for (the selected files and
 // every file under the selected folders), which the backup, CDP and cloud stand-ins copy.
 namespace STUICore.Backup.Common

@@ -1,4 +1,4 @@
-// Kinds of backup schedule (the lower-case names are the ones the old simulation screens use).
+// Working replacement for the product's STUICore library, which is not available (STUICore.Backup.Common): kinds of backup schedule (the lower-case names are the ones the old simulation screens use).
 namespace STUICore.Backup.Common
 {
     public enum ScheduleType

@@ -1,4 +1,4 @@
-// The data backup profile, kept as PROFILE.xml in the Profiles folder of the data folder. Its name is also the
+// Working replacement for the product's STUICore library, which is not available (STUICore.Backup.DataBackup): the data backup profile, kept as PROFILE.xml in the Profiles folder of the data folder. Its name is also the
 // backup folder's under the destination, which the archive browser of the restore side lists as "PROFILE*".
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stands in for the backup engine's drive description: a drive (or folder) that can hold the system-backup
+// Stand-in for the backup engine's drive description: a drive (or folder) that can hold the system-backup
 // chain, filled from System.IO.DriveInfo. Sizes are in MB.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// One recovery point of the system-backup catalogue (see STImageManagement).
+// Stand-in for the backup engine's system backup (STUICore.Backup.SystemBackup): one recovery point of the system-backup catalogue (see STImageManagement).
 using System;
 
 namespace STUICore.Backup.SystemBackup

@@ -1,4 +1,4 @@
-// The kinds of drive the backup engine tells apart (BkpDrvInfo.Type, dashboard and Pulse values).
+// Stand-in for the backup engine's system backup (STUICore.Backup.SystemBackup): the kinds of drive the backup engine tells apart (BkpDrvInfo.Type, dashboard and Pulse values).
 namespace STUICore.Backup.SystemBackup
 {
     public static class DriveTypeEnum

@@ -1,4 +1,4 @@
-// Stands in for the backup engine's merge: the recovery points of the chain become one point (the newest
+// Stand-in for the backup engine's merge: the recovery points of the chain become one point (the newest
 // folder) covering every file any of them covered, the newest entry of a file winning.
 using System;
 using System.Collections.Generic;

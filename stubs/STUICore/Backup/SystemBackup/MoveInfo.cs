@@ -1,4 +1,4 @@
-// Working replacement for the product's STUICore library, which is not available (STUICore.Backup.SystemBackup): written from what the program calls.
+// Stand-in for the backup engine's system backup (STUICore.Backup.SystemBackup): written from what the program calls.
 namespace STUICore.Backup.SystemBackup
 {
     public class MoveInfo

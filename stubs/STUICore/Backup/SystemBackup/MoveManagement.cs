@@ -1,4 +1,4 @@
-// The last move of the system-backup chain, as LocalBackupHandler.MoveFsb recorded it.
+// Stand-in for the backup engine's system backup (STUICore.Backup.SystemBackup): the last move of the system-backup chain, as LocalBackupHandler.MoveFsb recorded it.
 namespace STUICore.Backup.SystemBackup
 {
     public static class MoveManagement

@@ -1,4 +1,4 @@
-// Reads and writes the recovery-point catalogue (Catalog.xml) in the system-backup folder. It is the one
+// Stand-in for the backup engine's system backup (STUICore.Backup.SystemBackup): reads and writes the recovery-point catalogue (Catalog.xml) in the system-backup folder. It is the one
 // reader of the chain: restore, archive, merge, delete, quota and protection index go through it.
 using System;
 using System.Collections.Generic;

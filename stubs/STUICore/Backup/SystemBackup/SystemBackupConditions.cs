@@ -1,4 +1,4 @@
-// When the startup router reminds the user to merge or to archive the system recovery points.
+// Stand-in for the backup engine's system backup (STUICore.Backup.SystemBackup): when the startup router reminds the user to merge or to archive the system recovery points.
 using System;
 
 namespace STUICore.Backup.SystemBackup

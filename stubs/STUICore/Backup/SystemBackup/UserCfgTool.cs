@@ -1,4 +1,4 @@
-// The backup engine's user configuration, kept in UserCfg.xml in the data folder: the system-backup
+// Stand-in for the backup engine's system backup (STUICore.Backup.SystemBackup): the backup engine's user configuration, kept in UserCfg.xml in the data folder: the system-backup
 // location, the last move, the last merge and archive dates and the reminder switches.
 using System;
 using System.Globalization;
