@@ -59,7 +59,7 @@ namespace STCDPIndexManagement
             }
         }
 
-        /// The settings changed: a pass runs now with the saved profile.
+        // The settings changed: a pass runs now with the saved profile.
         public void NotifySettingsUpdate()
         {
             lock (Sync)

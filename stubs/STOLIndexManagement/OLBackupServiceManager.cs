@@ -107,8 +107,10 @@ namespace STOLIndexManagement
             }
         }
 
+        /// <summary>
         /// The settings changed: the service (a Windows service that runs with the product) is started if it was not,
         /// and a continuous pass runs now with the saved profile.
+        /// </summary>
         public void NotifySettingsUpdate()
         {
             lock (Sync)

@@ -10,7 +10,7 @@ namespace STUIViews
     {
         private const double DefaultQuota = 30;
 
-        /// The saved quota, 30 % when none was ever set.
+        // The saved quota, 30 % when none was ever set.
         public static StQuotaInfo LoadStQuotaInfos()
         {
             var file = DataFolder.Combine("Quotas.xml");

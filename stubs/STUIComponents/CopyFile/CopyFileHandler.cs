@@ -24,13 +24,13 @@ namespace STUIComponents.CopyFile
 
         public Action<int> NotifyOverallProgress { get; set; }
 
-        /// Bytes of the named files present in the folder.
+        // Bytes of the named files present in the folder.
         public long GetTotalSize(List<string> fileNames, string folder)
         {
             return fileNames.Select(n => new FileInfo(Path.Combine(folder, n))).Where(f => f.Exists).Sum(f => f.Length);
         }
 
-        /// Deletes the named files from the folder.
+        // Deletes the named files from the folder.
         public void Cleanup(List<string> fileNames, string folder)
         {
             foreach (var name in fileNames)
@@ -44,7 +44,7 @@ namespace STUIComponents.CopyFile
             this.cancelled = true;
         }
 
-        /// Copies the named files present in the source folder to the target folder.
+        // Copies the named files present in the source folder to the target folder.
         public void StartCopy(List<string> fileNames, string targetFolder, string sourceFolder)
         {
             this.cancelled = false;

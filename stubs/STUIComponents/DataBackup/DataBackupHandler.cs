@@ -38,7 +38,7 @@ namespace STUIComponents.DataBackup
             return DataFolder.Combine("Profiles", "DataBackupPreselection.xml");
         }
 
-        /// Where the backup of a file is kept under a backup folder.
+        // Where the backup of a file is kept under a backup folder.
         internal static string StorePath(string backupFolder, string file)
         {
             return Path.Combine(backupFolder, StoreLayout.RelativePath(file));

@@ -22,7 +22,7 @@ namespace STUIComponents.Indexer
 
         public Action<int> IndexingProgressHandler { get; set; }
 
-        /// Indexes the system-backup chain the new recovery point (its Image.lst) belongs to.
+        // Indexes the system-backup chain the new recovery point (its Image.lst) belongs to.
         public void IndexFullSystemBackup(string manifestPath)
         {
             this.IndexChain(Path.GetDirectoryName(Path.GetDirectoryName(manifestPath)));
@@ -47,7 +47,7 @@ namespace STUIComponents.Indexer
             return ErrorCode.Success;
         }
 
-        /// Indexes a data backup folder (<destination>\<profile name>), whose files sit at their path without the colon.
+        // Indexes a data backup folder (<destination>\<profile name>), whose files sit at their path without the colon.
         public void IndexDataBackup(string backupFolder)
         {
             var index = Path.Combine(backupFolder, Path.GetFileName(backupFolder.TrimEnd('\\', '/')) + "_FFB.inp");

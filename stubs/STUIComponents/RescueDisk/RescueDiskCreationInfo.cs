@@ -3,7 +3,7 @@ using STUIViews;
 
 namespace STUIComponents.RescueDisk
 {
-    /// Activity-log record of a rescue-disk creation.
+    // Activity-log record of a rescue-disk creation.
     public class RescueDiskCreationInfo : LogInfo
     {
     }

@@ -28,19 +28,19 @@ namespace STUIComponents.RescueDisk
 
         public Action<int> DiskCreationProgressionReport { get; set; }
 
-        /// Receives the answer of GetDriveFullPath and GetDisksList.
+        // Receives the answer of GetDriveFullPath and GetDisksList.
         public Action<string> DriveInfo { get; set; }
 
         public Action<List<ComputerInfo>> GetEntriesListDone { get; set; }
 
-        /// Selects the rescue disk the next calls work on: a drive letter ("E") or a root folder.
+        // Selects the rescue disk the next calls work on: a drive letter ("E") or a root folder.
         public ErrorCode SetStMasterDiskLetter(string letter)
         {
             this.root = letter.Length == 1 ? letter + ":" + Path.DirectorySeparatorChar : letter;
             return Directory.Exists(this.root) ? ErrorCode.Success : ErrorCode.Error;
         }
 
-        /// Makes the drive a rescue disk serving this computer.
+        // Makes the drive a rescue disk serving this computer.
         public ErrorCode CreateBackupDisk(string letter)
         {
             if (this.SetStMasterDiskLetter(letter) != ErrorCode.Success)
@@ -89,20 +89,20 @@ namespace STUIComponents.RescueDisk
             return this.CopyContent(AdrSource(), "ADR");
         }
 
-        /// Answers (DriveInfo) the roots of the rescue disks plugged in, separated by ';'.
+        // Answers (DriveInfo) the roots of the rescue disks plugged in, separated by ';'.
         public void GetDisksList()
         {
             this.DriveInfo(string.Join(";", StMasterDiskHelper.Roots().Where(StMasterDiskHelper.IsMasterDisk)));
         }
 
-        /// Answers (DriveInfo) this computer's folder on its rescue disk, empty when none is plugged in.
+        // Answers (DriveInfo) this computer's folder on its rescue disk, empty when none is plugged in.
         public void GetDriveFullPath()
         {
             var found = StMasterDiskHelper.CurrentComputerRoot();
             this.DriveInfo(found == null ? string.Empty : Path.Combine(found, StMasterDiskHelper.MarkerFolder, Environment.MachineName));
         }
 
-        /// The computers of the selected rescue disk; Path is the drive's first two characters and the name.
+        // The computers of the selected rescue disk; Path is the drive's first two characters and the name.
         public ErrorCode GetEntriesList(BkpDrvInfo drive)
         {
             if (this.root == null || !StMasterDiskHelper.IsMasterDisk(this.root))
@@ -134,7 +134,7 @@ namespace STUIComponents.RescueDisk
             return ErrorCode.Success;
         }
 
-        /// Checks this computer's folder on its rescue disk and copies again what is missing or changed.
+        // Checks this computer's folder on its rescue disk and copies again what is missing or changed.
         public ErrorCode CheckCurrentMasterDisk()
         {
             this.root = StMasterDiskHelper.CurrentComputerRoot();
@@ -149,7 +149,7 @@ namespace STUIComponents.RescueDisk
             return ErrorCode.Success;
         }
 
-        /// Links this computer again to the rescue disk plugged in that holds its entry.
+        // Links this computer again to the rescue disk plugged in that holds its entry.
         public ErrorCode RelinkEntryForCurrentComputer()
         {
             var found = StMasterDiskHelper.CurrentComputerRoot();
@@ -172,7 +172,7 @@ namespace STUIComponents.RescueDisk
             this.cancelled = true;
         }
 
-        /// The recovery partition's folder, null when there is none.
+        // The recovery partition's folder, null when there is none.
         internal static string FactorySource()
         {
             var partition = SystemEnvironment.GetInstance().RecoveryPartition;
@@ -223,7 +223,7 @@ namespace STUIComponents.RescueDisk
             return repaired;
         }
 
-        /// The files of a source; the factory content leaves out the recovery partition's ADR folder.
+        // The files of a source; the factory content leaves out the recovery partition's ADR folder.
         private static string[] Files(string source, string name)
         {
             if (string.IsNullOrEmpty(source) || !Directory.Exists(source))

@@ -28,8 +28,8 @@ namespace STUIComponents.RescueDisk
 
         public Action<bool> IsDiskMasterDiskDone { get; set; }
 
-        /// Drives that can become a rescue disk: the external hard disks the drive list offers too, not named DBR_ROOT;
-        /// those that already are one say so.
+        // Drives that can become a rescue disk: the external hard disks the drive list offers too, not named DBR_ROOT;
+        // those that already are one say so.
         public void GetAvailableDrivesList(long contentSize)
         {
             var drives = STUICore.Core.SystemDeviceHelper.GetInstance();
@@ -75,7 +75,7 @@ namespace STUIComponents.RescueDisk
         {
         }
 
-        /// Size of what a rescue disk receives: the recovery partition (factory content and ADR archive).
+        // Size of what a rescue disk receives: the recovery partition (factory content and ADR archive).
         public void RetrieveContentSize()
         {
             this.GetContentSizeDone(FolderSize(StMasterDiskHandler.FactorySource()) / (1024 * 1024));
@@ -114,7 +114,7 @@ namespace STUIComponents.RescueDisk
             new XElement("Computers", names.Select(n => new XElement("Computer", new XAttribute("Name", n)))).Save(ListPath(root));
         }
 
-        /// The rescue disk plugged in that holds this computer's entry.
+        // The rescue disk plugged in that holds this computer's entry.
         internal static string CurrentComputerRoot()
         {
             return Roots().FirstOrDefault(r => Entries(r).Contains(Environment.MachineName));

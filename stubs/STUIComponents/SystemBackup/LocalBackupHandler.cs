@@ -45,7 +45,7 @@ namespace STUIComponents.SystemBackup
 
         public string SystemBackupMsg { get; set; }
 
-        /// Image.lst of the last recovery point created.
+        // Image.lst of the last recovery point created.
         public string SysDiskFilePath { get; private set; }
 
         public static bool IsRepoChainOnDrive(BkpDrvInfo drive)
@@ -62,7 +62,7 @@ namespace STUIComponents.SystemBackup
             }
         }
 
-        /// The next backup starts a new chain: the current one is kept aside under another name.
+        // The next backup starts a new chain: the current one is kept aside under another name.
         public static void CreateNewRepoChain()
         {
             var location = UserCfgTool.GetFsbLocation();
@@ -72,7 +72,7 @@ namespace STUIComponents.SystemBackup
             }
         }
 
-        /// Lists the recovery points to burn in Archive.xml of the system-backup folder.
+        // Lists the recovery points to burn in Archive.xml of the system-backup folder.
         public static void CreateXmlFileForArchiving(BkpDrvInfo drive)
         {
             var folder = drive.FullPathRepoLocation;
@@ -86,7 +86,7 @@ namespace STUIComponents.SystemBackup
                 .Save(Path.Combine(folder, "Archive.xml"));
         }
 
-        /// Writes the image list of the archived recovery points (Images.lst.copy, put in place after burning).
+        // Writes the image list of the archived recovery points (Images.lst.copy, put in place after burning).
         public static void RegisterRecoveryPointsCd(BkpDrvInfo drive, int mediaCount)
         {
             var text = new StringBuilder();
@@ -106,7 +106,7 @@ namespace STUIComponents.SystemBackup
             this.GetFsbLocationDoneFunc(location == null || !location.IsReady, location);
         }
 
-        /// The current location first, then every ready drive that can hold a chain.
+        // The current location first, then every ready drive that can hold a chain.
         public void GetAvailableFsbLocation()
         {
             var location = UserCfgTool.GetFsbLocation();
@@ -211,7 +211,7 @@ namespace STUIComponents.SystemBackup
             return ErrorCode.Success;
         }
 
-        /// Deletes the recovery points of the chain from the given position on (0: all of them).
+        // Deletes the recovery points of the chain from the given position on (0: all of them).
         public void DeleteRecoveryPoint(string fsbFolder, int firstIndex)
         {
             var chain = STImageManagement.ReadChain(fsbFolder);
@@ -227,7 +227,7 @@ namespace STUIComponents.SystemBackup
             STImageManagement.WriteChain(fsbFolder, chain.Take(firstIndex), sizes);
         }
 
-        /// Removes the chain's catalogue: the folder no longer holds a registered chain.
+        // Removes the chain's catalogue: the folder no longer holds a registered chain.
         public void UnRegisterImage(string fsbFolder)
         {
             if (Directory.Exists(fsbFolder))
@@ -259,7 +259,7 @@ namespace STUIComponents.SystemBackup
             return moveTarget != null && moveTarget.IsReady;
         }
 
-        /// Moves the chain to the target given by SetMoveInfo, which becomes the system-backup location.
+        // Moves the chain to the target given by SetMoveInfo, which becomes the system-backup location.
         public void MoveFsb()
         {
             if (!this.TargetMoveDriveIsReady())

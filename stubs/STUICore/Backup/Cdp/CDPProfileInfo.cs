@@ -5,8 +5,8 @@ using STUICore.Backup.Common;
 
 namespace STUICore.Backup.Cdp
 {
-    /// The local continuous data protection profile: the protected files and folders, the destination,
-    /// the versions to keep and the delay in hours between versions (0: continuous).
+    // The local continuous data protection profile: the protected files and folders, the destination,
+    // the versions to keep and the delay in hours between versions (0: continuous).
     public class CDPProfileInfo
     {
         public CDPProfileInfo()

@@ -10,7 +10,7 @@ namespace STUICore.Backup.Cdp
 {
     public static class CDPProfileManagement
     {
-        /// Files of the CDP store's databases in the destination folder.
+        // Files of the CDP store's databases in the destination folder.
         internal static readonly string[] DatabaseFiles = { "localDB.db", "localDB.db-shm", "localDB.db-wal", "dataDB.db", "dataDB.db-shm", "dataDB.db-wal" };
 
         public static string GetProfilesFolderPath()
@@ -20,7 +20,7 @@ namespace STUICore.Backup.Cdp
             return folder;
         }
 
-        /// The saved profile, or a new one with nothing selected and no destination.
+        // The saved profile, or a new one with nothing selected and no destination.
         public static CDPProfileInfo LoadProfileInfo()
         {
             var profile = new CDPProfileInfo();
@@ -62,7 +62,7 @@ namespace STUICore.Backup.Cdp
                 ProfileSelection.Write(profile.ListFiles)).Save(Path.Combine(GetProfilesFolderPath(), "CDPProfile.xml"));
         }
 
-        /// Deletes the CDP store's databases in a destination folder (the copied files stay).
+        // Deletes the CDP store's databases in a destination folder (the copied files stay).
         public static void CleanupDatabase(string destinationFolder, bool isOldDestination)
         {
             if (string.IsNullOrEmpty(destinationFolder) || !Directory.Exists(destinationFolder))
@@ -76,7 +76,7 @@ namespace STUICore.Backup.Cdp
             }
         }
 
-        /// Number of protected files, for Pulse.
+        // Number of protected files, for Pulse.
         public static void UpdatePulseInformation()
         {
             var profile = LoadProfileInfo();

@@ -3,8 +3,8 @@ using System;
 
 namespace STUICore.Backup.Common
 {
-    /// A backup schedule: its kind, its day (week day 1-7 or month day 1-28), its time of day, the last
-    /// backup and the next one.
+    // A backup schedule: its kind, its day (week day 1-7 or month day 1-28), its time of day, the last
+    // backup and the next one.
     public class SchedulerInfo
     {
         public SchedulerInfo()

@@ -6,8 +6,8 @@ using STUICore.Core;
 
 namespace STUICore.Backup.DataBackup
 {
-    /// The data backup profile: the selected files and folders, the destination folder and its volume,
-    /// the kinds of file chosen and the schedule.
+    // The data backup profile: the selected files and folders, the destination folder and its volume,
+    // the kinds of file chosen and the schedule.
     public class ProfileInfo
     {
         public ProfileInfo()
@@ -28,7 +28,7 @@ namespace STUICore.Backup.DataBackup
 
         public string DestinationFolder { get; set; }
 
-        /// Volume ID of the destination's drive when the destination was chosen.
+        // Volume ID of the destination's drive when the destination was chosen.
         public string VolumeMountPoint { get; internal set; }
 
         public List<FileSystemInfo> ListFiles { get; set; }

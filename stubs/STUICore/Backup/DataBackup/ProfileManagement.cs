@@ -18,7 +18,7 @@ namespace STUICore.Backup.DataBackup
 
         private static volatile bool updatePulseInProgress;
 
-        /// Name of the destination folder offered by default (set at start from the translations).
+        // Name of the destination folder offered by default (set at start from the translations).
         public static string DestinationFolderName { get; set; }
 
         public static bool UpdatePulseInProgress
@@ -33,7 +33,7 @@ namespace STUICore.Backup.DataBackup
             return folder;
         }
 
-        /// The saved profile, or a new one with nothing selected and no destination.
+        // The saved profile, or a new one with nothing selected and no destination.
         public static ProfileInfo LoadProfileInfo()
         {
             var profile = new ProfileInfo { ProfileName = Name };
@@ -88,7 +88,7 @@ namespace STUICore.Backup.DataBackup
             return true;
         }
 
-        /// Counts in the background the files and bytes the profile selects, for Pulse.
+        // Counts in the background the files and bytes the profile selects, for Pulse.
         public static void UpdatePulseInformation()
         {
             updatePulseInProgress = true;

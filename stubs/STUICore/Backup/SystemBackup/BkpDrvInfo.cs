@@ -32,8 +32,8 @@ namespace STUICore.Backup.SystemBackup
 
         public bool MediaAllowed { get; set; }
 
-        /// The folder of the system-backup chain: "FSB" on the drive, or "System Recovery" in this computer's
-        /// folder of a rescue disk.
+        // The folder of the system-backup chain: "FSB" on the drive, or "System Recovery" in this computer's
+        // folder of a rescue disk.
         public string FullPathRepoLocation
         {
             get

@@ -15,7 +15,7 @@ namespace STUICore.Backup.SystemBackup
 
         public string Value { get; set; }
 
-        /// Folder of the recovery point (the restore screen puts the drive type here for display).
+        // Folder of the recovery point (the restore screen puts the drive type here for display).
         public object Location { get; set; }
     }
 }

@@ -33,7 +33,7 @@ namespace STUICore.Backup.SystemBackup
             return images.Count == 0 ? 0 : images[0].Chain.Count;
         }
 
-        /// The recovery points of the chain in a system-backup folder, oldest first.
+        // The recovery points of the chain in a system-backup folder, oldest first.
         internal static List<Description> ReadChain(string fsbFolder)
         {
             return ReadPoints(fsbFolder).Select(p => new Description
@@ -45,7 +45,7 @@ namespace STUICore.Backup.SystemBackup
             }).ToList();
         }
 
-        /// Bytes covered by the recovery points of a chain.
+        // Bytes covered by the recovery points of a chain.
         internal static long GetChainSize(string fsbFolder)
         {
             return ReadPoints(fsbFolder).Sum(p => (long)p.Attribute("Size"));
@@ -77,7 +77,7 @@ namespace STUICore.Backup.SystemBackup
             return ReadPoints(fsbFolder).ToDictionary(p => (string)p.Attribute("Folder"), p => (long)p.Attribute("Size"));
         }
 
-        /// The files a recovery point covers ("size<TAB>path" lines of its Image.lst).
+        // The files a recovery point covers ("size<TAB>path" lines of its Image.lst).
         internal static List<KeyValuePair<string, long>> ReadManifest(string pointFolder)
         {
             var file = Path.Combine(pointFolder, ManifestName);

@@ -11,13 +11,13 @@ namespace STUICore.Backup.SystemBackup
         {
         }
 
-        /// A merge needs at least three recovery points.
+        // A merge needs at least three recovery points.
         public bool IsMergeConditions()
         {
             return UserCfgTool.GetShowMergeAlert() && STImageManagement.GetFsbCount() >= 3;
         }
 
-        /// Archiving is proposed when the oldest point not yet archived is older than 90 days.
+        // Archiving is proposed when the oldest point not yet archived is older than 90 days.
         public bool IsArchiveConditions()
         {
             var images = STImageManagement.LoadImageList();

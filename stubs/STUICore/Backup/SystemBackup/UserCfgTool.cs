@@ -49,7 +49,7 @@ namespace STUICore.Backup.SystemBackup
             return DateTime.TryParse(Get(key), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out date) ? date : DateTime.MinValue;
         }
 
-        /// The configured system-backup location, or by default the fixed drive with the most free space.
+        // The configured system-backup location, or by default the fixed drive with the most free space.
         internal static BkpDrvInfo GetFsbLocation()
         {
             var root = Get("FsbDrive");

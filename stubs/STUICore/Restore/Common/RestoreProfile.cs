@@ -4,7 +4,7 @@ using STUICore.Core;
 
 namespace STUICore.Restore.Common
 {
-    /// What the user chose to restore from the data backup, and where to.
+    // What the user chose to restore from the data backup, and where to.
     public class RestoreProfile
     {
         public RestoreProfile()
