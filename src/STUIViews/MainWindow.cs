@@ -5,6 +5,8 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using STUIMvvmCommon.UI;
+using STUIMvvmCommon.View;
+using STUIMvvmCommon.ViewModel;
 using TranslateFrmk;
 using MessageBoxButton = STUIMvvmCommon.Service.MessageBoxButton;
 using MessageBoxResult = STUIMvvmCommon.Service.MessageBoxResult;
@@ -235,6 +237,14 @@ namespace STUIViews
             popup.Show();
         }
 
+        /// <summary>
+        /// The view model's commands (the menu) above Placeholder.
+        /// </summary>
+        protected override void LayOut(ViewModelBase viewModel)
+        {
+            this.Content = ViewLayout.Build(this, viewModel, null, true, this.Placeholder);
+        }
+
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             var mainWindowViewModel = e.NewValue as IMainWindowViewModel;
@@ -249,6 +259,13 @@ namespace STUIViews
             if (this.VM != null && !this.VM.IsWindowClosureAllowed())
             {
                 e.Cancel = true;
+                return;
+            }
+
+            var mainWindowViewModel = this.VM as WeldeVia.MainWindowViewModel;
+            if (mainWindowViewModel != null)
+            {
+                mainWindowViewModel.CloseWindowCommand.Execute(null);
             }
         }
     }

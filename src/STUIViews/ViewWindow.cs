@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using STUIMvvmCommon.View;
 using STUIMvvmCommon.ViewModel;
 
 namespace STUIViews
@@ -35,6 +36,14 @@ namespace STUIViews
             base.OnClosed(e);
         }
 
+        /// <summary>
+        /// Lays out the window's view model (see ViewLayout).
+        /// </summary>
+        protected virtual void LayOut(ViewModelBase viewModel)
+        {
+            this.Content = ViewLayout.Build(this, viewModel, null, false);
+        }
+
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             var oldViewModel = e.OldValue as ViewModelBase;
@@ -47,6 +56,7 @@ namespace STUIViews
             if (newViewModel != null)
             {
                 newViewModel.RequestClose += this.OnRequestClose;
+                this.LayOut(newViewModel);
             }
         }
 

@@ -23,6 +23,11 @@ namespace STUIMvvmCommon.View
 
         private ContentControl subViewHost;
 
+        public ViewBase()
+        {
+            this.DataContextChanged += (sender, e) => this.LayOut();
+        }
+
         public static FrameworkElement CurrentMainView { get; private set; }
 
         public static FrameworkElement CurrentSubView { get; private set; }
@@ -50,6 +55,11 @@ namespace STUIMvvmCommon.View
         {
             get { return this.subViewHost ?? (this.subViewHost = new ContentControl()); }
         }
+
+        /// <summary>
+        /// What the buttons of the view's layout pass to their commands, where the view knows it better than ViewLayout.
+        /// </summary>
+        protected object CommandParameter { get; set; }
 
         /// <summary>
         /// Shows a view in the main window (showBackButton and isHome are kept for the callers: each view has its own back command).
@@ -178,6 +188,17 @@ namespace STUIMvvmCommon.View
             }
 
             host.Content = subView;
+        }
+
+        /// <summary>
+        /// Lays out the view's own view model (not one it inherits from the view that holds it), with the sub-view host under it.
+        /// </summary>
+        private void LayOut()
+        {
+            if (this.DataContext != null && this.ReadLocalValue(DataContextProperty) != DependencyProperty.UnsetValue)
+            {
+                this.Content = ViewLayout.Build(this, this.DataContext, this.CommandParameter, false, this.SubViewHost);
+            }
         }
 
         private void PlaceSubViewHost()

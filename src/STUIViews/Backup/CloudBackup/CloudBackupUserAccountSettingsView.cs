@@ -1,5 +1,6 @@
 using System.Security;
 using System.Windows.Controls;
+using STUIMvvmCommon.View;
 using ViewBase = STUIMvvmCommon.View.ViewBase;
 
 namespace STUIViews.Backup.CloudBackup
@@ -11,12 +12,24 @@ namespace STUIViews.Backup.CloudBackup
     {
         private readonly PasswordBox proxyPasswordBox = new PasswordBox();
 
+        // C6: the proxy settings are in the view model's CurrentCloudProfileInfo, which the layout does not show.
+        private readonly TextBox useProxy = ViewLayout.TextField("CurrentCloudProfileInfo.UseProxy");
+
+        private readonly TextBox proxyHost = ViewLayout.TextField("CurrentCloudProfileInfo.ProxyHost");
+
+        private readonly TextBox proxyPort = ViewLayout.TextField("CurrentCloudProfileInfo.ProxyPort");
+
+        private readonly TextBox proxyUserLogin = ViewLayout.TextField("CurrentCloudProfileInfo.ProxyUserLogin");
+
         private string userCredInSecurePassword = string.Empty;
 
         public CloudBackupUserAccountSettingsView()
         {
             this.proxyPasswordBox.PasswordChanged += (sender, e) => this.userCredInSecurePassword = this.proxyPasswordBox.Password;
             this.Content = this.proxyPasswordBox;
+
+            // C6: TestProxyCommand reads the proxy password from the PasswordBox it is given.
+            this.CommandParameter = this.proxyPasswordBox;
         }
 
         public string UserCredInSecurePassword
