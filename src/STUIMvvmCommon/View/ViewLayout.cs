@@ -184,6 +184,14 @@ namespace STUIMvvmCommon.View
         }
 
         /// <summary>
+        /// A check box bound two-way to path, for a view's own field (as TextField).
+        /// </summary>
+        public static CheckBox CheckField(string path)
+        {
+            return (CheckBox)Bound(new CheckBox(), ToggleButton.IsCheckedProperty, path, true);
+        }
+
+        /// <summary>
         /// The file-selection tree of a content-selection view model: the computer, its current selection checked (its handlers
         /// replace the selection with what is checked), less the drives it excludes.
         /// </summary>
@@ -246,10 +254,6 @@ namespace STUIMvvmCommon.View
             else if (parent is ContentControl)
             {
                 ((ContentControl)parent).Content = null;
-            }
-            else if (parent is Decorator)
-            {
-                ((Decorator)parent).Child = null;
             }
 
             return element;
