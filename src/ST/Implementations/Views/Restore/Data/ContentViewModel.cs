@@ -122,7 +122,7 @@ namespace WeldeVia.Implementation.Restore.Data
 		private void ValidateContentSelection(object o)
 		{
 			ApplicationEnvironment.GetInstance().RestoreProfile = ProfileInfo;
-			if (ProfileInfo.ListFiles.Count == 0 || !CheckFilter())
+			if (ProfileInfo.ListFiles.Count == 0 && !CheckFilter())
 			{
 				ViewModelFactory.ShowMessageBox(GenericTranslateManager.Instance.getValueByKey("IDS_REST_021"), MessageBoxButton.OK, null);
 				return;
