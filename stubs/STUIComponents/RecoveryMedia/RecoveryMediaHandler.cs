@@ -150,6 +150,7 @@ namespace STUIComponents.RecoveryMedia
             }
 
             bool optical = this.deviceType == DeviceType.Odd;
+            var written = new List<KeyValuePair<string, string>>();
             long total = Math.Max(1, content.Sum(c => new FileInfo(c.Key).Length));
             long perMedium = optical && drive.Capacity > 0 ? drive.Capacity * Mb : long.MaxValue;
             try
@@ -191,6 +192,7 @@ namespace STUIComponents.RecoveryMedia
                         // The next disc is in when the drive is blank again (the user's answer only cancels).
                         BurningNotifier.Raise(notifier.InsertNewMediaHandler);
                         onMedium = 0;
+                        written.Clear();
                         while (!this.aborted && Directory.EnumerateFileSystemEntries(drive.DriveLetter).Any())
                         {
                             Thread.Sleep(500);
@@ -212,6 +214,7 @@ namespace STUIComponents.RecoveryMedia
                     File.Copy(file.Key, target, true);
                     done += length;
                     onMedium += length;
+                    written.Add(file);
                     if (notifier.FileCopyProgression != null)
                     {
                         notifier.FileCopyProgression(100, file.Value);
@@ -242,7 +245,7 @@ namespace STUIComponents.RecoveryMedia
             }
 
             BurningNotifier.Raise(notifier.VerifyingStartedHandler);
-            if (content.Any(c => !File.Exists(Path.Combine(drive.DriveLetter, c.Value))
+            if (written.Any(c => !File.Exists(Path.Combine(drive.DriveLetter, c.Value))
                 || new FileInfo(Path.Combine(drive.DriveLetter, c.Value)).Length != new FileInfo(c.Key).Length))
             {
                 return ErrorCode.Error;
