@@ -247,7 +247,7 @@ namespace WeldeVia.Implementation.Restore.Data
 			DeviceDetectionHelper.GetInstance().DisableEvent();
 			using (syrevanFolderBrowserDialog syrevanFolderBrowserDialog = new syrevanFolderBrowserDialog(global::System.Windows.Application.Current.MainWindow, GenericTranslateManager.Instance.getValueByKey("IDS_BACK_066")))
 			{
-				bool? flag = syrevanFolderBrowserDialog.ShowDialog(true, true, false);
+				bool? flag = syrevanFolderBrowserDialog.ShowDialog(ValidatePath: true, ValidateWriteable: true, filterOnlineVolumes: false);
 				if (flag.HasValue && flag.Value)
 				{
 					RestoreTargetPath = syrevanFolderBrowserDialog.SelectedPath;
