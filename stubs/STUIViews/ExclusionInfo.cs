@@ -2,7 +2,7 @@
 namespace STUIViews
 {
     /// <summary>
-    /// What the system backups leave out: pictures, audio, video, and files larger than Size (bytes) when IsSize
+    /// What the system backups leave out: pictures, audio, video, and files larger than Size (MB) when IsSize
     /// </summary>
     public class ExclusionInfo
     {

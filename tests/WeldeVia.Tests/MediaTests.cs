@@ -139,7 +139,7 @@ namespace WeldeVia.Tests
             // passes a callback of the WPF MainWindow's delegate type, which Mono cannot load).
             var recover = new RecoverSpaceViewModel();
             Probe.WaitFor(() => recover.RecoverSpaceDescription != null);
-            Assert.Equal(string.Format(GenericTranslateManager.Instance.getValueByKey("IDS_ERR_032"), new DbrResources.Converters.SizeToTextConverter().Convert(1000L, null, null, null)), recover.RecoverSpaceDescription);
+            Assert.Equal(string.Format(GenericTranslateManager.Instance.getValueByKey("IDS_ERR_032"), "1 MB"), recover.RecoverSpaceDescription);
             var work = new System.ComponentModel.DoWorkEventArgs(null);
             Probe.Call(recover, "BgwRecoverDoWork", null, work);
             Assert.Equal(true, work.Result);

@@ -75,12 +75,12 @@ namespace WeldeVia.Tests
         }
 
         [Theory]
-        [InlineData(0L, null, "0 bytes")]
-        [InlineData(1023L, null, "1023 bytes")]
+        [InlineData(0L, "bytes", "0 bytes")]
+        [InlineData(1023L, "bytes", "1023 bytes")]
         [InlineData(1536L, "bytes", "1.5 KB")]
-        [InlineData(1048575L, null, "1 MB")]
-        [InlineData(1610612736L, null, "1.5 GB")]
-        [InlineData(2048L, "MB", "2 GB")]
+        [InlineData(1048575L, "bytes", "1 MB")]
+        [InlineData(1610612736L, "bytes", "1.5 GB")]
+        [InlineData(2048L, null, "2 GB")]
         public void SizeToText_ChoosesTheLargestUnitBelow1024(long size, string unit, string expected)
         {
             Assert.Equal(expected, new SizeToTextConverter().Convert(size, typeof(string), unit, CultureInfo.InvariantCulture));

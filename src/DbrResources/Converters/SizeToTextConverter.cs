@@ -4,7 +4,7 @@ namespace DbrResources.Converters
     using System.Globalization;
 
     /// <summary>
-    /// A size to readable text: 1536 gives "1.5 KB". The parameter may name the unit of the value ("bytes" by default, "KB", "MB"...).
+    /// A size to readable text: 1536 gives "1.5 KB". The parameter may name the unit of the value ("MB" by default, as the program's sizes are, or "bytes", "KB"...).
     /// Same Convert as an IValueConverter, without the WPF interface, so that the view models using it also run where WPF is absent.
     /// </summary>
     public class SizeToTextConverter
@@ -19,7 +19,7 @@ namespace DbrResources.Converters
             }
 
             double size = System.Convert.ToDouble(value, CultureInfo.InvariantCulture);
-            int unit = parameter == null ? 0 : Math.Max(0, Array.FindIndex(Units, u => string.Equals(u, parameter.ToString(), StringComparison.OrdinalIgnoreCase)));
+            int unit = parameter == null ? 2 : Math.Max(0, Array.FindIndex(Units, u => string.Equals(u, parameter.ToString(), StringComparison.OrdinalIgnoreCase)));
             while (unit < Units.Length - 1 && Math.Round(size, 1) >= 1024)
             {
                 size /= 1024;

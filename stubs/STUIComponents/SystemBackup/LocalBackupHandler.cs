@@ -343,7 +343,7 @@ namespace STUIComponents.SystemBackup
             return (exclusions.IsPictures && FileCategories.Pictures.Contains(extension))
                 || (exclusions.IsAudios && FileCategories.Audio.Contains(extension))
                 || (exclusions.IsVideos && FileCategories.Videos.Contains(extension))
-                || (exclusions.IsSize && file.Length > Convert.ToInt64(exclusions.Size, CultureInfo.InvariantCulture));
+                || (exclusions.IsSize && file.Length > Convert.ToInt64(exclusions.Size, CultureInfo.InvariantCulture) << 20);
         }
     }
 }

@@ -11,10 +11,11 @@ namespace STUICore.RecoveryMedia.Adr
         {
         }
 
+        // In MB.
         public long GetContentSize()
         {
-            return AdrArchiveCountManagement.GetAdrArchivingInfos().GetOverArchiveLimitItems()
-                .Sum(i => RecoveryPartition.GetSize(AdrArchiveCountManagement.GetFolder(i)));
+            return (AdrArchiveCountManagement.GetAdrArchivingInfos().GetOverArchiveLimitItems()
+                .Sum(i => RecoveryPartition.GetSize(AdrArchiveCountManagement.GetFolder(i))) + (1 << 20) - 1) >> 20;
         }
     }
 }

@@ -29,7 +29,7 @@ namespace WeldeVia.Implementation.Backup.System
         #region Properties
 
         /// <summary>
-        /// Size limits offered, in bytes
+        /// Size limits offered, in MB
         /// </summary>
         public long[] SizeList
         {
@@ -37,7 +37,7 @@ namespace WeldeVia.Implementation.Backup.System
         }
 
         /// <summary>
-        /// The exclusions being edited (pictures, audio, video, files larger than Size bytes)
+        /// The exclusions being edited (pictures, audio, video, files larger than Size MB)
         /// </summary>
         public ExclusionInfo Exclusions { get; private set; }
         #endregion
@@ -84,7 +84,7 @@ namespace WeldeVia.Implementation.Backup.System
         #endregion
 
         #region Attributes
-        private static readonly long[] sizeList = { 100L << 20, 500L << 20, 1L << 30, 2L << 30, 4L << 30 };
+        private static readonly long[] sizeList = { 100, 500, 1024, 2048, 4096 };
         #endregion
     }
 }
