@@ -101,6 +101,20 @@ namespace WeldeVia.Tests
             Assert.False(Directory.Exists(this.In("fsb/FSB")));
             Assert.Equal(System.IO.Path.Combine(this.In("target"), "FSB"), MoveManagement.LoadMoveInfos().TargetPath);
             Assert.Equal(1, STImageManagement.GetFsbCount());
+
+            // Its drive gone, the screen finds the location missing; No to IDS_BKP_214 (CreateNewRepoChain) starts a new chain elsewhere.
+            Directory.Delete(this.In("target"), true);
+            foreach (var missing in new[] { true, false })
+            {
+                vm = new SystemBackup.LocationViewModel();
+                Probe.WaitFor(() => !vm.IsLoadingDrives);
+                vm.ClearEvent();
+                Assert.Equal(missing, Probe.Field<bool>(vm, "isRepoLocationMissing"));
+                if (missing)
+                {
+                    LocalBackupHandler.CreateNewRepoChain();
+                }
+            }
         }
 
         // A3: the schedule and the exclusions of the system backups are saved and shown on the system backup screen;

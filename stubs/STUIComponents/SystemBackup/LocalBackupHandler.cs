@@ -62,13 +62,18 @@ namespace STUIComponents.SystemBackup
             }
         }
 
-        /// The next backup starts a new chain: the current one is kept aside under another name.
+        /// The next backup starts a new chain: the current one is kept aside under another name, or, when its
+        /// drive is missing, the location is forgotten (the next backup goes to the default drive).
         public static void CreateNewRepoChain()
         {
             var location = UserCfgTool.GetFsbLocation();
             if (location != null && location.IsReady)
             {
                 RenameOldRepoChainOnDrive(location);
+            }
+            else
+            {
+                UserCfgTool.Set("FsbDrive", null);
             }
         }
 
