@@ -72,6 +72,7 @@ namespace WeldeVia.Tests
             Assert.Equal("No schedule", SchedulePresenter.RenderSchedule(null));
             Assert.Equal("No schedule", SchedulePresenter.RenderSchedule(new SchedulerInfo { Type = ScheduleType.None }));
             Assert.Equal("Every month on day 3", SchedulePresenter.RenderSchedule(new SchedulerInfo { Type = ScheduleType.Monthly, Day = 3 }));
+            Assert.Equal("Every 2 weeks, " + SchedulePresenter.RenderHour(9, 45), SchedulePresenter.RenderSchedule(new SchedulerInfo { Type = ScheduleType.AtEvery2Weeks, Time = new DateTime(2026, 1, 1, 9, 45, 0) }));
         }
 
         [Theory]

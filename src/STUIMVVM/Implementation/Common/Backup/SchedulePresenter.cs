@@ -48,6 +48,9 @@ namespace WeldeVia.Implementation.Common.Backup
                     string day = dayDict.ContainsKey(schedulerInfo.Day) ? dayDict[schedulerInfo.Day] : string.Empty;
                     res = string.Format(CultureInfo.CurrentUICulture, weeklyFormat, day, RenderHour(schedulerInfo.Time));
                     break;
+                case ScheduleType.AtEvery2Weeks:
+                    res = string.Format(CultureInfo.CurrentUICulture, "{0}, {1}", GenericTranslateManager.Instance.getValueByKey("IDS_BACK_061"), RenderHour(schedulerInfo.Time));
+                    break;
 
                 case ScheduleType.Monthly:
                     res = String.Format(monthlyFormat, RenderDay(schedulerInfo));
