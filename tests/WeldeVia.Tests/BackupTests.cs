@@ -31,7 +31,7 @@ namespace WeldeVia.Tests
     // Not runnable under Mono (WPF absent): A1's backup itself and B4 (the process view models touch the task bar
     // state and Application.Current in their workers), B1 (content validation unlocks the view first), B2 and B5
     // (their view models hold a FrameworkPropertyMetadata; CDP's service update calls Application.Current on the
-    // thread pool), E4 (process view model), F2, F3, F4 (the location callback of their main view models calls
+    // thread pool), E4 (process view model), F2 (but its deletion steps), F3, F4 (the location callback of their main view models calls
     // Application.Current, so Mono cannot compile it); the saving of B3's schedule and B6's settings (the method that
     // saves also declares the next screen's view, so Mono cannot compile it).
     [Collection("DataFolder")]
@@ -328,6 +328,22 @@ namespace WeldeVia.Tests
             Assert.Equal(12, vm.QuotasValue);
             Assert.Equal(5, vm.QuotasMinimum);
             Assert.Equal(30, vm.QuotasMaximum);
+        }
+
+        // F2: the delete screen's last step says the recovery points were deleted only once they are gone.
+        [Fact]
+        public void F2_DeleteScreen_SaysDeletedOnlyOnceThePointsAreGone()
+        {
+            this.CreateRecoveryPoints(1, 10);
+            var vm = FormatterServices.GetUninitializedObject(typeof(WeldeVia.Implementation.Manage.Delete.DeleteMainViewModel));
+            Probe.SetField(vm, "fsbLocationDrive", new BkpDrvInfo { DriveLetter = this.In("fsb") });
+            Probe.SetField(vm, "localBackupHandler", new LocalBackupHandler());
+            var work = new DoWorkEventArgs(null);
+            Probe.Call(vm, "BgwIndexerDoWork", null, work);
+            Assert.Same(STUIComponents.Indexer.ErrorCode.Error, work.Result);
+            Probe.Call(vm, "BgwFsbDeletionDoWork", null, work);
+            Probe.Call(vm, "BgwIndexerDoWork", null, work);
+            Assert.Same(STUIComponents.Indexer.ErrorCode.Success, work.Result);
         }
 
         // Rules of the catalogue the manage jobs rest on: a merge needs three points, deleting empties the chain.

@@ -40,11 +40,16 @@ namespace STUIComponents.Indexer
             this.IndexChain(targetFolder);
         }
 
+        /// Removes the index of a deleted chain: Success once no recovery point is left on the folder's drive,
+        /// Error while that drive is missing or recovery points remain.
         public ErrorCode DeleteFullSystemBackup(string fsbFolder)
         {
             DeleteIndex(fsbFolder);
-            this.Done(ErrorCode.Success);
-            return ErrorCode.Success;
+            var result = Directory.Exists(Path.GetDirectoryName(fsbFolder)) && (!Directory.Exists(fsbFolder) || !Directory.EnumerateDirectories(fsbFolder, "RP*").Any())
+                ? ErrorCode.Success
+                : ErrorCode.Error;
+            this.Done(result);
+            return result;
         }
 
         /// Indexes a data backup folder (<destination>\<profile name>), whose files sit at their path without the colon.
