@@ -3,6 +3,7 @@
 // every file under the selected folders), which the backup, CDP and cloud stand-ins copy.
 namespace STUICore.Backup.Common
 {
+    using System;
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
@@ -28,7 +29,7 @@ namespace STUICore.Backup.Common
             {
                 if (Directory.Exists(item.FullName))
                 {
-                    foreach (var file in new DirectoryInfo(item.FullName).GetFiles("*", SearchOption.AllDirectories))
+                    foreach (var file in FilesUnder(new DirectoryInfo(item.FullName)))
                     {
                         yield return file;
                     }
@@ -37,6 +38,23 @@ namespace STUICore.Backup.Common
                 {
                     yield return new FileInfo(item.FullName);
                 }
+            }
+        }
+
+        // The files under a folder, less those of the folders that cannot be listed (junctions, no access): the engine skips them.
+        private static IEnumerable<FileInfo> FilesUnder(DirectoryInfo folder)
+        {
+            try
+            {
+                return folder.GetFiles().Concat(folder.GetDirectories().SelectMany(FilesUnder)).ToList();
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return Enumerable.Empty<FileInfo>();
+            }
+            catch (IOException)
+            {
+                return Enumerable.Empty<FileInfo>();
             }
         }
     }
