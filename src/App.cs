@@ -30,8 +30,11 @@ namespace WeldeVia
             ViewModelFactory.ShowQuotasMessage = mainWindow.ShowQuotasMessage;
             mainWindow.Show();
 
-            // The local continuous-backup service (a Windows service in the product, here a stand-in) runs while local CDP is on.
-            if (STUICore.Core.RegistryHelper.ReadInRegistryDataSafe("LocalCDPEnabled") == bool.TrueString)
+            // The local continuous-backup service (a Windows service in the product, here a stand-in) runs while local CDP
+            // (premium) is on, as the CDP switch reads it, for a selection with content.
+            if (STUIComponents.Upgrade.UpgradeHandler.IsSystemUpgraded()
+                && STUICore.Core.RegistryHelper.ReadInRegistryDataSafe("LocalCDPEnabled") == bool.TrueString
+                && STUICore.Backup.Cdp.CDPProfileManagement.LoadProfileInfo().ListFiles.Count > 0)
             {
                 new STCDPIndexManagement.CDPBackupServiceManager().StartService();
             }

@@ -1,9 +1,9 @@
 // Stands in for the local continuous data protection service (CDPControler.exe, not rebuilt). While it is
-// started it copies, in this process and on a background timer, each file of the CDP profile that changed
-// to <CDP destination folder>\<path of the file without the colon>, leaving out the excluded kinds and
-// extensions, and notes each copy in localDB.db of the destination. It passes every 5 seconds when the
-// profile keeps versions continuously, otherwise every DelayBetweenVersions hours. A file in use is copied
-// at a later pass.
+// started and local CDP is switched on (registry LocalCDPEnabled True) it copies, in this process and on a
+// background timer, each file of the CDP profile that changed to <CDP destination folder>\<path of the file
+// without the colon>, leaving out the excluded kinds and extensions, and notes each copy in localDB.db of the
+// destination. It passes every 5 seconds when the profile keeps versions continuously, otherwise every
+// DelayBetweenVersions hours. A file in use is copied at a later pass.
 using System;
 using System.Globalization;
 using System.IO;
@@ -74,6 +74,7 @@ namespace STCDPIndexManagement
         private static void Protect()
         {
             var profile = CDPProfileManagement.LoadProfileInfo();
+            var switchedOn = RegistryHelper.ReadInRegistryDataSafe("LocalCDPEnabled") == bool.TrueString;
             lock (Sync)
             {
                 if (timer == null)
@@ -81,7 +82,7 @@ namespace STCDPIndexManagement
                     return;
                 }
 
-                if (!string.IsNullOrEmpty(profile.DestinationFolder) && Directory.Exists(profile.DestinationFolder))
+                if (switchedOn && !string.IsNullOrEmpty(profile.DestinationFolder) && Directory.Exists(profile.DestinationFolder))
                 {
                     CopyChangedFiles(profile, new CdpExcludeInfo());
                 }

@@ -212,14 +212,22 @@ namespace WeldeVia.Tests
             profile.ListFiles.Add(new DirectoryInfo(this.In("src")));
             CDPProfileManagement.SaveProfileInfo(profile);
             var service = new STCDPIndexManagement.CDPBackupServiceManager();
+            var enabled = RegistryHelper.ReadInRegistryDataSafe("LocalCDPEnabled");
             try
             {
+                // Started while CDP is switched off (as a destination change does), the service copies nothing.
+                RegistryHelper.WriteInRegistryDataSafe("LocalCDPEnabled", "False");
                 service.StartService();
+                Thread.Sleep(1000);
+                Assert.False(File.Exists(copies[2]));
+                RegistryHelper.WriteInRegistryDataSafe("LocalCDPEnabled", "True");
+                service.NotifySettingsUpdate();
                 Probe.WaitFor(() => File.Exists(copies[2]));
             }
             finally
             {
                 service.StopService();
+                RegistryHelper.WriteInRegistryDataSafe("LocalCDPEnabled", enabled);
             }
 
             Assert.False(File.Exists(copies[0]));
