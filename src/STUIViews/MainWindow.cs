@@ -160,7 +160,8 @@ namespace STUIViews
 
             if (messageBoxButton == MessageBoxButton.YesNo || messageBoxButton == MessageBoxButton.YESNO)
             {
-                closedResult = MessageBoxResult.None;
+                // Closed without an answer: Cancel, which the callers read as neither Yes nor No (CDPMainViewModel moves the database on it).
+                closedResult = MessageBoxResult.Cancel;
                 return new[] { yes, no };
             }
 
