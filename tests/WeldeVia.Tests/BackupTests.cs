@@ -31,7 +31,7 @@ namespace WeldeVia.Tests
     // Not runnable under Mono (WPF absent): A1's backup itself and B4 (the process view models touch the task bar
     // state and Application.Current in their workers), B1 (content validation unlocks the view first), B2 and B5
     // (their view models hold a FrameworkPropertyMetadata; CDP's service update calls Application.Current on the
-    // thread pool), E4 (process view model), F2, F3, F4 (the location callback of their main view models calls
+    // thread pool), E4 (process view model), F2 (but its deletion steps), F3, F4 (the location callback of their main view models calls
     // Application.Current, so Mono cannot compile it); the saving of B3's schedule and B6's settings (the method that
     // saves also declares the next screen's view, so Mono cannot compile it).
     [Collection("DataFolder")]
@@ -101,6 +101,20 @@ namespace WeldeVia.Tests
             Assert.False(Directory.Exists(this.In("fsb/FSB")));
             Assert.Equal(System.IO.Path.Combine(this.In("target"), "FSB"), MoveManagement.LoadMoveInfos().TargetPath);
             Assert.Equal(1, STImageManagement.GetFsbCount());
+
+            // Its drive gone, the screen finds the location missing; No to IDS_BKP_214 (CreateNewRepoChain) starts a new chain elsewhere.
+            Directory.Delete(this.In("target"), true);
+            foreach (var missing in new[] { true, false })
+            {
+                vm = new SystemBackup.LocationViewModel();
+                Probe.WaitFor(() => !vm.IsLoadingDrives);
+                vm.ClearEvent();
+                Assert.Equal(missing, Probe.Field<bool>(vm, "isRepoLocationMissing"));
+                if (missing)
+                {
+                    LocalBackupHandler.CreateNewRepoChain();
+                }
+            }
         }
 
         // A3: the schedule and the exclusions of the system backups are saved and shown on the system backup screen;
@@ -198,14 +212,22 @@ namespace WeldeVia.Tests
             profile.ListFiles.Add(new DirectoryInfo(this.In("src")));
             CDPProfileManagement.SaveProfileInfo(profile);
             var service = new STCDPIndexManagement.CDPBackupServiceManager();
+            var enabled = RegistryHelper.ReadInRegistryDataSafe("LocalCDPEnabled");
             try
             {
+                // Started while CDP is switched off (as a destination change does), the service copies nothing.
+                RegistryHelper.WriteInRegistryDataSafe("LocalCDPEnabled", "False");
                 service.StartService();
+                Thread.Sleep(1000);
+                Assert.False(File.Exists(copies[2]));
+                RegistryHelper.WriteInRegistryDataSafe("LocalCDPEnabled", "True");
+                service.NotifySettingsUpdate();
                 Probe.WaitFor(() => File.Exists(copies[2]));
             }
             finally
             {
                 service.StopService();
+                RegistryHelper.WriteInRegistryDataSafe("LocalCDPEnabled", enabled);
             }
 
             Assert.False(File.Exists(copies[0]));
@@ -314,6 +336,22 @@ namespace WeldeVia.Tests
             Assert.Equal(12, vm.QuotasValue);
             Assert.Equal(5, vm.QuotasMinimum);
             Assert.Equal(30, vm.QuotasMaximum);
+        }
+
+        // F2: the delete screen's last step says the recovery points were deleted only once they are gone.
+        [Fact]
+        public void F2_DeleteScreen_SaysDeletedOnlyOnceThePointsAreGone()
+        {
+            this.CreateRecoveryPoints(1, 10);
+            var vm = FormatterServices.GetUninitializedObject(typeof(WeldeVia.Implementation.Manage.Delete.DeleteMainViewModel));
+            Probe.SetField(vm, "fsbLocationDrive", new BkpDrvInfo { DriveLetter = this.In("fsb") });
+            Probe.SetField(vm, "localBackupHandler", new LocalBackupHandler());
+            var work = new DoWorkEventArgs(null);
+            Probe.Call(vm, "BgwIndexerDoWork", null, work);
+            Assert.Same(STUIComponents.Indexer.ErrorCode.Error, work.Result);
+            Probe.Call(vm, "BgwFsbDeletionDoWork", null, work);
+            Probe.Call(vm, "BgwIndexerDoWork", null, work);
+            Assert.Same(STUIComponents.Indexer.ErrorCode.Success, work.Result);
         }
 
         // The folder that plays the recovery partition (set back as it was after the test).
