@@ -53,6 +53,7 @@ namespace STUIMvvmCommon.View
                 {
                     var control = IsBool(type) ? Bound(new CheckBox { IsEnabled = settable }, ToggleButton.IsCheckedProperty, property.Name, settable)
                         : IsText(type) ? (settable ? Bound(new TextBox(), TextBox.TextProperty, property.Name, true) : Bound(new TextBlock(), TextBlock.TextProperty, property.Name, false))
+                        : type == typeof(bool[]) ? Flags(property.Name, ((bool[])property.GetValue(viewModel) ?? new bool[0]).Length)
                         : typeof(IEnumerable).IsAssignableFrom(type) ? Items(ItemType(type), new Binding(property.Name), viewModel, Selected(viewModel, ItemType(type))) : null;
                     if (control != null)
                     {
@@ -215,6 +216,18 @@ namespace STUIMvvmCommon.View
             }
 
             return root;
+        }
+
+        // C5: a bool array (the 7×24 block-out hours), a check box bound two-way to each element, a day of 24 to a row.
+        private static FrameworkElement Flags(string path, int count)
+        {
+            var grid = new UniformGrid { Columns = 24, HorizontalAlignment = HorizontalAlignment.Left };
+            for (int i = 0; i < count; i++)
+            {
+                grid.Children.Add(Bound(new CheckBox(), ToggleButton.IsCheckedProperty, path + "[" + i + "]", true));
+            }
+
+            return grid;
         }
 
         private static object Value(object target, string name)

@@ -1,5 +1,9 @@
+using System;
 using System.Security;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using STUIMvvmCommon.View;
 using ViewBase = STUIMvvmCommon.View.ViewBase;
 
@@ -21,6 +25,12 @@ namespace STUIViews.Backup.CloudBackup
 
         private readonly TextBox proxyUserLogin = ViewLayout.TextField("CurrentCloudProfileInfo.ProxyUserLogin");
 
+        // C6: the excluded extensions are in the view model's CurrentExcludeProfileInfo, which the layout does not show, and
+        // RemoveExtensionCommand takes the extension chosen there (the layout's buttons pass the PasswordBox).
+        private readonly ItemsControl listExcludedExtensions = ViewLayout.Items(typeof(string), new Binding("CurrentExcludeProfileInfo.ListExcludedExtensions"), null, null);
+
+        private readonly Button removeExtension = new Button { Content = "RemoveExtension", HorizontalAlignment = HorizontalAlignment.Left };
+
         private string userCredInSecurePassword = string.Empty;
 
         public CloudBackupUserAccountSettingsView()
@@ -30,6 +40,12 @@ namespace STUIViews.Backup.CloudBackup
 
             // C6: TestProxyCommand reads the proxy password from the PasswordBox it is given.
             this.CommandParameter = this.proxyPasswordBox;
+
+            // C6: the extension commands replace CurrentExcludeProfileInfo's list, which does not notify: the list is read again after a click.
+            this.removeExtension.SetBinding(ButtonBase.CommandProperty, "RemoveExtensionCommand");
+            this.removeExtension.SetBinding(ButtonBase.CommandParameterProperty, new Binding("SelectedItem") { Source = this.listExcludedExtensions });
+            this.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler((sender, e) => this.Dispatcher.BeginInvoke((Action)(() =>
+                this.listExcludedExtensions.GetBindingExpression(ItemsControl.ItemsSourceProperty).UpdateTarget()))));
         }
 
         public string UserCredInSecurePassword
