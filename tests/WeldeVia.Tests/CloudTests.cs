@@ -128,6 +128,12 @@ namespace WeldeVia.Tests
         [Fact]
         public void C1_SignInNeedsTheAccountsOwnPassword()
         {
+            // a first-time user (nothing remembered) gets an empty name and password, which the account page reads
+            RegistryHelper.DeleteInRegistryDataSafe("RememberID");
+            WorkContext.Instance.ContextSettings.Remove("OLLogin");
+            Assert.False(CloudProfileManagement.InitContext());
+            Assert.Equal(string.Empty, WorkContext.Instance.ContextSettings["OLLogin"]);
+
             var account = new OLAccount { Login = "alice", PassWord = "Secret-1" };
             Assert.True(new OLAccountManager().UpdateAccount(account, new OLAccountSettings { servicetag = "TAG1", licensekey = "K1" }));
             Assert.False(new OLAccountManager().CanCreateUser("Alice"));

@@ -187,8 +187,8 @@ namespace STUICore.Backup.Cloud
         }
 
         /// <summary>
-        /// Fills the session context from the profile and the remembered account; true when an account (remembered or signed
-        /// in during this session) is bound to this machine
+        /// Fills the session context from the profile and the remembered account (an empty name and password when none is
+        /// remembered or signed in); true when an account (remembered or signed in during this session) is bound to this machine
         /// </summary>
         public static bool InitContext()
         {
@@ -206,6 +206,10 @@ namespace STUICore.Backup.Cloud
             {
                 context["OLLogin"] = credentials[0];
                 context["OLPassword"] = credentials[1];
+            }
+            else if (!context.ContainsKey("OLLogin"))
+            {
+                context["OLLogin"] = context["OLPassword"] = string.Empty;
             }
 
             context["OLMachineID"] = machineId ?? string.Empty;
