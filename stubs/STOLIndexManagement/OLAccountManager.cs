@@ -23,7 +23,25 @@ namespace STOLIndexManagement
 
         public event Action<int, string> OnNotifyDeleteFileProgressInfo;
 
-        public OLAccount CurrentAccount { get; private set; }
+        private OLAccount currentAccount;
+
+        /// <summary>
+        /// The account RefreshCurrentAccountInfoExtended read: the signed-in account when it has not been read yet
+        /// </summary>
+        public OLAccount CurrentAccount
+        {
+            get
+            {
+                if (this.currentAccount == null)
+                {
+                    this.RefreshCurrentAccountInfoExtended(false);
+                }
+
+                return this.currentAccount;
+            }
+
+            private set { this.currentAccount = value; }
+        }
 
         /// <summary>
         /// True when the billing side offers a free trial to this machine (none unless a test sets an offer)

@@ -124,7 +124,7 @@ namespace WeldeVia.Tests
             }
         }
 
-        // C1: sign-in succeeds only with the account's own name and password
+        // C1: sign-in succeeds only with the account's own name and password; a new manager (as Edit account makes) gives that account
         [Fact]
         public void C1_SignInNeedsTheAccountsOwnPassword()
         {
@@ -142,9 +142,7 @@ namespace WeldeVia.Tests
             {
                 WorkContext.Instance.ContextSettings["OLLogin"] = "alice";
                 WorkContext.Instance.ContextSettings["OLPassword"] = password;
-                var manager = new OLAccountManager();
-                manager.RefreshCurrentAccountInfoExtended(false);
-                Assert.Equal(password == "Secret-1" ? "alice" : null, manager.CurrentAccount.Login);
+                Assert.Equal(password == "Secret-1" ? "alice" : null, new OLAccountManager().CurrentAccount.Login);
             }
         }
 
