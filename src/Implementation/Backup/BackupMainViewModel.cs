@@ -18,7 +18,7 @@ using STUIViews.Backup.SystemBackup;
 
 namespace WeldeVia.Implementation.Backup
 {
-    public class BackupMainViewModel : ViewModelBase
+    public class BackupMainViewModel : ViewModelBase, STUIMvvmCommon.UI.IInteractModelView
     {
         #region Fields
 
@@ -89,6 +89,8 @@ namespace WeldeVia.Implementation.Backup
                 OnPropertyChanged("ToolTipString");
             }
         }
+
+        public Visibility VisibleComponent { get; set; } = Visibility.Visible;
 
         #region Commands
 
