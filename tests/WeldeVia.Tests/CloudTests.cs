@@ -38,7 +38,7 @@ namespace WeldeVia.Tests
             Directory.Delete(this.folder, true);
         }
 
-        // C3: the frequency page shows the saved cloud schedule; the minutes it takes are quarters only
+        // C3: the frequency page shows the saved cloud schedule with its next date (as saved for Pulse); the minutes it takes are quarters only
         [Fact]
         public void C3_FrequencyShowsTheSavedScheduleAndKeepsQuarterMinutes()
         {
@@ -48,6 +48,8 @@ namespace WeldeVia.Tests
 
             var vm = new CloudBackupFrequencyViewModel();
             Assert.True(vm.IsScheduled);
+            Assert.True(vm.Schedule.Next > DateTime.Now && vm.Schedule.Next.Day == 15 && vm.Schedule.Next.Hour == 21, vm.Schedule.Next.ToString());
+            Assert.Equal(vm.Schedule.Next, profile.SchedulerInfo.Next);
             Assert.Equal(ScheduleType.Monthly, vm.ScheduleType);
             Assert.Equal(15, vm.ScheduledDay);
             Assert.Equal(21, vm.Schedule.Time.Hour);

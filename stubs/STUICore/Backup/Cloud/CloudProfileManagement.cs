@@ -110,6 +110,7 @@ namespace STUICore.Backup.Cloud
                 };
             }
 
+            profile.SchedulerInfo.Next = SchedulerManagement.GetNextDate(profile.SchedulerInfo, DateTime.Now);
             return profile;
         }
 
@@ -150,6 +151,7 @@ namespace STUICore.Backup.Cloud
                 new XElement("ProxyUserLogin", profile.ProxyUserLogin));
             if (profile.SchedulerInfo != null)
             {
+                profile.SchedulerInfo.Next = SchedulerManagement.GetNextDate(profile.SchedulerInfo, DateTime.Now);
                 root.Add(new XElement("Schedule", new XAttribute("Type", profile.SchedulerInfo.Type), new XAttribute("Day", profile.SchedulerInfo.Day), new XAttribute("Time", profile.SchedulerInfo.Time)));
             }
 
