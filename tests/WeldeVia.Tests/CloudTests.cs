@@ -31,7 +31,7 @@ namespace WeldeVia.Tests
             Directory.Delete(this.folder, true);
         }
 
-        // C3: the frequency page shows the saved cloud schedule; the minutes it takes are quarters only
+        // C3: the frequency page shows the saved cloud schedule with its next date (as saved for Pulse); the minutes it takes are quarters only
         [Fact]
         public void C3_FrequencyShowsTheSavedScheduleAndKeepsQuarterMinutes()
         {
@@ -41,6 +41,8 @@ namespace WeldeVia.Tests
 
             var vm = new CloudBackupFrequencyViewModel();
             Assert.True(vm.IsScheduled);
+            Assert.True(vm.Schedule.Next > DateTime.Now && vm.Schedule.Next.Day == 15 && vm.Schedule.Next.Hour == 21, vm.Schedule.Next.ToString());
+            Assert.Equal(vm.Schedule.Next, profile.SchedulerInfo.Next);
             Assert.Equal(ScheduleType.Monthly, vm.ScheduleType);
             Assert.Equal(15, vm.ScheduledDay);
             Assert.Equal(21, vm.Schedule.Time.Hour);
@@ -117,10 +119,16 @@ namespace WeldeVia.Tests
             }
         }
 
-        // C1: sign-in succeeds only with the account's own name and password
+        // C1: sign-in succeeds only with the account's own name and password; a new manager (as Edit account makes) gives that account
         [Fact]
         public void C1_SignInNeedsTheAccountsOwnPassword()
         {
+            // a first-time user (nothing remembered) gets an empty name and password, which the account page reads
+            RegistryHelper.DeleteInRegistryDataSafe("RememberID");
+            WorkContext.Instance.ContextSettings.Remove("OLLogin");
+            Assert.False(CloudProfileManagement.InitContext());
+            Assert.Equal(string.Empty, WorkContext.Instance.ContextSettings["OLLogin"]);
+
             var account = new OLAccount { Login = "alice", PassWord = "Secret-1" };
             Assert.True(new OLAccountManager().UpdateAccount(account, new OLAccountSettings { servicetag = "TAG1", licensekey = "K1" }));
             Assert.False(new OLAccountManager().CanCreateUser("Alice"));
@@ -129,9 +137,7 @@ namespace WeldeVia.Tests
             {
                 WorkContext.Instance.ContextSettings["OLLogin"] = "alice";
                 WorkContext.Instance.ContextSettings["OLPassword"] = password;
-                var manager = new OLAccountManager();
-                manager.RefreshCurrentAccountInfoExtended(false);
-                Assert.Equal(password == "Secret-1" ? "alice" : null, manager.CurrentAccount.Login);
+                Assert.Equal(password == "Secret-1" ? "alice" : null, new OLAccountManager().CurrentAccount.Login);
             }
         }
     }

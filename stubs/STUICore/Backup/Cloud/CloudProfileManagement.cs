@@ -110,6 +110,7 @@ namespace STUICore.Backup.Cloud
                 };
             }
 
+            profile.SchedulerInfo.Next = SchedulerManagement.GetNextDate(profile.SchedulerInfo, DateTime.Now);
             return profile;
         }
 
@@ -150,6 +151,7 @@ namespace STUICore.Backup.Cloud
                 new XElement("ProxyUserLogin", profile.ProxyUserLogin));
             if (profile.SchedulerInfo != null)
             {
+                profile.SchedulerInfo.Next = SchedulerManagement.GetNextDate(profile.SchedulerInfo, DateTime.Now);
                 root.Add(new XElement("Schedule", new XAttribute("Type", profile.SchedulerInfo.Type), new XAttribute("Day", profile.SchedulerInfo.Day), new XAttribute("Time", profile.SchedulerInfo.Time)));
             }
 
@@ -187,8 +189,8 @@ namespace STUICore.Backup.Cloud
         }
 
         /// <summary>
-        /// Fills the session context from the profile and the remembered account; true when an account (remembered or signed
-        /// in during this session) is bound to this machine
+        /// Fills the session context from the profile and the remembered account (an empty name and password when none is
+        /// remembered or signed in); true when an account (remembered or signed in during this session) is bound to this machine
         /// </summary>
         public static bool InitContext()
         {
@@ -206,6 +208,10 @@ namespace STUICore.Backup.Cloud
             {
                 context["OLLogin"] = credentials[0];
                 context["OLPassword"] = credentials[1];
+            }
+            else if (!context.ContainsKey("OLLogin"))
+            {
+                context["OLLogin"] = context["OLPassword"] = string.Empty;
             }
 
             context["OLMachineID"] = machineId ?? string.Empty;
