@@ -40,8 +40,8 @@ namespace STUIComponents.Indexer
             this.IndexChain(targetFolder);
         }
 
-        /// Removes the index of a deleted chain: Success once no recovery point is left on the folder's drive,
-        /// Error while that drive is missing or recovery points remain.
+        // Removes the index of a deleted chain: Success once no recovery point is left on the folder's drive,
+        // Error while that drive is missing or recovery points remain.
         public ErrorCode DeleteFullSystemBackup(string fsbFolder)
         {
             DeleteIndex(fsbFolder);
