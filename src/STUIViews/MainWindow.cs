@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using STUIMvvmCommon.UI;
 using STUIMvvmCommon.View;
 using STUIMvvmCommon.ViewModel;
@@ -244,6 +247,14 @@ namespace STUIViews
         protected override void LayOut(ViewModelBase viewModel)
         {
             this.Content = ViewLayout.Build(this, viewModel, null, true, this.Placeholder);
+
+            // The menu's CloseWindow button closes the window, whose closing runs CloseWindowCommand (OnClosing).
+            var menu = (Panel)((DockPanel)this.Content).Children[0];
+            foreach (var button in menu.Children.OfType<Button>().Where(b => BindingOperations.GetBinding(b, ButtonBase.CommandProperty).Path.Path == "CloseWindowCommand"))
+            {
+                BindingOperations.ClearBinding(button, ButtonBase.CommandProperty);
+                button.Click += (sender, e) => this.Close();
+            }
         }
 
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)

@@ -21,11 +21,18 @@ namespace STUIMvvmCommon.View
         // it goes with that main view when ChangeMainView follows in the same dispatcher turn.
         private static bool subViewPending;
 
+        // Locked by LockUI; pending while the dispatcher turn that locked runs: a main view shown in that turn is the
+        // process's own screen (its view model locks as it is made), a later one replaces it and releases the lock.
+        private static bool locked;
+
+        private static bool lockPending;
+
         private ContentControl subViewHost;
 
         public ViewBase()
         {
             this.DataContextChanged += (sender, e) => this.LayOut();
+            this.PremiumGates = new Dictionary<string, string>();
         }
 
         public static FrameworkElement CurrentMainView { get; private set; }
@@ -62,6 +69,12 @@ namespace STUIMvvmCommon.View
         protected object CommandParameter { get; set; }
 
         /// <summary>
+        /// The commands that a Premium flag of the view model gates (the commands do not check it): command name, flag name.
+        /// ViewLayout enables their buttons only while the flag is true.
+        /// </summary>
+        internal Dictionary<string, string> PremiumGates { get; private set; }
+
+        /// <summary>
         /// Shows a view in the main window (showBackButton and isHome are kept for the callers: each view has its own back command).
         /// </summary>
         public static void ChangeMainView(object view, bool showBackButton = false, bool isHome = false, bool showNewWindow = false)
@@ -70,6 +83,11 @@ namespace STUIMvvmCommon.View
             {
                 new Window { Content = view, Owner = Application.Current.MainWindow, SizeToContent = SizeToContent.WidthAndHeight }.Show();
                 return;
+            }
+
+            if (locked && !lockPending)
+            {
+                UnLockUI();
             }
 
             MainWindow.GetInstance().Placeholder.Content = view;
@@ -105,6 +123,8 @@ namespace STUIMvvmCommon.View
             var window = Application.Current.MainWindow;
             window.Dispatcher.Invoke((Action)(() =>
             {
+                locked = lockPending = true;
+                window.Dispatcher.BeginInvoke((Action)(() => lockPending = false));
                 var mainWindowViewModel = window.DataContext as ViewModelBase;
                 if (mainWindowViewModel != null)
                 {
@@ -143,6 +163,7 @@ namespace STUIMvvmCommon.View
             var window = Application.Current.MainWindow;
             window.Dispatcher.Invoke((Action)(() =>
             {
+                locked = false;
                 foreach (var element in LockedElements)
                 {
                     element.IsEnabled = true;
@@ -156,6 +177,17 @@ namespace STUIMvvmCommon.View
                     mainWindowViewModel.AllowWindowClosure = true;
                 }
             }));
+        }
+
+        /// <summary>
+        /// The buttons of these commands are enabled only while the view model's Premium flag premiumFlag is true.
+        /// </summary>
+        protected void GatePremium(string premiumFlag, params string[] commands)
+        {
+            foreach (var command in commands)
+            {
+                this.PremiumGates[command] = premiumFlag;
+            }
         }
 
         private static void SetHelpContext(object view)

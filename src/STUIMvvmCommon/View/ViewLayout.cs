@@ -23,7 +23,7 @@ namespace STUIMvvmCommon.View
         private const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
 
         /// <summary>
-        /// commandParameter goes to every button; when null, a content-selection view model (one with DoDefaultSelectionCommand,
+        /// commandParameter (a value, or a binding) goes to every button; when null, a content-selection view model (one with DoDefaultSelectionCommand,
         /// whose handlers take the IItemViewModel) gets the file-selection tree, else the buttons pass the first list's selected item.
         /// </summary>
         public static FrameworkElement Build(FrameworkElement view, object viewModel, object commandParameter, bool commandsOnly, params UIElement[] after)
@@ -46,6 +46,12 @@ namespace STUIMvvmCommon.View
                 {
                     var button = new Button { Content = property.Name.EndsWith("Command", StringComparison.Ordinal) ? property.Name.Substring(0, property.Name.Length - 7) : property.Name, HorizontalAlignment = HorizontalAlignment.Left, Margin = new Thickness(0, 2, 4, 2), Padding = new Thickness(8, 2, 8, 2) };
                     button.SetBinding(ButtonBase.CommandProperty, property.Name);
+                    string premiumFlag;
+                    if (view is ViewBase && ((ViewBase)view).PremiumGates.TryGetValue(property.Name, out premiumFlag))
+                    {
+                        button.SetBinding(UIElement.IsEnabledProperty, premiumFlag);
+                    }
+
                     buttons.Add(button);
                     panel.Children.Add(button);
                 }
@@ -65,7 +71,11 @@ namespace STUIMvvmCommon.View
             var firstList = panel.Children.OfType<DockPanel>().Select(row => row.Children[1]).OfType<ItemsControl>().FirstOrDefault();
             foreach (var button in buttons)
             {
-                if (commandParameter != null)
+                if (commandParameter is BindingBase)
+                {
+                    button.SetBinding(ButtonBase.CommandParameterProperty, (BindingBase)commandParameter);
+                }
+                else if (commandParameter != null)
                 {
                     button.CommandParameter = commandParameter;
                 }
@@ -125,7 +135,7 @@ namespace STUIMvvmCommon.View
         }
 
         /// <summary>
-        /// A list of items, each shown by its text and number properties, a CheckBox for its settable IsChecked, IsSelected and a button for
+        /// A list of items, each shown by its text and number properties, a CheckBox for its settable IsChecked (and a tree item's IsSelected) and a button for
         /// each command (H2: ProtectionIndexItem.Action; H3: NotifDescription.BtnCommand); a TreeView when the items hold a
         /// collection of their own kind. selected: the view model's Selected… property of the items' type.
         /// </summary>
@@ -143,7 +153,7 @@ namespace STUIMvvmCommon.View
                 foreach (var property in itemType.GetProperties().Where(p => p.GetIndexParameters().Length == 0 && !IsWpf(p.PropertyType)))
                 {
                     var part = typeof(ICommand).IsAssignableFrom(property.PropertyType) ? new FrameworkElementFactory(typeof(Button))
-                        : (property.Name == "IsChecked" || property.Name == "IsSelected") && IsBool(property.PropertyType) && property.GetSetMethod() != null ? new FrameworkElementFactory(typeof(CheckBox))
+                        : (property.Name == "IsChecked" || (property.Name == "IsSelected" && children != null)) && IsBool(property.PropertyType) && property.GetSetMethod() != null ? new FrameworkElementFactory(typeof(CheckBox))
                         : IsText(property.PropertyType) ? new FrameworkElementFactory(typeof(TextBlock)) : null;
                     if (part != null)
                     {
@@ -162,6 +172,14 @@ namespace STUIMvvmCommon.View
                 }
 
                 list.ItemTemplate = children != null ? new HierarchicalDataTemplate(itemType) { ItemsSource = new Binding(children.Name), VisualTree = row } : new DataTemplate(itemType) { VisualTree = row };
+            }
+
+            // D2: in a list (not a tree), the items' settable IsSelected is the list's selection: one item at a time.
+            var isSelected = children == null ? itemType.GetProperty("IsSelected") : null;
+            if (isSelected != null && IsBool(isSelected.PropertyType) && isSelected.GetSetMethod() != null)
+            {
+                list.ItemContainerStyle = new Style(typeof(ListBoxItem));
+                list.ItemContainerStyle.Setters.Add(new Setter(ListBoxItem.IsSelectedProperty, new Binding("IsSelected") { Mode = BindingMode.TwoWay }));
             }
 
             if (selected != null && list is ListBox)
@@ -190,6 +208,18 @@ namespace STUIMvvmCommon.View
         public static CheckBox CheckField(string path)
         {
             return (CheckBox)Bound(new CheckBox(), ToggleButton.IsCheckedProperty, path, true);
+        }
+
+        /// <summary>
+        /// The list of extensions at path, for a view's own field (C6, B6): the extension commands replace that list, which
+        /// does not notify, so it is read again after each click in the view.
+        /// </summary>
+        public static ItemsControl ExtensionList(UIElement view, string path)
+        {
+            var list = Items(typeof(string), new Binding(path), null, null);
+            view.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler((sender, e) => list.Dispatcher.BeginInvoke((Action)(() =>
+                list.GetBindingExpression(ItemsControl.ItemsSourceProperty).UpdateTarget()))));
+            return list;
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace STUIViews.Backup.CloudBackup
 
         // C6: the excluded extensions are in the view model's CurrentExcludeProfileInfo, which the layout does not show, and
         // RemoveExtensionCommand takes the extension chosen there (the layout's buttons pass the PasswordBox).
-        private readonly ItemsControl listExcludedExtensions = ViewLayout.Items(typeof(string), new Binding("CurrentExcludeProfileInfo.ListExcludedExtensions"), null, null);
+        private readonly ItemsControl listExcludedExtensions;
 
         private readonly Button removeExtension = new Button { Content = "RemoveExtension", HorizontalAlignment = HorizontalAlignment.Left };
 
@@ -41,11 +41,9 @@ namespace STUIViews.Backup.CloudBackup
             // C6: TestProxyCommand reads the proxy password from the PasswordBox it is given.
             this.CommandParameter = this.proxyPasswordBox;
 
-            // C6: the extension commands replace CurrentExcludeProfileInfo's list, which does not notify: the list is read again after a click.
+            this.listExcludedExtensions = ViewLayout.ExtensionList(this, "CurrentExcludeProfileInfo.ListExcludedExtensions");
             this.removeExtension.SetBinding(ButtonBase.CommandProperty, "RemoveExtensionCommand");
             this.removeExtension.SetBinding(ButtonBase.CommandParameterProperty, new Binding("SelectedItem") { Source = this.listExcludedExtensions });
-            this.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler((sender, e) => this.Dispatcher.BeginInvoke((Action)(() =>
-                this.listExcludedExtensions.GetBindingExpression(ItemsControl.ItemsSourceProperty).UpdateTarget()))));
         }
 
         public string UserCredInSecurePassword
