@@ -40,14 +40,22 @@ namespace WeldeVia
             }
 
             var scheduled = Array.Find(args, a => a.StartsWith("/scheduled:", StringComparison.OrdinalIgnoreCase));
-            if (scheduled == null)
+            var kind = scheduled == null ? null : scheduled.Substring("/scheduled:".Length).ToLowerInvariant();
+
+            // A system backup (any kind but data and cloud) is Premium, as its screens are: without it the program starts as usual.
+            if (kind != null && kind != "data" && kind != "cloud" && !STUIComponents.Upgrade.UpgradeHandler.IsSystemUpgraded())
+            {
+                kind = null;
+            }
+
+            if (kind == null)
             {
                 mainWindow.Tag = new FinalizeEnvViewModel();
             }
             else
             {
                 ApplicationEnvironment.GetInstance().IsBackupScheduled = true;
-                switch (scheduled.Substring("/scheduled:".Length).ToLowerInvariant())
+                switch (kind)
                 {
                     case "data":
                         ViewBase.ChangeMainView(new STUIViews.Backup.DataBackup.BackupProcessView { VM = ViewModelFactory.GetViewModel(ViewModelEnum.DataCreateProcess) });
