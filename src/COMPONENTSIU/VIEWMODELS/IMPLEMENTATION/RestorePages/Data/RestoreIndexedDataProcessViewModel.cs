@@ -968,7 +968,7 @@ namespace WeldeVia.Implementation.Restore.Data
                             UILoger.Log($"[LOCAL BACKUP] New Backup Archive Name Folder is not compliant Path : {E.Message}", LogLevelEnum.WARNING);
                         }
 
-                        if (!File.Exists(local.Backup.ArchiveName))
+                        if ((restoreErrorCode != RestoreErrorCode.Cancelled) && !File.Exists(local.Backup.ArchiveName))
                         {
                             restoreErrorCode = RestoreErrorCode.ArchiveNotFound;
 
@@ -1253,16 +1253,17 @@ namespace WeldeVia.Implementation.Restore.Data
                     {
                         return;
                     }
+                    LongPathMgtVisibility = Visibility.Visible;
+
+                    while ((doAlternateEnd == false) && (responseCode != (byte)ResponseCode.Abort))
+                    {
+                        Thread.Sleep(2000);
+                    }
+
                     if (!string.IsNullOrEmpty(alternateRestoreTarget) && Directory.Exists(alternateRestoreTarget))
                     {
-                        LongPathMgtVisibility = Visibility.Visible;
-
-                        while ((doAlternateEnd == false) && (responseCode != (byte)ResponseCode.Abort))
-                        {
-                            Thread.Sleep(2000);
-                        }
-
                         restoreHandler.SetAlternateTarget(alternateRestoreTarget);
+                        cdpRestoreHandler.SetAlternateTarget(alternateRestoreTarget);
                         e.ResponseCode = (byte)ResponseCode.RetryWithAlternateTarget;
                     }
                     else
