@@ -1378,24 +1378,29 @@ namespace WeldeVia.Implementation.Manage.Cloud
         private bool CloseMessage(MessageBoxResult messageboxResult)
         {
             // updating account info
-            try
-            {
-                this.IsBusy = true;
-                this.CloudAccountIsBusy = true;
-                this.CloudHistoryIsBusy = true;
-                this.IsCancelAccountEnabled = false;
-                this.IsReinstateAccountEnabled = false;
-                this.IsRenewalEnabled = false;
+            this.IsBusy = true;
+            this.CloudAccountIsBusy = true;
+            this.CloudHistoryIsBusy = true;
+            this.IsCancelAccountEnabled = false;
+            this.IsReinstateAccountEnabled = false;
+            this.IsRenewalEnabled = false;
 
-                AccountInformation accountInformation = this.cloudAccountManagementClient.GetAccountInformation(this.refId, this.serviceTag, this.key1);
-
-                Application.Current.Dispatcher.BeginInvoke((Action)(() => UpdateAccountInformation(accountInformation)));
-            }
-            catch (Exception e)
+            ThreadPool.QueueUserWorkItem(s =>
             {
-                // fail
-                UILoger.LogErrorStringFormatted("Error while retrieving Account Information: {0} Stack {1}", e.Message, e.StackTrace);
-            }
+                try
+                {
+                    AccountInformation accountInformation = this.cloudAccountManagementClient.GetAccountInformation(this.refId, this.serviceTag, this.key1);
+
+                    Application.Current.Dispatcher.BeginInvoke((Action)(() => UpdateAccountInformation(accountInformation)));
+                }
+                catch (Exception e)
+                {
+                    // fail
+                    UILoger.LogErrorStringFormatted("Error while retrieving Account Information: {0} Stack {1}", e.Message, e.StackTrace);
+                }
+
+                this.UpdateInfoDashboard(null);
+            });
 
             // redirect to the home page if backup is cancel.
             if (this.isCancel)
