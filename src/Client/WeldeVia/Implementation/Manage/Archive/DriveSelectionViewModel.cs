@@ -165,12 +165,22 @@ namespace WeldeVia.Implementation.Manage.Archive
 
         private void OpticalMediaDetectionEvent(object sender, MediaDetectionEventArgs args)
         {
+            if (RecoveryMediaHdler == null)
+            {
+                return;
+            }
+
             RecoveryMediaHdler.RefreshDrives();
             GetOpticalDrivesList(null);
         }
 
         private void SystemDeviceHelperOpticalDriveDetectionEvent(object sender, DeviceDetectionEventArgs args)
         {
+            if (RecoveryMediaHdler == null)
+            {
+                return;
+            }
+
             RecoveryMediaHdler.RefreshDrives();
             GetOpticalDrivesList(null);
         }
