@@ -474,8 +474,8 @@ namespace WeldeVia.Implementation.Restore.System
             UILoger.Log(string.Format(CultureInfo.InvariantCulture, "Enter BgwSelectRepoDoWork with parameter: {0}", e.Argument), LogLevelEnum.Debug);
             if (e.Argument == null || !(e.Argument is int)) return;
             var repoId = (int)e.Argument;
+            isRepoSelected = false;
             restoreHandler.SelectRecoveryPoint(repoId);
-            isRepoSelected = true;
         }
 
         /// <summary>
