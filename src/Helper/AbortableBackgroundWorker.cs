@@ -36,6 +36,10 @@ namespace WeldeVia.Helper
                 e.Cancel = true; //We must set Cancel property to true!
                 Thread.ResetAbort(); //Prevents ThreadAbortException propagation
             }
+            finally
+            {
+                this.workerThread = null;
+            }
         }
     }
 }
