@@ -74,7 +74,7 @@ namespace WeldeVia.Implementation.Backup.Data
 
         public int Minute
         {
-            get { return Schedule.Time.Minute; }
+            get { return Schedule != null ? Schedule.Time.Minute : 0; }
             set
             {
                 UpdateScheduledTime(Hour, value);
@@ -89,7 +89,7 @@ namespace WeldeVia.Implementation.Backup.Data
                 if (isScheduled != value)
                 {
                     isScheduled = value;
-                    if (value == true && Schedule.Type == ScheduleType.None)
+                    if (value == true && Schedule != null && Schedule.Type == ScheduleType.None)
                     {
                         ScheduleType = ScheduleType.Weekly;
                     }
@@ -346,6 +346,11 @@ namespace WeldeVia.Implementation.Backup.Data
 
         private void UpdateScheduledTime(int newHour, int newMinute)
         {
+            if (Schedule == null)
+            {
+                return;
+            }
+
             if (newMinute % 15 != 0)
             {
                 newMinute = 0;
