@@ -289,7 +289,7 @@ namespace WeldeVia.Implementation.RecoveryMedia.ADR
                 return;
             }
 
-            if (e.Result == null || !(e.Result is long))
+            if (e.Error != null || e.Result == null || !(e.Result is long))
             {
                 return;
             }
