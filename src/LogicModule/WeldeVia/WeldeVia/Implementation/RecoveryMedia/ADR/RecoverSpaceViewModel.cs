@@ -217,7 +217,7 @@ namespace WeldeVia.Implementation.RecoveryMedia.ADR
         private void BgwRetrieveSizeRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             UILoger.Log("Enter BgwRetrieveSizeRunWorkerCompleted");
-            if (e == null)
+            if (e == null || e.Error != null)
             {
                 return;
             }
