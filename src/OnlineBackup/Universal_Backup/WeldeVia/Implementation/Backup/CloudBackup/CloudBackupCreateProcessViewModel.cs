@@ -745,7 +745,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup
                                     }
                                     else if (errorCode == KD_last_status_code.OL_B_USER_CANCELLED)
                                     {
-                                        e.Result = BackupError.BACKUP_ERROR_NETWORK;
+                                        e.Result = BackupError.BACKUP_CANCEL_BY_USER;
                                     }
                                 }
 
