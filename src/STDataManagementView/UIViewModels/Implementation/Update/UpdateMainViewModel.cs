@@ -213,6 +213,8 @@ namespace WeldeVia.Implementation.Update
             catch (Exception e)
             {
                 UILoger.Log(string.Format("Error while calling Web Update: {0}", e.Message));
+                ViewBase.UnLockUI();
+                CanUpdate = true;
             }
         }
     }
