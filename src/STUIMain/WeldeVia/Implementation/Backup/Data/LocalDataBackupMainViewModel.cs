@@ -322,6 +322,11 @@ namespace WeldeVia.Implementation.Backup.Data
                         BackupServiceManager.StopService();
                 }
             }
+            catch (Exception ex)
+            {
+                UILoger.Log("Unable to update CDP service state " + ex.Message, LogLevelEnum.W);
+                return;
+            }
             finally
             {
                 BackupServiceManager = null;
