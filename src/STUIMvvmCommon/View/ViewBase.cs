@@ -120,9 +120,10 @@ namespace STUIMvvmCommon.View
         /// </summary>
         public static void LockUI(bool acceptTabNavigation = true)
         {
-            var window = Application.Current.MainWindow;
-            window.Dispatcher.Invoke((Action)(() =>
+            var application = Application.Current;
+            application.Dispatcher.Invoke((Action)(() =>
             {
+                var window = application.MainWindow;
                 locked = lockPending = true;
                 window.Dispatcher.BeginInvoke((Action)(() => lockPending = false));
                 var mainWindowViewModel = window.DataContext as ViewModelBase;
@@ -160,9 +161,10 @@ namespace STUIMvvmCommon.View
 
         public static void UnLockUI()
         {
-            var window = Application.Current.MainWindow;
-            window.Dispatcher.Invoke((Action)(() =>
+            var application = Application.Current;
+            application.Dispatcher.Invoke((Action)(() =>
             {
+                var window = application.MainWindow;
                 locked = false;
                 foreach (var element in LockedElements)
                 {
