@@ -33,6 +33,7 @@ namespace WeldeVia.Implementation.Restore.Data
           RemoveFilesCommand = new DelegateCommand<object>(RemoveFiles, OnCanRemoveFiles);
           ClearSelectionCommand = new DelegateCommand<object>(ClearSelection, OnCanClearSelection);
           OpenBackCommand = new DelegateCommand<object>(OpenBack, OnCanOpenBack);
+          GoBackCommand = new DelegateCommand<object>(GoBack, OnCanGoBack);
 
           searchVm = new IndexContentViewModel(filterFileName);
           searchVm.Caller = this;
