@@ -518,11 +518,11 @@ namespace WeldeVia.Implementation.RecoveryMedia.RMC
         }
         private void BgwBurnRmcRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            UILoger.Log(String.Format(CultureInfo.InvariantCulture, "ErrorCode: {0}", e.Result), LogLevelEnum.Trace);
+            UILoger.Log(String.Format(CultureInfo.InvariantCulture, "ErrorCode: {0}", e.Error ?? e.Result), LogLevelEnum.Trace);
             ViewBase.UnLockUI();
             this.creationErrorCode = ErrorCode.Error;
 
-            if (e.Result != null && e.Result is ErrorCode)
+            if (e.Error == null && e.Result != null && e.Result is ErrorCode)
             {
                 this.creationErrorCode = e.Result as ErrorCode;
             }
@@ -569,7 +569,10 @@ namespace WeldeVia.Implementation.RecoveryMedia.RMC
                 //update Protection Index
                 DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
                 //update Pulse information
-                PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
+                if (PulseXmlManager.GetInstance().PulseInfo != null)
+                {
+                    PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
+                }
 
                 DashBoardInfo dashBoardInfo = DashBoardInfoHandler.GetDashBoardInfo();
                 if (dashBoardInfo != null)
