@@ -463,10 +463,10 @@ namespace WeldeVia.Implementation.RecoveryMedia.ADR
 
         private void BgwBurnRmcRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            UILoger.LogStringFormatted(LogLevelEnum.eDebug, "ErrorCode: {0}", e.Result);
+            UILoger.LogStringFormatted(LogLevelEnum.eDebug, "ErrorCode: {0}", e.Error ?? e.Result);
             ViewBase.UnLockUI();
             creationErrorCode = ErrorCode.Error;
-            if (e.Result != null && e.Result is ErrorCode)
+            if (e.Error == null && e.Result != null && e.Result is ErrorCode)
             {
                 creationErrorCode = e.Result as ErrorCode;
             }
@@ -516,10 +516,10 @@ namespace WeldeVia.Implementation.RecoveryMedia.ADR
             STUICore.DashBoard.DashBoardInfoHandler.SaveDashBoardInfo(dashboardInfo);
 
             DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
-            STUICore.Pulse.PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
+            if (STUICore.Pulse.PulseXmlManager.GetInstance().PulseInfo != null) STUICore.Pulse.PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
 
             var dashBoardInfo1 = STUICore.DashBoard.DashBoardInfoHandler.GetDashBoardInfo();
-            dashBoardInfo1.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
+            if (dashBoardInfo1 != null) dashBoardInfo1.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
             STUICore.DashBoard.DashBoardInfoHandler.SaveDashBoardInfo(dashBoardInfo1);
 
             STUICore.Pulse.PulseXmlManager.GetInstance().SavePulseInfo();
