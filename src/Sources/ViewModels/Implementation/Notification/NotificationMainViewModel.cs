@@ -312,6 +312,10 @@ namespace WeldeVia.Implementation.Notification
             CloudBackupUserAccountViewModel cloudAccountVM = new CloudBackupUserAccountViewModel(cloudAccountView);
             cloudAccountVM.GoToEditPage();
             cloudAccountView.VM = cloudAccountVM;
+
+            BackupMainView dataBackupWindow = new BackupMainView();
+            dataBackupWindow.VM = new BackupMainViewModel(Implementation.Backup.Features.Cloud);
+            ViewBase.ChangeMainView(dataBackupWindow);
             ViewBase.ChangeSubView(cloudAccountView, true);
         }
 
@@ -321,6 +325,10 @@ namespace WeldeVia.Implementation.Notification
             CloudBackupUserAccountViewModel cloudAccountVM = new CloudBackupUserAccountViewModel(cloudAccountView);
             cloudAccountVM.GoToEditPage();
             cloudAccountView.VM = cloudAccountVM;
+
+            BackupMainView dataBackupWindow = new BackupMainView();
+            dataBackupWindow.VM = new BackupMainViewModel(Implementation.Backup.Features.Cloud);
+            ViewBase.ChangeMainView(dataBackupWindow);
             ViewBase.ChangeSubView(cloudAccountView, true);
         }
         #endregion openWindows
