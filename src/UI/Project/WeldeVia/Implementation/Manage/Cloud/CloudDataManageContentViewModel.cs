@@ -213,7 +213,7 @@ namespace WeldeVia.Implementation.Manage.Cloud
             {
                 if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["OnlineBackupDefaultServerURL"]))
                 {
-                    WorkContext.Instance.ContextSettings.Add("OLServerURL", ConfigurationManager.AppSettings["OnlineBackupDefaultServerURL"]);
+                    WorkContext.Instance.ContextSettings["OLServerURL"] = ConfigurationManager.AppSettings["OnlineBackupDefaultServerURL"];
                 }
                 else
                 {
@@ -272,6 +272,12 @@ namespace WeldeVia.Implementation.Manage.Cloud
         /// <param name="e">holds the deleted item</param>
         private void BgDeleteFileListRunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                UILoger.Log("Unable to delete remote files : " + e.Error.Message, LogLevelEnum.Error);
+                return;
+            }
+
             VMSavedItemTreeViewItem targetItem = e.Result as VMSavedItemTreeViewItem;
             if (targetItem != null)
             {
