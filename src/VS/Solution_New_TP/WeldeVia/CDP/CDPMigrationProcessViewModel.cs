@@ -316,6 +316,14 @@ namespace WeldeVia.Implementation.Backup.CDP
 
             this.bgwCreateMigration = new BackgroundWorker();
             this.bgwCreateMigration.DoWork += this.BgwCreateMigrationDoWork;
+            this.bgwCreateMigration.RunWorkerCompleted += (s, args) =>
+            {
+                if (args.Error != null)
+                {
+                    UILoger.Log("Migration CDP failed: " + args.Error.Message, LogLevelEnum.ERROR);
+                    this.CopyEndReport(CopyErrorCode.CopyCancelled);
+                }
+            };
             this.bgwCreateMigration.WorkerSupportsCancellation = true;
             this.bgwCreateMigration.RunWorkerAsync();
         }
@@ -545,7 +553,7 @@ namespace WeldeVia.Implementation.Backup.CDP
         /// </returns>
         private bool ConfirmCancellationCallback(MessageBoxResult messageBoxResult)
         {
-            if (this.copyFileHandler != null)
+            if (messageBoxResult == MessageBoxResult.Yes && this.copyFileHandler != null)
             {
                 this.copyFileHandler.CancelCopy();
             }
