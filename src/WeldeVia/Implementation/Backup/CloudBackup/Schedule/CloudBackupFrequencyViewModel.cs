@@ -116,7 +116,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.Schedule
         {
             get
             {
-                return this.Schedule.Time.Minute;
+                return this.Schedule != null ? this.Schedule.Time.Minute : 0;
             }
 
             set
@@ -140,7 +140,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.Schedule
                 this.isScheduled = value;
 
                 // Force init in case of scheduling without having configuring previously
-                if (value && this.Schedule.Type == ScheduleType.None)
+                if (value && this.Schedule != null && this.Schedule.Type == ScheduleType.None)
                 {
                     this.ScheduleType = ScheduleType.Weekly;
                 }
@@ -460,6 +460,11 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.Schedule
 
         private void UpdateScheduledTime(Int32 newHour, Int32 newMinute)
         {
+            if (this.Schedule == null)
+            {
+                return;
+            }
+
             // Avoid bad values
             if (newMinute % 15 != 0)
             {
