@@ -312,7 +312,7 @@ namespace WeldeVia.Implementation.DiskMaster.Create
         private void BgwCreateRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             ErrorCode errorCode = ErrorCode.Error;
-            var res = e.Result as ErrorCode;
+            var res = e.Error == null ? e.Result as ErrorCode : null;
             if (res != null)
             {
                 errorCode = res;
@@ -405,7 +405,7 @@ namespace WeldeVia.Implementation.DiskMaster.Create
         private void BgwCopyRmcRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             ErrorCode errorCode = ErrorCode.Error;
-            var res = e.Result as ErrorCode;
+            var res = e.Error == null ? e.Result as ErrorCode : null;
             if (res != null)
             {
                 errorCode = res;
@@ -452,7 +452,7 @@ namespace WeldeVia.Implementation.DiskMaster.Create
         private void BgwCopyAdrRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             ErrorCode errorCode = ErrorCode.Error;
-            var res = e.Result as ErrorCode;
+            var res = e.Error == null ? e.Result as ErrorCode : null;
             if (res != null)
             {
                 errorCode = res;
