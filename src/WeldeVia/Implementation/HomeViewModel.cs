@@ -881,7 +881,7 @@ namespace WeldeVia.Implementation
             }
 
             UILoger.Log("Waiting end thread ", LogLevelEnum.WARNING);
-            if (this.workerToIdentifyCloudAccount != null && this.workerToIdentifyCloudAccount.ThreadState == System.Threading.ThreadState.Running)
+            if (this.workerToIdentifyCloudAccount != null && this.workerToIdentifyCloudAccount.IsAlive)
             {
                 this.workerToIdentifyCloudAccount.Join();
             }
@@ -1088,6 +1088,7 @@ namespace WeldeVia.Implementation
                     UILoger.Log("Kinetic Account : " + olAccountManager.CurrentAccount.Login);
                     if ((olAccountManager.CurrentAccount.StatusFlags & OLAccountStatusFlags.AccountOK) == OLAccountStatusFlags.AccountOK)
                     {
+                        localIsCloudAccountIsOk = true;
                         if (olAccountManager.CurrentAccount.AccountIsMigrated)
                         {
                             UILoger.Log("Kinetic Account already linked with another PC", LogLevelEnum.WARNING);
