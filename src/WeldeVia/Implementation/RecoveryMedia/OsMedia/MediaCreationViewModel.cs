@@ -464,13 +464,13 @@ namespace WeldeVia.Implementation.RecoveryMedia.OsMedia
         /// </param>
         private void BgwBurnRmcRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            UILoger.LogStringFormatted(LogLevelEnum.DEBUG, "ErrorCode: {0}", e.Result);
+            UILoger.LogStringFormatted(LogLevelEnum.DEBUG, "ErrorCode: {0}", e.Error != null ? (object)e.Error : e.Result);
 
             ViewBase.UnLockUI();
             this.creationErrorCode = ErrorCode.Error;
 
             // Check if the return value contains el'Error Code associé 
-            if ((e.Result != null) && (e.Result is ErrorCode))
+            if ((e.Error == null) && (e.Result != null) && (e.Result is ErrorCode))
             {
                  this.creationErrorCode = e.Result as ErrorCode;
             }
@@ -520,10 +520,12 @@ namespace WeldeVia.Implementation.RecoveryMedia.OsMedia
                 //Protection index management
                 DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
 
-                PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
+                if (PulseXmlManager.GetInstance().PulseInfo != null)
+                    PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
 
                 DashBoardInfo protectionIndexInfo = DashBoardInfoHandler.GetDashBoardInfo();
-                protectionIndexInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
+                if (protectionIndexInfo != null)
+                    protectionIndexInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
                 DashBoardInfoHandler.SaveDashBoardInfo(protectionIndexInfo);
 
                 PulseXmlManager.GetInstance().SavePulseInfo();
