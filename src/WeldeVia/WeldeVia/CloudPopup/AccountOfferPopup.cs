@@ -879,6 +879,18 @@ namespace WeldeVia.Implementation.CloudPopup
                         this.OnRequestClose(null);
                     }));
                 }
+                else
+                {
+                    this.MainDispatcher.BeginInvoke((Action)(() =>
+                    {
+                        this.ProcessCreationAccountInfos[0].State = ProcessControlState.None;
+                        this.ProcessCreationAccountInfos[0].Description = string.Empty;
+                    }));
+
+                    UILoger.Log("Cloud profile information could not be loaded !", LogLevelEnum.ERROR);
+                    this.ErrorMsg = GenericTranslateManager.GetInstance().getValueByKey(errormessage);
+                    this.CallResetState(true);
+                }
             }
             else
             {
