@@ -628,6 +628,11 @@ namespace WeldeVia.Implementation.Backup.System
                     {
                         SelectedDrive = currentDriveInfo;
                     }
+                    if (SelectedDrive == null)
+                    {
+                        UILoger.Log("SelectedDrive is still null, return");
+                        return;
+                    }
                 }
 
                 UILoger.LogStringFormatted(LogLevelEnum.Info,"_currentDriveInfo: {0} == SelectedDrive: {1}", currentDriveInfo.FullPathRepoLocation, SelectedDrive.FullPathRepoLocation);
