@@ -146,7 +146,10 @@ namespace WeldeVia.Implementation.Backup.CloudBackup.Schedule
         public override void RefreshDataContent()
         {
             CurrentCloudProfile = CloudProfileManagement.LoadProfileInfo();
-            CurrentCloudProfile.SchedulerInfo = CloudSchedulerManagement.LoadSchedulerInfo();
+            if (CurrentCloudProfile != null)
+            {
+                CurrentCloudProfile.SchedulerInfo = CloudSchedulerManagement.LoadSchedulerInfo();
+            }
             RenderProfile();
             ThreadPool.QueueUserWorkItem(BgWorkerDoWork);
         }
