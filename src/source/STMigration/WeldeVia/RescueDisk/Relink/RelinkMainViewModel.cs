@@ -238,7 +238,12 @@ namespace WeldeVia.Implementation.DiskMaster.Relink
         private void BgwRelinkDiskRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.IsRelinkProcessRunning = false;
-            if (e.Result is ErrorCode)
+            if (e.Cancelled)
+            {
+                return;
+            }
+
+            if (e.Error == null && e.Result is ErrorCode)
             {
                 if (e.Result.Equals(ErrorCode.Success))
                 {
