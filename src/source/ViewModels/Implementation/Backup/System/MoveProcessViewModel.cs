@@ -372,13 +372,18 @@ namespace WeldeVia.Implementation.Backup.System
             catch (Exception ex)
             {
                 UILoger.LogErrorStringFormatted("Error while  launching MoveFullSystemBackup: {0} Stack {1}", ex.Message, ex.StackTrace);
+                throw;
             }
         }
 
         private void BgwIndexerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            ProcessInfos[1].State = ProcessControlState.Processed;
+            ProcessInfos[1].State = e.Error == null ? ProcessControlState.Processed : ProcessControlState.ToDo;
             UILoger.LogStringFormatted(LogLevelEnum.Fatal, "Indexation Done: {0}", indexationErrorCode);
+            if (e.Error != null)
+            {
+                ViewModelFactory.ShowMessageBox.Invoke(GenericTranslateManager.Instance.getValueByKey("IDS_ERR_006"), STUIMvvmCommon.Service.MessageBoxButton.Ok, null);
+            }
 
             if (SystemEnvironment.GetInstance().GoodSystemEnvironment)
             {
