@@ -873,7 +873,7 @@ namespace WeldeVia.Implementation.Backup.CloudBackup
                                 continue;
                             }
 
-                            if (nameNode.InnerText == "TreeView_File" &&
+                            if ((nameNode.InnerText == "TreeView_File" || nameNode.InnerText == "TreeView_Folder") &&
                                 typeNode.InnerText == "File")
                             {
                                 FolderInfo.Add(new FileInfo(vltNode.InnerText));
