@@ -172,6 +172,11 @@ namespace WeldeVia.Implementation.RecoveryMedia.ADR
         /// <param name="args">Event's arguments</param>
         private void SystemDeviceHelperOpticalDriveDetectionEvent(object sender, DeviceDetectionEventArgs args)
         {
+            if (this.RecoveryMediaHdler == null)
+            {
+                return;
+            }
+
             this.RecoveryMediaHdler.RefreshDrives();
 
             // Refresh drive list

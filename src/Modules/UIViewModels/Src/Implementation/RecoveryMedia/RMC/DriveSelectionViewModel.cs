@@ -113,6 +113,11 @@ namespace WeldeVia.Implementation.RecoveryMedia.RMC
 
         private void SystemDeviceHelperOpticalDriveDetectionEvent(object sender, DeviceDetectionEventArgs args)
         {
+            if (RecoveryMediaHdler == null)
+            {
+                return;
+            }
+
             RecoveryMediaHdler.RefreshDrives();
             GetOpticalDrivesList(null);
         }

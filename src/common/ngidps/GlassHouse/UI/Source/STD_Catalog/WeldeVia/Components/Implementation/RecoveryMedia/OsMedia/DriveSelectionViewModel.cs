@@ -142,6 +142,11 @@ namespace WeldeVia.Implementation.RecoveryMedia.OsMedia
         /// <param name="args">The DeviceDetectionEventArgs.</param>
         private void SystemDeviceHelperOpticalDriveDetectionEvent(object sender, DeviceDetectionEventArgs args)
         {
+            if (RecoveryMediaHdler == null)
+            {
+                return;
+            }
+
             //Refresh tray data in case a driver has been added/removed
             RecoveryMediaHdler.RefreshDrives();
 
