@@ -461,78 +461,84 @@ namespace WeldeVia.Implementation.Backup.CDP
 
         void UpdateService(object state)
         {
-            string folder = RegistryHelper.ReadInRegistryDataSafe("LocalCDPAppPath");
-            // SIRCASTZFBP2012-3104 : Rennoro Backup CDP checkbox not migrate after upgrade
-            RegistryHelper.WriteInRegistryDataSafe("LocalCDPEnabled", CDPBackupEnabled.ToString());
+            try
+            {
+                string folder = RegistryHelper.ReadInRegistryDataSafe("LocalCDPAppPath");
+                // SIRCASTZFBP2012-3104 : Rennoro Backup CDP checkbox not migrate after upgrade
+                RegistryHelper.WriteInRegistryDataSafe("LocalCDPEnabled", CDPBackupEnabled.ToString());
 
-            // SIRCASTZFBP2012-2665
-            PulseXmlManager.GetInstance().PulseInfo.CdpVersionCount = ProfileInfo.VersionsToSave;
-            // SIRCASTZFBP2012-2585
-            PulseXmlManager.GetInstance().PulseInfo.IsCdpActivated = CDPBackupEnabled;
-            DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
-            // SIRCASTZFBP2012-2749
-            PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
+                // SIRCASTZFBP2012-2665
+                PulseXmlManager.GetInstance().PulseInfo.CdpVersionCount = ProfileInfo.VersionsToSave;
+                // SIRCASTZFBP2012-2585
+                PulseXmlManager.GetInstance().PulseInfo.IsCdpActivated = CDPBackupEnabled;
+                DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
+                // SIRCASTZFBP2012-2749
+                PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
 
-            // SIRCASTZFBP2012-3725
-            DashBoardInfo td = DashBoardInfoHandler.GetDashBoardInfo();
-            td.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
-            DashBoardInfoHandler.SaveDashBoardInfo(td);
+                // SIRCASTZFBP2012-3725
+                DashBoardInfo td = DashBoardInfoHandler.GetDashBoardInfo();
+                td.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
+                DashBoardInfoHandler.SaveDashBoardInfo(td);
             
 
-            PulseXmlManager.GetInstance().SavePulseInfo();
-            UILoger.Log("Sending Protection Index Change Notification");
+                PulseXmlManager.GetInstance().SavePulseInfo();
+                UILoger.Log("Sending Protection Index Change Notification");
 
-            #region ToasterMessageEnum.CDP_ACTIVATION_CHANGE
-            Application.Current.Dispatcher.Invoke(
-                    global::System.Windows.Threading.DispatcherPriority.Normal,
-                    new Action
-                    (
-                        delegate()
-                        {
-                            PipeClient.sendMsg(ToasterMessageEnum.CDP_ACTIVATION_CHANGE.ToString());  
-                        }
-                    )
-                );
+                #region ToasterMessageEnum.CDP_ACTIVATION_CHANGE
+                Application.Current.Dispatcher.Invoke(
+                        global::System.Windows.Threading.DispatcherPriority.Normal,
+                        new Action
+                        (
+                            delegate()
+                            {
+                                PipeClient.sendMsg(ToasterMessageEnum.CDP_ACTIVATION_CHANGE.ToString());  
+                            }
+                        )
+                    );
 
-            #endregion
+                #endregion
 
-            // SIRCASTZFBP2012-2021 : Use a UI helper dedicated to RENNORO BACKUP CDP Service Management
-            CDPBackupServiceManager cdpServiceManager = new STCDPIndexManagement.CDPBackupServiceManager();
-            WorkContext.Instance.ContextSettings["CDPBackupServiceExePath"] = Path.Combine(folder, "CDPControler.exe");
+                // SIRCASTZFBP2012-2021 : Use a UI helper dedicated to RENNORO BACKUP CDP Service Management
+                CDPBackupServiceManager cdpServiceManager = new STCDPIndexManagement.CDPBackupServiceManager();
+                WorkContext.Instance.ContextSettings["CDPBackupServiceExePath"] = Path.Combine(folder, "CDPControler.exe");
 
-            // Not migrated yet - Profile was Save When Pressing Next
-            if (profileInfo != null && profileInfo.ListFiles.Count > 0)
-            {
-                UILoger.Log("Notify CDP Controler");
-                if (cdpBackupEnabled)
+                // Not migrated yet - Profile was Save When Pressing Next
+                if (profileInfo != null && profileInfo.ListFiles.Count > 0)
                 {
-                    if (cdpServiceManager.ServiceState == enumCDPBackupServiceState.RUNNING)
+                    UILoger.Log("Notify CDP Controler");
+                    if (cdpBackupEnabled)
                     {
-                        cdpServiceManager.NotifySettingsUpdate();
+                        if (cdpServiceManager.ServiceState == enumCDPBackupServiceState.RUNNING)
+                        {
+                            cdpServiceManager.NotifySettingsUpdate();
+                        }
+                        else
+                        {
+                            cdpServiceManager.StartService();
+                        }
                     }
                     else
                     {
-                        cdpServiceManager.StartService();
+                        if (cdpServiceManager.ServiceState == enumCDPBackupServiceState.RUNNING)
+                        {
+                            cdpServiceManager.StopService();
+                        }
                     }
                 }
                 else
                 {
+                    UILoger.Log("Profile isn't set.", LogLevelEnum.WARNING);
+
                     if (cdpServiceManager.ServiceState == enumCDPBackupServiceState.RUNNING)
                     {
                         cdpServiceManager.StopService();
                     }
                 }
             }
-            else
+            catch (Exception ex)
             {
-                UILoger.Log("Profile isn't set.", LogLevelEnum.WARNING);
-
-                if (cdpServiceManager.ServiceState == enumCDPBackupServiceState.RUNNING)
-                {
-                    cdpServiceManager.StopService();
-                }
+                UILoger.Log("Unable to update CDP service state " + ex.Message, LogLevelEnum.WARNING);
             }
-
         }
 
         /// <summary>
