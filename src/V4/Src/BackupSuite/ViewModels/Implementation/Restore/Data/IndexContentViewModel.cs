@@ -364,7 +364,7 @@ namespace WeldeVia.Implementation.Restore.Data
             if (string.IsNullOrEmpty(onlineRemoteUrl))
             {
                 if(!String.IsNullOrEmpty(global::System.Configuration.ConfigurationManager.AppSettings["OnlineBackupDefaultServerURL"]))
-                    WorkContext.Instance.ContextSettings.Add("OLServerURL", global::System.Configuration.ConfigurationManager.AppSettings["OnlineBackupDefaultServerURL"]);
+                    WorkContext.Instance.ContextSettings["OLServerURL"] = global::System.Configuration.ConfigurationManager.AppSettings["OnlineBackupDefaultServerURL"];
                 else
                     UILoger.Log("Unable to find default URL for online backup remote server");
             }
