@@ -56,7 +56,10 @@ namespace WeldeVia.Tests
                 SystemEnvironment.GetInstance().RecoveryPartition.InitLetter();
             }
 
-            Directory.Delete(this.folder, true);
+            if (Directory.Exists(this.folder))
+            {
+                Directory.Delete(this.folder, true);
+            }
         }
 
         // A1: before the backup of an internal drive, the recovery points of the catalogue are checked against the quota.
@@ -256,6 +259,12 @@ namespace WeldeVia.Tests
             Assert.Same(RescueError.Success, work.Result);
             Assert.Equal(1, Probe.Field<long>(vm, "numberOfFile"));
             Assert.True(File.Exists(copy));
+
+            // A relink that failed on the disk ends in the relink error message.
+            var shown = new List<string>();
+            ViewModelFactory.ShowMessageBox = (caption, buttons, callback) => shown.Add(caption);
+            Probe.Call(vm, "BgwRelinkDiskRunWorkerCompleted", null, new RunWorkerCompletedEventArgs(null, new IOException("rescue disk unplugged"), false));
+            Assert.Equal(new[] { GenericTranslateManager.Instance.getValueByKey("IDS_ERR_008") }, shown);
         }
 
         // E4: the drives offered for a rescue disk: with RescueDiskCapacityLimit (GB) those larger than it, with -1 (no
@@ -352,6 +361,16 @@ namespace WeldeVia.Tests
             Probe.Call(vm, "BgwFsbDeletionDoWork", null, work);
             Probe.Call(vm, "BgwIndexerDoWork", null, work);
             Assert.Same(STUIComponents.Indexer.ErrorCode.Success, work.Result);
+        }
+
+        // F4: the archive's drive screen listens to the optical drives from its start; a drive or disc that comes before
+        // it has sized the content (and so made its recovery media handler) waits for the sizing, which lists the drives.
+        [Fact]
+        public void F4_ArchiveDriveScreen_TakesDriveEventsBeforeItHasSizedTheContent()
+        {
+            var vm = FormatterServices.GetUninitializedObject(typeof(WeldeVia.Implementation.Manage.Archive.DriveSelectionViewModel));
+            Probe.Call(vm, "SystemDeviceHelperOpticalDriveDetectionEvent", null, new DeviceDetectionEventArgs(DeviceEventType.Arrival, null));
+            Probe.Call(vm, "OpticalMediaDetectionEvent", null, new MediaDetectionEventArgs(DeviceEventType.Arrival, null));
         }
 
         // The folder that plays the recovery partition (set back as it was after the test).

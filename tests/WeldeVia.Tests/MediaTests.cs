@@ -136,6 +136,12 @@ namespace WeldeVia.Tests
             var recover = new RecoverSpaceViewModel();
             Probe.WaitFor(() => recover.RecoverSpaceDescription != null);
             Assert.Equal(string.Format(GenericTranslateManager.Instance.getValueByKey("IDS_ERR_032"), "1 MB"), recover.RecoverSpaceDescription);
+
+            // A size lookup that failed (no device) is not read as a size.
+            var failed = new System.ComponentModel.RunWorkerCompletedEventArgs(null, new IOException("no device"), false);
+            Probe.Call(excluded, "BgwRetrieveSizeRunWorkerCompleted", null, failed);
+            Probe.Call(recover, "BgwRetrieveSizeRunWorkerCompleted", null, failed);
+
             var work = new System.ComponentModel.DoWorkEventArgs(null);
             Probe.Call(recover, "BgwRecoverDoWork", null, work);
             Assert.Equal(true, work.Result);
