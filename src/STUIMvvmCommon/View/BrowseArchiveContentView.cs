@@ -6,7 +6,7 @@ namespace STUIMvvmCommon.View
 
     public class BrowseArchiveContentView : ViewBase
     {
-        // D3: SelectUnSelectAllFileArchiveCommand takes the true/false to give every file: a check box passes its own state.
+        // SelectUnSelectAllFileArchiveCommand takes the true/false to give every file: a check box passes its own state.
         private readonly CheckBox selectUnSelectAllFileArchive = new CheckBox();
 
         public BrowseArchiveContentView()

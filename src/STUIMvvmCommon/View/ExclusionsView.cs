@@ -5,7 +5,7 @@ namespace STUIMvvmCommon.View
 
     public class ExclusionsView : ViewBase
     {
-        // A3: ValidateExclusionsCommand saves the view model's Exclusions, which the layout does not show.
+        // ValidateExclusionsCommand saves the view model's Exclusions, which the layout does not show.
         private readonly CheckBox isPictures = ViewLayout.CheckField("Exclusions.IsPictures");
 
         private readonly CheckBox isAudios = ViewLayout.CheckField("Exclusions.IsAudios");
@@ -14,7 +14,7 @@ namespace STUIMvvmCommon.View
 
         private readonly CheckBox isSize = ViewLayout.CheckField("Exclusions.IsSize");
 
-        // A3: the size limit, one of SizeList (MB).
+        // The size limit, one of SizeList (MB).
         private readonly ComboBox size = new ComboBox();
 
         public ExclusionsView()

@@ -136,7 +136,7 @@ namespace STUIMvvmCommon.View
 
         /// <summary>
         /// A list of items, each shown by its text and number properties, a CheckBox for its settable IsChecked (and a tree item's IsSelected) and a button for
-        /// each command (H2: ProtectionIndexItem.Action; H3: NotifDescription.BtnCommand); a TreeView when the items hold a
+        /// each command (ProtectionIndexItem.Action, NotifDescription.BtnCommand); a TreeView when the items hold a
         /// collection of their own kind. selected: the view model's Selected… property of the items' type.
         /// </summary>
         public static ItemsControl Items(Type itemType, BindingBase source, object viewModel, PropertyInfo selected)
@@ -174,7 +174,7 @@ namespace STUIMvvmCommon.View
                 list.ItemTemplate = children != null ? new HierarchicalDataTemplate(itemType) { ItemsSource = new Binding(children.Name), VisualTree = row } : new DataTemplate(itemType) { VisualTree = row };
             }
 
-            // D2: in a list (not a tree), the items' settable IsSelected is the list's selection: one item at a time.
+            // In a list (not a tree), the items' settable IsSelected is the list's selection: one item at a time.
             var isSelected = children == null ? itemType.GetProperty("IsSelected") : null;
             if (isSelected != null && IsBool(isSelected.PropertyType) && isSelected.GetSetMethod() != null)
             {
@@ -211,7 +211,7 @@ namespace STUIMvvmCommon.View
         }
 
         /// <summary>
-        /// The list of extensions at path, for a view's own field (C6, B6): the extension commands replace that list, which
+        /// The list of extensions at path, for a view's own field: the extension commands replace that list, which
         /// does not notify, so it is read again after each click in the view.
         /// </summary>
         public static ItemsControl ExtensionList(UIElement view, string path)
@@ -248,7 +248,7 @@ namespace STUIMvvmCommon.View
             return root;
         }
 
-        // C5: a bool array (the 7×24 block-out hours), a check box bound two-way to each element, a day of 24 to a row.
+        // A bool array (the 7×24 block-out hours), a check box bound two-way to each element, a day of 24 to a row.
         private static FrameworkElement Flags(string path, int count)
         {
             var grid = new UniformGrid { Columns = 24, HorizontalAlignment = HorizontalAlignment.Left };

@@ -7,7 +7,7 @@ namespace STUIViews.Manage
 {
     public class CloudDataManageContentView : ViewBase
     {
-        // F6: the cloud files to check for deletion are in the view model's VMIndexManagement, which the layout does not show.
+        // The cloud files to check for deletion are in the view model's VMIndexManagement, which the layout does not show.
         private readonly ItemsControl searchResult = ViewLayout.Items(typeof(VMSavedItemTreeViewItem), new Binding("VMIndexManagement.SearchResult"), null, null);
     }
 }

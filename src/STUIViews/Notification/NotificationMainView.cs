@@ -9,7 +9,7 @@ namespace STUIViews.Notification
 {
     public class NotificationMainView : ViewBase
     {
-        // H3: a notification's DeleteCommand acts on its NotificationID, not on the whole item that the list's buttons pass:
+        // A notification's DeleteCommand acts on its NotificationID, not on the whole item that the list's buttons pass:
         // a button per notification (its title) passes the ID.
         private readonly ItemsControl deleteCommand = new ItemsControl { ItemTemplate = new DataTemplate { VisualTree = DeleteButton() } };
 

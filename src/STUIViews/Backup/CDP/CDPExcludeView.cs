@@ -7,7 +7,7 @@ namespace STUIViews.Backup.CDP
 {
     public class CDPExcludeView : ViewBase
     {
-        // B6: ValidateCommand saves the view model's CurrentCDPExcludeInfo, which the layout does not show: its kinds of file,
+        // ValidateCommand saves the view model's CurrentCDPExcludeInfo, which the layout does not show: its kinds of file,
         private readonly CheckBox excludePictures = ViewLayout.CheckField("CurrentCDPExcludeInfo.ExcludePictures");
 
         private readonly CheckBox excludeMusic = ViewLayout.CheckField("CurrentCDPExcludeInfo.ExcludeMusic");
@@ -20,7 +20,7 @@ namespace STUIViews.Backup.CDP
 
         private readonly CheckBox excludeFinancial = ViewLayout.CheckField("CurrentCDPExcludeInfo.ExcludeFinancial");
 
-        // B6: and its extensions, which Add/RemoveExtensionCommand change; the layout's buttons pass the one chosen here.
+        // and its extensions, which Add/RemoveExtensionCommand change; the layout's buttons pass the one chosen here.
         private readonly ItemsControl listExcludedExtensions;
 
         public CDPExcludeView()

@@ -6,7 +6,7 @@ namespace STUIViews.Backup.CDP
 {
     public class CDPMainView : ViewBase
     {
-        // B6: the number of versions and the delay between them are in the view model's ProfileInfo, which the layout does not show.
+        // The number of versions and the delay between them are in the view model's ProfileInfo, which the layout does not show.
         private readonly TextBox versionsToSave = ViewLayout.TextField("ProfileInfo.VersionsToSave");
 
         private readonly TextBox delayBetweenVersions = ViewLayout.TextField("ProfileInfo.DelayBetweenVersions");

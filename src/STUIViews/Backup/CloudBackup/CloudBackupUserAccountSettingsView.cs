@@ -16,7 +16,7 @@ namespace STUIViews.Backup.CloudBackup
     {
         private readonly PasswordBox proxyPasswordBox = new PasswordBox();
 
-        // C6: the proxy settings are in the view model's CurrentCloudProfileInfo, which the layout does not show.
+        // The proxy settings are in the view model's CurrentCloudProfileInfo, which the layout does not show.
         private readonly TextBox useProxy = ViewLayout.TextField("CurrentCloudProfileInfo.UseProxy");
 
         private readonly TextBox proxyHost = ViewLayout.TextField("CurrentCloudProfileInfo.ProxyHost");
@@ -25,7 +25,7 @@ namespace STUIViews.Backup.CloudBackup
 
         private readonly TextBox proxyUserLogin = ViewLayout.TextField("CurrentCloudProfileInfo.ProxyUserLogin");
 
-        // C6: the excluded extensions are in the view model's CurrentExcludeProfileInfo, which the layout does not show, and
+        // The excluded extensions are in the view model's CurrentExcludeProfileInfo, which the layout does not show, and
         // RemoveExtensionCommand takes the extension chosen there (the layout's buttons pass the PasswordBox).
         private readonly ItemsControl listExcludedExtensions;
 
@@ -38,7 +38,7 @@ namespace STUIViews.Backup.CloudBackup
             this.proxyPasswordBox.PasswordChanged += (sender, e) => this.userCredInSecurePassword = this.proxyPasswordBox.Password;
             this.Content = this.proxyPasswordBox;
 
-            // C6: TestProxyCommand reads the proxy password from the PasswordBox it is given.
+            // TestProxyCommand reads the proxy password from the PasswordBox it is given.
             this.CommandParameter = this.proxyPasswordBox;
 
             this.listExcludedExtensions = ViewLayout.ExtensionList(this, "CurrentExcludeProfileInfo.ListExcludedExtensions");

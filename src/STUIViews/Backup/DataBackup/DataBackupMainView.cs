@@ -6,7 +6,7 @@ namespace STUIViews.Backup.DataBackup
     {
         public DataBackupMainView()
         {
-            // B3: scheduling data backups is Premium.
+            // Scheduling data backups is Premium.
             this.GatePremium("IsSchedulingAllowed", "OpenEditFrequencyCommand");
         }
     }

@@ -6,7 +6,7 @@ namespace STUIViews.Backup.LocalDataBackup
     {
         public LocalDataBackupMainView()
         {
-            // B5, B6: local continuous data protection is Premium.
+            // Local continuous data protection is Premium.
             this.GatePremium("CDPIsAllowed", "OpenEditCDPSettingsCommand", "OpenEditExclusionCDPCommand", "EnableDisableCDPCommand");
         }
     }

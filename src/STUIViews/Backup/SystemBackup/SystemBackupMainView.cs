@@ -6,7 +6,7 @@ namespace STUIViews.Backup.SystemBackup
     {
         public SystemBackupMainView()
         {
-            // A1-A3: system backup is Premium.
+            // System backup is Premium.
             this.GatePremium("IsUpgraded", "OpenCreateCommand", "OpenEditLocationCommand", "OpenEditFrequencyCommand", "OpenEditExclusionCommand");
         }
     }

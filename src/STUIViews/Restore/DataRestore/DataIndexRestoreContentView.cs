@@ -7,7 +7,7 @@ namespace STUIViews.Restore.DataRestore
 {
     public class DataIndexRestoreContentView : ViewBase
     {
-        // D2: the search text and the found files to check are in the view model's VMIndexManagement, which the layout does not show.
+        // The search text and the found files to check are in the view model's VMIndexManagement, which the layout does not show.
         private readonly TextBox searchText = ViewLayout.TextField("VMIndexManagement.SearchRoot.Query.FileNameConstraint");
 
         private readonly ItemsControl searchResult = ViewLayout.Items(typeof(VMSavedItemTreeViewItem), new Binding("VMIndexManagement.SearchResult"), null, null);

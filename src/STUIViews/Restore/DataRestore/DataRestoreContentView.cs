@@ -13,7 +13,7 @@ namespace STUIViews.Restore.DataRestore
 {
     public class DataRestoreContentView : ViewBase
     {
-        // D4: what to restore is in the view model's ProfileInfo (ListFiles and the kinds of files), which the layout does not
+        // What to restore is in the view model's ProfileInfo (ListFiles and the kinds of files), which the layout does not
         // show: the files checked in the tree become ProfileInfo.ListFiles.
         private readonly ItemViewModel root = new ItemViewModel();
 

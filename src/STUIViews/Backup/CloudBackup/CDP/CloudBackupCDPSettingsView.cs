@@ -8,7 +8,7 @@ namespace STUIViews.Backup.CloudBackup.CDP
 {
     public class CloudBackupCDPSettingsView : ViewBase
     {
-        // C5: the delay between versions that ValidateCommand saves, the view model's CurrentCloudProfileInfo.VersionDelayOF,
+        // The delay between versions that ValidateCommand saves, the view model's CurrentCloudProfileInfo.VersionDelayOF,
         // which the layout does not show: 0 to DelaysBetweenVersions (the delays of setting DelaysBetweenVersions).
         private readonly Slider versionDelayOF = new Slider { IsSnapToTickEnabled = true, TickFrequency = 1, TickPlacement = TickPlacement.BottomRight, AutoToolTipPlacement = AutoToolTipPlacement.TopLeft };
 
