@@ -1314,8 +1314,7 @@ namespace WeldeVia.Implementation
             NotificationMainViewModel notificationMainViewModel = new NotificationMainViewModel();
             NotificationMainView notificationMainview = new NotificationMainView();
             notificationMainview.VM = notificationMainViewModel;
-            NotificationMainView notificationMain1 = notificationMainview;
-            NotificationMainView.ChangeMainView(notificationMain1, false);
+            NotificationMainView.ChangeMainView(notificationMainview, false);
         }
 
         private void CloseEvent(object state)

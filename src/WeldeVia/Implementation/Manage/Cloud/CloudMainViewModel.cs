@@ -689,19 +689,19 @@ namespace WeldeVia.Implementation.Manage.Cloud
                 OLAccountManager olAccountManager = new OLAccountManager();
                 olAccountManager.RefreshCurrentAccountInfoExtended(false);
 
-                var accountTransport_CopyOfRefresh = olAccountManager.CurrentAccount;
+                var currentAccount = olAccountManager.CurrentAccount;
 
                 Application.Current.Dispatcher.BeginInvoke((Action)(() =>
                 {
-                    this.refId = accountTransport_CopyOfRefresh.PurchaseId;
+                    this.refId = currentAccount.PurchaseId;
 
-                    if (accountTransport_CopyOfRefresh.expireTime > DateTime.Now &&
-                        accountTransport_CopyOfRefresh.expireTime.Subtract(DateTime.Now).Days <= 30)
+                    if (currentAccount.expireTime > DateTime.Now &&
+                        currentAccount.expireTime.Subtract(DateTime.Now).Days <= 30)
                     {
                         this.IsRenewVisible = true;
                     }
 
-                    UILoger.LogStringFormatted(LogLevelEnum.DEBUG, "New refId: {0}", accountTransport_CopyOfRefresh.PurchaseId);
+                    UILoger.LogStringFormatted(LogLevelEnum.DEBUG, "New refId: {0}", currentAccount.PurchaseId);
                     ThreadPool.QueueUserWorkItem(this.PreLoadInfo);
                 }));
             }

@@ -518,9 +518,9 @@ namespace WeldeVia.Implementation.RecoveryMedia.ADR
             DsProtectionIndex.ProtectionIndex.GetInstance().UpdateIndex();
             if (STUICore.Pulse.PulseXmlManager.GetInstance().PulseInfo != null) STUICore.Pulse.PulseXmlManager.GetInstance().PulseInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
 
-            var dashBoardInfo1 = STUICore.DashBoard.DashBoardInfoHandler.GetDashBoardInfo();
-            if (dashBoardInfo1 != null) dashBoardInfo1.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
-            STUICore.DashBoard.DashBoardInfoHandler.SaveDashBoardInfo(dashBoardInfo1);
+            var dashBoardInfo = STUICore.DashBoard.DashBoardInfoHandler.GetDashBoardInfo();
+            if (dashBoardInfo != null) dashBoardInfo.ProtectionIndex = DsProtectionIndex.ProtectionIndex.GetInstance().Index;
+            STUICore.DashBoard.DashBoardInfoHandler.SaveDashBoardInfo(dashBoardInfo);
 
             STUICore.Pulse.PulseXmlManager.GetInstance().SavePulseInfo();
 

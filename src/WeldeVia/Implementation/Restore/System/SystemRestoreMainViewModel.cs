@@ -539,13 +539,12 @@ namespace WeldeVia.Implementation.Restore.System
                     {
                         value.Id = value.Id + 1;
                         value.Location = drvInfo.Type;
-                        Description value1 = value;
                         Application.Current.Dispatcher.Invoke(
                         DispatcherPriority.Normal,
                         new Action(
                           delegate
                           {
-                              RepoList.Insert(0, value1);
+                              RepoList.Insert(0, value);
                           }));
                     }
                 }
