@@ -464,7 +464,7 @@ namespace WeldeVia.Implementation.RecoveryMedia.OsMedia
         /// </param>
         private void BgwBurnRmcRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            UILoger.LogStringFormatted(LogLevelEnum.DEBUG, "ErrorCode: {0}", e.Error != null ? (object)e.Error : e.Result);
+            UILoger.LogStringFormatted(LogLevelEnum.DEBUG, "ErrorCode: {0}", e.Error ?? e.Result);
 
             ViewBase.UnLockUI();
             this.creationErrorCode = ErrorCode.Error;
