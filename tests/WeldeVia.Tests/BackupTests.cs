@@ -325,6 +325,14 @@ namespace WeldeVia.Tests
                 Assert.Same(RescueError.Success, work.Result);
                 Assert.Contains(Environment.MachineName, File.ReadAllText(System.IO.Path.Combine("Z:", "StMasterDisk", "Computers.xml")));
                 Assert.DoesNotContain("OTHER-PC", File.ReadAllText(System.IO.Path.Combine("Z:", "StMasterDisk", "Computers.xml")));
+
+                // With this computer's system backups on the disk, the second question is not the first one again.
+                var shown = new List<string>();
+                ViewModelFactory.ShowMessageBox = (caption, buttons, callback) => shown.Add(caption);
+                Probe.SetField(vm, "recoveryPointChainOnSelectedDrive", true);
+                Probe.Call(vm, "DeleteComputerEntry", (object)null);
+                Probe.Call(vm, "ConfirmDeletionCallback", STUIMvvmCommon.Service.MessageBoxResult.Yes);
+                Assert.Equal(2, shown.Distinct().Count());
             }
             finally
             {

@@ -615,7 +615,7 @@ namespace WeldeVia.Implementation.DiskMaster.Manage
                 if (this.recoveryPointChainOnSelectedDrive)
                 {
                     ViewModelFactory.ShowMessageBox(
-                        GenericTranslateManager.GetInstance().getValueByKey("IDS_RDIS_028"),
+                        GenericTranslateManager.GetInstance().getValueByKey("IDS_RDIS_029"),
                         STUIMvvmCommon.Service.MessageBoxButton.YesNo,
                         this.ConfirmMoveRepo);
                 }
