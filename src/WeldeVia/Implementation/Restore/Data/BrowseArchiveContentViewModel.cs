@@ -376,14 +376,11 @@ namespace WeldeVia.Implementation.Restore.Data
 
         private void StartSearchContent()
         {
-            if (this.enumerationState != EnumerationState.Ready && this.enumerationState != EnumerationState.Cancelled)
+            if (this._bgw.IsBusy == true)
             {
-                if (this._bgw.IsBusy == true)
-                {
-                    this.pendingArchive = this.ArchivePath;
-                    this.queryCancelAsync = true;
-                    return;
-                }
+                this.pendingArchive = this.ArchivePath;
+                this.queryCancelAsync = true;
+                return;
             }
 
             this.enumerationState = EnumerationState.Ready;
@@ -536,17 +533,22 @@ namespace WeldeVia.Implementation.Restore.Data
                 const string NoSearchCriteria = "";
 
                 RestoreHandler.ProtectAllSystemDiskPartitions(false);
-                if (this.archiveType == EnumerationArchiveType.FSB)
+                try
                 {
-                    this.restoreHandler.EnumerateContent(wholeArchivePath, NoSearchCriteria);
+                    if (this.archiveType == EnumerationArchiveType.FSB)
+                    {
+                        this.restoreHandler.EnumerateContent(wholeArchivePath, NoSearchCriteria);
+                    }
+                    else if (this.archiveType == EnumerationArchiveType.FFB)
+                    {
+                        this.restoreHandler.EnumerateFFBContent(wholeArchivePath, Path.GetFileNameWithoutExtension(this.archiveName));
+                    }
                 }
-                else if (this.archiveType == EnumerationArchiveType.FFB)
+                finally
                 {
-                    this.restoreHandler.EnumerateFFBContent(wholeArchivePath, Path.GetFileNameWithoutExtension(this.archiveName));
+                    this.enumerationState = this.queryCancelAsync ? EnumerationState.Cancelled : EnumerationState.Ready;
+                    RestoreHandler.ProtectAllSystemDiskPartitions(true);
                 }
-
-                this.enumerationState = this.queryCancelAsync ? EnumerationState.Cancelled : EnumerationState.Ready;
-                RestoreHandler.ProtectAllSystemDiskPartitions(true);
 
                 this.OnPropertyChanged("IsBusySpinnerVisibility");
             }
@@ -554,8 +556,15 @@ namespace WeldeVia.Implementation.Restore.Data
 
         private void _bgw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (this.enumerationState == EnumerationState.Ready)
+            if (this.enumerationState == EnumerationState.Ready && !this.queryCancelAsync)
             {
+                if (e.Error != null)
+                {
+                    UILoger.Log("Archive content enumeration failed: " + e.Error.Message, LogLevelEnum.E_ERROR);
+                    this.WarningMessage = GenericTranslateManager.Instance.getValueByKey("IDS_FR_018");
+                    this.WarningMessageVisibility = Visibility.Visible;
+                }
+
                 this.OnPropertyChanged("ArchivedFiles");
                 return;
             }
@@ -707,6 +716,8 @@ namespace WeldeVia.Implementation.Restore.Data
             // If no files in view model, nothing to select/deselect
             if (this.allArchivedFiles != null)
             {
+                this.selectItemCount = 0;
+
                 // Currently what you see ins should be what you get
                 foreach (var archivedFile in this.ArchivedFiles)
                 {
@@ -714,6 +725,8 @@ namespace WeldeVia.Implementation.Restore.Data
                     if (archvFile != null)
                     {
                         archivedFile.IsChecked = finalValue;
+                        if (finalValue.Value)
+                            this.selectItemCount++;
                     }
                 }
 
