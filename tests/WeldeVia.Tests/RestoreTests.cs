@@ -166,6 +166,16 @@ namespace WeldeVia.Tests
 
             Assert.True(ended);
             Assert.Equal("saved", File.ReadAllText(file));
+
+            // The restore-from-repository screen (its constructor needs WPF): a cancel confirmed there stops the extraction.
+            var repo = FormatterServices.GetUninitializedObject(typeof(RestoreFromRepoProcessViewModel));
+            Probe.Call(repo, "ConfirmCancellationCallback", MessageBoxResult.Yes);
+            new PhSelectRecoveryHandler
+            {
+                PositionChanged = Probe.Callback<Action<PositionChangedEventArgs>>(repo, "PositionChangedEventHandler"),
+                Cancelled = Probe.Callback<Action<STUIComponents.SelectiveRecovery.CancelEventArgs>>(repo, "CancelledEventHandler")
+            }.ExtractFiles(new RestorationFileCreator().CreateFileForRestoration(profile));
+            Assert.Equal("Cancelled", Probe.Field<object>(repo, "restoreErrorCode").ToString());
         }
 
         // D4: the data backup of the profile is restored by the restore screen's background work (its constructor needs

@@ -16,6 +16,7 @@ using STUIComponents.SelectiveRecovery;
 using CancelEventArgs = STUIComponents.SelectiveRecovery.CancelEventArgs;
 using TranslateFrmk;
 using System.Globalization;
+using WCFComm;
 
 namespace WeldeVia.Implementation.Restore.Data
 {
@@ -26,6 +27,7 @@ namespace WeldeVia.Implementation.Restore.Data
     {
         private readonly PhSelectRecoveryHandler restoreHandler;
         private RestoreErrorCode restoreErrorCode;
+        private byte responseCode = (byte)ResponseCode.Continue;
 
         private bool isCancelationAllowed;
         /// <summary>
@@ -184,6 +186,7 @@ namespace WeldeVia.Implementation.Restore.Data
         private void PositionChangedEventHandler(PositionChangedEventArgs e)
         {
             Progression = (int)e.newPosition;
+            e.ResponseCode = responseCode;
         }
 
         private void CancelledEventHandler(CancelEventArgs e)
@@ -200,6 +203,7 @@ namespace WeldeVia.Implementation.Restore.Data
             if (messageBoxResult == MessageBoxResult.Yes)
             {
                 IsCancelationAllowed = false;
+                responseCode = (byte)ResponseCode.Abort;
             }
             return true;
         }
