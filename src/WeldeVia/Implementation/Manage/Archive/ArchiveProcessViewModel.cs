@@ -505,8 +505,8 @@ namespace WeldeVia.Implementation.Manage.Archive
             string destPath = SystemEnvironment.GetInstance().GetImageLstPath();
             try
             {
-                using (var outputFile = new StreamWriter(destPath))
                 using (var inputFile = new StreamReader(sourcePath))
+                using (var outputFile = new StreamWriter(destPath))
                 {
                     string line;
                     while ((line = inputFile.ReadLine()) != null)
@@ -615,8 +615,8 @@ namespace WeldeVia.Implementation.Manage.Archive
                 string destPath = SystemEnvironment.GetInstance().GetImageLstPath(); 
                 try
                 {
-                    using (var outputFile = new StreamWriter(destPath))
                     using (var inputFile = new StreamReader(sourcePath))
+                    using (var outputFile = new StreamWriter(destPath))
                     {
                         string line;
                         while ((line = inputFile.ReadLine()) != null)
