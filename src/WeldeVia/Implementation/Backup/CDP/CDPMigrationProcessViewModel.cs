@@ -574,6 +574,7 @@ namespace WeldeVia.Implementation.Backup.CDP
         private static bool UpdateService(bool startService)
         {
             var retVal = true;
+            var attempts = 0;
 
             var cdpInstallPath = RegistryHelper.ReadInRegistryDataSafe("LocalCDPAppPath");
 
@@ -584,8 +585,8 @@ namespace WeldeVia.Implementation.Backup.CDP
             if (!startService)
             {
                 STUICore.Logging.UILoger.Log("Stop service", LogLevelEnum.DEBUG);
-                // Stop it
-                while (cdpSrvManager.ServiceState == STCDPIndexManagement.enumCDPBackupServiceState.ServiceRunning)
+                // Stop it, trying for 30 seconds at most
+                while (cdpSrvManager.ServiceState == STCDPIndexManagement.enumCDPBackupServiceState.ServiceRunning && attempts++ < 30)
                 {
                     cdpSrvManager.StopService();
                     global::System.Threading.Thread.Sleep(1000);
@@ -596,8 +597,8 @@ namespace WeldeVia.Implementation.Backup.CDP
             else
             {
                 STUICore.Logging.UILoger.Log("Start service", LogLevelEnum.DEBUG);
-                // start it
-                while (cdpSrvManager.ServiceState != STCDPIndexManagement.enumCDPBackupServiceState.ServiceRunning)
+                // start it, trying for 30 seconds at most
+                while (cdpSrvManager.ServiceState != STCDPIndexManagement.enumCDPBackupServiceState.ServiceRunning && attempts++ < 30)
                 {
                     cdpSrvManager.StartService();
                     global::System.Threading.Thread.Sleep(1000);
